@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace _belleno.CustomRenderers
+{
+    /// <summary>
+    /// Declares no members; shared code treats it exactly as a StackLayout.
+    /// </summary>
+    public class StackLayoutRenderer :StackLayout
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace _belleno.Model.Administration
+{
+    public class StateModel
+    {
+        /// <summary>
+        /// Two-digit numeric state code, e.g. 35 for SAO PAULO.
+        /// </summary>
+        public int Code { get; set; }
+        public string Name { get; set; }
+        public string Initials { get; set; }
+    }
+}

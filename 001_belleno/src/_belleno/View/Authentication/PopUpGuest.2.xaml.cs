@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using Com.OneSignal;
+using _belleno.Common;
+
+namespace _belleno.View.Authentication
+{
+   [XamlCompilation(XamlCompilationOptions.Compile)]
+   public partial class PopUpGuest : ViewBasePopUp
+   {}
+}

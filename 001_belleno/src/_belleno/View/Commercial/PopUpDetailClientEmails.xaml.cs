@@ -1,0 +1,85 @@
+using System;
+using System.Net.Mail;
+using _belleno.Common;
+using _belleno.Helpers.Conts;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace _belleno.View.Commercial
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PopUpDetailClientEmails : ViewBasePopUp
+    {
+        protected Model.Commercial.Client _selected;
+
+        public event EventHandler<Model.Commercial.Client> CallbackEventClientEmails;
+
+        public PopUpDetailClientEmails(Model.Commercial.Client Client)
+        {
+            InitializeComponent();
+            
+            // The popup keeps and edits the caller's instance rather than a copy, so every change
+            // is visible to the caller before the callback fires.
+            _selected = Client;
+
+            BindingContext = _selected;
+        }
+
+        private void CheckBoxSendMailSales_CheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            // Only enables or disables the label group beside the checkbox; the e-mail entry below
+            // stays editable either way.
+            StackLayoutSendMailSales.IsEnabled = e.Value;
+        }
+
+        private void CheckBoxSendMailBankSlip_CheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            StackLayoutSendMailBankSlip.IsEnabled = e.Value;
+        }
+
+        private void CheckBoxSendMailFiscalInvoice_CheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            StackLayoutSendMailFiscalInvoice.IsEnabled = e.Value;
+        }
+
+        private void TapGestureRecognizerSendMailSales_Tapped(object sender, EventArgs e)
+        {
+            // The copy shows in the entry only if the model raises change notification for
+            // EmailSales; otherwise the value is set but the field stays stale.
+            _selected.EmailSales = _selected.Email;
+        }
+
+        private void TapGestureRecognizerSendMailBankSlip_Tapped(object sender, EventArgs e)
+        {
+            _selected.EmailBankSlip = _selected.Email;
+        }
+
+        private void TapGestureRecognizerSendMailFiscalInvoice_Tapped(object sender, EventArgs e)
+        {
+            _selected.EmailFiscalInvoice = _selected.Email;
+        }
+
+        protected async void TapGestureRecognizerSave_Tapped(object sender, EventArgs e)
+        {
+            // The tap animation finishes before the pop, so the feedback is seen before the popup
+            // closes.
+            await _animation.AnimateAsync(sender);
+            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
+        }
+
+        protected async void TapGestureRecognizerCancel_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+
+            // Runs on every close, Save and Cancel alike, so subscribers always receive the same
+            // edited instance; Cancel does not undo edits already pushed in by the bindings.
+            CallbackEventClientEmails?.Invoke(this, _selected);
+        }
+    }
+}

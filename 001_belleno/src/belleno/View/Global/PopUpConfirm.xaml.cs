@@ -1,0 +1,51 @@
+using belleno.Common;
+using belleno.CustomRenderers;
+using belleno.Fonts;
+using Rg.Plugins.Popup.Animations;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using System;
+using System.Runtime.CompilerServices;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace belleno.View.Global
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PopUpConfirm : ViewBasePopUp
+    {
+        /// <summary>
+        /// Raised with true from the "Sim" button and false from both the "Não" button and the
+        /// close icon, so a handler cannot tell cancel from dismiss.
+        /// </summary>
+        public event EventHandler<bool> CallbackEventHandlerConfirm;
+
+        public PopUpConfirm(string header = "Confirma a exclusão do item selecionado?", bool showWarnig = false, string labelWarning = "Aviso: Essa operação não poderá ser desfeita.")
+        {
+            InitializeComponent();
+            LabelHeader.Text = header;
+            // The warning text is always set but shows only when this flag is true.
+            LabelWarning.IsVisible = showWarnig;
+            LabelWarning.Text = labelWarning;
+
+            // Leaves a 50-unit gap, e.g. screen width 400 gives a 350-wide popup.
+            StacklayoutPopUp.WidthRequest = Session.DataDeviceAndApp.screenWidth - 50;
+        }
+
+        protected async void TapGestureRecognizerConfirm_Tapped(object sender, System.EventArgs e)
+        {
+            // The answer is sent only after the tap animation finishes, and before the popup is
+            // popped.
+            await _animation.AnimateAsync(sender);
+            this.CallbackEventHandlerConfirm?.Invoke(this, true);
+            await PopupNavigation.Instance.PopAsync(true);
+        }
+
+        protected async void TapGestureRecognizerCancele_Tapped(object sender, System.EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+            this.CallbackEventHandlerConfirm?.Invoke(this, false);
+            await PopupNavigation.Instance.PopAsync(true);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Android.Content.Res;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace belleno.Droid {
+    /// <summary>
+    /// Set has an empty body, so calling it never changes the status bar.
+    /// </summary>
+    public class StatusBarColor : belleno.Interface.IStatusBarColor
+    {
+        public void Set()
+        {
+        }
+    }
+}
