@@ -13,12 +13,10 @@ using Xamarin.Forms;
 using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using _belleno.Common.Enums;
-using _belleno.Model.Sales;
+using static _belleno.Common.Enums;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using _belleno.Model.Dashboard;
 using _belleno.Resource;
 
 namespace _belleno

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using Xamarin.Forms;
 
 namespace _belleno.Behavior

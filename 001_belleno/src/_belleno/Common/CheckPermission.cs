@@ -1,4 +1,4 @@
-using _belleno.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Interface;
 using Xamarin.Forms;
 

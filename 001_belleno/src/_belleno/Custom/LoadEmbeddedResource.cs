@@ -1,6 +1,6 @@
 using System.Reflection;
 using SkiaSharp;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.Custom
 {

@@ -1,7 +1,7 @@
 namespace _belleno.FluentValidation
 {
     using _belleno.Common;
-    using _belleno.Common.Enums;
+    using static _belleno.Common.Enums;
     using _belleno.Model.Financial;
     using global::FluentValidation;
 

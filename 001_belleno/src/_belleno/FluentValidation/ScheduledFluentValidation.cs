@@ -1,6 +1,6 @@
 using FluentValidation;
 using _belleno.Model.Commercial.Resume;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.FluentValidation
 {

@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using System.Collections.Generic;
 
 namespace _belleno.Interface

@@ -1,4 +1,3 @@
-using _belleno.Model.Entity;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Service;
 using System.Collections.Generic;
 using System.Threading.Tasks;

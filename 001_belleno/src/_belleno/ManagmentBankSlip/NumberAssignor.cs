@@ -1,6 +1,6 @@
 using _belleno.Model.Financial;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.ManagmentBankSlip
 {

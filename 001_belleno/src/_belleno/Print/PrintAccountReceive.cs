@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Custom;
 using _belleno.Model.Financial;
 using _belleno.Repository;

@@ -8,11 +8,10 @@ using static SkiaSharp.SKFilterQuality;
 using _belleno.Custom;
 using static SkiaSharp.SKBlendMode;
 using static SkiaSharp.SKPaintStyle;
-using _belleno.Common.Session;
+using static _belleno.Common.Session;
 using _belleno.ManagmentBankSlip;
 using System.Runtime.CompilerServices;
-using _belleno.Common.Helper;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.Print
 {

@@ -9,7 +9,7 @@ using _belleno.Common;
 using _belleno.Model.Global.Resume;
 using Newtonsoft.Json;
 using _belleno.Repository;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.Service
 {

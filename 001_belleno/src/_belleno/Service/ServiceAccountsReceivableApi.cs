@@ -12,7 +12,7 @@ using _belleno.Common;
 using _belleno.Model.Global.Resume;
 using Newtonsoft.Json;
 using _belleno.Repository;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Global;
 
 namespace _belleno.Service

@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -1,7 +1,6 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model;
-using _belleno.Model.Security;
 using _belleno.Repository;
 using System;
 using System.Collections.Generic;

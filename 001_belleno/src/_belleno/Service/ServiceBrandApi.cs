@@ -11,7 +11,7 @@ using _belleno.Common;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
 using _belleno.Model.Global.Resume;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.Service
 {

@@ -7,7 +7,7 @@ using Xamarin.Forms;
 using Newtonsoft.Json;
 using _belleno.Common;
 using _belleno.Model.Global.Resume;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Repository;
 
 namespace _belleno.Service

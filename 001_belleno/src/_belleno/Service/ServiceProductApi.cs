@@ -11,7 +11,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using Xamarin.Forms;
 using File = System.IO.File;
 using FileInfo = System.IO.FileInfo;

@@ -1,10 +1,10 @@
-using belleno.Model.Global;
-using belleno.Repository;
-using belleno.Service;
+using _belleno.Model.Global;
+using _belleno.Repository;
+using _belleno.Service;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace belleno.Common
+namespace _belleno.Common
 {
     /// <summary>
     /// Builds the session-wide dashboard figures and the menu catalogue that the dashboard screens

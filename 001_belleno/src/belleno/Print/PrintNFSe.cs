@@ -1,15 +1,15 @@
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Custom;
-using belleno.ManagmentBankSlip;
-using belleno.Model.Commercial;
-using belleno.Repository;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Custom;
+using _belleno.ManagmentBankSlip;
+using _belleno.Model.Commercial;
+using _belleno.Repository;
 using SkiaSharp;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace belleno.Print
+namespace _belleno.Print
 {
     public static class PrintNFSe
     {

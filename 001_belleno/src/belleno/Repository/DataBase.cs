@@ -1,24 +1,21 @@
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Enums;
-using belleno.Interface;
-using belleno.Model;
-using belleno.Model.Administration;
-using belleno.Model.Authentication;
-using belleno.Model.Fiscal;
-using belleno.Model.Financial;
-using belleno.Model.Commercial;
-using belleno.Model.Queue;
-using belleno.Model.Global.Resume;
-using belleno.Properties;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Interface;
+using _belleno.Model;
+using _belleno.Model.Administration;
+using _belleno.Model.Authentication;
+using _belleno.Model.Fiscal;
+using _belleno.Model.Financial;
+using _belleno.Model.Commercial;
+using _belleno.Model.Global.Resume;
 
 using SQLite;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using belleno.Model.Global;
+using _belleno.Model.Global;
 
-namespace belleno.Repository
+namespace _belleno.Repository
 {
     /// <summary>
     /// Holds the single SQLite connection supplied by the platform through DependencyService; every

@@ -3,25 +3,22 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Enums;
-using belleno.Interface;
-using belleno.Model;
-using belleno.Model.Administration;
-using belleno.Model.Authentication;
-using belleno.Model.Fiscal;
-using belleno.Model.Financial;
-using belleno.Model.Commercial;
-using belleno.Model.Queue;
-using belleno.Model.Global.Resume;
-using belleno.Properties;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Interface;
+using _belleno.Model;
+using _belleno.Model.Administration;
+using _belleno.Model.Authentication;
+using _belleno.Model.Fiscal;
+using _belleno.Model.Financial;
+using _belleno.Model.Commercial;
+using _belleno.Model.Global.Resume;
 
 using SQLite;
 
 using Xamarin.Essentials;
 
-namespace belleno.Repository
+namespace _belleno.Repository
 {
     /// <summary>
     /// Generic SQLite repository. Table name comes from the entity mapping, and the primary key

@@ -1,5 +1,5 @@
-using belleno.Common;
-using belleno.Model.Financial;
+using _belleno.Common;
+using _belleno.Model.Financial;
 
 using SQLite;
 
@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace belleno.Repository
+namespace _belleno.Repository
 {
     public class RepositoryAccountBank : Repository<AccountBank>
     {

@@ -1,12 +1,11 @@
-using belleno.Common.Enums;
-using belleno.Enums;
-using belleno.Model.Financial;
+using static _belleno.Common.Enums;
+using _belleno.Model.Financial;
 using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace belleno.Repository
+namespace _belleno.Repository
 {
     public class RepositoryAccountsReceivableRelease : Repository<AccountsReceivableRelease>
     {

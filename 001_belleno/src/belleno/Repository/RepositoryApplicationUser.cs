@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using belleno.Model.Authentication;
-using belleno.Model.Administration;
-using belleno.Common.Enums;
-using belleno.Enums;
+using _belleno.Model.Authentication;
+using _belleno.Model.Administration;
+using static _belleno.Common.Enums;
 using SQLite;
-using belleno.Model.Commercial;
-using belleno.Common;
-using belleno.Context;
+using _belleno.Model.Commercial;
+using _belleno.Common;
 using Xamarin.Forms;
-using belleno.Popup;
 
-namespace belleno.Repository
+namespace _belleno.Repository
 {
     public class RepositoryApplicationUser : Repository<ApplicationUser>
     {

@@ -1,12 +1,12 @@
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Model.Financial;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Model.Financial;
 using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace belleno.Repository
+namespace _belleno.Repository
 {
     public class RepositoryBankSlip : Repository<BankSlip>
     {

@@ -1,12 +1,12 @@
 using Android.Widget;
 using Android.App;
 using CyneVan.Droid;
-using belleno.Droid;
-using belleno.View.Administration;
+using _belleno.Droid;
+using _belleno.View.Administration;
 using Xamarin.Forms;
 using System;
 using Rg.Plugins.Popup.Services;
-using belleno.Model.Global;
+using _belleno.Model.Global;
 
 namespace CyneVan.Droid
 {
@@ -14,13 +14,13 @@ namespace CyneVan.Droid
     /// Android implementation of IMessage. Every overload shows the alert as a popup through
     /// PopupNavigation, never as a native toast, and none of them uses the seconds argument.
     /// </summary>
-    public class ToastMessage : belleno.Interface.IMessage
+    public class ToastMessage : _belleno.Interface.IMessage
     {
         /// <summary>
         /// async void, so callers cannot await the popup, and an exception from PushAsync is not
         /// returned to them. The vibration fires before the popup is pushed.
         /// </summary>
-        public async void Message(string text, bool vibrate, belleno.Common.Enums.ETypeAlert type, int seconds, bool closeOthersPopUpAfter = false, bool closeOthersPopUpBefore = false)
+        public async void Message(string text, bool vibrate, _belleno.Common.Enums.ETypeAlert type, int seconds, bool closeOthersPopUpAfter = false, bool closeOthersPopUpBefore = false)
         {
             if (vibrate)
             {
@@ -34,7 +34,7 @@ namespace CyneVan.Droid
         /// <summary>
         /// Each string in the list goes to a single popup. The list is passed on as it is.
         /// </summary>
-        public async void Message(System.Collections.Generic.List<string> text, bool vibrate, belleno.Common.Enums.ETypeAlert type, int seconds, bool closeOthersPopUp = false, bool closeOthersPopUpBefore = false)
+        public async void Message(System.Collections.Generic.List<string> text, bool vibrate, _belleno.Common.Enums.ETypeAlert type, int seconds, bool closeOthersPopUp = false, bool closeOthersPopUpBefore = false)
         {
             if (vibrate)
             {
@@ -49,7 +49,7 @@ namespace CyneVan.Droid
         /// Same as the first overload without the close flags, so PopUpAlertDetail's own defaults
         /// apply.
         /// </summary>
-        public async void Message(string text, bool vibrate, belleno.Common.Enums.ETypeAlert type, int seconds)
+        public async void Message(string text, bool vibrate, _belleno.Common.Enums.ETypeAlert type, int seconds)
         {
             if (vibrate)
             {

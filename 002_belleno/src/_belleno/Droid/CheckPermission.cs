@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Interface;
 
 [assembly: Xamarin.Forms.Dependency(typeof(_belleno.Droid.CheckPermission))]

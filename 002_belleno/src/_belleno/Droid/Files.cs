@@ -10,7 +10,7 @@ using Xamarin.Forms;
 using SkiaSharp;
 using Xamarin.Essentials;
 using System.Net;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 [assembly: Xamarin.Forms.Dependency(typeof(Files))]
 namespace _belleno.Droid

@@ -7,17 +7,17 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 using System.Runtime.ExceptionServices;
-using belleno;
-using belleno.Interface;
+using _belleno;
+using _belleno.Interface;
 using Xamarin.Essentials;
 using Vibration = Xamarin.Essentials.Vibration;
 using Android.Content;
 using ZXing.Mobile;
 using ZXing.Common;
 using Rg.Plugins.Popup;
-using belleno.Common;
+using _belleno.Common;
 
-namespace belleno.Droid
+namespace _belleno.Droid
 {
     [Activity(Label = "belleNo", Icon = "@drawable/icon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, MainLauncher = false, ScreenOrientation = ScreenOrientation.Portrait)]
 

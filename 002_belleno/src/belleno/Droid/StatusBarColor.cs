@@ -3,11 +3,11 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 
-namespace belleno.Droid {
+namespace _belleno.Droid {
     /// <summary>
     /// Set has an empty body, so calling it never changes the status bar.
     /// </summary>
-    public class StatusBarColor : belleno.Interface.IStatusBarColor
+    public class StatusBarColor : _belleno.Interface.IStatusBarColor
     {
         public void Set()
         {

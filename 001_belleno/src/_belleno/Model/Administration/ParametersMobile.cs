@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Global;
 using SQLite;
 using System;

@@ -1,6 +1,6 @@
 using System;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Fiscal;
 using SQLite;
 

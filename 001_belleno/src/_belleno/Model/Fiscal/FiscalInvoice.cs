@@ -1,8 +1,8 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Model.Global;
-using _belleno.Services;
+using _belleno.Service;
 using FFImageLoading;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,6 @@
 using System.Runtime.CompilerServices;
 using _belleno.Converters;
-using _belleno.ModelView.Administration;
-using _belleno.ModelView.Pdv;
-using _belleno.Resources;
-using _belleno.Strings;
-using _belleno.Utils;
-using _belleno.Utils.Interfaces;
+using _belleno.Resource;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -14,8 +9,7 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Administration
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PlansSignature : Common.ViewBase
+    public partial class PlansSignature : _belleno.Common.ViewBase
     {
 
         /// <summary>

@@ -1,12 +1,10 @@
 using System;
 using _belleno.Common;
-using _belleno.ViewModel.Administration;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Administration
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlansSignature : ViewBase
     {
         public PlansSignature()

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using _belleno.Behavior;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model.Administration;
 using _belleno.Repository;

@@ -8,7 +8,7 @@ using Rg.Plugins.Popup.Services;
 
 using _belleno.Common;
 using _belleno.Model.Global.Resume;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.View.Global;
 using _belleno.View.Authentication;

@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model.Administration.Resume;
 using _belleno.Repository;
@@ -17,7 +17,7 @@ namespace _belleno.View.Administration
 {
 
     [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class PopUpPlansSignaturePayment : Common.ViewBasePopUp
+    public partial class PopUpPlansSignaturePayment : _belleno.Common.ViewBasePopUp
     {
         #region Services
 

@@ -1,10 +1,6 @@
 using _belleno.Common;
-using _belleno.Common.ControllerBase;
-using _belleno.Common.Response;
-using _belleno.Common.Session;
-using _belleno.Model.Account;
+using static _belleno.Common.Session;
 using _belleno.Model.Administration.Resume;
-using _belleno.ViewHelper.Administration;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;

@@ -5,8 +5,7 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Administration
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class Printers : Common.ViewBasePopUp
+    public partial class Printers : _belleno.Common.ViewBasePopUp
     {
 
     }

@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Repository;
 using _belleno.Service;
 using _belleno.View.Global;
@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.Repository.Entities;
 using Rg.Plugins.Popup.Services;
 
 namespace _belleno.View.Administration

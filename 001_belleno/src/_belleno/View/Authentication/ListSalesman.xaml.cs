@@ -1,11 +1,9 @@
 using System;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
 using _belleno.Service;
-using _belleno.Translations;
-using _belleno.Validation;
 using Rg.Plugins.Popup.Services;
 using System.Linq;
 using System.Threading.Tasks;

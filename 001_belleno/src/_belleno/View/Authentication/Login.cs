@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Authentication;
 using _belleno.Repository;
 using _belleno.Service;
@@ -20,7 +20,7 @@ namespace _belleno.View.Authentication
     public partial class Login : ContentPage
     {
         private Custom.AnimationEffect _animation = new Custom.AnimationEffect();
-        private Common.Messages _messages = new Common.Messages();
+        private _belleno.Common.Messages _messages = new _belleno.Common.Messages();
         private ServiceApi _serviceApi = new ServiceApi();
 
         private LoginViewModel _entity = new LoginViewModel();

@@ -1,10 +1,8 @@
-using _belleno.ViewModel.Authentication;
 using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Authentication
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PopUpDetailMyAccount : Common.ViewBasePopUp
+    public partial class PopUpDetailMyAccount : _belleno.Common.ViewBasePopUp
     {
         public PopUpDetailMyAccount()
         {

@@ -6,7 +6,6 @@ using _belleno.Common;
 
 namespace _belleno.View.Authentication
 {
-   [XamlCompilation(XamlCompilationOptions.Compile)]
    public partial class PopUpGuest : ViewBasePopUp
    {}
 }

@@ -1,6 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Actions;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model.Administration.Resume;
 using _belleno.Model.Commercial.Resume;
@@ -18,7 +17,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Authentication
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PopUpGuest : Common.ViewBasePopUp
+    public partial class PopUpGuest : _belleno.Common.ViewBasePopUp
     {
         private Guest _guest = new Guest();
         SyncView<System.Collections.Generic.IEnumerable<PlansSignatureView>> _plans = new SyncView<System.Collections.Generic.IEnumerable<PlansSignatureView>>();
@@ -28,13 +27,13 @@ namespace _belleno.View.Authentication
             InitializeComponent();
 
             // Leaves a 40-unit total margin, for example 320 wide on a 360-wide screen.
-            StacklayoutPopUp.WidthRequest = Common.Session.DataDeviceAndApp.screenWidth - 40;
+            StacklayoutPopUp.WidthRequest = _belleno.Common.Session.DataDeviceAndApp.screenWidth - 40;
 
             this.BindingContext = _guest;
 
             // Resets the shared sync status so the synchronisation started by this pop-up does not
             // see the state of an earlier run.
-            Common.Session.StatusSync = new StatusSyncView();
+            _belleno.Common.Session.StatusSync = new StatusSyncView();
 
             LoadPlan();
         }

@@ -1,11 +1,9 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model.Commercial;
 using _belleno.Model.Global;
 using _belleno.Service;
-using _belleno.Service.Erp;
-using _belleno.Util;
 using _belleno.View.Global;
 using FluentValidation.Results;
 using System;
@@ -17,7 +15,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Authentication
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class PopUpSalesman : Common.ViewBasePopUp
+	public partial class PopUpSalesman : _belleno.Common.ViewBasePopUp
 	{
 		protected Salesman _entity;
 		private ServiceApplicationUserApi _serviceApi = new ServiceApplicationUserApi(null);

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Authentication
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopWelcomGuest : ViewBasePopUp
     {
         #region [ LAYOUT ]

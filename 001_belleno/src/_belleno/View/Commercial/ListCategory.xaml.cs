@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
 using _belleno.Service;
@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Commercial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class ListCategory : Common.ViewBase
+	public partial class ListCategory : _belleno.Common.ViewBase
 	{
         protected Category _entity;
 
@@ -31,7 +31,7 @@ namespace _belleno.View.Commercial
 
             // Without mobile data the server refresh is skipped and the list shows only what is
             // already stored on the device.
-            if (Common.Session.Dashboard.MobileDataOn)
+            if (_belleno.Common.Session.Dashboard.MobileDataOn)
                 await LoadOnline();
             else
             {
@@ -41,7 +41,7 @@ namespace _belleno.View.Commercial
 
             // The new button stays hidden until loading ends, then shows only for users with
             // access.
-            ImageNew.IsVisible = Common.Session.Dashboard.HasAccess;
+            ImageNew.IsVisible = _belleno.Common.Session.Dashboard.HasAccess;
         }
 
         private async Task LoadOnline()

@@ -6,9 +6,8 @@ using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 using _belleno.Common;
 using _belleno.Custom;
-using _belleno.ViewModel.Commercial;
-using _belleno.Services;
-using _belleno.Resources;
+using _belleno.Service;
+using _belleno.Resource;
 
 namespace _belleno.View.Commercial {
 	public partial class ListClient : ViewBase {

@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Model.Financial;
 using _belleno.Repository;
@@ -17,7 +17,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Commercial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ListClient : Common.ViewBase
+    public partial class ListClient : _belleno.Common.ViewBase
     {
         protected Client _entity;
 

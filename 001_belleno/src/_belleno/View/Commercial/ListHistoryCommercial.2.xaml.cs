@@ -1,10 +1,8 @@
 using System;
 using _belleno.Common;
-using _belleno.Entities;
 using FFImageLoading.Forms;
 using FFImageLoading.Cache;
 using Rg.Plugins.Popup.Services;
-using _belleno.Models;
 using System.Linq;
 using Xamarin.Forms;
 

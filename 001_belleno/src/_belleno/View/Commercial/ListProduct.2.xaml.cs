@@ -1,8 +1,6 @@
 using _belleno.Common;
-using _belleno.Controller.Template;
 using _belleno.CustomRenderers;
 using _belleno.Model;
-using _belleno.View.Companys;
 using FFImageLoading;
 using System;
 using System.Linq;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListProduct : ViewBase
     {
         /// <summary>

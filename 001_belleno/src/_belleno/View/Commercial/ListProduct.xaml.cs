@@ -334,7 +334,7 @@ namespace _belleno.View.Commercial
 
                 if (r.Errors.Any())
                 {
-                    await _messages.Show(string.Join(",", r.Errors.ToArray()), true, Common.Enums.ETypeAlert.Error, 1, false, false);
+                    await _messages.Show(string.Join(",", r.Errors.ToArray()), true, _belleno.Common.Enums.ETypeAlert.Error, 1, false, false);
                     return;
                 }
 
@@ -342,7 +342,7 @@ namespace _belleno.View.Commercial
             }
             catch
             {
-                await _messages.Show("Não foi possível compartilhar o catálago. Tente novamente", true, Common.Enums.ETypeAlert.Error, 1, false, false);
+                await _messages.Show("Não foi possível compartilhar o catálago. Tente novamente", true, _belleno.Common.Enums.ETypeAlert.Error, 1, false, false);
             }
         }
 

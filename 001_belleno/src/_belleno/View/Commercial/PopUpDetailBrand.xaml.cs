@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model.Commercial;
 using _belleno.Repository;

@@ -1,7 +1,6 @@
 using System;
 using System.Net.Mail;
 using _belleno.Common;
-using _belleno.Helpers.Conts;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -9,7 +9,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Commercial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PopUpLastSaleDetail : Common.ViewBasePopUp
+    public partial class PopUpLastSaleDetail : _belleno.Common.ViewBasePopUp
     {
         public PopUpLastSaleDetail(Sale sale)
         {
@@ -17,7 +17,7 @@ namespace _belleno.View.Commercial
 
             // The inner join drops order items whose product is no longer in the session
             // catalogue, and a product appears once for each matching order item.
-            var productSelect = (from pr in Common.Session.Product
+            var productSelect = (from pr in _belleno.Common.Session.Product
                                  join pe in sale.SaleItem on pr.ProductId equals pe.ProductId
                                  select new Product
                                  {
@@ -44,7 +44,7 @@ namespace _belleno.View.Commercial
                                      TypeUnitDescription = pr.TypeUnitDescription,
                                      IsFractioned = pr.IsFractioned,
                                      New = pr.New,
-                                     ChangePermitted = Common.Session.SaleCurrent.ChangePermitted,
+                                     ChangePermitted = _belleno.Common.Session.SaleCurrent.ChangePermitted,
                                  }).ToList();
             this.BindingContext = sale;
             // The list shows fresh Product copies, so editing them never touches the session
@@ -52,7 +52,7 @@ namespace _belleno.View.Commercial
             LW.ItemsSource = productSelect;
 
             // Leaves a 15-unit gap on each side, matching the StackLayout margin.
-            this.StacklayoutPopUp.WidthRequest = Common.Session.DataDeviceAndApp.screenWidth - 30;
+            this.StacklayoutPopUp.WidthRequest = _belleno.Common.Session.DataDeviceAndApp.screenWidth - 30;
         }
 
         protected async void TapGestureRecognizerCancel_Tapped(System.Object sender, System.EventArgs e)
@@ -74,7 +74,7 @@ namespace _belleno.View.Commercial
             // Re-adding a product already in the current order is refused rather than merged, so
             // the old line never overwrites the seller's current price, quantity or discount for
             // it.
-            if (Common.Session.SaleCurrent.SaleItem.Where(ew => ew.ProductId == prod.ProductId).Any() == true)
+            if (_belleno.Common.Session.SaleCurrent.SaleItem.Where(ew => ew.ProductId == prod.ProductId).Any() == true)
                 await _messages.Show("Produto já adicionado");
             else
             {
@@ -83,7 +83,7 @@ namespace _belleno.View.Commercial
                 prod.InSale = true;
                 SaleItem saleItens = new SaleItem()
                 {
-                    SaleId = Common.Session.SaleCurrent.SaleId,
+                    SaleId = _belleno.Common.Session.SaleCurrent.SaleId,
                     ProductId = prod.ProductId,
                     PriceSold = prod.Price,
                     PriceSoldWithDiscount = prod.PriceSoldWithDiscount,
@@ -98,23 +98,23 @@ namespace _belleno.View.Commercial
 
                 // The duplicate check above means nothing matches here in the normal flow; the
                 // removal keeps at most one line per product.
-                Common.Session.SaleCurrent.SaleItem.RemoveAll(ew => ew.ProductId == prod.ProductId);
-                Common.Session.SaleCurrent.SaleItem.Add(saleItens);
+                _belleno.Common.Session.SaleCurrent.SaleItem.RemoveAll(ew => ew.ProductId == prod.ProductId);
+                _belleno.Common.Session.SaleCurrent.SaleItem.Add(saleItens);
 
                 // The session catalogue entry is updated too, so other screens show the product as
                 // in the order with the old price, quantity and discount. Each line throws if the
                 // product has left the catalogue since the popup opened.
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().InSale = true;
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PriceEntry = prod.Price;
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().Quantity = prod.Quantity;
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().QuantityEntry = prod.Quantity;
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PercentDiscount = prod.PercentDiscount;
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PercentDiscountEntry = prod.PercentDiscount;
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PurchasePrice = prod.PurchasePrice;
-                Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PercentPaymentCommission = prod.PercentPaymentCommission;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().InSale = true;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PriceEntry = prod.Price;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().Quantity = prod.Quantity;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().QuantityEntry = prod.Quantity;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PercentDiscount = prod.PercentDiscount;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PercentDiscountEntry = prod.PercentDiscount;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PurchasePrice = prod.PurchasePrice;
+                _belleno.Common.Session.Product.Where(ew => ew.ProductId == prod.ProductId).FirstOrDefault().PercentPaymentCommission = prod.PercentPaymentCommission;
                 // Totals are recalculated only after both the order line and the catalogue entry
                 // are updated.
-                Common.Session.SaleCurrent.SetCalculate();                
+                _belleno.Common.Session.SaleCurrent.SetCalculate();                
             }
         }
     }

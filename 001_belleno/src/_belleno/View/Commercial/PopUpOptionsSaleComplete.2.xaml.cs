@@ -1,21 +1,14 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
-using _belleno.Common.Providers;
-using _belleno.Common.Services.Fiscal;
-using _belleno.Common.Services.Provider;
+using static _belleno.Common.Enums;
 using _belleno.Model;
 using _belleno.Model.Fiscal.Resume;
-using _belleno.ViewModel.Commercial;
 using System;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.Common.Services;
 using Rg.Plugins.Popup.Extensions;
 using System.Net.Http;
 
-using _belleno.CrossCutting.System;
-using _belleno.Common.Services.Alert;
 
 namespace _belleno.View.Commercial
 {

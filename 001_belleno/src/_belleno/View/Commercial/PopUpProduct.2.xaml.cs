@@ -4,7 +4,6 @@ using _belleno.Common;
 
 namespace _belleno.View.Commercial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpProduct : ViewBasePopUp
     {
         /// <summary>

@@ -1,6 +1,6 @@
 using Com.OneSignal;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Service;
 using System;

@@ -14,12 +14,12 @@ namespace _belleno.View.Commercial
         public PopUpSaleFlowPercentDiscount()
         {
             InitializeComponent();
-            BindingContext = Common.Session.SaleCurrent;
+            BindingContext = _belleno.Common.Session.SaleCurrent;
 
             // The clear icon is only shown when a discount is already set.
-            ImageDelete.IsVisible = Common.Session.SaleCurrent.PercentDiscount > 0;
+            ImageDelete.IsVisible = _belleno.Common.Session.SaleCurrent.PercentDiscount > 0;
 
-            RadioButtonPercentDiscount.IsChecked = Common.Session.SaleCurrent.IsPercentDiscount;
+            RadioButtonPercentDiscount.IsChecked = _belleno.Common.Session.SaleCurrent.IsPercentDiscount;
             // The two radio buttons are not grouped in code, so the reais option is set explicitly
             // as the opposite of the percent option.
             RadioButtonRealDiscount.IsChecked = !RadioButtonPercentDiscount.IsChecked;
@@ -28,7 +28,7 @@ namespace _belleno.View.Commercial
                 // Puts the cursor after any existing text so typing appends to it.
                 EntryDiscountValue.CursorPosition = EntryDiscountValue.Text.Length;
             };
-            this.StacklayoutPopUp.WidthRequest = Common.Session.DataDeviceAndApp.screenWidth - 55;
+            this.StacklayoutPopUp.WidthRequest = _belleno.Common.Session.DataDeviceAndApp.screenWidth - 55;
         }
         #endregion
 
@@ -43,9 +43,9 @@ namespace _belleno.View.Commercial
             await this._animation.AnimateAsync(sender);
             // Writes both flags from the radio buttons before recalculating, because SetCalculate
             // reads them to decide how PercentDiscountEntry is applied.
-            Common.Session.SaleCurrent.IsPercentDiscount = RadioButtonPercentDiscount.IsChecked;
-            Common.Session.SaleCurrent.IsRealDiscount = RadioButtonRealDiscount.IsChecked;
-            Common.Session.SaleCurrent.SetCalculate();
+            _belleno.Common.Session.SaleCurrent.IsPercentDiscount = RadioButtonPercentDiscount.IsChecked;
+            _belleno.Common.Session.SaleCurrent.IsRealDiscount = RadioButtonRealDiscount.IsChecked;
+            _belleno.Common.Session.SaleCurrent.SetCalculate();
             await PopupNavigation.Instance.PopAsync(true);
         }
 
@@ -54,8 +54,8 @@ namespace _belleno.View.Commercial
             await this._animation.AnimateAsync(sender);
             // Clearing zeroes the entry and recalculates without touching the mode flags, so the
             // previous percent or reais choice is kept.
-            Common.Session.SaleCurrent.PercentDiscountEntry = 0;
-            Common.Session.SaleCurrent.SetCalculate();
+            _belleno.Common.Session.SaleCurrent.PercentDiscountEntry = 0;
+            _belleno.Common.Session.SaleCurrent.SetCalculate();
             await PopupNavigation.Instance.PopAsync(true);
         }
 
@@ -73,9 +73,9 @@ namespace _belleno.View.Commercial
         {
             // Copies the radio state into the sale on every keystroke so SetCalculate sees the
             // mode the seller currently has selected, not the one saved when the popup opened.
-            Common.Session.SaleCurrent.IsPercentDiscount = RadioButtonPercentDiscount.IsChecked;
-            Common.Session.SaleCurrent.IsRealDiscount = RadioButtonRealDiscount.IsChecked;
-            Common.Session.SaleCurrent.SetCalculate();
+            _belleno.Common.Session.SaleCurrent.IsPercentDiscount = RadioButtonPercentDiscount.IsChecked;
+            _belleno.Common.Session.SaleCurrent.IsRealDiscount = RadioButtonRealDiscount.IsChecked;
+            _belleno.Common.Session.SaleCurrent.SetCalculate();
         }
 
 

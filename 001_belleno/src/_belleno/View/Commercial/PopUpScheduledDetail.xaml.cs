@@ -1,8 +1,7 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.CustomRenderers;
 using _belleno.FluentValidation;
-using _belleno.Global;
 using _belleno.Model.Commercial;
 using _belleno.Model.Commercial.Resume;
 using _belleno.Model.Global;

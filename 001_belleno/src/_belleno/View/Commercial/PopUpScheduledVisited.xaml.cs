@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.ObjectModel;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial.Resume;
 using _belleno.Service;
 using Rg.Plugins.Popup.Services;

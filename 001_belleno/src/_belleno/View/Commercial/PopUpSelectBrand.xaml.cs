@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using _belleno.Common.DependencyService.Interfaces;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
 using Rg.Plugins.Popup.Services;

@@ -1,8 +1,6 @@
 using _belleno.Common;
-using _belleno.Config;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
-using _belleno.Services.WebServices;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;

@@ -5,7 +5,6 @@ using FFImageLoading.Forms;
 using _belleno.Common;
 using _belleno.Custom;
 using Rg.Plugins.Popup.Services;
-using _belleno.ViewModel;
 
 
 namespace _belleno.View.Commercial

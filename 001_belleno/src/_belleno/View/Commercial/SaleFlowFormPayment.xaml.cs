@@ -1,5 +1,4 @@
 using System;
-using _belleno.Animation;
 using _belleno.Common;
 using _belleno.Model.Commercial;
 using _belleno.Model.Financial;

@@ -19,7 +19,7 @@ namespace _belleno.View.Commercial
         {
             InitializeComponent();
             // The add button stays hidden unless the user is an administrator.
-            ImageNew.IsVisible = Common.Session.ApplicationUser.IsAdmin;
+            ImageNew.IsVisible = _belleno.Common.Session.ApplicationUser.IsAdmin;
             KeyboardDevice.ShowKeyboard();
         }
 

@@ -1,12 +1,6 @@
 using _belleno.Common;
 using _belleno.Model.Commercial;
-using _belleno.Sevices.JalreLinWebApi.Sevice.Commercial.View.Commercial;
-using _belleno.Sevices.JalreLinWebApi.Sevice.Global.View.Global;
-using _belleno.View.Commercial.Components;
-using _belleno.View.Commercial.ModelNotCoteColumn;
 using _belleno.View.Global;
-using _belleno.View.Global.Components;
-using _belleno.ViewModel.Commercial;
 using Com.OneSignal.Abstractions;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -14,7 +8,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using static _belleno.Common.ConstantsApp;
 
 namespace _belleno.View.Commercial
 {

@@ -7,17 +7,13 @@ namespace _belleno.View.Commercial
     using _belleno.Common;
     using Xamarin.Essentials;
     using _belleno.Model;
-    using _belleno.Common.Enums;
+    using static _belleno.Common.Enums;
     using _belleno.Model.Global;
     using _belleno.Model.Commercial;
-    using _belleno.View.Global.Parcelamento;
     using System.Collections.ObjectModel;
     using Xamarin.Forms.Xaml;
     using Rg.Plugins.Popup.Services;
-    using _belleno.Service.WebApi;
-    using _belleno.Model.User;
     using _belleno.Model.Commercial.Resume;
-    using _belleno.Model.Commercial.Kdn.Interface;
     #endregion
 
     public partial class SaleFlowProduct: ViewBase

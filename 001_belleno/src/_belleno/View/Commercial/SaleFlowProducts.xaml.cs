@@ -13,11 +13,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Product = _belleno.Model.Commercial.Product;
 using Brand = _belleno.Model.Commercial.Brand;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
-using _belleno.Model.Notification;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using Sale = _belleno.Model.Commercial.Sale;
 using Category = _belleno.Model.Commercial.Category;
 

@@ -2,7 +2,7 @@ using System;
 
 namespace _belleno.View.Commercial
 {
-    public partial class SaleFlowResume : Common.ViewBase
+    public partial class SaleFlowResume : _belleno.Common.ViewBase
     {
         /// <summary>
         /// async void because event handlers cannot return Task.

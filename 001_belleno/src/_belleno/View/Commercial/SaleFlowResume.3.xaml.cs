@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleFlowResume : ViewBase
     {
         /// <summary>

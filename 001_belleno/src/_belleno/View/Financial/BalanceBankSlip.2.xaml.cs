@@ -1,8 +1,7 @@
 using System;
 using _belleno.Common;
 using _belleno.Converters;
-using _belleno.Resources;
-using _belleno.ViewModel;
+using _belleno.Resource;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
 

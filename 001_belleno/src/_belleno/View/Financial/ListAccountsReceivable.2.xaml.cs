@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListAccountsReceivable : ViewBase
     {
         /// <summary>

@@ -3,8 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ListAccountsReceivable : Common.ViewBase
+    public partial class ListAccountsReceivable : _belleno.Common.ViewBase
     {
     }
 }

@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Financial;
 using _belleno.Model.Global;
 using _belleno.Service;
@@ -304,7 +304,7 @@ namespace _belleno.View.Financial
             // page.
             var sync = await _serviceAccountsReceivableApi.GetListRelease(
                        _page++,
-                       Common.Enums.ETypeReceivable.All,
+                       _belleno.Common.Enums.ETypeReceivable.All,
                        _atualDate.GetFirstDayMonth(),
                        _atualDate.GetLastDayMonth(),
                        "",

@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -8,12 +8,12 @@ using _belleno.Service;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.Common.Session;
+using static _belleno.Common.Session;
 
 namespace _belleno.View.Financial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ListBankSlipDefaultInstructions : Common.ViewBase
+    public partial class ListBankSlipDefaultInstructions : _belleno.Common.ViewBase
     {
         private Repository<BankSlipDefaultInstructions> _repository = new Repository<BankSlipDefaultInstructions>();
         private ObservableCollection<BankSlipDefaultInstructions> _list = new ObservableCollection<BankSlipDefaultInstructions>();

@@ -1,23 +1,15 @@
 using _belleno.Common;
-using _belleno.Controller.Products;
-using _belleno.Controller.Financial;
 using _belleno.CustomRenderers;
-using _belleno.Resources;
-using _belleno.Services;
-using _belleno.View.Base;
-using _belleno.View.Products;
-using _belleno.View.Settings;
+using _belleno.Resource;
+using _belleno.Service;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
 using System.Linq;
 using Xamarin.Forms;
-using _belleno.View.Home;
-using _belleno.View.Utils;
 
 
 namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListExpense : ViewBase
     {
 

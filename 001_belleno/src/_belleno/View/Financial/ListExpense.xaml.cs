@@ -1,5 +1,4 @@
 using _belleno.Common;
-using _belleno.Enum;
 using _belleno.Model.Financial.Resume;
 using _belleno.Model.Global.Resume;
 using _belleno.Service;

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Financial.Resume;
 using _belleno.Model.Global;
 using _belleno.Service;
@@ -17,7 +17,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Financial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ListHistoryBankSlip : Common.ViewBase
+    public partial class ListHistoryBankSlip : _belleno.Common.ViewBase
     {
         #region Variables
 

@@ -1,8 +1,6 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.CustomRenderers;
-using _belleno.CustomRenderers.Component;
-using _belleno.Extension;
 using _belleno.FluentValidation;
 using _belleno.Mail;
 using _belleno.Model.Financial;
@@ -19,16 +17,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
-using _belleno.Model.Notification;
-using _belleno.Common.Translate;
-using _belleno.Model.Global.Translate;
 using _belleno.Model.Global.Resume;
-using _belleno.Model.Notification.NotificationMessage;
-using _belleno.Service.Global;
-using _belleno.Service.Notification;
 using Rg.Plugins.Popup.Pages;
-using _belleno.Enumerator;
-using _belleno.Model.Global.SQLite;
 
 namespace _belleno.View.Financial
 {
@@ -54,10 +44,10 @@ namespace _belleno.View.Financial
             if (_entity.DateReceived is null)
                 _entity.DateReceived = DateTime.Now;
             BindingContext = _entity;
-            StacklayoutPopUp.WidthRequest = Common.Session.DataDeviceAndApp.screenWidth - 40;
+            StacklayoutPopUp.WidthRequest = _belleno.Common.Session.DataDeviceAndApp.screenWidth - 40;
             // Users without the right to receive see a read-only view. The fields are disabled and
             // the save actions and warning are hidden.
-            if (!Common.Session.ApplicationUser.AllowReceiveAccountsReceivable)
+            if (!_belleno.Common.Session.ApplicationUser.AllowReceiveAccountsReceivable)
             {
                 StackLayoutView.IsEnabled = false; // Evita que se altere 
                 StackLayoutView.Opacity = 0.75;
@@ -67,7 +57,7 @@ namespace _belleno.View.Financial
             }
 
             // Deleting requires both the admin flag and the right to receive.
-            FrameDeleteRelease.IsVisible = Common.Session.ApplicationUser.IsAdmin && Common.Session.ApplicationUser.AllowReceiveAccountsReceivable;
+            FrameDeleteRelease.IsVisible = _belleno.Common.Session.ApplicationUser.IsAdmin && _belleno.Common.Session.ApplicationUser.AllowReceiveAccountsReceivable;
             // Options are dimmed and disabled for a deleted entry.
             LabelOptionsActive.IsEnabled = _entity.StatusAccountPayableReceivable != EStatusAccountPayableReceivable.Deleted;
             LabelOptionsActive.Opacity = _entity.StatusAccountPayableReceivable == EStatusAccountPayableReceivable.Deleted ? 0.5f : 1;
@@ -205,7 +195,7 @@ namespace _belleno.View.Financial
         {
             await _animation.AnimateAsync(sender);
 
-            bool isPrinterSelected = Common.Session.ParametersMobile.IsPrinterSelected;
+            bool isPrinterSelected = _belleno.Common.Session.ParametersMobile.IsPrinterSelected;
             // With no printer chosen, the printer list opens and nothing is printed. The user has
             // to tap Print again after choosing one.
             if (!isPrinterSelected)

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpAccountsReceivableReleasePendency : ViewBasePopUp
     {
         /// <summary>

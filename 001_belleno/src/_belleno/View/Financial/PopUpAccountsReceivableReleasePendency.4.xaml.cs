@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("View\\Financial\\PopUpAccountsReceivableReleasePendency.xaml")]
     public partial class PopUpAccountsReceivableReleasePendency : global::_belleno.Common.ViewBasePopUp
     {

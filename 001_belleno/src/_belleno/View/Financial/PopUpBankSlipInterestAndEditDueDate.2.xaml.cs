@@ -3,10 +3,7 @@ using FluentValidation.Results;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using _belleno.Common;
-using _belleno.Helpers;
-using _belleno.Model.Request;
-using _belleno.Resources;
-using _belleno.ViewModel.Financial;
+using _belleno.Resource;
 
 namespace _belleno.View.Financial
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using _belleno.Common;
-using _belleno.Common.Enums;
-using _belleno.Common.Session;
+using static _belleno.Common.Enums;
+using static _belleno.Common.Session;
 using _belleno.Service;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

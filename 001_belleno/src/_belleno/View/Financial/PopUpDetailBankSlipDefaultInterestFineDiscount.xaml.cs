@@ -6,7 +6,6 @@ using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.Resources.strings;
 using _belleno.Model.Financial;
 
 namespace _belleno.View.Financial

@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model.Financial;
 using _belleno.Model.Global;
@@ -34,7 +34,7 @@ namespace _belleno.View.Financial
             BindingContext = _entity;
 
             // Leaves a 20-unit margin on each side, e.g. a 400-wide screen gives a 360-wide popup.
-            StacklayoutPopUp.WidthRequest = Common.Session.DataDeviceAndApp.screenWidth - 40;
+            StacklayoutPopUp.WidthRequest = _belleno.Common.Session.DataDeviceAndApp.screenWidth - 40;
         }
 
         /// <summary>Ajusta a visualização do campo de acordo com o tipo de chave</summary>
@@ -140,7 +140,7 @@ namespace _belleno.View.Financial
 
             if (results.IsValid)
             {
-                if (Common.Session.Dashboard.MobileDataOn)
+                if (_belleno.Common.Session.Dashboard.MobileDataOn)
                 {
                     var serviceApi = new ServiceKeyPIXAPI();
                     // _entity is replaced by the server's reply, so the key, flags and errors
@@ -213,7 +213,7 @@ namespace _belleno.View.Financial
             // The label is set directly because the type change is written to the entity outside
             // the binding.
             LabelSeletecTypeKeyPIX.Text = e.TypeKeyPIXDetail;
-            LabelSeletecTypeKeyPIX.TextColor = Common.Session.ThemeDashboard.IsDark ? Color.FromHex("#E3EEF9") : Color.FromHex("#1B1D1E");
+            LabelSeletecTypeKeyPIX.TextColor = _belleno.Common.Session.ThemeDashboard.IsDark ? Color.FromHex("#E3EEF9") : Color.FromHex("#1B1D1E");
 
         }
     }

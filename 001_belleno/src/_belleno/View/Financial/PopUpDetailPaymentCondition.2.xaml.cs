@@ -1,8 +1,6 @@
 using _belleno.Common;
 using _belleno.CustomRenderers;
-using _belleno.Manager;
 using _belleno.Model;
-using _belleno.Utils;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -12,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpDetailPaymentCondition : ViewBasePopUp
 	{
         /// <summary>

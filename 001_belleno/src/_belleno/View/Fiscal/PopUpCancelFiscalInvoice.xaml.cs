@@ -1,6 +1,6 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
-using _belleno.Common.Session;
+using static _belleno.Common.Enums;
+using static _belleno.Common.Session;
 using _belleno.Model.Fiscal;
 using _belleno.Service;
 using _belleno.View.Common;

@@ -1,8 +1,6 @@
 using _belleno.CustomRenderers;
 using _belleno.FluentValidation;
-using _belleno.Model.Camera;
 using _belleno.Model.Global;
-using _belleno.View.Start;
 using _belleno.View.Global;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -13,7 +11,7 @@ using _belleno.Model.Fiscal;
 using _belleno.Common;
 using System.Linq;
 using System;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.View.Fiscal
 {

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Fiscal
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpFiscalInvoiceDetail : ViewBasePopUp
     {
         /// <summary>

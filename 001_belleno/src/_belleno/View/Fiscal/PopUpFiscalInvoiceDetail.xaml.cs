@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Mail;
 using _belleno.Model.Fiscal.Resume;
 using _belleno.Model.Global;
@@ -17,7 +17,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Fiscal
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PopUpFiscalInvoiceDetail : Common.ViewBasePopUp
+    public partial class PopUpFiscalInvoiceDetail : _belleno.Common.ViewBasePopUp
     {
         private FiscalInvoiceView _entity;
 
@@ -163,7 +163,7 @@ namespace _belleno.View.Fiscal
 
             // With no printer chosen, the printer list opens and nothing is printed; the user has
             // to tap print again.
-            if (!Common.Session.ParametersMobile.IsPrinterSelected)
+            if (!_belleno.Common.Session.ParametersMobile.IsPrinterSelected)
             {
                 await PopupNavigation.Instance.PushAsync(new Printers());
                 return;

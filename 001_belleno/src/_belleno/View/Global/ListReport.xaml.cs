@@ -2,19 +2,15 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Global;
 using System.Linq;
 using _belleno.View.Commercial.Report;
-using _belleno.View.Global.TableMenu;
 using _belleno.View.Financial.Report;
 using _belleno.View.Fiscal.Report;
 using Rg.Plugins.Popup.Services;
 using _belleno.View.Global;
 using _belleno.View.Financial;
-using _belleno.View.Commercial.Booklet;
-using _belleno.View.RestrictedAccess;
-using _belleno.View.Settings;
 
 namespace _belleno.View.Global
 {

@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Custom;
 using _belleno.View.Administration;
 using _belleno.View.Commercial;

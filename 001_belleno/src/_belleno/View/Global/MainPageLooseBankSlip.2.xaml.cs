@@ -1,13 +1,10 @@
-using _belleno.Utils;
 using _belleno.Model;
 using _belleno.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.ViewModel;
 
 namespace _belleno.View.Global
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainPageLooseBankSlip : ContentPage
     {
         /// <summary>

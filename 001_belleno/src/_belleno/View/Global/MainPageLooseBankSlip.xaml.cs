@@ -2,15 +2,11 @@
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using _belleno.Global;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.View.Filter;
 using _belleno.Service;
 using _belleno.Model;
-using _belleno.View.Component;
-using _belleno.ViewModel;
 
 namespace _belleno.View.Global
 {

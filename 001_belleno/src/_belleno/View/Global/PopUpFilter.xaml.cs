@@ -7,7 +7,7 @@ using _belleno.Model.Commercial;
 using _belleno.Model.Financial;
 using _belleno.Model.Global;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.View.Global
 {

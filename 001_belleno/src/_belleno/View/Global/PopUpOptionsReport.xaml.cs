@@ -1,6 +1,6 @@
 using FFImageLoading.Forms;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Print;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

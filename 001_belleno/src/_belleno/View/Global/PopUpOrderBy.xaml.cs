@@ -6,7 +6,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using _belleno.Model.Global;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 
 namespace _belleno.View.Global
 {

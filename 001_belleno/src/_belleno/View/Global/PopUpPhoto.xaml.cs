@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using _belleno.Common;
-using _belleno.Common.Constants;
-using _belleno.Common.Helpers;
-using _belleno.Common.Session;
+using static _belleno.Common.Session;
 using _belleno.Model.Global;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Global;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

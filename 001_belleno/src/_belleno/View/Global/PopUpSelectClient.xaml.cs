@@ -1,5 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
 using _belleno.View.Commercial;
@@ -15,7 +15,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Global
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PopUpSelectClient : Common.ViewBasePopUp
+    public partial class PopUpSelectClient : _belleno.Common.ViewBasePopUp
     {
         protected Client _entity;
         RepositoryClient _repository = new RepositoryClient();

@@ -1,6 +1,6 @@
 using Rg.Plugins.Popup.Services;
 using System.Collections.Generic;
-using _belleno.Common.Session;
+using static _belleno.Common.Session;
 using _belleno.Model.Administration.Resume;
 using _belleno.Common;
 using Xamarin.Essentials;

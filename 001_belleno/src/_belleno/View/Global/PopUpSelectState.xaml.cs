@@ -23,7 +23,7 @@ namespace _belleno.View.Global
                 // Only the company's own state is highlighted; the bold font comes from the
                 // IsCurrent trigger in the template. If no state matches the company's StateCode,
                 // FirstOrDefault yields null and this line throws.
-                list.FirstOrDefault(ew => ew.Code == Common.Session.Company.StateCode).IsCurrent = true;
+                list.FirstOrDefault(ew => ew.Code == _belleno.Common.Session.Company.StateCode).IsCurrent = true;
             }
 
             LW.ItemsSource = list;

@@ -3,7 +3,7 @@ using _belleno.Model.Global;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

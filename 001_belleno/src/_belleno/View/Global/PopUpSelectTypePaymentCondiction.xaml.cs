@@ -1,6 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
-using _belleno.Common.ExtensionFunctions;
+using static _belleno.Common.Enums;
 using _belleno.Model.Global;
 using Rg.Plugins.Popup.Services;
 using System;

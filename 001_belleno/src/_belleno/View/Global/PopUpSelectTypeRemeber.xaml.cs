@@ -1,4 +1,4 @@
-using _belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using _belleno.Model.Global;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -9,7 +9,7 @@ using Xamarin.Forms.Xaml;
 namespace _belleno.View.Global
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class PopUpSelectTypeRemeber : Common.ViewBasePopUp
+	public partial class PopUpSelectTypeRemeber : _belleno.Common.ViewBasePopUp
 	{
 		private ETypeRemember _type;
 

@@ -1,7 +1,7 @@
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Model.Global;
-using belleno.Repository;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Model.Global;
+using _belleno.Repository;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Administration
+namespace _belleno.View.Administration
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PopUpAlertDetail : ViewBasePopUp

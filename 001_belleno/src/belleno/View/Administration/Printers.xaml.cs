@@ -1,14 +1,13 @@
 using System;
-using belleno.Common;
-using belleno.CustomRenderers;
-using belleno.Model;
-using belleno.Services;
+using _belleno.Common;
+using _belleno.CustomRenderers;
+using _belleno.Model;
+using _belleno.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Administration
+namespace _belleno.View.Administration
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Printers : ViewBasePopUp
     {
         /// <summary>

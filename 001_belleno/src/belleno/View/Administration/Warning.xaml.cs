@@ -1,12 +1,12 @@
-using belleno.Common;
-using belleno.Model.Global;
+using _belleno.Common;
+using _belleno.Model.Global;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Linq;
 using Rg.Plugins.Popup.Services;
 using System;
 
-namespace belleno.View.Administration
+namespace _belleno.View.Administration
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Warning : ViewBase

@@ -1,8 +1,8 @@
-using belleno.Common;
+using _belleno.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
 	public partial class ListProduct : ViewBase
 	{

@@ -1,13 +1,11 @@
 using System;
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Common.Extension;
-using belleno.Controller;
+using _belleno.Common;
+using static _belleno.Common.Enums;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
     public partial class PopUpDetailClient : ViewBasePopUp
     {

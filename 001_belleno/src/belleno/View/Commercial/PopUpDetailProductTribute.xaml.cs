@@ -1,13 +1,13 @@
-using belleno.Common;
-using belleno.View.Fiscal;
-using belleno.Model.Commercial;
-using belleno.Model.Fiscal;
+using _belleno.Common;
+using _belleno.View.Fiscal;
+using _belleno.Model.Commercial;
+using _belleno.Model.Fiscal;
 using System;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpDetailProductTribute : ViewBasePopUp

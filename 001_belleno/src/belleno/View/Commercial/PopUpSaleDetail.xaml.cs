@@ -1,11 +1,5 @@
-using belleno.BaseMaster;
-using belleno.Business.DataAccess;
-using belleno.Common;
-using belleno.CustomControls;
-using belleno.Resources;
-using belleno.View.Items;
-using belleno.ViewModel.Commercial;
-using belleno.ViewModel.DTO;
+using _belleno.Common;
+using _belleno.Resource;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Extensions;
@@ -13,7 +7,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
 

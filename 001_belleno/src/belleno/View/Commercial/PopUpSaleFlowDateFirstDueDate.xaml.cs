@@ -3,10 +3,10 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class PopUpSaleFlowDateFirstDueDate : Common.ViewBasePopUp
+	public partial class PopUpSaleFlowDateFirstDueDate : _belleno.Common.ViewBasePopUp
 	{
 
 		public PopUpSaleFlowDateFirstDueDate()
@@ -14,11 +14,11 @@ namespace belleno.View.Commercial
 			InitializeComponent();
 
 			// Uses only the date part of the delivery date, dropping its time.
-			DatePickerDateFirstDueDate.Date = Common.Session.SaleCurrent.DateDelivery.Date;
+			DatePickerDateFirstDueDate.Date = _belleno.Common.Session.SaleCurrent.DateDelivery.Date;
 
 			// Leaves a 55-unit margin from the full screen width, so the popup never spans edge to
 			// edge; on a 360-wide screen it requests 305.
-			StacklayoutPopUp.WidthRequest = Common.Session.DataDeviceAndApp.screenWidth - 55;
+			StacklayoutPopUp.WidthRequest = _belleno.Common.Session.DataDeviceAndApp.screenWidth - 55;
 		}
 
 		protected async void TapGestureRecognizerCancel_Tapped(object sender,EventArgs e)
@@ -26,7 +26,7 @@ namespace belleno.View.Commercial
 			await _animation.AnimateAsync(sender);
 
 			// Cancel, from the close icon or the Cancelar frame, clears any date chosen earlier.
-			Common.Session.SaleCurrent.DateFirstDueDate = null;
+			_belleno.Common.Session.SaleCurrent.DateFirstDueDate = null;
 
 			await PopupNavigation.Instance.PopAsync();
 		}
@@ -35,7 +35,7 @@ namespace belleno.View.Commercial
 		{
 			await _animation.AnimateAsync(sender);
 
-			Common.Session.SaleCurrent.DateFirstDueDate = DatePickerDateFirstDueDate.Date;
+			_belleno.Common.Session.SaleCurrent.DateFirstDueDate = DatePickerDateFirstDueDate.Date;
 
 			await PopupNavigation.Instance.PopAsync();
 		}

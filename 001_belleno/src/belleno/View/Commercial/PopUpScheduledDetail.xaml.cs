@@ -1,10 +1,10 @@
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Model.Commercial;
-using belleno.Model.Commercial.Resume;
-using belleno.Model.Global;
-using belleno.Service;
-using belleno.View.Global;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Model.Commercial;
+using _belleno.Model.Commercial.Resume;
+using _belleno.Model.Global;
+using _belleno.Service;
+using _belleno.View.Global;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;
@@ -13,7 +13,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
     public partial class PopUpScheduledDetail : ViewBasePopUp
     {

@@ -1,20 +1,13 @@
-using belleno.Common;
+using _belleno.Common;
 using Xamarin.Forms;
-using belleno.Models;
-using belleno.ModelsService;
 using System.Linq;
 using Rg.Plugins.Popup.Extensions;
-using belleno.Message;
-using belleno.Models.Negotiation;
-using belleno.Util;
-using belleno.View.Library;
-using belleno.View.Financial;
-using belleno.Converters;
-using belleno.CustomRenderers;
+using _belleno.View.Financial;
+using _belleno.Converters;
+using _belleno.CustomRenderers;
 using FFImageLoading.Forms;
-using static belleno.App;
 
-namespace belleno.View.Commercial {
+namespace _belleno.View.Commercial {
 	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class SaleFlowClient : ViewBase {
 		Label LabelTitle;

@@ -1,8 +1,7 @@
-using belleno.Common;
-using belleno.Enumerator;
-using belleno.Model.Commercial;
-using belleno.Model.Financial;
-using belleno.Repository;
+using _belleno.Common;
+using _belleno.Model.Commercial;
+using _belleno.Model.Financial;
+using _belleno.Repository;
 using RestSharp;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -11,7 +10,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleFlowPaymentCondition : ViewBase

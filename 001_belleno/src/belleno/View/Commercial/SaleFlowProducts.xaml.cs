@@ -1,16 +1,12 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using belleno.Common;
-using belleno.View.Order;
-using belleno.BLL.Commercial;
-using belleno.Controls;
+using _belleno.Common;
 using Xamarin.Essentials;
-using belleno.PopupNew;
-using belleno.CustomRenderers;
+using _belleno.CustomRenderers;
 using FFImageLoading.Forms;
 
-namespace belleno.View.Commercial
+namespace _belleno.View.Commercial
 {
     public partial class SaleFlowProduct : ViewBase
     {

@@ -1,13 +1,10 @@
-using belleno.Common;
+using _belleno.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using belleno.Api.Service;
-using belleno.Api.Model;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListAccountsReceivable : ViewBase
     {
         #region Setup

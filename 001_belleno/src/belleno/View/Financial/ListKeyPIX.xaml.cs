@@ -1,7 +1,7 @@
-using belleno.Common;
-using belleno.Model.Financial;
-using belleno.Repository;
-using belleno.Service;
+using _belleno.Common;
+using _belleno.Model.Financial;
+using _belleno.Repository;
+using _belleno.Service;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.ObjectModel;
@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListKeyPIX : ViewBase

@@ -2,15 +2,15 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using belleno.Common;
-using belleno.Model.Financial;
-using belleno.Repository;
-using belleno.Service;
+using _belleno.Common;
+using _belleno.Model.Financial;
+using _belleno.Repository;
+using _belleno.Service;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListPaymentCondition : ViewBase

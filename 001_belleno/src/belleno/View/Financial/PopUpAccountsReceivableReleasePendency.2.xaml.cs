@@ -1,8 +1,8 @@
 using System;
-using belleno.Common;
+using _belleno.Common;
 using Xamarin.Forms;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
     public partial class PopUpAccountsReceivableReleasePendency : ViewBasePopUp
     {

@@ -3,14 +3,12 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using belleno.Model;
-using belleno.Common;
+using _belleno.Model;
+using _belleno.Common;
 using Xamarin.Essentials;
-using belleno.Class;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PopUpAccountsReceivableReleasePendency : ViewBasePopUp
 	{
 		#region - - - - - - Construtores - - - - - -

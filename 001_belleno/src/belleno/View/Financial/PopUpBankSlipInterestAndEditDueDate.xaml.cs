@@ -1,9 +1,9 @@
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.ManagmentBankSlip;
-using belleno.Model.Financial;
-using belleno.Repository;
-using belleno.Service;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.ManagmentBankSlip;
+using _belleno.Model.Financial;
+using _belleno.Repository;
+using _belleno.Service;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
 using System;
@@ -12,9 +12,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpBankSlipInterestAndEditDueDate : ViewBasePopUp
     {
         BankSlip _bankSlip;

@@ -1,25 +1,24 @@
-using belleno.Common;
-using belleno.Common.Enums;
+using _belleno.Common;
+using static _belleno.Common.Enums;
 using System;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using belleno.Service;
-using belleno.Repository;
-using belleno.Model.Financial;
-using belleno.View.Global;
+using _belleno.Service;
+using _belleno.Repository;
+using _belleno.Model.Financial;
+using _belleno.View.Global;
 using System.Threading.Tasks;
 using System.Linq;
-using belleno.Model.Global;
+using _belleno.Model.Global;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
-using belleno.View.Financial;
-using belleno.Print;
+using _belleno.View.Financial;
+using _belleno.Print;
 using System.IO;
-using belleno.View.Administration;
-using belleno.Context;
+using _belleno.View.Administration;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
     public partial class PopUpBankSlipInterestAndEditDueDateLoose : ViewBasePopUp
     {

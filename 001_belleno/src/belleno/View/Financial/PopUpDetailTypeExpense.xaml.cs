@@ -1,12 +1,12 @@
 using System;
-using belleno.Common;
-using belleno.Model.Financial;
-using belleno.Service;
+using _belleno.Common;
+using _belleno.Model.Financial;
+using _belleno.Service;
 using System.Linq;
-using belleno.Common.Enums;
+using static _belleno.Common.Enums;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Financial
+namespace _belleno.View.Financial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpDetailTypeExpense : ViewBasePopUp
@@ -55,7 +55,7 @@ namespace belleno.View.Financial
             ImageLoading.IsVisible = true;
             LabelSave.IsVisible = false;
 
-            var validation = new belleno.FluentValidation.TypeExpenseValidation();
+            var validation = new _belleno.FluentValidation.TypeExpenseValidation();
             var result = validation.Validate(_entity);
 
             if (result.IsValid)

@@ -1,10 +1,9 @@
-using belleno.Common;
+using _belleno.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Fiscal
+namespace _belleno.View.Fiscal
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpNFSeDetail : ViewBasePopUp
     {
         /// <summary>

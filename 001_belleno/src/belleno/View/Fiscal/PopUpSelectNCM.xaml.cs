@@ -1,11 +1,11 @@
-using belleno.Common;
-using belleno.Model.Fiscal;
-using belleno.Repository;
+using _belleno.Common;
+using _belleno.Model.Fiscal;
+using _belleno.Repository;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Fiscal
+namespace _belleno.View.Fiscal
 {    
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpSelectNCM : ViewBasePopUp

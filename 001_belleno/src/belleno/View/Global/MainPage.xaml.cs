@@ -1,21 +1,17 @@
-using belleno.Common;
-using belleno.Common.Dependencies;
-using belleno.Common.Enums;
-using belleno.Common.Spoken;
-using belleno.Model.Administration;
-using belleno.Model.Commercial;
-using belleno.Model.Service;
-using belleno.Repository;
-using belleno.Resources.Strings;
-using belleno.View.Administration;
-using belleno.View.Commercial;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Model.Administration;
+using _belleno.Model.Commercial;
+using _belleno.Repository;
+using _belleno.View.Administration;
+using _belleno.View.Commercial;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Global
+namespace _belleno.View.Global
 {
     public partial class MainPage : ContentPage
     {

@@ -1,23 +1,22 @@
-using belleno.Common;
-using belleno.Common.Enums;
-using belleno.Custom;
-using belleno.Model.Administration;
-using belleno.Model.Financial.Resume;
-using belleno.Repository;
-using belleno.Service;
-using belleno.View.Administration;
-using belleno.View.Authentication;
-using belleno.View.Commercial;
-using belleno.View.Financial;
+using _belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Custom;
+using _belleno.Model.Administration;
+using _belleno.Model.Financial.Resume;
+using _belleno.Repository;
+using _belleno.Service;
+using _belleno.View.Administration;
+using _belleno.View.Authentication;
+using _belleno.View.Commercial;
+using _belleno.View.Financial;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Global
+namespace _belleno.View.Global
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainPageLooseBankSlip : ContentPage
     {
         private static ServiceApi _serviceApi;
@@ -29,7 +28,7 @@ namespace belleno.View.Global
         public MainPageLooseBankSlip(bool guest = false)
         {
             InitializeComponent();
-            belleno.Common.StatusBarColor.SetStatusBarColor();
+            _belleno.Common.StatusBarColor.SetStatusBarColor();
 
             // Screens of height 640 or less give the list a third of the height, taller screens
             // give it half. For example, 640 gives 213 and 800 gives 400.
@@ -251,7 +250,7 @@ namespace belleno.View.Global
 
             var repositoryDashboard = new RepositoryDashboard();
             repositoryDashboard.AddOrUpdate(Session.Dashboard, true);
-            belleno.Common.StatusBarColor.SetStatusBarColor();
+            _belleno.Common.StatusBarColor.SetStatusBarColor();
         }
 
         private async void TapGestureRecognizerPlansSignature_Tapped(object sender, EventArgs e)

@@ -1,6 +1,6 @@
-using belleno.Common;
-using belleno.CustomRenderers;
-using belleno.Fonts;
+using _belleno.Common;
+using _belleno.CustomRenderers;
+using _belleno.Fonts;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -9,7 +9,7 @@ using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Global
+namespace _belleno.View.Global
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpConfirm : ViewBasePopUp

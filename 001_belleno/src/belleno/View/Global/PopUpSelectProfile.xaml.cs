@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using belleno.Common.Enums;
-using belleno.Common;
+using static _belleno.Common.Enums;
+using _belleno.Common;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using belleno.Model.Global;
+using _belleno.Model.Global;
 
-namespace belleno.View.Global
+namespace _belleno.View.Global
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpSelectProfile : ViewBasePopUp

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using belleno.Model.Global;
+using _belleno.Model.Global;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Global
+namespace _belleno.View.Global
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class PopUpSelectYear : Common.ViewBasePopUp
+	public partial class PopUpSelectYear : _belleno.Common.ViewBasePopUp
 	{
         public EventHandler<Year> CallbackEventHandlerSelectedYear;
 

@@ -2,9 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using _belleno.Service;
-using _belleno.Service.Enum;
 using _belleno.Common;
-using _belleno.Model.Generic;
 using _belleno.Model.Commercial.Resume;
 
 namespace _belleno.View.Commercial.Report

@@ -1,6 +1,5 @@
 using System;
 
-using _belleno.Helpers;
 using _belleno.Common;
 using _belleno.Model.Commercial.Resume;
 using Rg.Plugins.Popup.Services;
@@ -11,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpProfitMarginDetail : ViewBasePopUp
     {
         /// <summary>

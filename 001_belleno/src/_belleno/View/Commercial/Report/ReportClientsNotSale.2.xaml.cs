@@ -3,9 +3,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using _belleno.Model;
 using _belleno.Common;
-using _belleno.Dao;
 using Xamarin.Essentials;
-using _belleno.Resources;
+using _belleno.Resource;
 
 namespace _belleno.View.Commercial.Report
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using _belleno.Common;
-using _belleno.Model.Commercial.Visit;
-using _belleno.View.Toast;
-using _belleno.ViewModel.Commercial.Visit;
-using _belleno.ViewModel.Toast;
 using FFImageLoading.Forms;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

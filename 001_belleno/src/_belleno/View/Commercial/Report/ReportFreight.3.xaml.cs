@@ -1,8 +1,6 @@
 using System.Runtime.CompilerServices;
 using _belleno.Common;
-using _belleno.Constant;
 using _belleno.Model;
-using _belleno.View.Modal;
 using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;

@@ -1,8 +1,4 @@
 using _belleno.Common;
-using _belleno.Helper;
-using _belleno.Model.Sale;
-using _belleno.Model.Sys;
-using _belleno.ViewModel.Report;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -10,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportInvoice : ViewBase
     {
         /// <summary>

@@ -1,7 +1,5 @@
 using _belleno.Common;
-using _belleno.Models;
 using _belleno.Service;
-using _belleno.Settings;
 using Microsoft.AppCenter.Analytics;
 using Rg.Plugins.Popup.Pages;
 using System.Net.Http;
@@ -10,7 +8,6 @@ using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.View.Commercial.ViewCommon;
 
 namespace _belleno.View.Commercial.Report
 {

@@ -1,6 +1,5 @@
 using _belleno.Common;
-using _belleno.Common.Enums;
-using _belleno.Model.Authenticate;
+using static _belleno.Common.Enums;
 using _belleno.Model.Commercial.Resume;
 using _belleno.Model.Global;
 using _belleno.Service;

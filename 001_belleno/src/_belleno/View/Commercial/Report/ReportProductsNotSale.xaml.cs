@@ -1,7 +1,6 @@
 using _belleno.Common;
 using _belleno.Model.Commercial.Resume;
 using _belleno.Model.Global;
-using _belleno.Model.Index.Config.Theme;
 using _belleno.Service;
 using Rg.Plugins.Popup.Services;
 using System;

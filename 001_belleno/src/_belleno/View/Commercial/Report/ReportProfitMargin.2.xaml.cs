@@ -6,7 +6,6 @@ using _belleno.Common;
 
 namespace _belleno.View.Commercial.Report
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	[XamlFilePath("View\\Commercial\\Report\\ReportProfitMargin.xaml")]
 	public partial class ReportProfitMargin : ViewBase
 	{

@@ -1,9 +1,7 @@
 using _belleno.Common;
 using _belleno.Converters;
 using _belleno.Model;
-using _belleno.Model.Transactions.Commercial;
-using _belleno.Services;
-using _belleno.Singletons;
+using _belleno.Service;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportStock : ViewBase
 	{
         /// <summary>

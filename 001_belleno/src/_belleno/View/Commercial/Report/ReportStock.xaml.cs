@@ -1,7 +1,6 @@
 using _belleno.Common;
 using _belleno.Model.Commercial;
 using _belleno.Service;
-using _belleno.Validation.Commercial;
 using System;
 using System.Collections.Generic;
 using System.Linq;

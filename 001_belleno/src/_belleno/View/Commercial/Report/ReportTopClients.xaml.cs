@@ -37,8 +37,8 @@ namespace _belleno.View.Commercial.Report
                 LW.IsRefreshing = false;
             });
 
-            Session.EndPointCurrent = Common.EndPoint.SaleInvoice;
-            Session.EndPointCurrentDownloadXlsx = Common.EndPoint.SaleInvoiceDownload;
+            Session.EndPointCurrent = _belleno.Common.EndPoint.SaleInvoice;
+            Session.EndPointCurrentDownloadXlsx = _belleno.Common.EndPoint.SaleInvoiceDownload;
 
             _month.Name = DateTime.Now.Month.GetNameMonth();
             _month.Number = DateTime.Now.Month;

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportTopProducts : ViewBase
     {
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using _belleno.Common;
 using Com.OneSignal;
 using _belleno.Model;
-using _belleno.Data.DTO;
 using _belleno.Converters;
 using _belleno.CustomRenderers;
 

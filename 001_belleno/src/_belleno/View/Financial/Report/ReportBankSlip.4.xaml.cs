@@ -1,11 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.Models;
-using _belleno.ViewModel.Financial.Report;
 using _belleno.Common;
 using _belleno.Converters;
-using _belleno.View.DailyActivities.Survey;
-using _belleno.ViewModel.DailySurvey;
 
 namespace _belleno.View.Financial.Report
 {

@@ -6,11 +6,8 @@ namespace _belleno.View.Financial.Report
     using _belleno.Model;
     using Rg.Plugins.Popup.Services;
     using _belleno.Service;
-    using _belleno.View.Financial.Contract;
-    using _belleno.Enum;
     using Xamarin.Essentials;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportBankSlipDetail : ViewBasePopUp
     {        
         /// <summary>

@@ -1,8 +1,6 @@
 using _belleno.Common;
-using _belleno.Common.Animations;
-using _belleno.Common.Enums;
-using _belleno.Common.Services;
-using _belleno.Common.Session;
+using static _belleno.Common.Enums;
+using static _belleno.Common.Session;
 using _belleno.Model.Commercial.Resume;
 using Rg.Plugins.Popup.Services;
 using System;

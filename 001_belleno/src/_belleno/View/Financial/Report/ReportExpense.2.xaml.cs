@@ -1,12 +1,8 @@
 using System;
 using _belleno.Common;
 using _belleno.Converters;
-using _belleno.CustomPopup;
 using _belleno.CustomRenderers;
-using _belleno.Helpers;
 using _belleno.Model.Financial;
-using _belleno.Service.Common;
-using _belleno.Service.Financial;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
@@ -15,7 +11,6 @@ using Device = Xamarin.Forms.Device;
 
 namespace _belleno.View.Financial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportExpense : ViewBase
     {
         /// <summary>

@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Fiscal.Report
 {
-    public partial class ReportFiscalInvoice : Common.ViewBase
+    public partial class ReportFiscalInvoice : _belleno.Common.ViewBase
     {
         private sealed partial class InvoiceItemTemplate
         {

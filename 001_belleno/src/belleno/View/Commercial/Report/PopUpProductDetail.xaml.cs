@@ -1,13 +1,13 @@
 using System;
-using belleno.Model.Commercial.Resume;
+using _belleno.Model.Commercial.Resume;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial.Report
+namespace _belleno.View.Commercial.Report
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PopUpProductDetail : Common.ViewBasePopUp
+    public partial class PopUpProductDetail : _belleno.Common.ViewBasePopUp
     {
 
         public PopUpProductDetail(TopProduct product)
@@ -18,7 +18,7 @@ namespace belleno.View.Commercial.Report
 
             // Minus 30 matches the StackLayout's Margin="15" on each side, so the framed card plus
             // margins fills exactly the screen width.
-            StacklayoutPopUp.WidthRequest = Common.Session.DataDeviceAndApp.screenWidth - 30;
+            StacklayoutPopUp.WidthRequest = _belleno.Common.Session.DataDeviceAndApp.screenWidth - 30;
         }
 
         protected async void TapGestureRecognizerCancel_Tapped(object sender, EventArgs e)

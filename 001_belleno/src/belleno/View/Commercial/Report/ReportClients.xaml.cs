@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using belleno.Common;
-using belleno.Service;
+using _belleno.Common;
+using _belleno.Service;
 using System.Linq;
-using belleno.Utils;
 using RestSharp;
 
-namespace belleno.View.Commercial.Report
+namespace _belleno.View.Commercial.Report
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportClients : ViewBase
@@ -28,8 +27,8 @@ namespace belleno.View.Commercial.Report
             LabelTitle.Text = title;
 
             // Set before LoadReport, which reads this endpoint to build the request.
-            Common.Session.EndPointCurrent = EndPoint.ClientReport;
-            Common.Session.EndPointCurrentDownloadXlsx = EndPoint.ProductReportDownload;
+            _belleno.Common.Session.EndPointCurrent = EndPoint.ClientReport;
+            _belleno.Common.Session.EndPointCurrentDownloadXlsx = EndPoint.ProductReportDownload;
 
             LoadReport();
 
@@ -48,7 +47,7 @@ namespace belleno.View.Commercial.Report
 
             // Request URL is the current endpoint with the active filter string appended, so
             // changing the filters before a refresh changes the result set.
-            _r = await _serviceApi.GetWSGeneric<Model.Commercial.Resume.TopClient>(Common.Session.EndPointCurrent + Common.Session.FiltersView.Filter, true);
+            _r = await _serviceApi.GetWSGeneric<Model.Commercial.Resume.TopClient>(_belleno.Common.Session.EndPointCurrent + _belleno.Common.Session.FiltersView.Filter, true);
 
             if (_r.Any())
             {

@@ -1,17 +1,17 @@
-using belleno.Common;
-using belleno.Model.Commercial.Resume;
-using belleno.Model.Global;
-using belleno.Service;
-using belleno.View.Global;
+using _belleno.Common;
+using _belleno.Model.Commercial.Resume;
+using _belleno.Model.Global;
+using _belleno.Service;
+using _belleno.View.Global;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static belleno.Common.ExtensionsMethods;
+using static _belleno.Common.ExtensionsMethods;
 
-namespace belleno.View.Commercial.Report
+namespace _belleno.View.Commercial.Report
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportClientsNotSale : ViewBase

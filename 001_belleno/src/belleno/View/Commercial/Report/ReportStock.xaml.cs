@@ -1,10 +1,9 @@
-using belleno.Common;
+using _belleno.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Commercial.Report
+namespace _belleno.View.Commercial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportStock : ViewBase
     {
         /// <summary>

@@ -3,13 +3,12 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using belleno.Common;
-using belleno.Services;
-using belleno.Model;
+using _belleno.Common;
+using _belleno.Service;
+using _belleno.Model;
 
-namespace belleno.View.Commercial.Report
+namespace _belleno.View.Commercial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportTopProducts : ViewBase
     {
         private sealed partial class TopProductTemplate

@@ -1,10 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace belleno.View.Financial.Report
+namespace _belleno.View.Financial.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ReportExpense : belleno.Common.ViewBase
+    public partial class ReportExpense : _belleno.Common.ViewBase
     {
         public ReportExpense()
         {
