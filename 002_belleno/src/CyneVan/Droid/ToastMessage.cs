@@ -8,6 +8,8 @@ using System;
 using Rg.Plugins.Popup.Services;
 using _belleno.Model.Global;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CyneVan.Droid.ToastMessage))]
+
 namespace CyneVan.Droid
 {
     /// <summary>

@@ -5,6 +5,8 @@ using ZXing;
 using ZXing.Common;
 using ZXing.Mobile;
 
+[assembly: Xamarin.Forms.Dependency(typeof(_belleno.Droid.GenerateBarcode))]
+
 namespace _belleno.Droid
 {
    public class GenerateBarcode : IBarcode

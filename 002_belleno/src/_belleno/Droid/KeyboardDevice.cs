@@ -1,9 +1,10 @@
 using _belleno.Interface;
 using Android.App;
 using Android.Content;
-using Android.Views.InputMethods;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: Xamarin.Forms.Dependency(typeof(_belleno.Droid.KeyboardDevice))]
 namespace _belleno.Droid
 {
     /// <summary>

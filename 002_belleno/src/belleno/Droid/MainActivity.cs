@@ -17,9 +17,12 @@ using ZXing.Common;
 using Rg.Plugins.Popup;
 using _belleno.Common;
 
+[assembly: Xamarin.Forms.Dependency(typeof(_belleno.Droid.OpenGooglePlay))]
+[assembly: Xamarin.Forms.Dependency(typeof(_belleno.Droid.Vibrate))]
+
 namespace _belleno.Droid
 {
-    [Activity(Label = "belleNo", Icon = "@drawable/icon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, MainLauncher = false, ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(Label = "belleNo", Icon = "@drawable/icon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait)]
 
 
     public class MainActivity : FormsAppCompatActivity

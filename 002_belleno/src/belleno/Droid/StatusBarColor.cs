@@ -1,7 +1,8 @@
-using Android.Content.Res;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+
+[assembly: Xamarin.Forms.Dependency(typeof(_belleno.Droid.StatusBarColor))]
 
 namespace _belleno.Droid {
     /// <summary>
