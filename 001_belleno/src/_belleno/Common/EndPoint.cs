@@ -12,17 +12,17 @@ namespace _belleno.Common
         /// class is first touched. Changing it afterwards does not switch any URL here, because
         /// every string is built at that moment.
         /// </summary>
-        public static string Api = Session.Production
+        public static string Api = System.Environment.GetEnvironmentVariable("BELLENO_API") ?? (Session.Production
                                  ? "https://api-prd.salesbackend.example"
-                                 : "https://api-dev.salesbackend.example";
+                                 : "https://api-dev.salesbackend.example");
 
         /// <summary>
         /// The test base carries an extra "/tmp" path segment that the production base lacks.
         /// Anything appended to Out therefore lands under "/tmp" only in the test environment.
         /// </summary>
-        public static string Out = Session.Production
+        public static string Out = System.Environment.GetEnvironmentVariable("BELLENO_OUT") ?? (Session.Production
                                  ? "https://out.salesbackend.example"
-                                 : "https://out-dev.salesbackend.example/tmp";
+                                 : "https://out-dev.salesbackend.example/tmp");
 
 #endregion
  #region // -- Login Application
