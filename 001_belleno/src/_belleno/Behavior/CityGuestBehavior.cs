@@ -36,11 +36,8 @@ namespace _belleno.Behavior
             entry.TextColor = ShowError ? Xamarin.Forms.Color.Red : Common.Session.ThemeDashboard.IsDark ? Color.FromHex("#E3EEF9") : Color.FromHex("#1B1D1E");
         }
 
-        /// <summary>
-        /// The owner type is EmailBehavior, not this class.
-        /// </summary>
         static readonly BindablePropertyKey ShowErrorPropertyKey =
-          BindableProperty.CreateReadOnly("ShowError", typeof(bool), typeof(EmailBehavior), false);
+          BindableProperty.CreateReadOnly("ShowError", typeof(bool), typeof(CityGuestBehavior), false);
         public static readonly BindableProperty ShowErrorProperty = ShowErrorPropertyKey.BindableProperty;
 
         protected override void OnDetachingFrom(Entry bindable)

@@ -11,14 +11,11 @@ namespace _belleno.Behavior
     /// </summary>
     public class CreditCardBehavior : Xamarin.Forms.Behavior<Entry>
     {
-        /// <summary>
-        /// This key is registered with CPFBehavior as the declaring type.
-        /// </summary>
         private static readonly BindablePropertyKey ShowErrorPropertyKey =
             BindableProperty.CreateReadOnly(
                 nameof(ShowError),
                 typeof(bool),
-                typeof(CPFBehavior),
+                typeof(CreditCardBehavior),
                 default(bool));
 
         public static readonly BindableProperty ShowErrorProperty

@@ -2,6 +2,24 @@ using Xamarin.Forms;
 
 namespace _belleno.Common {
     public static partial class ColorsApp {
+        public static Color PrimaryColorApp { get; private set; }
+        public static Color LabelHeaderFlow { get; private set; }
+        public static Color PrimaryColorAppLabel { get; private set; }
+        public static Color PrimaryColorAppFrame { get; private set; }
+        public static Color SecondaryColorApp { get; private set; }
+        public static Color TertiaryColorApp { get; private set; }
+        public static Color Inactive { get; private set; }
+        public static Color Error { get; private set; }
+        public static Color ClientActive { get; private set; }
+        public static Color TextGray { get; private set; }
+        public static Color TextLightGray { get; private set; }
+        public static Color BellAlert { get; private set; }
+        public static Color LabelDefault { get; private set; }
+        /// <summary>
+        /// The app's primary colour, the same as PrimaryColorApp.
+        /// </summary>
+        public static Color Primary => PrimaryColorApp;
+
         /// <summary>
         /// Colours are read from Session.ThemeDashboard.IsDark once, when the type is first used,
         /// so a later theme switch does not change them.

@@ -47,7 +47,7 @@ namespace _belleno.View.Financial
                 {
                     // In month mode the same field holds the number of instalments instead of
                     // offsets.
-                    Installments = Session.SaleCurrent.PaymentCondition.IntervalDays.StringToInt();
+                    Installments = Session.SaleCurrent.PaymentCondition.IntervalDays.ToInt();
                 }
 
                 for (int i = 1; i <= Installments; i++)
