@@ -232,7 +232,7 @@ public static class Financial
             c.Co.Put("AccountsReceivableRelease", a);
             return Routes.Done();
         });
-        r.Get(ar + "/print-receipt", c =>
+        Func<Ctx, object> receipt = c =>
         {
             var v = InstallmentView(c.Co, Installment(c, c.QG("accountsReceivableReleaseId")));
             var lines = new List<string> { $"Cliente: {J.S(v["Client"], "Name")}", $"Documento: {J.S(v, "NumberDocument")}", $"Vencimento: {J.D(v, "DateScheduled"):dd/MM/yyyy}", $"Valor: {J.Brl(J.M(v, "Value"))}" };
@@ -241,7 +241,9 @@ public static class Financial
             var url = c.S.AddFile(c, "recibo.pdf", Docs.Pdf($"Recibo - {J.S(c.Co.Company, "NameFantasy")}", lines));
             if (c.QB("sendmail")) Reports.MailClient(c, v["Client"] as JsonObject, "EmailSales", "Recibo de pagamento", url);
             return url;
-        });
+        };
+        r.Get(ar + "/print-receipt", receipt);
+        r.Get(ar + "/print-receipt-send-mail", receipt);
         r.Get(ar + "/print-resume-send-mail", c =>
         {
             var client = c.Co.Find("Client", c.QG("clientId")) ?? throw new ApiError("Cliente não encontrado", 404);
