@@ -26,10 +26,12 @@ namespace Xamarin.Forms
         public static void Init(Android.Content.Context activity, Android.OS.Bundle bundle)
         {
             Context = activity;
-            if (IsInitialized)
-                return;
+            // Every start of the activity brings its own UI thread.
             var main = SynchronizationContext.Current ?? throw new InvalidOperationException("Forms.Init must run on the UI thread.");
             Device.PlatformServices = new Platform.Android.HeadlessPlatformServices(main);
+            Ticker.SetDefault(Device.PlatformServices.CreateTicker());
+            if (IsInitialized)
+                return;
             Device.Info = new Platform.Android.HeadlessDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.HeadlessSystemResources>();
