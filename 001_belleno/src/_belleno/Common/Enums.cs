@@ -733,6 +733,18 @@ namespace _belleno.Common
             [System.ComponentModel.DataAnnotations.Display(Description = "Sem chave PIX")]
             Without = 99
         }
+        /// <summary>
+        /// Pages of the welcome tour, stored in Steps.Step.
+        /// </summary>
+        public enum ETypeSteps
+        {
+            Step0 = 0,
+            Step1 = 1,
+            Step2 = 2,
+            Step3 = 3,
+            Step4 = 4,
+            Step5 = 5
+        }
         public enum ETypeReport {
             Freight = 0,
             FreightClient = 1,

@@ -27,7 +27,7 @@ namespace _belleno.Mail
                         };
             // The second line tells the user where to look next, in the inbox on success or in the
             // alerts on failure.
-            await _messages.Show(messages, eTypeAlert: (hasSend ? ETypeAlert.Information : ETypeAlert.Error), openVibrate: true, addAlert: true, closePopUp: closePopUp);
+            await _messages.Show(messages, eTypeAlert: (hasSend ? ETypeAlert.Warning : ETypeAlert.Error), openVibrate: true, addAlert: true, closePopUp: closePopUp);
             Vibrate.VibrateDevice();
         }
 
@@ -42,7 +42,7 @@ namespace _belleno.Mail
                         {
                             hasSend ? "Enviado e-mail" : "Erro ao enviar e-mail",
                         };
-            await _messages.Show(messages, eTypeAlert: (hasSend ? ETypeAlert.Information : ETypeAlert.Error), openVibrate: true, addAlert: false, closePopUp: false);
+            await _messages.Show(messages, eTypeAlert: (hasSend ? ETypeAlert.Warning : ETypeAlert.Error), openVibrate: true, addAlert: false, closePopUp: false);
             Vibrate.VibrateDevice();
         }
     }

@@ -51,7 +51,7 @@ namespace _belleno.ManagmentBankSlip
                 _sale.BankSlip.Clear();
 
                 var paymentCondition = Session.SaleCurrent.PaymentCondition;
-                if (paymentCondition.TypePaymentCondition == Common.Enums.ETypePaymentCondition.Par)
+                if (paymentCondition.TypePaymentCondition == Common.Enums.ETypePaymentCondition.IntervalDays)
                 {
                     // The interval list accepts either dots or commas as separators.
                     var interval = paymentCondition.IntervalDays.Replace(".", ",");

@@ -40,11 +40,11 @@ namespace _belleno.ManagmentFiscalInvoice
                     Serie = chave.Serie,
                     SaleId = Session.SaleCurrent.SaleId,
                     TypeDocumentFiscal = Session.SaleCurrent.TypeSale.InventoryEntry ? Common.Enums.EFiscalInvoiceTypeDocumentFiscal.Entrada : Common.Enums.EFiscalInvoiceTypeDocumentFiscal.Saida,
-                    TypeOperation = Session.SaleCurrent.TypeSale.InventoryEntry ? Common.Enums.EFiscalInvoiceTypeOperation.V1 : Common.Enums.EFiscalInvoiceTypeOperation.V2,
+                    TypeOperation = Session.SaleCurrent.TypeSale.InventoryEntry ? Common.Enums.EFiscalInvoiceTypeOperation.Entrada : Common.Enums.EFiscalInvoiceTypeOperation.Saida,
                     FormatPrinterDANFE = Common.Enums.EFiscalInvoiceTipoImpressaDanfe.NormalRetrato,
                     LocalDestinyOperation = Session.SaleCurrent.Client.StateCode == Session.Company.StateCode
                                     ? Common.Enums.EFiscalInvoiceLocalDestinyOperation.Interna
-                                    : Common.Enums.EFiscalInvoiceLocalDestinyOperation.Externa,
+                                    : Common.Enums.EFiscalInvoiceLocalDestinyOperation.Interestadual,
                     Sync = true,
                     CompanyId = Session.SaleCurrent.CompanyId,
                     DateContingency = DateTime.Now,
@@ -78,7 +78,7 @@ namespace _belleno.ManagmentFiscalInvoice
                         valorTotalICMS += valorICMS;
                         valorbaseICMS = Math.Round(item.PriceSoldWithDiscount, 2);
                         valorTotalbaseICMS += valorbaseICMS;
-                        item.ValueBaseICMS = valorICMS;
+                        item.ValueICMS = valorICMS;
                         item.ValueBaseICMS = valorbaseICMS;
                         // The invoice totals are reassigned on each taxed item, so they always
                         // hold the running sums.

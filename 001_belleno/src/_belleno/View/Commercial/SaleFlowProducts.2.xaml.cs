@@ -50,7 +50,7 @@ namespace _belleno.View.Commercial
                 case nameof(Model.Commercial.Product.CreatedAt):
                     this.LW.ItemsSource = colectionProduct.OrderBy(ew => ew.CreatedAt).ToObservableCollection();
                     break;
-                case nameof(Model.Commercial.Product.Categoria):
+                case nameof(Model.Commercial.Product.Category):
                     this.LW.ItemsSource = colectionProduct.OrderBy(ew => ew.Category).ToObservableCollection();
                     break;
                 case nameof(Model.Commercial.Product.Brand):

@@ -39,7 +39,7 @@ namespace _belleno.View.Financial
             _entity = PaymentCondition;
             // For day terms the comma is turned into a dot for display; line 57 turns it back
             // before saving, so the two conversions must stay paired.
-            _entity.IntervalDays = _entity.TypePaymentCondition == ETypePaymentCondition.Days ? _entity.IntervalDays = _entity.IntervalDays.Replace(",", ".") : _entity.IntervalDays;
+            _entity.IntervalDays = _entity.TypePaymentCondition == ETypePaymentCondition.IntervalDays ? _entity.IntervalDays = _entity.IntervalDays.Replace(",", ".") : _entity.IntervalDays;
             BindingContext = _entity;
             WidthRequest = Session.DataDeviceAndApp.screenWidth - 30;
         }
@@ -58,12 +58,12 @@ namespace _belleno.View.Financial
             var validator = new PaymentConditionFluentValidation();
             // Dots become commas again for day terms, and then every character that is not a digit
             // or dot is dropped, so a day term like "30,60" comes out as "3060".
-            _entity.IntervalDays = _entity.TypePaymentCondition == ETypePaymentCondition.Days ? _entity.IntervalDays = _entity.IntervalDays.Replace(".", ",") : _entity.IntervalDays;
+            _entity.IntervalDays = _entity.TypePaymentCondition == ETypePaymentCondition.IntervalDays ? _entity.IntervalDays = _entity.IntervalDays.Replace(".", ",") : _entity.IntervalDays;
             _entity.IntervalDays = _entity.IntervalDays.OnlyNumbersAndDot();
 
             // Only day terms are rejected for "0" or empty; an installments term is left to the
             // validator.
-            if (_entity.TypePaymentCondition == ETypePaymentCondition.Days)
+            if (_entity.TypePaymentCondition == ETypePaymentCondition.IntervalDays)
                 if (_entity.IntervalDays == "0" || string.IsNullOrEmpty(_entity.IntervalDays))
                 {
                     await _messages.Show("Verifique o prazo informado. Não poder ser 0 ou em branco", true, ETypeAlert.Error);

@@ -2,7 +2,7 @@ using _belleno.Common;
 using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model;
-using _belleno.Model.Administration;
+using _belleno.Model.Global;
 using _belleno.Model.Fiscal;
 using _belleno.Repository;
 using _belleno.Service;
@@ -67,7 +67,7 @@ namespace _belleno.View.Fiscal
 
 				this._repository.AddOrUpdate(this._entity, false);
 
-				List<StateModel> state = new States().StateModel;
+				List<StateModel> state = new StateView().StateModel;
 
 				this._entity.TributeNCMState = new List<TributeNCMState>();
 

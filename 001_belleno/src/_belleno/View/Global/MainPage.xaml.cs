@@ -209,7 +209,7 @@ namespace _belleno.View.Global
 
             // The Show and Flow methods are async void and are not awaited, so the dashboard load
             // below runs while those modals open.
-            if (_directTo == _belleno.Common.Enums.EDirectTo.HistoricoVendaScheduled)
+            if (_directTo == _belleno.Common.Enums.EDirectTo.NewSale)
             {
                 FlowNewSale();
             }

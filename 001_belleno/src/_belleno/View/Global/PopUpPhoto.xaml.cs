@@ -30,7 +30,7 @@ namespace _belleno.View.Global
             StackLayoutEdit.IsVisible = edit;
 
             // Leaves 40 units for the root StackLayout margin of 15 per side plus a little slack.
-            StacklayoutPopUp.WidthRequest = DataDeviceAndApp.screenWidth - 40;
+            StacklayoutPopUp.WidthRequest = Session.DataDeviceAndApp.screenWidth - 40;
 
             if (photos != null)
             {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using _belleno.Common;
 using static _belleno.Common.Enums;
-using _belleno.Model.Global;
+using _belleno.Model.Financial;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -66,7 +66,7 @@ namespace _belleno.View.Commercial.Report
             var message = new System.Collections.Generic.List<string> { result ? "Enviado e-mail" : "Erro ao enviar e-mail",
                 result ? "E-mail enviado para " + _entity.Salesman + ", peça para ele acessar a caixa de e-mail" : "Verifique os alertas na tela principal do 360 (ícone sininho)" };
 
-            await _messages.Show(message, true, result ? ETypeAlert.Success : ETypeAlert.Fail, 1, true);
+            await _messages.Show(message, true, result ? ETypeAlert.Success : ETypeAlert.Error, 1, true);
         }
 
         async void LW_ItemTapped(object sender, ItemTappedEventArgs e)

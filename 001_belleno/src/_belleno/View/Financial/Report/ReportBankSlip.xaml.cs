@@ -189,7 +189,7 @@ namespace _belleno.View.Financial.Report
             StackLayoutLegend.IsVisible = true;
             StackLayoutFooter.BindingContext = new
             {
-                LabelValueFooter = _rFilter.Where(ew => ew.BankSlipStatus != EBankSlipStatus.Canceled && ew.BankSlipStatus != EBankSlipStatus.Error && ew.BankSlipStatus != EBankSlipStatus.Pending).Sum(ew => ew.Value).FormatBRLSign(),
+                LabelValueFooter = _rFilter.Where(ew => ew.BankSlipStatus != EBankSlipStatus.Canceled && ew.BankSlipStatus != EBankSlipStatus.Error && ew.BankSlipStatus != EBankSlipStatus.PendingRegister).Sum(ew => ew.Value).FormatBRLSign(),
                 LabelFooter = _rFilter.Select(ew => ew.OurNumber).Distinct().Count(),
                 IsVisible =  true
             };
