@@ -2,7 +2,6 @@ using _belleno.Common;
 using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Model.Global;
-using _belleno.Service;
 using FFImageLoading;
 using System;
 using System.Collections.Generic;

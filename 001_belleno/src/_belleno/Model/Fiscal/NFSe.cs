@@ -42,6 +42,7 @@ namespace _belleno.Model.Fiscal
         public string NFSeStatusDescription { get; set; }
         public decimal Value { get; set; }
         public string ValueDetail { get => Value.FormatBRLNoSign(); }
+        public string CreatedAtDetail { get => CreatedAt.FormatDatePtBR(); }
         public bool Resend { set; get; }
         public string MessageResult { get; set; }
         /// <summary>

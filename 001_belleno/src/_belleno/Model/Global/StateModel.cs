@@ -1,4 +1,4 @@
-namespace _belleno.Model.Administration
+namespace _belleno.Model.Global
 {
     public class StateModel
     {
@@ -8,5 +8,9 @@ namespace _belleno.Model.Administration
         public int Code { get; set; }
         public string Name { get; set; }
         public string Initials { get; set; }
+        /// <summary>
+        /// Marks the state shown as selected in the picker.
+        /// </summary>
+        public bool IsCurrent { get; set; }
     }
 }

@@ -1,15 +1,15 @@
 using System.Collections.Generic;
 
-namespace _belleno.Model.Administration
+namespace _belleno.Model.Global
 {
-    public class States
+    public class StateView
     {
         /// <summary>
         /// Public field filled once per instance; the list is ordered by name, not by code, apart
         /// from RORAIMA following SANTA CATARINA.
         /// </summary>
         public List<StateModel> StateModel;
-        public States()
+        public StateView()
         {
             // Each entry pairs a two-digit numeric code with the state's two-letter initials;
             // lookups by Code or Initials must match exactly.
