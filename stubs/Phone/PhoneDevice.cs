@@ -297,9 +297,16 @@ namespace Phone
 
         public void Back() => Ui.Invoke(() => Activity.OnBackPressed());
 
+        // The app's process ends: its popups and alerts go with it.
         public void Quit()
         {
-            Ui.Invoke(() => Activity.Application.SendSleep());
+            Ui.Invoke(() =>
+            {
+                Activity.Application.SendSleep();
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                    PopupNavigation.Instance.PopAsync(false);
+                HeadlessPlatform.Alerts.Clear();
+            });
             Ui.Stop();
         }
     }

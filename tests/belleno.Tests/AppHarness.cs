@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using Backend;
+using Phone;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace belleno.Tests
+{
+    /// <summary>
+    /// Starts the app as the Phone does (MainActivity on the headless platform) against the backend stand-in,
+    /// in-process, with a fresh data folder for the app's SQLite file.
+    /// </summary>
+    public sealed class AppHarness : IDisposable
+    {
+        static BackendHandle _backend;
+
+        public static BackendStore Store => Backend().Store;
+
+        public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "belleno-test-" + Guid.NewGuid().ToString("N"));
+        public PhoneDevice Phone { get; private set; }
+
+        public AppHarness()
+        {
+            Backend();
+            Environment.SetEnvironmentVariable("BELLENO_DATA", DataFolder);
+            Start();
+        }
+
+        // One backend for the process: the app reads its address once (EndPoint).
+        static BackendHandle Backend()
+        {
+            if (_backend == null)
+            {
+                _backend = BackendHost.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+                var address = _backend.BaseAddress.ToString().TrimEnd('/');
+                Environment.SetEnvironmentVariable("BELLENO_API", address);
+                Environment.SetEnvironmentVariable("BELLENO_OUT", address);
+            }
+            return _backend;
+        }
+
+        void Start()
+        {
+            Phone = new PhoneDevice();
+            Phone.Start();
+            Phone.WaitIdle();
+        }
+
+        // The app is closed and opened again on the same device.
+        public void Restart()
+        {
+            Phone.Quit();
+            Start();
+        }
+
+        public void Dispose()
+        {
+            Phone.Quit();
+        }
+    }
+}
