@@ -88,7 +88,8 @@ namespace _belleno.Common
             Bluetooth = 2,
             WriteExternalStorage = 3,
             AccessNetworkState = 4,
-            WriteUserDictionary = 5
+            WriteUserDictionary = 5,
+            Nothing = 6
         }
         /// <summary>
         /// The values are 0 to 5. The labels are the menu section titles.

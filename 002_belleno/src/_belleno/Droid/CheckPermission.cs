@@ -22,7 +22,7 @@ namespace _belleno.Droid
            var activity = (Android.App.Activity)Xamarin.Forms.Forms.Context;
 
            switch (permission) {
-               case EPermission.Storage:
+               case EPermission.ReadExternalStorage:
                        if (appContext.CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage) != Android.Content.PM.Permission.Granted) {
                            // Every request uses code 0, so results cannot be told apart by code.
                            activity.RequestPermissions(new string[] { Android.Manifest.Permission.ReadExternalStorage }, 0);
@@ -33,7 +33,7 @@ namespace _belleno.Droid
                            activity.RequestPermissions(new string[] { Android.Manifest.Permission.Camera }, 0);
                        }
                  break;
-               case                   EPermission.StorageRead:
+               case                   EPermission.WriteExternalStorage:
                    if (appContext.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted) {
                        activity.RequestPermissions(new string[] { Android.Manifest.Permission.WriteExternalStorage }, 0);
                    }

@@ -91,7 +91,7 @@ namespace _belleno.Droid
 
         public class AndroidBug5497WorkaroundForXamarinAndroid
         {
-            View mChildOfContent;
+            Android.Views.View mChildOfContent;
             int usableHeightPrevious;
             FrameLayout.LayoutParams frameLayoutParams;
 
