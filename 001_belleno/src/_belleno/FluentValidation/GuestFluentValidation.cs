@@ -22,7 +22,7 @@ namespace _belleno.FluentValidation
                 .DependentRules(()=>
                 {
                     RuleFor(ew => ew.Email).EmailAddress(EmailValidationMode.AspNetCoreCompatible)
-                    .WithMessage("{PropertyName} inválido");
+                    .WithMessage("{PropertyName} inválido").OverridePropertyName("E-mail");
                 })
                     .OverridePropertyName("E-mail");
 

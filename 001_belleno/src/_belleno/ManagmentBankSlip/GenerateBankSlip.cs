@@ -74,24 +74,16 @@ namespace _belleno.ManagmentBankSlip
                 foreach (var item in _parcelas)
                 {
 
-                    // When slips existed before, or due dates were changed, dates come from the
-                    // matching earlier installment number and must exist for every installment.
-                    if (Session.BankSlipDueDateChange || bankSlips.Any())
+                    // When slips existed before (with due dates changed or not), the date comes
+                    // from the earlier slip of the same installment number; an installment with
+                    // no earlier slip gets a new date.
+                    var paymentDocumentList = bankSlips.FirstOrDefault(ew => ew.InstallmentsNumber == _parcela);
+                    if (paymentDocumentList != null)
                     {
-                        if (bankSlips.Any())
-                        {
-                            var paymentDocumentList = bankSlips.FirstOrDefault(ew => ew.InstallmentsNumber == _parcela);
-                            dueDate = paymentDocumentList.DueDate;
-                            // Reusing the earlier our number keeps the barcode stable unless a
-                            // fresh generation was requested.
-                            _ourNumber = _sale.BankSlipGeneratedShowGenerateAgain ? null : paymentDocumentList.OurNumber;
-                        }
-                        else
-                        {
-                            var paymentDocument = _sale.BankSlip.FirstOrDefault(ew => ew.InstallmentsNumber == _parcela);
-                            dueDate = paymentDocument.DueDate;
-                            _ourNumber = _sale.BankSlipGeneratedShowGenerateAgain ? null : paymentDocument.OurNumber;
-                        }
+                        dueDate = paymentDocumentList.DueDate;
+                        // Reusing the earlier our number keeps the barcode stable unless a
+                        // fresh generation was requested.
+                        _ourNumber = _sale.BankSlipGeneratedShowGenerateAgain ? null : paymentDocumentList.OurNumber;
                     }
                     else
                     {
@@ -218,6 +210,10 @@ namespace _belleno.ManagmentBankSlip
                 }
                 // The sale is written back to the session only when every installment succeeded.
                 Session.SaleCurrent = _sale;
+                // Itaú's our numbers advance the user's sequence: it is stored, so a restart does
+                // not hand out the same numbers again.
+                if (Session.ApplicationUser?.BankSlipSequence != null)
+                    new RepositoryApplicationUser().Update(Session.ApplicationUser, true);
                 return true;
             }
             catch (Exception ex)

@@ -204,9 +204,7 @@ namespace _belleno.Repository
         {
             var OrderBy = orderBy == null ? " ORDER BY CreatedAt DESC" : " ORDER BY " + orderBy;
 
-            // This adds a trailing "AND" with nothing after it, so only active = false yields
-            // valid SQL.
-            var WhereActive = active ? "WHERE Active = 1 AND " : "";
+            var WhereActive = active ? "WHERE Active = 1 " : "";
 
             lock (locker)
             {
