@@ -259,7 +259,7 @@ public static class Commercial
                     StatusAccountPayableReceivable = 3, NumberDocument = $"{J.I(sale, "Number")}/{J.I(a, "InstallmentsNumber")}"
                 }), false);
         }
-        if (slips != null) Financial.SaveSlips(c, slips.OfType<JsonObject>(), sale);
+        if (slips != null && slips.Count > 0) Financial.SaveSlips(c, slips.OfType<JsonObject>(), sale);
         if (invoice != null) { invoice["SaleId"] = id.ToString(); c.Co.Put("FiscalInvoice", invoice); }
         return sale;
     }

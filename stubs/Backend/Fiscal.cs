@@ -26,7 +26,7 @@ public static class Fiscal
             return v;
         });
         r.Post(nfe + "/send-by-sale-id", Send);
-        r.Post("/fiscal-invoice/v3/cancel-by-id", Cancel);
+        r.Post("/fiscal-invoice/v3/cancel-by-id", c => Cancel(c, false));
         r.Get(nfe + "/get-files-by-saleid", c =>
         {
             var v = InvoiceViews(c.Co).FirstOrDefault(x => J.G(x, "SaleId") == c.QG("saleId") && J.I(x, "FiscalInvoiceStatus") is 100 or 101) ?? throw new ApiError("NF-e autorizada não encontrada", 404);
@@ -106,6 +106,7 @@ public static class Fiscal
         });
         r.Get(nfse, c => c.Co.All("NFSe").Where(n => J.G(n, "SaleId") == c.QG("saleId")).OrderByDescending(n => J.D(n, "UpdatedAt")).FirstOrDefault() ?? throw new ApiError("NFS-e não encontrada para essa venda", 404));
         r.Get(nfse + "/send", SendNFSe);
+        r.Post(nfse + "/cancel", c => Cancel(c, true));
         r.Get(nfse + "/get-files-by-nfseid", c =>
         {
             var n = c.Co.Find("NFSe", c.QG("nfseId")) ?? throw new ApiError("NFS-e não encontrada", 404);
@@ -215,29 +216,31 @@ public static class Fiscal
         return InvoiceViews(c.Co).First(v => J.S(v, "FiscalInvoiceId") == J.S(invoice, "FiscalInvoiceId"));
     }
 
-    /// <summary>Cancels the sale's NF-e (justification of 15+ characters, within 24 h of authorization); the answer always
-    /// carries the invoice with its status and errors, as the app reads it. A sale with only an NFS-e cancels that.</summary>
-    private static object Cancel(Ctx c)
+    /// <summary>Cancels the sale's NF-e (justification of 15+ characters, within 24 h of authorization) or, on the NFS-e
+    /// route, its NFS-e; both take {id: saleId, data: {reason}}, and the answer always carries the invoice (FiscalInvoice
+    /// or NFSe) with its status and errors, as the app reads it.</summary>
+    private static object Cancel(Ctx c, bool isNFSe)
     {
         var b = c.BodyObj;
         var saleId = J.GN(b, "id") ?? J.GN(b, "saleId");
         var reason = J.S(b["data"], "reason") ?? J.S(b, "reason") ?? "";
-        var invoice = c.Co.All("FiscalInvoice").FirstOrDefault(f => J.G(f, "SaleId") == saleId && J.I(f, "FiscalInvoiceStatus") == 100);
-        var nfse = invoice == null ? c.Co.All("NFSe").FirstOrDefault(n => J.G(n, "SaleId") == saleId && J.I(n, "NFSeStatus") == 2) : null;
+        var invoice = isNFSe ? null : c.Co.All("FiscalInvoice").FirstOrDefault(f => J.G(f, "SaleId") == saleId && J.I(f, "FiscalInvoiceStatus") == 100);
+        var nfse = isNFSe ? c.Co.All("NFSe").FirstOrDefault(n => J.G(n, "SaleId") == saleId && J.I(n, "NFSeStatus") == 2) : null;
         var doc = invoice ?? nfse;
-        string error = doc == null ? "Nenhuma nota autorizada para essa venda"
+        string error = doc == null ? (isNFSe ? "Nenhuma NFS-e autorizada para essa venda" : "Nenhuma NF-e autorizada para essa venda")
             : reason.Trim().Length < 15 ? "A justificativa deve ter ao menos 15 caracteres"
             : invoice != null && J.D(invoice, "DateProtocol").AddHours(24) < DateTime.Now ? "Rejeição: prazo de cancelamento superior ao previsto na legislação" : null;
         var result = (JsonObject)J.Clone(doc) ?? new JsonObject();
         if (error != null)
         {
-            result["FiscalInvoiceStatus"] = 93; result["Errors"] = new JsonArray(error);
+            result[isNFSe ? "NFSeStatus" : "FiscalInvoiceStatus"] = isNFSe ? 6 : 93; result["Errors"] = new JsonArray(error);
             return Routes.Envelope(400, false, new[] { error }, result);
         }
         if (invoice != null) { invoice["FiscalInvoiceStatus"] = 101; invoice["MessageResult"] = "Cancelamento de NF-e homologado"; invoice["ReasonCancellation"] = reason; c.Co.Put("FiscalInvoice", invoice); }
-        else { nfse["NFSeStatus"] = 5; nfse["NFSeStatusDescription"] = "Cancelada"; nfse["MessageResult"] = "NFS-e cancelada"; c.Co.Put("NFSe", nfse); }
+        else { nfse["NFSeStatus"] = 5; nfse["NFSeStatusDescription"] = "Cancelada"; nfse["MessageResult"] = "NFS-e cancelada"; nfse["ReasonCancellation"] = reason; c.Co.Put("NFSe", nfse); }
         result = (JsonObject)J.Clone(doc);
-        result["FiscalInvoiceStatus"] = 101; result["Errors"] = new JsonArray();
+        if (!isNFSe) result["FiscalInvoiceStatus"] = 101;
+        result["Errors"] = new JsonArray();
         return result;
     }
 

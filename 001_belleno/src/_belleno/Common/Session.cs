@@ -24,7 +24,10 @@ namespace _belleno.Common
 
         public static DataDeviceAndApp DataDeviceAndApp { get; set; }
 
-        public static StatusSyncView StatusSync { get; set; }
+        /// <summary>
+        /// Created with the session, so the services can flag an error before any sync screen ran.
+        /// </summary>
+        public static StatusSyncView StatusSync { get; set; } = new StatusSyncView();
 
         public static Company Company { get; set; }
 

@@ -17,11 +17,12 @@ namespace _belleno.Repository
             {
                 // The API base address is stripped from description and source so only the path
                 // remains. A null Description throws here.
-                conn.Insert(new AlertView { Description = Description.Replace("https://api-prd.vendor.example", ""), API = api.Replace("https://api-prd.vendor.example", ""), Read = false });
+                conn.Insert(new AlertView { Description = Description.Replace(EndPoint.Api, ""), API = api.Replace(EndPoint.Api, ""), Read = false });
             }
             // Both the in-memory session flag and the stored row are set so the alert indicator
-            // survives a restart.
-            Session.Dashboard.PendingNotification = true;
+            // survives a restart. Before login there is no dashboard yet.
+            if (Session.Dashboard != null)
+                Session.Dashboard.PendingNotification = true;
             conn.Execute("UPDATE Dashboard SET PendingNotification = 1");
         }
 
@@ -31,10 +32,11 @@ namespace _belleno.Repository
             {
                 foreach (var item in Errors)
                 {
-                    conn.Insert(new AlertView { Description = item.Replace("https://api-prd.vendor.example", ""), API = api.Replace("https://api-prd.vendor.example", ""), Read = false });
+                    conn.Insert(new AlertView { Description = item.Replace(EndPoint.Api, ""), API = api.Replace(EndPoint.Api, ""), Read = false });
                 }
             }
-            Session.Dashboard.PendingNotification = true;
+            if (Session.Dashboard != null)
+                Session.Dashboard.PendingNotification = true;
             conn.Execute("UPDATE Dashboard SET PendingNotification = 1");
         }
 

@@ -123,9 +123,7 @@ namespace _belleno.Service
             else
             {
                 Session.StatusSync.ErrorApi = true;
-                // The failure is logged under the sale-history detail endpoint, not the slip
-                // endpoint used for the request.
-                _repositoryLogApp.Add(string.Format("{0}", response.StatusCode), EndPoint.SaleHistoryDetail);
+                _repositoryLogApp.Add(string.Format("{0}", response.StatusCode), uriActionString);
 
                 await _messages.Show("Ocorreu um erro. Verifique os alertas na tela principal do 360 (ícone sininho)", true, ETypeAlert.Error);
             }

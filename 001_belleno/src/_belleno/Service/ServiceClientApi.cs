@@ -83,7 +83,7 @@ namespace _belleno.Service
                         repositoryClient.DeleteByClientIds(clientIds: result.Data.ClientsId);
                 }
                 else
-                    _repositoryLogApp.Add(response.Content.ReadAsStringAsync().Result ?? "", uriActionString: "Sem detalhes");
+                    _repositoryLogApp.Add(response.Content.ReadAsStringAsync().Result ?? "", api: "Sem detalhes");
             }
             catch (Exception ex)
             {

@@ -73,7 +73,7 @@ namespace _belleno.Service
                     // saved photo path is kept.
                     if (result.Data.PhotoOrigin != Session.Company.PhotoOrigin)
                     {
-                        var fileView = await fileService.SaveImage(photoUri: new Uri(result.Data.Photo), folderName: "Company");
+                        var fileView = await fileService.SaveImage(url: new Uri(result.Data.Photo), folder: "Company");
                         // If the download fails, Photo keeps the remote value from the payload.
                         if (!fileView.HasError)
                             result.Data.Photo = fileView.FullPath;

@@ -71,8 +71,7 @@ namespace _belleno.Service
         }
 
         /// <summary>
-        /// No try/catch is used here. Failures are logged under the SaleHistoryDetail endpoint,
-        /// even though the request goes to FiscalInvoiceDetail.
+        /// No try/catch is used here.
         /// </summary>
         public async Task<FiscalInvoiceView> GetListDetail(Guid saleId)
         {
@@ -84,7 +83,7 @@ namespace _belleno.Service
                 rs = json.Data;
             else
             {
-                _repositoryLogApp.Add($"{response.StatusCode}", _belleno.Common.EndPoint.SaleHistoryDetail);
+                _repositoryLogApp.Add($"{response.StatusCode}", _belleno.Common.EndPoint.FiscalInvoiceDetail);
                 await _messages.Show(msg: "Ocorreu um erro. Verifique os alertas na tela principal do 360 (ícone sininho)", error: true, typeAlert: ETypeAlert.Error, timeSnack: 1, cancel: true);
             }
             return rs;
@@ -117,6 +116,29 @@ namespace _belleno.Service
                 ExceptionLog(ex, false, uriActionString);
                 return new FiscalInvoice() { Errors = new List<string>() { "Erro ao tentar cancelar a NF-e", "Tente novamente mais tarde" } };
             }
+        }
+
+        /// <summary>
+        /// The NFS-e goes through its own cancel route; its answer is given in the NF-e cancel's
+        /// shape, so the cancel popup reads both alike.
+        /// </summary>
+        public async Task<FiscalInvoice> CancelNFSe(string json)
+        {
+            var nfse = await new ServiceNFSeHistoryApi().CancelNFSe(json);
+            if (nfse == null)
+                return new FiscalInvoice() { Errors = new List<string>() { "Erro ao tentar cancelar a NFS-e", "Tente novamente mais tarde" } };
+
+            return new FiscalInvoice()
+            {
+                Errors = nfse.Errors,
+                MessageResult = nfse.MessageResult,
+                Client = nfse.Client,
+                CreatedAt = nfse.CreatedAt,
+                Number = nfse.Number,
+                Serie = nfse.Serie,
+                KeyAccess = nfse.KeyAccess,
+                FiscalInvoiceStatus = nfse.NFSeStatus == ENFSeStatus.Canceled ? EFiscalInvoiceStatus.CancelamentoDeFiscalInvoiceHomologado : EFiscalInvoiceStatus.CancelamentoDeNFeNaoHomologado
+            };
         }
 
         public async Task<FiscalInvoiceView> Send(Guid saleId, bool resend = false)

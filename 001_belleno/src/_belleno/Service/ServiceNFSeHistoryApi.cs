@@ -106,7 +106,7 @@ namespace _belleno.Service
             }
             else
             {
-                _repositoryLogApp.Add($"{responseTask.StatusCode}", EndPoint.SaleHistoryDetail);
+                _repositoryLogApp.Add($"{responseTask.StatusCode}", uriActionString);
                 await _messages.Show("Ocorreu um erro. Verifique os alertas na tela principal do 360 (ícone sininho)", true, ETypeAlert.Error, 1);
             }
             return rs;

@@ -61,8 +61,7 @@ namespace _belleno.Service
             else
             {
                 Common.Session.StatusSync.ErrorApi = true;
-                // The log entry is tagged with another endpoint's name, not this one's.
-                _repositoryLogApp.Add($"{responseTask.StatusCode}", EndPoint.BankSlipDefaultInterestFineDiscount);
+                _repositoryLogApp.Add($"{responseTask.StatusCode}", EndPoint.ParametersFiscalInvoiceFlexDocs);
                 await _messages.Show("Ocorreu um erro. Verifique os alertas na tela principal do 360 (ícone sininho)", true, Common.Enums.ETypeAlert.Error, 1);
             }
             return rs;

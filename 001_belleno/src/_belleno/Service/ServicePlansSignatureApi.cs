@@ -130,7 +130,7 @@ namespace _belleno.Service
                     Session.Company.LooseBankSlip = obj.LooseBankSlip;
                     Session.Company.LooseFiscalInvoice = obj.LooseFiscalInvoice;
                     Session.Company.ValuePlanDetail = obj.ValuePlanDetail;
-                    repositoryCompany.AddOrUpdate(Session.Company, fromApi: true);
+                    repositoryCompany.AddOrUpdate(Session.Company, isSyncProcess: true);
 
                     return rs.Data;
                 }
@@ -228,7 +228,7 @@ namespace _belleno.Service
                     RepositoryCompany repositoryCompany = new RepositoryCompany();
                     // Only the payment type is copied into the local company record here.
                     Session.Company.CompanyTypePayment = obj.CompanyTypePayment;
-                    repositoryCompany.AddOrUpdate(Session.Company, fromApi: true);
+                    repositoryCompany.AddOrUpdate(Session.Company, isSyncProcess: true);
 
                     return rs.Data;
                 }

@@ -61,7 +61,7 @@ namespace _belleno.Service
                     {
                         var repositoryProduct = new RepositoryProduct();
                         foreach (var item in rs.Data)
-                            repositoryProduct.AddOrUpdate(item, fromApi: true);
+                            repositoryProduct.AddOrUpdate(item, isSyncProcess: true);
 
                         // Default sale products are reloaded only after something new was stored.
                         if (loadDefault)

@@ -44,31 +44,31 @@ namespace _belleno.Repository
 
         /// <summary>
         /// Bulk insert does not mark rows for sync, unlike the single-item Add, regardless of
-        /// fromGet.
+        /// isSyncProcess.
         /// </summary>
-        public virtual IEnumerable<TEntity> Add(IEnumerable<TEntity> obj, Boolean fromGet = false)
+        public virtual IEnumerable<TEntity> Add(IEnumerable<TEntity> entities, Boolean isSyncProcess = false)
         {
             lock (locker)
             {
-                var result = conn.InsertAll(obj);
-                return obj;
+                var result = conn.InsertAll(entities);
+                return entities;
             }
         }
 
         /// <summary>
-        /// fromGet is true when the data came from the server, so the row is not flagged for upload
-        /// again.
+        /// isSyncProcess is true when the data came from the server, so the row is not flagged for
+        /// upload again.
         /// </summary>
-        public virtual TEntity Add(TEntity obj, Boolean fromGet = false)
+        public virtual TEntity Add(TEntity entity, Boolean isSyncProcess = false)
         {
             lock (locker)
             {
-                var result = conn.Insert(obj);
-                if (!fromGet)
+                var result = conn.Insert(entity);
+                if (!isSyncProcess)
                 {
-                    UpdateDashboardToSync(obj);
+                    UpdateDashboardToSync(entity);
                 }
-                return obj;
+                return entity;
             }
         }
 
@@ -86,17 +86,17 @@ namespace _belleno.Repository
         }
 
         /// <summary>
-        /// InsertOrReplace deletes and reinserts on key conflict, so columns not set on obj are
-        /// overwritten.
+        /// InsertOrReplace deletes and reinserts on key conflict, so columns not set on entity
+        /// are overwritten.
         /// </summary>
-        public virtual bool AddOrUpdate(TEntity obj, Boolean fromGet = false)
+        public virtual bool AddOrUpdate(TEntity entity, Boolean isSyncProcess = false)
         {
             lock (locker)
             {
-                var result = conn.InsertOrReplace(obj);
-                if (!fromGet)
+                var result = conn.InsertOrReplace(entity);
+                if (!isSyncProcess)
                 {
-                    UpdateDashboardToSync(obj);
+                    UpdateDashboardToSync(entity);
                 }
                 return true;
             }

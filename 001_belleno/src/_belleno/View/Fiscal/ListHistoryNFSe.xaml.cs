@@ -82,9 +82,7 @@ namespace _belleno.View.Fiscal
             DateTime? endDate = Session.FiltersView.FilterAllPeriod ? (DateTime?)null : Session.FiltersView.EndDate;
             string filter = Session.FiltersView.Filter ?? null;
 
-            // The filtered path passes FiscalInvoiceOnlyAuthorized with the period and text, while
-            // the unfiltered path passes NFSeOnlyAuthorized alone.
-            _l = await _serviceApi.GetList(_page++, Session.FiltersView.FiscalInvoiceOnlyAuthorized, startDate, endDate, filter);
+            _l = await _serviceApi.GetList(_page++, Session.FiltersView.NFSeOnlyAuthorized, startDate, endDate, filter);
 
             foreach (var item in _l.Data.Data)
                 _list.Add(item);

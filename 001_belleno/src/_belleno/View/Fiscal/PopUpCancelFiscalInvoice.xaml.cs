@@ -16,15 +16,17 @@ namespace _belleno.View.Fiscal
     public partial class PopUpCancelFiscal : ViewBasePopUp
     {
         private Guid _saleId;
+        private bool _nfse;
         private ServiceFiscalInvoiceHistoryApi _serviceApi = new ServiceFiscalInvoiceHistoryApi();
         public EventHandler<FiscalInvoice> CallbackEventHandlerCancelFiscal;
         
 
-        public PopUpCancelFiscal(Guid saleId)
+        public PopUpCancelFiscal(Guid saleId, bool nfse = false)
         {
             InitializeComponent();
 
             this._saleId = saleId;
+            this._nfse = nfse;
             // Leaves 15 units each side, matching the layout margin of 15.
             StacklayoutPopUp.WidthRequest = DataDeviceAndApp.screenWidth - 30;
         }
@@ -41,7 +43,7 @@ namespace _belleno.View.Fiscal
                     reason = EntryReason.Text
                 }
             };
-            FiscalInvoice fCancel = await _serviceApi.CancelFiscalInvoice(objSend.JsonSerialize());
+            FiscalInvoice fCancel = _nfse ? await _serviceApi.CancelNFSe(objSend.JsonSerialize()) : await _serviceApi.CancelFiscalInvoice(objSend.JsonSerialize());
             // The loading popup is popped on both branches before any message is shown, so the
             // alert is not stacked under the spinner.
             if (!fCancel.Errors.Any())
