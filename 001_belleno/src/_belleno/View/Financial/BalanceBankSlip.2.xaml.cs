@@ -1,7 +1,6 @@
 using System;
 using _belleno.Common;
 using _belleno.Converters;
-using _belleno.Resource;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
 
@@ -9,11 +8,6 @@ namespace _belleno.View.Financial
 {
 	public partial class BalanceBankSlip : ViewBase
 	{
-		/// <summary>
-		/// The page's BindingContext; every SetBinding path below resolves against this instance.
-		/// </summary>
-		BalanceBankSlipViewModel BalanceBankSlipViewModel = new BalanceBankSlipViewModel();
-
 		StackLayout LabelSearchLWEmpty;
 		CachedImage ImageLoading;
 		StackLayout StackLayoutBalance;
@@ -21,14 +15,6 @@ namespace _belleno.View.Financial
 		ListView LW;
 		StackLayout StackLayoutLegend;
 		
-        public BalanceBankSlip()
-		{
-			// BindingContext is set before InitializeComponent so the bindings created there
-			// attach to the view model as they are made.
-			BindingContext = BalanceBankSlipViewModel;
-			InitializeComponent();
-		}
-
 		void InitializeComponent()
 		{
 			Resources = new ResourceDictionary();
@@ -314,7 +300,7 @@ namespace _belleno.View.Financial
 			LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
 			LW.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
 			LW.ItemTapped += LW_ItemTapped;
-			LW.ItemTemplate = new DataTemplate(new TransferItemTemplate { root = this }.LoadDataTemplate);
+			LW.ItemTemplate = new DataTemplate(new nm { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
 			StackLayoutBalance.Children.Add(LW);
 
 			// Legend
@@ -350,62 +336,6 @@ namespace _belleno.View.Financial
 			formatted.Spans.Add(description);
 			label.FormattedText = formatted;
 			return label;
-		}
-
-		public async void GetBalance()
-		{
-			await BalanceBankSlipViewModel.GetBalance(Constants.GETBALANCE);
-		}
-
-		public async void GetLastFiveTransfers()
-		{
-			await BalanceBankSlipViewModel.GetLastFiveTransfers(Constants.GETLASTTRANSFERS);
-		}
-
-        public async void RequestTransferByBankSlip()
-		{
-			await BalanceBankSlipViewModel.RequestTransferByBankSlip(Constants.REQUEST_BALANCE_BANKSLIP);
-		}
-
-		protected override void OnAppearing()
-		{
-			base.OnAppearing();
-			// GetBalance is async void and is not awaited, so the Loader is disposed as soon as
-			// the first await yields, before the balance arrives.
-			using (new Loader())
-			{
-				GetBalance();	
-			}
-
-			// The list is bound to the view model's collection, which GetLastFiveTransfers fills
-			// when details are tapped.
-			LW.ItemsSource = BalanceBankSlipViewModel.TransferBankSlips;
-		}
-
-		/// <summary>
-		/// Clearing the selection lets the same row be tapped again and keeps it from staying
-		/// highlighted.
-		/// </summary>
-		public void LW_ItemTapped(object sender, ItemTappedEventArgs e)
-		{
-			((ListView)sender).SelectedItem = null;
-		}
-
-		async void Back_Clicked(object sender, EventArgs e)
-		{
-			// Animates the pop only on Android.
-			await Navigation.PopAsync(Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android);
-		}
-
-		public void TapGestureRecognizerRequest_Tapped(object sender, EventArgs e)
-		{
-			RequestTransferByBankSlip();	
-		}
-
-		public void TapGestureRecognizerDetails_Tapped(object sender, EventArgs e)
-		{
-			LabelSearchLWEmpty.IsVisible = false;
-			GetLastFiveTransfers();
 		}
 	}
 }

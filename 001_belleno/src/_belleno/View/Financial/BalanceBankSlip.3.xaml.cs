@@ -7,6 +7,10 @@ namespace _belleno.View.Financial
     {
         private sealed partial class nm
         {
+            internal BalanceBankSlip root;
+
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds a fresh cell on each call, so rows share no views. Bindings resolve against
             /// each row's BindingContext.

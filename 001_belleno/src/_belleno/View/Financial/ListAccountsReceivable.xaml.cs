@@ -24,7 +24,6 @@ namespace _belleno.View.Financial
         /// request and for the first and last day of the list query.
         /// </summary>
         private DateTime _atualDate;
-        private static ServiceAccountsReceivableApi _serviceAccountsReceivableApi;
         private ObservableCollection<AccountsReceivable> _list = new ObservableCollection<AccountsReceivable>();
         private ObservableCollection<ListViewGroupHeader> _gg = new ObservableCollection<ListViewGroupHeader>();
 
@@ -33,6 +32,7 @@ namespace _belleno.View.Financial
         public ListAccountsReceivable()
         {
             InitializeComponent();
+            LW.GroupHeaderTemplate = new DataTemplate(new GroupHeaderTemplate().LoadDataTemplate);
 
             _atualDate = DateTime.Now;
 
@@ -71,6 +71,7 @@ namespace _belleno.View.Financial
             await Task.Delay(500);
 
             _page = 1;
+            _list.Clear();
 
             // Tasks
             var loadDash = GetAllBalance();
@@ -88,10 +89,9 @@ namespace _belleno.View.Financial
         private async void LW_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             var items = LW.ItemsSource as IList;
-            // Pages further only when the appearing index equals the count of the bound
-            // collection, which holds one group header per client rather than one row per entry.
+            // Pages further when the last entry of the last client group appears.
             // The filtered query is used while a filter is active, otherwise the month query.
-            if (e.ItemIndex == items.Count)
+            if (items.Count > 0 && e.Item == (items[items.Count - 1] as IList).Cast<object>().LastOrDefault())
             {
                 if (Session.FiltersView.Filtered)
                     await LoadS();
@@ -226,6 +226,8 @@ namespace _belleno.View.Financial
 
         private void LoadGroup()
         {
+            _gg.Clear();
+
             // Clients are grouped by name, not by id, so two clients sharing a name fall into one
             // group. Groups come out alphabetical, and entries inside a group are ordered by
             // scheduled date.

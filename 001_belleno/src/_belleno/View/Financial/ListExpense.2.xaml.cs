@@ -1,6 +1,5 @@
 using _belleno.Common;
 using _belleno.CustomRenderers;
-using _belleno.Resource;
 using _belleno.Service;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
@@ -12,6 +11,17 @@ namespace _belleno.View.Financial
 {
     public partial class ListExpense : ViewBase
     {
+        StackLayout StackLayoutHeader;
+        Label LabelMesPrev;
+        Label LabelMesAtual;
+        Label LabelMesNext;
+        Frame FrameValueMonth;
+        Label LabelValueMonth;
+        Label LabelQuantityMonth;
+        StackLayout LabelEmpty;
+        global::FFImageLoading.Forms.CachedImage ImageLoading;
+        ListView LW;
+        Frame ImageNew;
 
         /// <summary>
         /// Builds the page in code; header, summary, empty state and list start hidden, with only
@@ -258,7 +268,7 @@ namespace _belleno.View.Financial
             LW.SetDynamicResource(BackgroundColorProperty, "BackgroundColorDefault");
             LW.ItemAppearing += LW_ItemAppearing;
 
-            var templateLoader = new ExpenseItemTemplate();
+            var templateLoader = new ow();
             var itemTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
             templateLoader.parentValues = new object[] { itemTemplate, LW, mainStack, contentView, rootLayout, this };
             templateLoader.root = this;
@@ -266,7 +276,7 @@ namespace _belleno.View.Financial
             mainStack.Children.Add(LW);
 
             contentView.Content = mainStack;
-            rootLayout.Children.Add(contentView);
+            ((System.Collections.Generic.ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(contentView);
 
             ImageNew = new Frame
             {
@@ -300,7 +310,7 @@ namespace _belleno.View.Financial
                 VerticalOptions = LayoutOptions.Center
             };
             ImageNew.Content = addIcon;
-            rootLayout.Children.Add(ImageNew);
+            ((System.Collections.Generic.ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(ImageNew);
 
             Content = rootLayout;
         }

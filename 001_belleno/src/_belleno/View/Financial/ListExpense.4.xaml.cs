@@ -8,6 +8,10 @@ namespace _belleno.View.Financial
     {
         private sealed partial class ow
         {
+            internal ListExpense root;
+
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds the visual tree for one expense row; the returned ViewCell is meant to serve
             /// as an item template, so each call yields a fresh set of controls.

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Financial
 {
-    [XamlFilePath("View\\Financial\\PopUpAccountsReceivableReleasePendency.xaml")]
     public partial class PopUpAccountsReceivableReleasePendency : global::_belleno.Common.ViewBasePopUp
     {
     }
@@ -16,6 +15,8 @@ namespace _belleno.View.Financial
     {
         private sealed partial class qz
         {
+            internal PopUpAccountsReceivableReleasePendency root;
+
             /// <summary>
             /// Builds one card per list item. The item becomes the cell's binding context, so each
             /// binding path below is looked up by name on the item at runtime. A renamed item

@@ -30,6 +30,7 @@ namespace _belleno.View.Financial
             _serviceAccountsReceivableApi = new ServiceAccountsReceivableApi();
             _sendMailAPI = new SendMailAPI();
             InitializeComponent();
+            LWBankSlip.ItemTemplate = CreateBankSlipItemTemplate();
             StacklayoutPopUp.WidthRequest = Session.DataDeviceAndApp.screenWidth - 30;
             StacklayoutPopUp.HeightRequest = Session.DataDeviceAndApp.screenHeight - 30;
             _entity = entity;

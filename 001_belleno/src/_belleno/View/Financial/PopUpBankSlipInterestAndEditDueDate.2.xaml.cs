@@ -3,7 +3,6 @@ using FluentValidation.Results;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using _belleno.Common;
-using _belleno.Resource;
 
 namespace _belleno.View.Financial
 {

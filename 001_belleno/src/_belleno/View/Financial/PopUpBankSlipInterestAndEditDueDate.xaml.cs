@@ -3,8 +3,6 @@ namespace _belleno.View.Financial {
     using Xamarin.Forms.Xaml;
     
     
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("View\\Financial\\PopUpBankSlipInterestAndEditDueDate.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class PopUpBankSlipInterestAndEditDueDate : global::_belleno.Common.ViewBasePopUp {
         /// <summary>
         /// Runtime path for loading the popup's layout: parses the XAML, then wires each named

@@ -34,6 +34,7 @@ namespace _belleno.View.Financial
         public PopUpBankSlipInterestAndEditDueDateLoose()
         {
             InitializeComponent();
+            LW.ItemTemplate = new DataTemplate(new sw().LoadDataTemplate);
             StackLayoutWarnigPaymet.IsVisible = Session.Company.EnablePaymentNotification;
             LoadDefaultData();
             BindingContext = Session.SaleCurrent;
@@ -129,6 +130,10 @@ namespace _belleno.View.Financial
 
         private void DatePickerDueDate_DateSelected(object sender, DateChangedEventArgs e)
         {
+            // The picker edits the slip tapped in the list; with none tapped there is nothing to date.
+            if (_bankSlip == null)
+                return;
+
             _dueDateChanged = true;
             // The previous date is kept in DueDateBackup before the new one is applied, and
             // DueDateAlter flags the slip as edited by hand.
@@ -370,7 +375,7 @@ namespace _belleno.View.Financial
             }
             var startDate = date;
             // Each slip gets the chosen day in its own month, clamped to that month's last day. A
-            // day falling on Saturday moves 1 day to Monday and a Sunday moves 2 days, e.g. day 31
+            // day falling on Saturday moves 2 days to Monday and a Sunday moves 1 day, e.g. day 31
             // from January gives Jan 31, then Feb 28 (or 29), then the next month is counted from
             // that shifted date.
             foreach (var bs in Session.SaleCurrent.BankSlip)
@@ -378,7 +383,7 @@ namespace _belleno.View.Financial
                 var days = DateTime.DaysInMonth(startDate.Year, startDate.Month);
                 bs.DueDate = new DateTime(startDate.Year, startDate.Month, day > days ? days : day);
                 if (bs.DueDate.DayOfWeek == DayOfWeek.Saturday || bs.DueDate.DayOfWeek == DayOfWeek.Sunday)
-                    bs.DueDate = bs.DueDate.AddDays(bs.DueDate.DayOfWeek == DayOfWeek.Saturday ? 1 : 2); //sabado  //domingo 
+                    bs.DueDate = bs.DueDate.AddDays(bs.DueDate.DayOfWeek == DayOfWeek.Saturday ? 2 : 1); //sabado  //domingo 
                 // The next month is taken from the date already shifted and clamped, not from the
                 // original start, so only the year and month carry forward and the day is set
                 // again from the chosen day on each pass.

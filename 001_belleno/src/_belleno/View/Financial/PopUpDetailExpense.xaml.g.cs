@@ -11,6 +11,29 @@ using _belleno.CustomRenderers;
 namespace _belleno.View.Financial {
     public partial class PopUpDetailExpense : _belleno.Common.ViewBasePopUp {
         
+        private global::Xamarin.Forms.StackLayout StacklayoutPopUp;
+        private global::Xamarin.Forms.Label LabelSelecionarTypeExpense;
+        private global::Xamarin.Forms.StackLayout StackLayoutReporInvoiceSalesman;
+        private global::Xamarin.Forms.Label LabelSelectSalesman;
+        private global::Xamarin.Forms.Frame FrameSave;
+        private global::Xamarin.Forms.Label LabelSave;
+        private global::FFImageLoading.Forms.CachedImage ImageLoading;
+
+        /// <summary>
+        /// Used only when a XAML resource provider supplies the layout; loads it and finds the
+        /// named elements.
+        /// </summary>
+        private void __InitComponentRuntime() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(PopUpDetailExpense));
+            StacklayoutPopUp = this.FindByName<global::Xamarin.Forms.StackLayout>("StacklayoutPopUp");
+            LabelSelecionarTypeExpense = this.FindByName<global::Xamarin.Forms.Label>("LabelSelecionarTypeExpense");
+            StackLayoutReporInvoiceSalesman = this.FindByName<global::Xamarin.Forms.StackLayout>("StackLayoutReporInvoiceSalesman");
+            LabelSelectSalesman = this.FindByName<global::Xamarin.Forms.Label>("LabelSelectSalesman");
+            FrameSave = this.FindByName<global::Xamarin.Forms.Frame>("FrameSave");
+            LabelSave = this.FindByName<global::Xamarin.Forms.Label>("LabelSave");
+            ImageLoading = this.FindByName<global::FFImageLoading.Forms.CachedImage>("ImageLoading");
+        }
+
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent() {
             if ((global::Xamarin.Forms.Internals.ResourceLoader.IsEnabled && global::Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(new global::Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(PopUpDetailExpense).GetTypeInfo().Assembly.GetName(), ResourcePath = "View/Financial/PopUpDetailExpense.xaml", Instance = this })) || (global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null && global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(this.GetType()) != null)) {

@@ -12,27 +12,16 @@ namespace _belleno.View.Financial
 {
     public partial class PopUpDetailPaymentCondition : ViewBasePopUp
 	{
-        /// <summary>
-        /// Condition being edited. The pickers write straight into this object, so the changes live
-        /// on it until it is saved.
-        /// </summary>
-        private PaymentCondition OPaymentCondition;
-
-        /// <summary>
-        /// Passing null leaves the form empty and skips filling it in.
-        /// </summary>
-        public PopUpDetailPaymentCondition (PaymentCondition OPaymentCondition = null)
-		{
-            this.OPaymentCondition = OPaymentCondition;
-
-            // Must run before _02_MountScreenData, because that method writes into controls that
-            // are only created here.
-            InitializeComponent();
-
-            _09_ConfigureGesture();
-
-            _02_MountScreenData();
-        }
+        StackLayout StacklayoutPopUp;
+        CheckBox CheckBoxActives;
+        Label LabelSelectTypePaymentCondiction;
+        StackLayout StackLayoutInstallments;
+        Label LabelSelectInstallments;
+        StackLayout StackLayoutIntervalDays;
+        EntrySystem EntrySystemPlaceHolder;
+        Frame FrameIntervalDays;
+        Label LabelSave;
+        FFImageLoading.Forms.CachedImage ImageLoading;
 
         private void InitializeComponent()
         {
@@ -400,195 +389,9 @@ namespace _belleno.View.Financial
             }
         }
 
-        private void TapGestureRecognizerSelectInstallments_Tapped(object sender, EventArgs e)
-        {
-            // Hides the current value while the picker is open.
-            LabelSelectInstallments.TextColor = Color.Transparent;
-
-            int Index;
-            string Result = string.Empty;
-            string PickTitle = "Parcelas";
-
-            List<string> Lst = new List<string>();
-
-            // The choices are "1" to "4", with "Demais parcelas" as a fifth entry.
-            for (var i = 1; i <= 4; i++)
-            {
-                Lst.Add(i.ToString());
-            }
-            Lst.Add("Demais parcelas");
-            Result = AuxiliaryFunctions.GetHelperPopUp.GetSelectPopUpPicker(null, Lst, PickTitle);
-
-            // IndexOf returns -1 when the picker gives back nothing from the list, such as on
-            // cancel. That case falls back to the first choice.
-            Index = Lst.IndexOf(Result);
-            if (Index < 0)
-                Index = 0;
-
-            // Stored 1-based, so 1 to 4 are the counts shown and 5 is "Demais parcelas".
-            OPaymentCondition.IndexSelectIntallments = Index + 1;
-
-            // Cases 1 to 5 match the list positions above. The label shows the matching
-            // TypeIntallmentsN text.
-            switch (OPaymentCondition.IndexSelectIntallments)
-            {
-                case 1:
-                    LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments1;
-                    break;
-                case 2:
-                    LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments2;
-                    break;
-                case 3:
-                    LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments3;
-                    break;
-                case 4:
-                    LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments4;
-                    break;
-                case 5:
-                    LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments5;
-                    break;
-                default:
-                    LabelSelectInstallments.Text = string.Empty;
-                    LabelSelectInstallments.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["LabelGray"];
-                    break;
-            }
-        }
-
-        private void TapGestureRecognizerSelectTypeCondiction_Tapped(object sender, EventArgs e)
-        {
-            // Hides the current value while the picker is open.
-            LabelSelectTypePaymentCondiction.TextColor = Color.Transparent;
-
-            int Index;
-            string Result = string.Empty;
-            string PickTitle = "" as string;
-
-            List<string> Lst = new List<string>();
-            Lst.Add("À vista");
-            Lst.Add("À prazo");
-            Result = AuxiliaryFunctions.GetHelperPopUp.GetSelectPopUpPicker(null, Lst, PickTitle);
-
-            // A cancelled or unknown pick gives -1, which is treated as the first entry, "À
-            // vista".
-            Index = Lst.IndexOf(Result);
-            if (Index < 0)
-                Index = 0;
-
-            // List position 0 maps to type 1 ("À vista") and position 1 maps to type 2 ("À
-            // prazo").
-            if (Index == 0)
-                OPaymentCondition.TypePaymentCondition = 1;
-            else
-                OPaymentCondition.TypePaymentCondition = 2;
-
-            switch (OPaymentCondition.TypePaymentCondition)
-            {
-                case 1:
-                    LabelSelectTypePaymentCondiction.Text = "À vista";
-                    break;
-                case 2:
-                    LabelSelectTypePaymentCondiction.Text = "À prazo";
-                    break;
-                default:
-                    LabelSelectTypePaymentCondiction.Text = string.Empty;
-                    LabelSelectTypePaymentCondiction.TextColor = (Color)Xamarin.Forms.Application.Current.Resources["LabelGray"];
-                    break;
-            }
-
-            // Only the A_Prazo type shows the installment selector.
-            if (OPaymentCondition.TypePaymentCondition == (int)PaymentCondition.EnumTypePaymentCondition.A_Prazo)
-            {
-                StackLayoutInstallments.IsVisible = true;
-            }
-            else
-            {
-                // Any other type clears every installment field. This keeps an earlier instalment
-                // choice from staying on a cash condition.
-                OPaymentCondition.IsInstallments = false;
-                OPaymentCondition.IndexSelectIntallments = 0;
-                OPaymentCondition.TypeIntallments1 = string.Empty;
-                OPaymentCondition.TypeIntallments2 = string.Empty;
-                OPaymentCondition.TypeIntallments3 = string.Empty;
-                OPaymentCondition.TypeIntallments4 = string.Empty;
-                OPaymentCondition.TypeIntallments5 = string.Empty;
-
-                StackLayoutInstallments.IsVisible = false;
-            }           
-        }
-
         private void _09_ConfigureGesture()
         {
 
-        }
-
-        public object _02_MountScreenData()
-        {
-            if (OPaymentCondition != null)
-            {
-                CheckBoxActives.IsChecked = OPaymentCondition.Active;
-                EntrySystemPlaceHolder.Text = OPaymentCondition.Name;
-
-                // Types other than 1 and 2 leave the label as it is.
-                switch (OPaymentCondition.TypePaymentCondition)
-                {
-                    case 1:
-                        LabelSelectTypePaymentCondiction.Text = "À vista";
-                        break;
-                    case 2:
-                        LabelSelectTypePaymentCondiction.Text = "À prazo";
-                        break;
-                    default:
-                        break;
-                }
-
-                // Installment text is filled in only for A_Prazo. IndexSelectIntallments outside 1
-                // to 5 leaves the label as it is.
-                if (OPaymentCondition.TypePaymentCondition == (int)PaymentCondition.EnumTypePaymentCondition.A_Prazo)
-                {
-                    switch (OPaymentCondition.IndexSelectIntallments)
-                    {
-                        case 1:
-                            LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments1;
-                            break;
-                        case 2:
-                            LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments2;
-                            break;
-                        case 3:
-                            LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments3;
-                            break;
-                        case 4:
-                            LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments4;
-                            break;
-                        case 5:
-                            LabelSelectInstallments.Text = OPaymentCondition.TypeIntallments5;
-                            break;
-                        default:
-                            break;
-                    }
-                    
-                }
-
-                StackLayoutInstallments.IsVisible = true;
-            }
-
-            return false;
-        }
-
-        private void TapGestureRecognizerSave_Tapped(object sender, EventArgs e)
-        {
-            // The loading image doubles as a busy flag. Taps made while a save is running are
-            // ignored.
-            if (!ImageLoading.IsVisible)
-            {
-                PopUInformation(true);
-
-                // The save runs on a worker thread so the popup stays responsive. The task is not
-                // awaited, so this handler returns at once.
-                var TaskAux = Task.Run(() =>
-                {
-                    LoadRequestSavePaymentConditionPopUPAsync();
-                });
-            }                
         }
     }
 }

@@ -179,7 +179,7 @@ namespace _belleno.View.Financial {
             stackLayout.Children.Add(stackLayoutFooter);
 
             contentView.Content = stackLayout;
-            relativeLayout.Children.Add(contentView);
+            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(contentView);
 
             var frameNew = new Frame {
                 Padding = new Thickness(0),
@@ -209,7 +209,7 @@ namespace _belleno.View.Financial {
                 VerticalOptions = LayoutOptions.Center
             };
             frameNew.Content = labelNew;
-            relativeLayout.Children.Add(frameNew);
+            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(frameNew);
 
             StackLayoutHeader = stackLayoutHeader;
             LabelTotal = labelTotal;

@@ -1,10 +1,15 @@
 using System;
+using Xamarin.Forms;
 
 namespace _belleno.View.Financial
 {
     public partial class ListHistoryBankSlip : global::_belleno.Common.ViewBase {
 
         private sealed partial class ph {
+
+            internal ListHistoryBankSlip root;
+
+            internal object[] parentValues;
 
             /// <summary>
             /// Builds one list row: a rounded frame holding a three-column grid, with the client

@@ -10,6 +10,14 @@ namespace _belleno.View.Financial {
         /// as its only argument.
         /// </summary>
         private static Service.ServiceBankSlipHistoryApi _serviceApi = new Service.ServiceBankSlipHistoryApi(null);
+
+        private global::Xamarin.Forms.StackLayout StackLayoutHeader;
+        private global::Xamarin.Forms.Label LabelTotal;
+        private global::Xamarin.Forms.StackLayout LabelEmpty;
+        private global::FFImageLoading.Forms.CachedImage ImageLoading;
+        private global::Xamarin.Forms.ListView LW;
+        private global::Xamarin.Forms.StackLayout StackLayoutFooter;
+        private global::Xamarin.Forms.Frame ImageNew;
         
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void __InitComponentRuntime() {

@@ -23,6 +23,7 @@ namespace _belleno.View.Financial
         public PopUpBankSlipInterestAndEditDueDate()
         {
             InitializeComponent();
+            LW.ItemTemplate = new DataTemplate(CreateDueDateDetailCell);
 
             StackLayoutWarnigPaymet.IsVisible = Session.Company.EnablePaymentNotification;
 
@@ -116,6 +117,10 @@ namespace _belleno.View.Financial
         }
         void DatePickerDueDate_DateSelected(object sender, DateChangedEventArgs e)
         {
+            // The picker edits the slip tapped in the list; with none tapped there is nothing to date.
+            if (_bankSlip == null)
+                return;
+
             _dueDateChanged = true;
             // The previous date is kept before it is overwritten, and the slip is marked as
             // edited.
