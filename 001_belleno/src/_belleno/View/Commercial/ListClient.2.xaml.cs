@@ -2,6 +2,13 @@ namespace _belleno.View.Commercial
 {
     public partial class ListClient : global::_belleno.Common.ViewBase
     {
+        private global::Xamarin.Forms.StackLayout StackLayoutSearch, StackLayoutHeader, StackLayoutFooter, LabelSearchLWEmpty;
+        private global::_belleno.CustomRenderers.EntrySystem EntrySearch;
+        private global::Xamarin.Forms.CheckBox CheckBoxActives;
+        private global::FFImageLoading.Forms.CachedImage ImageLoading;
+        private global::Xamarin.Forms.ListView LW;
+        private global::Xamarin.Forms.Frame ImageNew;
+
         /// <summary>
         /// Builds the page tree; every section except the header row starts hidden, and the list's
         /// rows come from a lazily loaded template.
@@ -19,7 +26,7 @@ namespace _belleno.View.Commercial
             var labelBackSearch = new global::Xamarin.Forms.Label();
             var entrysystem = new global::_belleno.CustomRenderers.EntrySystem();
             var stackLayoutSearch = new global::Xamarin.Forms.StackLayout();
-            var binding = new global::Xamarin.Forms.Binding("QuantityProduct");
+            var binding = new global::Xamarin.Forms.Binding("QuantityClients");
             var spanQuantity = new global::Xamarin.Forms.Span();
             var spanQuantityText = new global::Xamarin.Forms.Span();
             var formattedString = new global::Xamarin.Forms.FormattedString();
@@ -170,7 +177,7 @@ namespace _belleno.View.Commercial
             labelQuantity.SetDynamicResource(global::Xamarin.Forms.Label.TextColorProperty, "LabelGray");
             spanQuantity.SetBinding(global::Xamarin.Forms.Span.TextProperty, binding);
             formattedString.Spans.Add(spanQuantity);
-            spanQuantityText.SetValue(global::Xamarin.Forms.Span.TextProperty, " produtos ativos");
+            spanQuantityText.SetValue(global::Xamarin.Forms.Span.TextProperty, " clientes ativos");
             formattedString.Spans.Add(spanQuantityText);
             labelQuantity.SetValue(global::Xamarin.Forms.Label.FormattedTextProperty, formattedString);
             stackLayoutHeader.Children.Add(labelQuantity);
@@ -263,7 +270,7 @@ namespace _belleno.View.Commercial
             stackLayoutContent.Children.Add(stackLayoutFooter);
 
             contentview.SetValue(global::Xamarin.Forms.ContentView.ContentProperty, stackLayoutContent);
-            relativelayout.Children.Add(contentview);
+            ((global::System.Collections.Generic.ICollection<global::Xamarin.Forms.View>)relativelayout.Children).Add(contentview);
 
             frame.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness(0));
             frame.SetDynamicResource(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, "LabelHeaderFlow");
@@ -286,7 +293,7 @@ namespace _belleno.View.Commercial
             labelNew.SetValue(global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.White);
             labelNew.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Center);
             frame.SetValue(global::Xamarin.Forms.ContentView.ContentProperty, labelNew);
-            relativelayout.Children.Add(frame);
+            ((global::System.Collections.Generic.ICollection<global::Xamarin.Forms.View>)relativelayout.Children).Add(frame);
 
             view.SetValue(global::Xamarin.Forms.ContentPage.ContentProperty, relativelayout);
         }

@@ -7,14 +7,16 @@ using FFImageLoading.Forms;
 using _belleno.Common;
 using _belleno.Custom;
 using _belleno.Service;
-using _belleno.Resource;
 
 namespace _belleno.View.Commercial {
 	public partial class ListClient : ViewBase {
-		private sealed partial class wi {
+		private sealed partial class ItemTemplateLoader {
+			internal object[] parentValues;
+			internal ListClient root;
+
 			internal object LoadDataTemplate() {
 				var cell = new ViewCell();
-				var nameScope = new NameScope();
+				INameScope nameScope = new NameScope();
 				// Each cell gets its own name scope, so every row can register "ImagePendency"
 				// without the names clashing.
 				NameScope.SetNameScope(cell, nameScope);
@@ -173,7 +175,7 @@ namespace _belleno.View.Commercial {
 				loadingImage.SetBinding(VisualElement.IsVisibleProperty, "IsVisibleLoading");
 				// The source is built from the plain name "loading" through the invariant
 				// converter, the same way a XAML attribute would set it.
-				loadingImage.SetValue(CachedImage.SourceProperty, new ImageSourceConverter().ConvertFromInvariantString("loading"));
+				loadingImage.SetValue(CachedImage.SourceProperty, new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("loading"));
 				grid.Children.Add(loadingImage);
 
 				frame.Content = grid;

@@ -162,9 +162,9 @@ namespace _belleno.View.Commercial
             if (!(LW.ItemsSource is System.Collections.IList collection) || e.Item != collection[collection.Count - 1])
                 return;
 
-            // While a search is active, keep paging through the search results instead of the full
-            // list, so both modes share _offset.
-            if (Session.FiltersView.Filtered)
+            // While a search or a filter is active, keep paging through its results instead of the
+            // full list, so both modes share _offset.
+            if (Session.FiltersView.Filtered || StackLayoutSearch.IsVisible)
             {
                 LoadListViewsearch();
             }
@@ -205,7 +205,7 @@ namespace _belleno.View.Commercial
         }
         public void LoadListViewsearch()
         {
-            var rows = _repository.Select(null, _searchr, _rowCount, _offset);
+            var rows = _repository.Select(Session.FiltersView.ClientId, _searchr, _rowCount, _offset, Session.FiltersView.ApplicationUserId);
 
             foreach (var row in rows.Where(ew => ew.Active || !CheckBoxActives.IsChecked))
             {
@@ -366,6 +366,9 @@ namespace _belleno.View.Commercial
 
             _fire = true;
 
+            // The search rows are dropped so the full list starts again from its first page.
+            _offset = 0;
+            _list.Clear();
             UpdateList();
         }
         private async void Entrysearchr_TextChanged(object sender, TextChangedEventArgs e)

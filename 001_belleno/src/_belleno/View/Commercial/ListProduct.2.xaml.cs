@@ -11,6 +11,13 @@ namespace _belleno.View.Commercial
 {
     public partial class ListProduct : ViewBase
     {
+        private StackLayout StackLayoutSearch, StackLayoutHeader, StackLayoutFooter, LabelSearchLWEmpty;
+        private EntrySystem EntrySearch;
+        private CheckBox CheckBoxActives;
+        private FFImageLoading.Forms.CachedImage ImageLoading;
+        private ListView LW;
+        private Frame ImageNew, ImageCatalog;
+
         /// <summary>
         /// Builds the page in code; header, list, footer and both round buttons start hidden until
         /// shown elsewhere.
@@ -196,8 +203,7 @@ namespace _belleno.View.Commercial
             };
             LW.SetDynamicResource(BackgroundColorProperty, "BackgroundColorDefault");
             LW.ItemAppearing += LW_ItemAppearing;
-            var itemTemplateLoader = new ItemTemplateLoader { root = this };
-            LW.ItemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
+            LW.ItemTemplate = CreateProductItemTemplate();
             mainLayout.Children.Add(LW);
 
             // Footer legend
@@ -241,7 +247,7 @@ namespace _belleno.View.Commercial
             mainLayout.Children.Add(StackLayoutFooter);
 
             container.Content = mainLayout;
-            rootLayout.Children.Add(container);
+            ((System.Collections.Generic.ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(container);
 
             // Catalog button
             ImageCatalog = new Frame
@@ -274,7 +280,7 @@ namespace _belleno.View.Commercial
                 TextColor = Color.White,
                 VerticalOptions = LayoutOptions.Center
             };
-            rootLayout.Children.Add(ImageCatalog);
+            ((System.Collections.Generic.ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(ImageCatalog);
 
             // New product button
             ImageNew = new Frame
@@ -307,7 +313,7 @@ namespace _belleno.View.Commercial
                 TextColor = Color.White,
                 VerticalOptions = LayoutOptions.Center
             };
-            rootLayout.Children.Add(ImageNew);
+            ((System.Collections.Generic.ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(ImageNew);
 
             Content = rootLayout;
         }

@@ -239,6 +239,9 @@ namespace _belleno.View.Commercial
             EntrySearch.Text = string.Empty;
             LabelSearchLWEmpty.IsVisible = false;
             KeyboardDevice.HideKeyboard();
+            // The search rows are dropped so the full list starts again from its first page.
+            _offset = 0;
+            _list.Clear();
             UpdateList();
         }
 

@@ -493,18 +493,8 @@ namespace _belleno.View.Commercial
         {
             if (e)
             {
-                // The sale starts empty, unsynced and new, with delivery today and this client
-                // preselected.
-                Session.SaleCurrent = new Sale
-                {
-                    New = true,
-                    SaleItem = new List<SaleItem>(),
-                    Sync = true,
-                    CreatedAt = DateTime.Now,
-                    DateDelivery = DateTime.Now.Date,
-                    Client = _entity,
-                    ClientId = _entity.ClientId
-                };
+                // Session.SaleCurrent was already prepared by the scheduled popup (defaults,
+                // number, type "VENDA" and this client), so it is kept as it is.
 
                 // The main page is replaced before the popup stack is cleared, so the new sale
                 // screen is already the root when the popups close.

@@ -152,7 +152,7 @@ namespace _belleno.View.Commercial
         /// </summary>
         private async void TapGestureRecognizerBrand_Tapped(object sender, System.EventArgs e)
         {
-            var popUp = new PopUpSelectBrand();
+            var popUp = new PopUpSelectBrand(false);
             popUp.CallbackEventSelectBrand += CallbackEventSelectBrand;
 
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popUp);
@@ -182,7 +182,7 @@ namespace _belleno.View.Commercial
 
         private async void TapGestureRecognizerCategory_Tapped(object sender, System.EventArgs e)
         {
-            var popUp = new PopUpSelectCategory();
+            var popUp = new PopUpSelectCategory(false);
             popUp.CallbackEventSelectCategory += CallbackEventSelectCategory;
 
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popUp);
@@ -228,9 +228,9 @@ namespace _belleno.View.Commercial
             _entity.IsFractioned = e.IsFractioned;
 
             if (_entity.IsFractioned)
-                _entity.QuantityEntry = EntrySystemQuantityStock.Text.ToDecimal();
+                _entity.QuantityStockEntry = EntrySystemQuantityStock.Text.ToDecimal();
             else
-                _entity.QuantityEntry = EntrySystemQuantityStock.Text.ToInt64();
+                _entity.QuantityStockEntry = EntrySystemQuantityStock.Text.ToInt64();
 
             LabelSelecionarTypeUnit.Text = e.Initials;
             LabelSelecionarTypeUnit.TextColor = Session.ThemeDashboard.IsDark ? Xamarin.Forms.Color.FromHex("#E3EEF9") : Xamarin.Forms.Color.FromHex("#1B1D1E");

@@ -222,7 +222,7 @@ namespace _belleno.View.Commercial
             return new CachedImage {
                 HeightRequest = 12.0,
                 HorizontalOptions = LayoutOptions.Center,
-                Source = (ImageSource)new ImageSourceConverter ().ConvertFromInvariantString ("loading"),
+                Source = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter ().ConvertFromInvariantString ("loading"),
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 12.0
             };

@@ -34,6 +34,7 @@ namespace _belleno.View.Commercial
         {
 
             InitializeComponent();
+            LW.ItemTemplate = new DataTemplate(LoadDataTemplate);
             _originClient = client != null;
             _client = client;
             _list = obj.ToObservableCollection();
@@ -218,6 +219,7 @@ namespace _belleno.View.Commercial
         {
             _entity.New = false;
             BindingContext = _entity;
+            TimePickerScheduled.Time = _entity.DateScheduled.TimeOfDay;
             LabelSelectSalesman.Text = _entity.Salesman;
             LabelSelectSalesman.TextColor = Session.ThemeDashboard.IsDark ? Color.FromHex("#E3EEF9") : Color.FromHex("#1B1D1E");
             var day = new Day().DayModel;
