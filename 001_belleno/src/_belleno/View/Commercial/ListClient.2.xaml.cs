@@ -204,6 +204,15 @@ namespace _belleno.View.Commercial
             tapGestureSearch.Tapped += view.TapGestureRecognizerSearch_Tapped;
             labelSearch.GestureRecognizers.Add(tapGestureSearch);
             stackLayoutFilter.Children.Add(labelSearch);
+            var tapGestureFilter = new global::Xamarin.Forms.TapGestureRecognizer();
+            var labelFilter = new global::Xamarin.Forms.Label();
+            labelFilter.SetValue(global::Xamarin.Forms.Label.FontFamilyProperty, "MaterialIconsRegular");
+            labelFilter.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, new global::Xamarin.Forms.FontSizeConverter().ConvertFromInvariantString("25"));
+            labelFilter.SetValue(global::Xamarin.Forms.Label.TextProperty, "\uE152");
+            labelFilter.SetDynamicResource(global::Xamarin.Forms.Label.TextColorProperty, "LabelHeaderFlow");
+            tapGestureFilter.Tapped += view.TapGestureRecognizerFilter_Tapped;
+            labelFilter.GestureRecognizers.Add(tapGestureFilter);
+            stackLayoutFilter.Children.Add(labelFilter);
             stackLayoutHeader.Children.Add(stackLayoutFilter);
             stackLayoutContent.Children.Add(stackLayoutHeader);
 
