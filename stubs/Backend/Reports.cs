@@ -16,7 +16,7 @@ public static class Reports
 
         Report(r, "/client/v6/report-clients", "Clientes", c =>
         {
-            var month = c.QI("month", 0);
+            var month = c.QB("birthDate") ? DateTime.Today.Month : c.QI("month", 0);
             return c.Co.All("Client").Where(o => J.Has(J.S(o, "Name") + " " + J.S(o, "NameFantasy"), c.Q("filter")) && (month == 0 || J.T(o, "BirthDate")?.Month == month))
                 .OrderBy(o => month == 0 ? J.S(o, "Name") : J.D(o, "BirthDate").Day.ToString("00")).Select(o => J.Obj(new
                 {
@@ -36,7 +36,7 @@ public static class Reports
         });
         Report(r, "/sale/v2/report-top-clients", "Melhores clientes", c => Period(c).GroupBy(s => J.G(s, "ClientId")).Select(g => J.Obj(new
         {
-            ClientId = g.Key, Client = J.S(c.Co.Find("Client", g.Key), "Name"), Quantity = g.Count(),
+            ClientId = g.Key, Client = J.S(c.Co.Find("Client", g.Key), "Name"), QuantitySales = g.Count(), CreatedAt = g.Max(s => J.D(s, "CreatedAt")),
             ValueInvoice = g.Sum(s => J.M(s, "ValueFinalSaleWithDiscount")), ValueInvoiceDetail = J.Brl(g.Sum(s => J.M(s, "ValueFinalSaleWithDiscount")))
         })).OrderByDescending(o => J.M(o, "ValueInvoice")), paging: true);
         Report(r, "/sale/v3/report-top-products", "Produtos mais vendidos", c =>
@@ -66,7 +66,12 @@ public static class Reports
                 return v;
             });
         });
-        Report(r, "/stock/v5/balance/report", "Estoque", c => J.Order(c.Co.All("Product").Where(p => J.I(p, "TypeProduct") == 0).Select(p => Commercial.ProductView(c.Co, p)), c.Q("order"), "ASC", "Name"));
+        Report(r, "/stock/v5/balance/report", "Estoque", c => J.Order(c.Co.All("Product").Where(p => J.I(p, "TypeProduct") == 0).Select(p =>
+        {
+            var v = Commercial.ProductView(c.Co, p);
+            v["ValueInStock"] = J.M(p, "PurchasePrice") * J.M(p, "QuantityStock"); v["ValueToSale"] = J.M(p, "Price") * J.M(p, "QuantityStock");
+            return v;
+        }), "QuantityStock", c.Q("order") ?? "DESC", "Name"));
         Report(r, "/sale/v7/report-commission", "Comissões", c => Period(c).GroupBy(s => J.G(s, "ApplicationUserId")).Select(g =>
         {
             var commission = g.Sum(s => Commission(c, s)); var sales = g.Sum(s => J.M(s, "ValueFinalSaleWithDiscount"));
@@ -141,6 +146,7 @@ public static class Reports
         Report(r, "/fiscal-invoice/v3/report", "NF-e", c => Fiscal.InvoiceViews(c.Co).Where(v => J.In(J.D(v, "CreatedAt"), c.QD("dateStart"), c.QD("dateEnd"))).Select(v =>
         {
             v["FiscalInvoiceStatusDetail"] = J.S(v, "MessageResult"); v["IsSale"] = true;
+            v["ClientName"] = J.S(v, "Client"); v["DateReceipt"] = J.Clone(v["DateProtocol"] ?? v["CreatedAt"]);
             return v;
         }).OrderBy(v => J.I(v, "Number")));
 
@@ -212,7 +218,7 @@ public static class Reports
         return J.Obj(new
         {
             SaleId = J.G(s, "SaleId"), ApplicationUserId = J.G(s, "ApplicationUserId"), Salesman = Accounts.UserName(c.Co, J.GN(s, "ApplicationUserId")), Client = J.S(client, "Name"),
-            DocumentDetail = $"Pedido {J.I(s, "Number")}", CreatedAt = J.D(s, "CreatedAt"), CreatedAtDetail = J.D(s, "CreatedAt").ToString("dd/MM/yyyy"), QuantitySales = 1,
+            Document = J.S(client, "CPFCNPJ"), CreatedAt = J.D(s, "CreatedAt"), CreatedAtDetail = J.D(s, "CreatedAt").ToString("dd/MM/yyyy"), QuantitySales = 1,
             ValueSales = value, ValueFinalSaleWithDiscount = value, ValueFinalSaleWithDiscountDetail = J.Brl(value), ValueCommission = Math.Round(commission, 2), ValueCommissionDetail = J.Brl(Math.Round(commission, 2)),
             StartDate = c.QD("dateStart"), EndDate = c.QD("dateEnd")
         });
@@ -233,6 +239,7 @@ public static class Reports
     {
         ProductId = J.G(p, "ProductId"), Product = J.S(p, "Name"), Name = J.S(p, "Name"), Brand = J.S(co.Find("Brand", J.GN(p, "BrandId")), "Name") ?? "",
         Category = J.S(co.Find("Category", J.GN(p, "CategoryId")), "Name") ?? "", IsFractioned = J.B(co.Find("TypeUnit", J.GN(p, "TypeUnitId")), "IsFractioned"),
-        QuantityStock = J.M(p, "QuantityStock"), Price = J.M(p, "Price"), PurchasePrice = J.M(p, "PurchasePrice")
+        QuantityStock = J.M(p, "QuantityStock"), Price = J.M(p, "Price"), PriceSold = J.M(p, "Price"), PurchasePrice = J.M(p, "PurchasePrice"), CreatedAt = J.D(p, "CreatedAt"),
+        Tributed = string.IsNullOrEmpty(J.S(p, "NCM")) ? "Sem NCM" : $"NCM {J.S(p, "NCM")}"
     });
 }

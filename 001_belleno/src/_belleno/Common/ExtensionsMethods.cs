@@ -554,6 +554,12 @@ namespace _belleno.Common
             return new ObservableCollection<T>(source);
         }
 
+        public static T Apply<T>(this T value, Action<T> action)
+        {
+            action(value);
+            return value;
+        }
+
         #endregion
     }
 }

@@ -17,7 +17,7 @@ namespace _belleno.View.Commercial.Report
         private static readonly Color SeparatorColor = Color.FromHex("#438B8E91");
 
         private StackLayout StacklayoutPopUp;
-        private ListView LW;
+        private Xamarin.Forms.ListView LW;
 
         public PopUpProfitMarginDetail()
         {
@@ -34,7 +34,7 @@ namespace _belleno.View.Commercial.Report
             BackgroundColor = Color.FromHex("#D1000000");
 
             var content = new StackLayout();
-            content.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorResume");
+            content.SetDynamicResource(Xamarin.Forms.VisualElement.BackgroundColorProperty, "BackgroundColorResume");
 
             var title = new Label
             {
@@ -108,15 +108,15 @@ namespace _belleno.View.Commercial.Report
             productHeader.SetDynamicResource(Label.TextColorProperty, "LabelHeaderFlow");
             content.Children.Add(productHeader);
 
-            LW = new ListView(ListViewCachingStrategy.RecycleElement)
+            LW = new Xamarin.Forms.ListView(ListViewCachingStrategy.RecycleElement)
             {
                 HasUnevenRows = true,
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
-            LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
-            LW.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
+            LW.SetDynamicResource(Xamarin.Forms.VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
+            LW.SetDynamicResource(Xamarin.Forms.ListView.SeparatorColorProperty, "LabelGray");
             LW.ItemTapped += LW_ItemTapped;
-            LW.ItemTemplate = new DataTemplate(LoadItemTemplate);
+            LW.ItemTemplate = new DataTemplate(new XamlG_0().LoadDataTemplate);
             content.Children.Add(LW);
 
             var frame = new Frame
@@ -124,7 +124,7 @@ namespace _belleno.View.Commercial.Report
                 CornerRadius = 8,
                 Content = content
             };
-            frame.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorResume");
+            frame.SetDynamicResource(Xamarin.Forms.VisualElement.BackgroundColorProperty, "BackgroundColorResume");
 
             StacklayoutPopUp = new StackLayout
             {
@@ -199,20 +199,6 @@ namespace _belleno.View.Commercial.Report
                     }
                 }
             };
-        }
-
-        void TapGestureRecognizerCancel_Tapped(System.Object sender, System.EventArgs e)
-        {
-            // The returned task is not awaited, so the handler returns before the popup has
-            // finished closing.
-            Navigation.PopPopupAsync();
-        }
-
-        async void LW_ItemTapped(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
-        {
-            // Clearing the selection right after a tap keeps the row from staying highlighted, and
-            // tapping the same row again still raises ItemTapped.
-            LW.SelectedItem = null;
         }
     }
 }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using _belleno.Model;
 using _belleno.Common;
 using Xamarin.Essentials;
-using _belleno.Resource;
 
 namespace _belleno.View.Commercial.Report
 {
@@ -12,6 +11,9 @@ namespace _belleno.View.Commercial.Report
     {
         private sealed partial class ClientRowTemplate
         {
+            internal object[] parentValues;
+            internal ReportClientsNotSale root;
+
             /// <summary>
             /// Builds a fresh ViewCell per call; nothing is shared between rows, so each row owns
             /// its own grid, labels and spans.

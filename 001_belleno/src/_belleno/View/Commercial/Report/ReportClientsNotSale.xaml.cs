@@ -5,7 +5,6 @@ namespace _belleno.View.Commercial.Report {
     using _belleno.Converters;
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("View\\Commercial\\Report\\ReportClientsNotSale.xaml")]
     public partial class ReportClientsNotSale : global::_belleno.Common.ViewBase {
         
@@ -188,7 +187,7 @@ namespace _belleno.View.Commercial.Report {
             LW.SetDynamicResource(BackgroundColorProperty, "BackgroundColorDefault");
             LW.ItemTapped += LW_ItemTapped;
             LW.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
-            var itemTemplateLoader = new ListItemTemplate();
+            var itemTemplateLoader = new ClientRowTemplate();
             itemTemplateLoader.root = this;
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
             itemTemplateLoader.parentValues = new object[] {
@@ -207,7 +206,7 @@ namespace _belleno.View.Commercial.Report {
                 StyleId = "StackLayoutFooter"
             };
             StackLayoutFooter.SetDynamicResource(BackgroundColorProperty, "BackgroundColorResume");
-            StackLayoutFooter.SetBinding(IsVisibleProperty, "IsVisible");
+            StackLayoutFooter.SetBinding(IsVisibleProperty, "ShowFooter");
             var footerLine = new BoxView {
                 BackgroundColor = new Color(0.82745099067688, 0.82745099067688, 0.82745099067688, 0.356862753629684),
                 HeightRequest = 1,

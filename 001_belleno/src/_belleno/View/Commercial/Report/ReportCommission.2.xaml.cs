@@ -230,7 +230,7 @@ namespace _belleno.View.Commercial.Report
                 VerticalOptions = LayoutOptions.End
             };
             StackLayoutFooter.SetDynamicResource(BackgroundColorProperty, "BackgroundColorResume");
-            StackLayoutFooter.SetBinding(IsVisibleProperty, new Binding("IsVisible"));
+            StackLayoutFooter.SetBinding(IsVisibleProperty, new Binding("ISVisible"));
 
             StackLayoutFooter.Children.Add(new BoxView
             {
@@ -252,20 +252,20 @@ namespace _belleno.View.Commercial.Report
             footerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
             footerGrid.Children.Add(CreateFooterSeparator(0));
-            footerGrid.Children.Add(CreateFooterColumn(1, "Vendedores", "Quantity"));
+            footerGrid.Children.Add(CreateFooterColumn(1, "Vendedores", "QuantitySales"));
             footerGrid.Children.Add(CreateFooterSeparator(2));
-            footerGrid.Children.Add(CreateFooterColumn(3, "Vendas", "QuantitySales"));
+            footerGrid.Children.Add(CreateFooterColumn(3, "Vendas", "QuantitySalesTotal"));
             footerGrid.Children.Add(CreateFooterSeparator(4));
             footerGrid.Children.Add(CreateFooterColumn(5, "Faturado", "ValueSales"));
             footerGrid.Children.Add(CreateFooterSeparator(6));
-            footerGrid.Children.Add(CreateFooterColumn(7, "Comissão", "ValueComissioning"));
+            footerGrid.Children.Add(CreateFooterColumn(7, "Comissão", "ValueCommission"));
 
             footerRow.Children.Add(footerGrid);
             StackLayoutFooter.Children.Add(footerRow);
             mainLayout.Children.Add(StackLayoutFooter);
 
             contentView.Content = mainLayout;
-            rootLayout.Children.Add(contentView);
+            ((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(contentView);
 
             // Options button
             ImageOptions = new Frame
@@ -299,7 +299,7 @@ namespace _belleno.View.Commercial.Report
                 TextColor = Color.White,
                 VerticalOptions = LayoutOptions.Center
             };
-            rootLayout.Children.Add(ImageOptions);
+            ((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(ImageOptions);
 
             Content = rootLayout;
         }

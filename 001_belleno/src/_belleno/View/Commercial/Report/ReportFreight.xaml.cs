@@ -31,7 +31,9 @@ namespace _belleno.View.Commercial.Report
         public ReportFreight()
         {
             InitializeComponent();
-            
+            LW.GroupHeaderTemplate = CreateFreightItemTemplate();
+            LW.ItemTemplate = new DataTemplate(LoadDataTemplate);
+
             Session.TypeReport = ETypeReport.Freight;
             Session.Report = new System.Collections.ObjectModel.ObservableCollection<ListViewGroupHeader>();
             Session.EndPointCurrent = EndPoint.SaleFreight;
@@ -45,6 +47,8 @@ namespace _belleno.View.Commercial.Report
             Session.FiltersView.EnablePrint = true;
             // The footer stays hidden until a non-empty result sets ShowFooter to true.
             StackLayoutFooter.BindingContext = new { ShowFooter = false };
+            // The pickers above rebuild the parameters only when their date changes.
+            SetParametersSession();
             // LoadReport is async void and is not awaited, so LoadSalesman and the refresh command
             // are set up while the request is still running.
             LoadReport();
@@ -258,8 +262,11 @@ namespace _belleno.View.Commercial.Report
 
         protected override void OnDisappearing()
         {
-            // Clears the shared report so another page does not export stale freight groups.
+            // Clears the shared report so another page does not export stale freight groups, and
+            // takes back the PDF and print options, which only this report offers.
             Session.Report.Clear();
+            Session.FiltersView.EnablePDF = false;
+            Session.FiltersView.EnablePrint = false;
             base.OnDisappearing();
         }
 

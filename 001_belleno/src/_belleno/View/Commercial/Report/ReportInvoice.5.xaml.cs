@@ -6,6 +6,11 @@ namespace _belleno.View.Commercial.Report
     public partial class ReportInvoice : ViewBase
     {
         /// <summary>
+        /// The sale row template, built by LoadDataTemplate.
+        /// </summary>
+        private DataTemplate DataTemplate;
+
+        /// <summary>
         /// Builds the row template for the invoice report. Each row shows a wrapped title, one
         /// detail line, and four fixed-width value columns.
         /// </summary>

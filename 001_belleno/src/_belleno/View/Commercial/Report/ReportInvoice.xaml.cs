@@ -28,6 +28,12 @@ namespace _belleno.View.Commercial.Report
 
             InitializeComponent();
 
+            LW.GroupHeaderTemplate = new DataTemplate(CreateInvoiceRowCell);
+            LoadDataTemplate();
+            LW.ItemTemplate = DataTemplate;
+            LWSalesman.ItemTemplate = CreateSalesmanProfitTemplate();
+            LWFormPayment.ItemTemplate = CreatePaymentItemTemplate();
+
             LabelTitle.Text = title;
             // A new filter set on every construction, so filters from an earlier screen do not
             // carry over.

@@ -21,6 +21,7 @@ namespace _belleno.View.Commercial.Report {
             this.StackLayoutFooter.BindingContext = new { IsVisible = false };
             _belleno.Common.Session.EndPointCurrent = _belleno.Common.EndPoint.ProductReport;
             _belleno.Common.Session.EndPointCurrentDownloadXlsx = _belleno.Common.EndPoint.ProductReportDownload;
+            _belleno.Common.Session.EndPointCurrentParamaters = "";
             LoadReport();
             LW.RefreshCommand = new Command(() =>
             {

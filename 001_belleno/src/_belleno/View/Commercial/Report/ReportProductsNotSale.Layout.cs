@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using _belleno.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -6,6 +7,14 @@ namespace _belleno.View.Commercial.Report
 {
 	public partial class ReportProductsNotSale : _belleno.Common.ViewBase
 	{
+		private Label LabelTopProducts;
+		private Label LabelSelectMonth;
+		private Label LabelSelectYear;
+		private StackLayout LabelSearchLWEmpty;
+		private ListView LW;
+		private StackLayout StackLayoutFooter;
+		private Frame ImageOptions;
+
 		/// <summary>
 		/// Builds the page in code; dynamic resources follow theme changes.
 		/// </summary>
@@ -177,10 +186,7 @@ namespace _belleno.View.Commercial.Report
 			LW.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
 
 			var itemTemplate = new DataTemplate();
-			var itemTemplateLoader = new ItemTemplateLoader();
-			itemTemplateLoader.parentValues = new object[] { itemTemplate, LW, mainStack, contentHolder, rootLayout, this };
-			itemTemplateLoader.root = this;
-			((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
+			((IDataTemplate)itemTemplate).LoadTemplate = LoadDataTemplate;
 			LW.ItemTemplate = itemTemplate;
 			mainStack.Children.Add(LW);
 
@@ -188,7 +194,7 @@ namespace _belleno.View.Commercial.Report
 			StackLayoutFooter = new StackLayout();
 			StackLayoutFooter.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorResume");
 			StackLayoutFooter.HeightRequest = 80d;
-			StackLayoutFooter.SetBinding(VisualElement.IsVisibleProperty, "IsVisible");
+			StackLayoutFooter.SetBinding(VisualElement.IsVisibleProperty, "showFooter");
 			StackLayoutFooter.VerticalOptions = LayoutOptions.End;
 
 			var footerLine = new BoxView();
@@ -227,7 +233,7 @@ namespace _belleno.View.Commercial.Report
 			var totalValue = new Label();
 			totalValue.FontFamily = "Oswald-Regular";
 			totalValue.FontSize = 14d;
-			totalValue.SetBinding(Label.TextProperty, "QuantityItens");
+			totalValue.SetBinding(Label.TextProperty, "total");
 			totalValue.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
 			totalStack.Children.Add(totalValue);
 
@@ -237,7 +243,7 @@ namespace _belleno.View.Commercial.Report
 			mainStack.Children.Add(StackLayoutFooter);
 
 			contentHolder.Content = mainStack;
-			rootLayout.Children.Add(contentHolder);
+			((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(contentHolder);
 
 			// Round options button in the lower right corner
 			ImageOptions = new Frame();
@@ -262,7 +268,7 @@ namespace _belleno.View.Commercial.Report
 			optionsIcon.TextColor = Color.White;
 			optionsIcon.VerticalOptions = LayoutOptions.Center;
 			ImageOptions.Content = optionsIcon;
-			rootLayout.Children.Add(ImageOptions);
+			((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(ImageOptions);
 
 			Content = rootLayout;
 		}

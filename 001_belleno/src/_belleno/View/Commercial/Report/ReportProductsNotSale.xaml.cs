@@ -20,8 +20,7 @@ namespace _belleno.View.Commercial.Report
 
             // Keeps the footer hidden until a load has produced a count.
             StackLayoutFooter.BindingContext = new { showFooter = false };
-
-            LoadReport();
+            Session.EndPointCurrent = EndPoint.SaleTopProductNotSale;
 
             LW.RefreshCommand = new Command(() =>
             {
@@ -43,7 +42,10 @@ namespace _belleno.View.Commercial.Report
             _dateSelectedEnd = new DateTime(_year.Value, DateTime.Now.Month, DateTime.DaysInMonth(_year.Value, DateTime.Now.Month));
 
             SetParametersSession();
-            
+
+            // Loaded only once the period is set, so the first request already asks for the
+            // current month.
+            LoadReport();
         }
 
         public List<TopProduct> _r = new List<TopProduct>();

@@ -6,13 +6,8 @@ using _belleno.Common;
 
 namespace _belleno.View.Commercial.Report
 {
-	[XamlFilePath("View\\Commercial\\Report\\ReportProfitMargin.xaml")]
 	public partial class ReportProfitMargin : ViewBase
 	{
-		public ReportProfitMargin()
-		{
-		}
-
 		/// <summary>
 		/// Builds one list row as a ViewCell; each call returns a fresh cell, so rows share no
 		/// views and each binds to its own item.

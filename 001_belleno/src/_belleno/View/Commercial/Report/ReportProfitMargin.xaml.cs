@@ -21,12 +21,18 @@ namespace _belleno.View.Commercial.Report
         public ReportProfitMargin()
         {
             InitializeComponent();
+            LW.ItemTemplate = new DataTemplate(new ProfitMarginCellTemplate().LoadDataTemplate);
             // The footer starts unfiltered so its totals stay hidden until a report has loaded.
             StackLayoutFooter.BindingContext = new { IsFiltered = false };
             // The date range defaults to the current month, from the 1st to its last day.
             Session.FiltersView.StartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             Session.FiltersView.EndDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month));
+            // The pickers show the range before their events are wired, so the report loads once,
+            // below, with the endpoint already set.
             DatePickerStart.Date = Session.FiltersView.StartDate;
+            DatePickerEnd.Date = Session.FiltersView.EndDate;
+            DatePickerStart.DateSelected += DatePickerStart_DateSelected;
+            DatePickerEnd.DateSelected += DatePickerEnd_DateSelected;
             // IsRefreshing is reset as soon as LoadReport reaches its first await, not after the
             // data arrives, since LoadReport is async void and cannot be awaited.
             LW.RefreshCommand = new Command(() => {
@@ -34,7 +40,8 @@ namespace _belleno.View.Commercial.Report
                 LW.IsRefreshing = false;
             });
             Session.EndPointCurrent = EndPoint.SaleProfitMargin;
-            Session.EndPointCurrentDownloadXlsx = EndPoint.SaleProfitMargin;
+            Session.EndPointCurrentDownloadXlsx = EndPoint.SaleInvoiceDownload;
+            LoadReport();
         }
 
         private async void LoadReport()

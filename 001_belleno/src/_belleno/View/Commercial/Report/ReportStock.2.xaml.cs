@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using _belleno.Common;
 using _belleno.Converters;
 using _belleno.Model;
@@ -18,11 +19,6 @@ namespace _belleno.View.Commercial.Report
         private ListView LW;
         private StackLayout StackLayoutFooter;
         private Frame ImageOptions;
-
-		public ReportStock ()
-		{
-			InitializeComponent ();
-        }
 
         /// <summary>
         /// Builds the view in code; the floating options button binds to LW.IsVisible, so it
@@ -201,7 +197,7 @@ namespace _belleno.View.Commercial.Report
             quantityCaption.SetDynamicResource(Label.TextColorProperty, "LabelGray");
             quantityStack.Children.Add(quantityCaption);
             var quantityValue = new Label { FontFamily = "Oswald-Regular", FontSize = 14 };
-            quantityValue.SetBinding(Label.TextProperty, "Quantity");
+            quantityValue.SetBinding(Label.TextProperty, "QuantityProduct");
             quantityValue.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             quantityStack.Children.Add(quantityValue);
             totalsGrid.Children.Add(quantityStack);
@@ -227,7 +223,7 @@ namespace _belleno.View.Commercial.Report
             stockValueCaption.SetDynamicResource(Label.TextColorProperty, "LabelGray");
             stockValueStack.Children.Add(stockValueCaption);
             var stockValueLabel = new Label { FontFamily = "Oswald-Regular", FontSize = 14 };
-            stockValueLabel.SetBinding(Label.TextProperty, "ValueStockSales");
+            stockValueLabel.SetBinding(Label.TextProperty, "TotalPrice");
             stockValueLabel.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             stockValueStack.Children.Add(stockValueLabel);
             totalsGrid.Children.Add(stockValueStack);
@@ -254,7 +250,7 @@ namespace _belleno.View.Commercial.Report
             salesValueCaption.SetDynamicResource(Label.TextColorProperty, "LabelGray");
             salesValueStack.Children.Add(salesValueCaption);
             var salesValueLabel = new Label { FontFamily = "Oswald-Regular", FontSize = 14 };
-            salesValueLabel.SetBinding(Label.TextProperty, "ValueForSales");
+            salesValueLabel.SetBinding(Label.TextProperty, "FinalPrice");
             salesValueLabel.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             salesValueStack.Children.Add(salesValueLabel);
             totalsGrid.Children.Add(salesValueStack);
@@ -305,10 +301,59 @@ namespace _belleno.View.Commercial.Report
             };
 
             var root = new RelativeLayout { Margin = new Thickness(10) };
-            root.Children.Add(contentView);
-            root.Children.Add(ImageOptions);
+            ((ICollection<Xamarin.Forms.View>)root.Children).Add(contentView);
+            ((ICollection<Xamarin.Forms.View>)root.Children).Add(ImageOptions);
 
             Content = root;
+        }
+
+        /// <summary>
+        /// One product per row: name (and "Venda fracionada" when sold by fraction) over three
+        /// columns: stock quantity, stock value and estimated sale value.
+        /// </summary>
+        private object CreateItemTemplate()
+        {
+            var nameLabel = new Label { FontFamily = "Oxygen-Regular", FontSize = 14, LineBreakMode = LineBreakMode.WordWrap };
+            nameLabel.SetBinding(Label.TextProperty, "Name");
+            nameLabel.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
+            var fractionedLabel = new Label { FontFamily = "Oxygen-Regular", FontSize = 10, LineBreakMode = LineBreakMode.WordWrap, Text = "Venda fracionada" };
+            fractionedLabel.SetBinding(VisualElement.IsVisibleProperty, "IsFractioned");
+            fractionedLabel.SetDynamicResource(Label.TextColorProperty, "LabelPlaceHolder");
+
+            var quantityLabel = new Label { FontFamily = "Oswald-Regular", FontSize = 10, LineBreakMode = LineBreakMode.TailTruncation };
+            quantityLabel.SetBinding(Label.TextProperty, "QuantityCheckIsFractioned");
+            quantityLabel.SetBinding(Label.TextColorProperty, "ColorStockNegative");
+            var quantityIcon = new Label { FontFamily = "MaterialIconsRegular", FontSize = 18 };
+            quantityIcon.SetBinding(Label.TextProperty, "IconStockNegative");
+            quantityIcon.SetBinding(Label.TextColorProperty, "ColorStockNegative");
+
+            var grid = new Grid { Margin = new Thickness(0, 10, 0, 10) };
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            var nameStack = new StackLayout { Spacing = 0, Children = { nameLabel, fractionedLabel } };
+            Grid.SetColumnSpan(nameStack, 3);
+            grid.Children.Add(nameStack);
+            grid.Children.Add(CreateItemColumn("Em estoque", new StackLayout { HorizontalOptions = LayoutOptions.Center, Orientation = StackOrientation.Horizontal, Spacing = 0, Children = { quantityLabel, quantityIcon } }), 0, 1);
+            grid.Children.Add(CreateItemColumn("Valor estoque", CreateItemValue("ValueInStockDetail")), 1, 1);
+            grid.Children.Add(CreateItemColumn("Valor venda estimado", CreateItemValue("ValueToSaleDetail")), 2, 1);
+
+            return new ViewCell { View = grid };
+        }
+
+        private static StackLayout CreateItemColumn(string caption, Xamarin.Forms.View value)
+        {
+            var captionLabel = new Label { HorizontalOptions = LayoutOptions.CenterAndExpand, FontFamily = "Oswald-Regular", FontSize = 10, LineBreakMode = LineBreakMode.TailTruncation, Text = caption };
+            captionLabel.SetDynamicResource(Label.TextColorProperty, "LabelGray");
+            return new StackLayout { Spacing = 0, Children = { captionLabel, value } };
+        }
+
+        private static Label CreateItemValue(string path)
+        {
+            var valueLabel = new Label { HorizontalOptions = LayoutOptions.CenterAndExpand, FontFamily = "Oswald-Regular", FontSize = 10, LineBreakMode = LineBreakMode.TailTruncation };
+            valueLabel.SetBinding(Label.TextProperty, path);
+            valueLabel.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
+            return valueLabel;
         }
 	}
 }

@@ -1,9 +1,17 @@
+using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
 namespace _belleno.View.Commercial.Report {
 
     public partial class ReportTopClients : global::_belleno.Common.ViewBase {
+
+        private Label LabelSelectMonth;
+        private Label LabelSelectYear;
+        private StackLayout LabelSearchLWEmpty;
+        private ListView LW;
+        private StackLayout StackLayoutFooter;
+        private Frame ImageOptions;
 
         /// <summary>
         /// Builds the page in code; named fields are assigned only at the end.
@@ -196,7 +204,7 @@ namespace _belleno.View.Commercial.Report {
             listView.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
 
             var itemTemplate = new DataTemplate();
-            var templateLoader = new aip();
+            var templateLoader = new TopClientCellTemplate();
             templateLoader.parentValues = new object[] { itemTemplate, listView, mainContent, mainPage, mainLayout, this };
             templateLoader.root = this;
             ((IDataTemplate)itemTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
@@ -208,7 +216,7 @@ namespace _belleno.View.Commercial.Report {
             var footer = new StackLayout();
             footer.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorResume");
             footer.HeightRequest = 80;
-            footer.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsVisible"));
+            footer.SetBinding(VisualElement.IsVisibleProperty, new Binding("DataNotNull"));
             footer.VerticalOptions = LayoutOptions.End;
 
             var lineColor = new Color(0.8274509906768799, 0.8274509906768799, 0.8274509906768799, 0.35686275362968445);
@@ -252,7 +260,7 @@ namespace _belleno.View.Commercial.Report {
                 FontFamily = "Oswald-Regular",
                 FontSize = 14
             };
-            labelFooterValue.SetBinding(Label.TextProperty, new Binding("ValueInvoiceTotal"));
+            labelFooterValue.SetBinding(Label.TextProperty, new Binding("Total"));
             labelFooterValue.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             stackLabelValue.Children.Add(labelFooterValue);
 
@@ -262,7 +270,7 @@ namespace _belleno.View.Commercial.Report {
             mainContent.Children.Add(footer);
 
             mainPage.Content = mainContent;
-            mainLayout.Children.Add(mainPage);
+            ((ICollection<Xamarin.Forms.View>)mainLayout.Children).Add(mainPage);
 
             // Round options button
             var frameOptions = new Frame {
@@ -297,7 +305,7 @@ namespace _belleno.View.Commercial.Report {
             };
             frameOptions.Content = labelIconOptions;
 
-            mainLayout.Children.Add(frameOptions);
+            ((ICollection<Xamarin.Forms.View>)mainLayout.Children).Add(frameOptions);
 
             var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
             NameScope.SetNameScope(this, nameScope);

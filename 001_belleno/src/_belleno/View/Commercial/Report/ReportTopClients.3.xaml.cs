@@ -1,23 +1,12 @@
 using Xamarin.Forms;
 
-[assembly: global::Xamarin.Forms.Xaml.XamlResourceId("View/Commercial/Report/ReportTopClients.xaml", "View/Commercial/Report/ReportTopClients.xaml", typeof(global::_belleno.View.Commercial.Report.ReportTopClients))]
-
 namespace _belleno.View.Commercial.Report {
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("View\\Commercial\\Report\\ReportTopClients.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ReportTopClients : global::_belleno.Common.ViewBase {
-        
-        public ReportTopClients() {
-            // This must run before anything touches elements declared in the XAML, because they do
-            // not exist until it is loaded.
-            this.InitializeComponent();
-        }
-        
-        private void InitializeComponent() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(ReportTopClients));
-        }
 
         private sealed partial class TopClientCellTemplate {
+            internal object[] parentValues;
+            internal ReportTopClients root;
+
             internal object LoadDataTemplate() {
                 var grid = new Grid {
                     Margin = new Thickness(0, 10, 5, 10),

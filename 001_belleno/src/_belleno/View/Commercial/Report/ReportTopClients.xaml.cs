@@ -27,8 +27,6 @@ namespace _belleno.View.Commercial.Report
 
             this.StackLayoutFooter.BindingContext = new { DataNotNull = false };
 
-            LoadReport();
-
             LW.RefreshCommand = new Command(() =>
             {
                 LoadReport();
@@ -37,8 +35,7 @@ namespace _belleno.View.Commercial.Report
                 LW.IsRefreshing = false;
             });
 
-            Session.EndPointCurrent = _belleno.Common.EndPoint.SaleInvoice;
-            Session.EndPointCurrentDownloadXlsx = _belleno.Common.EndPoint.SaleInvoiceDownload;
+            Session.EndPointCurrent = _belleno.Common.EndPoint.SaleTopClient;
 
             _month.Name = DateTime.Now.Month.GetNameMonth();
             _month.Number = DateTime.Now.Month;
@@ -52,6 +49,10 @@ namespace _belleno.View.Commercial.Report
             _dateSelectedEnd = new DateTime(_year.Value, DateTime.Now.Month, DateTime.DaysInMonth(_year.Value, DateTime.Now.Month));
 
             SetParametersSession();
+
+            // Loaded only once the period is set, so the first request already asks for the
+            // current month.
+            LoadReport();
         }
 
         private void SetParametersSession()

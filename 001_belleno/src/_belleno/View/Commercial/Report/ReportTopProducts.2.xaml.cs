@@ -8,6 +8,14 @@ namespace _belleno.View.Commercial.Report
 {
     public partial class ReportTopProducts : ViewBase
     {
+        private Label LabelTopProducts;
+        private Label LabelSelectMonth;
+        private Label LabelSelectYear;
+        private StackLayout LabelSearchLWEmpty;
+        private ListView LW;
+        private StackLayout StackLayoutFooter;
+        private Frame ImageOptions;
+
         /// <summary>
         /// Builds the page in code; list and empty notice start hidden until data loads.
         /// </summary>
@@ -197,7 +205,7 @@ namespace _belleno.View.Commercial.Report
                 HasUnevenRows = true,
                 IsPullToRefreshEnabled = true,
                 IsVisible = false,
-                ItemTemplate = new DataTemplate(LoadItemTemplate)
+                ItemTemplate = new DataTemplate(new TopProductTemplate().LoadDataTemplate)
             };
             LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
             LW.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
@@ -218,7 +226,7 @@ namespace _belleno.View.Commercial.Report
                 FontFamily = "Oswald-Regular",
                 FontSize = 14
             };
-            labelTotalValue.SetBinding(Label.TextProperty, "QuantityItens");
+            labelTotalValue.SetBinding(Label.TextProperty, "C1");
             labelTotalValue.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
 
             var stackTotal = new StackLayout
@@ -267,7 +275,7 @@ namespace _belleno.View.Commercial.Report
                 }
             };
             StackLayoutFooter.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorResume");
-            StackLayoutFooter.SetBinding(VisualElement.IsVisibleProperty, "IsVisible");
+            StackLayoutFooter.SetBinding(VisualElement.IsVisibleProperty, "Actived");
 
             var stackContent = new StackLayout
             {

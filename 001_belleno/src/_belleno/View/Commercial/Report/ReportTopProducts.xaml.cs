@@ -37,7 +37,6 @@ namespace _belleno.View.Commercial.Report
             {
                 Actived = false
             };
-            LoadReport();
 
             // LoadReport is async void and not awaited, so the refresh spinner is cleared at once.
             // The page's own loading indicator covers the rest of the fetch.
@@ -68,6 +67,9 @@ namespace _belleno.View.Commercial.Report
 
             SetParametersSession();
 
+            // Loaded only once the period is set, so the first request already asks for the
+            // current month.
+            LoadReport();
         }
 
         private void SetParametersSession()
@@ -86,9 +88,9 @@ namespace _belleno.View.Commercial.Report
             _r = await _serviceApi
                 .GetWSGeneric<TopProduct>($"{EndPoint.SaleTopProduct}?top=30&bestSales={_bestSales}&dateStart={_dateSelectedStart:yyyy-MM-dd}&dateEnd={_dateSelectedEnd:yyyy-MM-dd}");
 
-            // On an API error the list is hidden and the footer total is reset to zero, so the
-            // previous month's results are not left on screen.
-            if (!Session.StatusSync.ErrorApi)
+            // On an API error or an empty month the list is hidden and the footer total is reset
+            // to zero, so the previous month's results are not left on screen.
+            if (!Session.StatusSync.ErrorApi && _r.Any())
             {
                 int rowNumber = 1;
 

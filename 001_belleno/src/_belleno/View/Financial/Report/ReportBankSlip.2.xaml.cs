@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using _belleno.Common;
 using Com.OneSignal;
@@ -211,7 +212,7 @@ namespace _belleno.View.Financial.Report
             LW.ItemTapped += LW_ItemTapped;
             LW.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
             LW.GroupHeaderTemplate = new DataTemplate(new GroupHeaderTemplateLoader { root = this }.LoadDataTemplate);
-            LW.ItemTemplate = new DataTemplate(new ItemTemplateLoader { root = this }.LoadDataTemplate);
+            LW.ItemTemplate = CreateBankSlipItemTemplate();
             mainLayout.Children.Add(LW);
 
             // Legend
@@ -325,7 +326,7 @@ namespace _belleno.View.Financial.Report
                 FontSize = 14,
                 LineBreakMode = LineBreakMode.NoWrap
             };
-            labelValue.SetBinding(Label.TextProperty, new Binding("ValueBankSlip"));
+            labelValue.SetBinding(Label.TextProperty, new Binding("LabelValueFooter"));
             labelValue.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             valueLayout.Children.Add(labelValue);
 
@@ -360,7 +361,7 @@ namespace _belleno.View.Financial.Report
                 FontSize = 14,
                 LineBreakMode = LineBreakMode.NoWrap
             };
-            labelQuantity.SetBinding(Label.TextProperty, new Binding("QuantityBankSlip"));
+            labelQuantity.SetBinding(Label.TextProperty, new Binding("LabelFooter"));
             labelQuantity.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             quantityLayout.Children.Add(labelQuantity);
 
@@ -371,7 +372,7 @@ namespace _belleno.View.Financial.Report
             mainLayout.Children.Add(StackLayoutFooter);
 
             contentView.Content = mainLayout;
-            rootLayout.Children.Add(contentView);
+            ((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(contentView);
 
             // Floating options button
             ImageOptions = new Frame
@@ -408,7 +409,7 @@ namespace _belleno.View.Financial.Report
                 VerticalOptions = LayoutOptions.Center
             };
 
-            rootLayout.Children.Add(ImageOptions);
+            ((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(ImageOptions);
 
             Content = rootLayout;
         }

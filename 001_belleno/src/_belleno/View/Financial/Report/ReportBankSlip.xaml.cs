@@ -53,14 +53,16 @@ namespace _belleno.View.Financial.Report
                 DatePickerStart.Date = Session.FiltersView.StartDate.Date;
                 DatePickerEnd.Date = Session.FiltersView.EndDate.Date;
             }
-            else
+            else if (returnDaily)
             {
-                // With the filter hidden, the range is just today, and it reuses the existing
-                // Session.FiltersView, so other filter values (status, text) carry over from the
-                // last screen.
+                // Today's returns start from a new FiltersView (every status, no text), so no
+                // filter from an earlier screen narrows them; the range is just today.
+                Session.FiltersView = new Model.Global.FiltersView();
                 Session.FiltersView.StartDate = DateTime.Now;
                 Session.FiltersView.EndDate = DateTime.Now;
             }
+            // Otherwise the caller has preset the range and status in Session.FiltersView (the
+            // report list's open, overdue and paid slips) and they are used as they are.
 
             StackLayoutDaily.IsVisible = showFilter;
             LabelTitle.Text = title;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using _belleno.Common;
 using _belleno.Converters;
 using _belleno.CustomRenderers;
@@ -13,8 +14,15 @@ namespace _belleno.View.Financial.Report
 {
     public partial class ReportExpense : ViewBase
     {
+        private DatePickerSystem DatePickerStart;
+        private DatePickerSystem DatePickerEnd;
+        private StackLayout LabelSearchLWEmpty;
+        private ListView LW;
+        private StackLayout StackLayoutFooter;
+        private Frame ImageOptions;
+
         /// <summary>
-        /// Builds the page in code; the footer binds ValueExpense, QuantityExpense and IsVisible
+        /// Builds the page in code; the footer binds Total, Quantity and IsVisible
         /// from the binding context, and the options button appears only while LW is visible.
         /// </summary>
         private void InitializeComponent()
@@ -96,8 +104,10 @@ namespace _belleno.View.Financial.Report
             startIcon.SetDynamicResource(Label.TextColorProperty, "LabelColorSystem");
             startStack.Children.Add(startIcon);
 
-            var startPicker = new DatePickerSystem
+            var startPicker = DatePickerStart = new DatePickerSystem
             {
+                // The picker shows the period queried (set before the event is wired).
+                Date = Session.FiltersView.StartDate,
                 FontFamily = "Oxygen-Regular",
                 FontSize = 14,
                 Format = "dd/MM/yyyy",
@@ -136,8 +146,9 @@ namespace _belleno.View.Financial.Report
             endIcon.SetDynamicResource(Label.TextColorProperty, "LabelColorSystem");
             endStack.Children.Add(endIcon);
 
-            var endPicker = new DatePickerSystem
+            var endPicker = DatePickerEnd = new DatePickerSystem
             {
+                Date = Session.FiltersView.EndDate,
                 FontFamily = "Oxygen-Regular",
                 FontSize = 14,
                 Format = "dd/MM/yyyy",
@@ -206,12 +217,7 @@ namespace _belleno.View.Financial.Report
             LW.GroupHeaderTemplate = groupHeaderTemplate;
 
             var itemTemplate = new DataTemplate();
-            var itemLoader = new vj
-            {
-                parentValues = new object[] { itemTemplate, LW, mainStack, contentView, rootLayout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = itemLoader.LoadDataTemplate;
+            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = LoadItemTemplate;
             LW.ItemTemplate = itemTemplate;
 
             mainStack.Children.Add(LW);
@@ -278,7 +284,7 @@ namespace _belleno.View.Financial.Report
                 FontFamily = "Oswald-Regular",
                 FontSize = 14
             };
-            totalValue.SetBinding(Label.TextProperty, new Binding("ValueExpense"));
+            totalValue.SetBinding(Label.TextProperty, new Binding("Total"));
             totalValue.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             totalStack.Children.Add(totalValue);
 
@@ -315,7 +321,7 @@ namespace _belleno.View.Financial.Report
                 FontFamily = "Oswald-Regular",
                 FontSize = 14
             };
-            typeValue.SetBinding(Label.TextProperty, new Binding("QuantityExpense"));
+            typeValue.SetBinding(Label.TextProperty, new Binding("Quantity"));
             typeValue.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
             typeStack.Children.Add(typeValue);
 
@@ -326,7 +332,7 @@ namespace _belleno.View.Financial.Report
             mainStack.Children.Add(StackLayoutFooter);
 
             contentView.Content = mainStack;
-            rootLayout.Children.Add(contentView);
+            ((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(contentView);
 
             // Floating options button
             ImageOptions = new Frame
@@ -364,7 +370,7 @@ namespace _belleno.View.Financial.Report
             };
             ImageOptions.Content = optionsIcon;
 
-            rootLayout.Children.Add(ImageOptions);
+            ((ICollection<Xamarin.Forms.View>)rootLayout.Children).Add(ImageOptions);
 
             Content = rootLayout;
         }

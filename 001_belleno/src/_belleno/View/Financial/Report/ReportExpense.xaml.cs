@@ -20,14 +20,15 @@ namespace _belleno.View.Financial.Report
 
         public ReportExpense()
         {
+            // Defaults the filter to the current month, from the first day to the last; for
+            // example, February 2024 gives the 1st to the 29th. Set before the layout, whose
+            // pickers show it.
+            Session.FiltersView.StartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+            Session.FiltersView.EndDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month));
+
             InitializeComponent();          
 
             StackLayoutFooter.BindingContext = new { IsVisible = false };
-
-            // Defaults the filter to the current month, from the first day to the last; for
-            // example, February 2024 gives the 1st to the 29th.
-            Session.FiltersView.StartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-            Session.FiltersView.EndDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month));
 
             // Must run after the dates are set, because the stored parameters are built from them.
             SetParametersSession();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using _belleno.Common;
 using _belleno.CustomRenderers;
 using Xamarin.Forms;
@@ -6,6 +7,13 @@ using Xamarin.Forms;
 namespace _belleno.View.Fiscal.Report {
 	
 	public partial class ReportFiscalInvoice : ViewBase {
+
+		private DatePickerSystem DatePickerStart;
+		private DatePickerSystem DatePickerEnd;
+		private StackLayout LabelSearchLWEmpty;
+		private ListView LW;
+		private StackLayout StackLayoutFooter;
+		private Frame ImageOptions;
 		
 		/// <summary>
 		/// Builds the page in code; parentValues order feeds the item template loader.
@@ -44,7 +52,8 @@ namespace _belleno.View.Fiscal.Report {
 			var dateStartIcon = new Label { FontFamily = "MaterialIconsRegular", FontSize = 20, Text = "\uE8DF", VerticalOptions = LayoutOptions.Center };
 			dateStartIcon.SetDynamicResource (Label.TextColorProperty, "LabelColorSystem");
 			dateStartStack.Children.Add (dateStartIcon);
-			var datePickerStart = new DatePickerSystem { FontFamily = "Oxygen-Regular", FontSize = 14, Format = "dd/MM/yyyy", MaximumDate = new DateTime (2100, 1, 1), MinimumDate = new DateTime (2019, 1, 1), WidthRequest = 100.0 };
+			// The pickers show the period queried (set before their events are wired).
+			var datePickerStart = DatePickerStart = new DatePickerSystem { Date = _dateSelectedStart, FontFamily = "Oxygen-Regular", FontSize = 14, Format = "dd/MM/yyyy", MaximumDate = new DateTime (2100, 1, 1), MinimumDate = new DateTime (2019, 1, 1), WidthRequest = 100.0 };
 			datePickerStart.DateSelected += this.DatePickerStart_DateSelected;
 			datePickerStart.SetDynamicResource (DatePicker.TextColorProperty, "LabelTextColorDefault");
 			dateStartStack.Children.Add (datePickerStart);
@@ -57,7 +66,7 @@ namespace _belleno.View.Fiscal.Report {
 			var dateEndIcon = new Label { FontFamily = "MaterialIconsRegular", FontSize = 20, Text = "\uE8DF", VerticalOptions = LayoutOptions.Center };
 			dateEndIcon.SetDynamicResource (Label.TextColorProperty, "LabelColorSystem");
 			dateEndStack.Children.Add (dateEndIcon);
-			var datePickerEnd = new DatePickerSystem { FontFamily = "Oxygen-Regular", FontSize = 14, Format = "dd/MM/yyyy", MaximumDate = new DateTime (2100, 1, 1), MinimumDate = new DateTime (2019, 1, 1), WidthRequest = 100.0 };
+			var datePickerEnd = DatePickerEnd = new DatePickerSystem { Date = _dateSelectedEnd, FontFamily = "Oxygen-Regular", FontSize = 14, Format = "dd/MM/yyyy", MaximumDate = new DateTime (2100, 1, 1), MinimumDate = new DateTime (2019, 1, 1), WidthRequest = 100.0 };
 			datePickerEnd.DateSelected += this.DatePickerEnd_DateSelected;
 			datePickerEnd.SetDynamicResource (DatePicker.TextColorProperty, "LabelTextColorDefault");
 			dateEndStack.Children.Add (datePickerEnd);
@@ -77,7 +86,7 @@ namespace _belleno.View.Fiscal.Report {
 			this.LW.SetDynamicResource (VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
 			this.LW.SetDynamicResource (ListView.SeparatorColorProperty, "LabelGray");
 			this.LW.ItemTapped += this.LW_ItemTapped;
-			var itemTemplateLoader = new ItemTemplateLoader { root = this };
+			var itemTemplateLoader = new InvoiceItemTemplate { root = this };
 			var itemTemplate = new DataTemplate (itemTemplateLoader.LoadDataTemplate);
 			itemTemplateLoader.parentValues = new object[] { itemTemplate, this.LW, mainStack, contentView, layoutRoot, this };
 			this.LW.ItemTemplate = itemTemplate;
@@ -102,7 +111,7 @@ namespace _belleno.View.Fiscal.Report {
 			totalsCaption.SetDynamicResource (Label.TextColorProperty, "LabelGray");
 			totalsStack.Children.Add (totalsCaption);
 			var totalsValue = new Label { FontFamily = "Oswald-Regular", FontSize = 14 };
-			totalsValue.SetBinding (Label.TextProperty, "ValueFiscalInvoice");
+			totalsValue.SetBinding (Label.TextProperty, "ValueTotal");
 			totalsValue.SetDynamicResource (Label.TextColorProperty, "LabelTextColorDefault");
 			totalsStack.Children.Add (totalsValue);
 			totalsGrid.Children.Add (totalsStack);
@@ -112,7 +121,7 @@ namespace _belleno.View.Fiscal.Report {
 			mainStack.Children.Add (this.StackLayoutFooter);
 
 			contentView.Content = mainStack;
-			layoutRoot.Children.Add (contentView);
+			((ICollection<Xamarin.Forms.View>)layoutRoot.Children).Add(contentView);
 
 			this.ImageOptions = new Frame { Padding = new Thickness (0), HasShadow = false, HeightRequest = 40.0, WidthRequest = 40.0, IsClippedToBounds = true };
 			this.ImageOptions.SetDynamicResource (VisualElement.BackgroundColorProperty, "LabelHeaderFlow");
@@ -124,7 +133,7 @@ namespace _belleno.View.Fiscal.Report {
 			this.ImageOptions.GestureRecognizers.Add (optionsTap);
 			this.ImageOptions.Clip = new global::Xamarin.Forms.Shapes.EllipseGeometry { Center = new Point (20, 20), RadiusX = 20.0, RadiusY = 20.0 };
 			this.ImageOptions.Content = new Label { FontFamily = "MaterialIconsRegular", FontSize = 28, HorizontalOptions = LayoutOptions.Center, Text = "\uE5D3", TextColor = Color.White, VerticalOptions = LayoutOptions.Center };
-			layoutRoot.Children.Add (this.ImageOptions);
+			((ICollection<Xamarin.Forms.View>)layoutRoot.Children).Add(this.ImageOptions);
 
 			this.Content = layoutRoot;
 		}

@@ -8,6 +8,9 @@ namespace _belleno.View.Fiscal.Report
     {
         private sealed partial class InvoiceItemTemplate
         {
+            internal object[] parentValues;
+            internal ReportFiscalInvoice root;
+
             /// <summary>
             /// Builds a fresh cell each call, so every row gets its own views and bindings; the
             /// bindings resolve against the row's item through the inherited binding context.

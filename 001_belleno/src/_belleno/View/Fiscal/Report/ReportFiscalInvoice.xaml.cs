@@ -22,14 +22,15 @@ namespace _belleno.View.Fiscal.Report
 
         public ReportFiscalInvoice()
         {
+            // Default range runs from the first day of the current month to today, both sent as
+            // yyyy-MM-dd dates; set before the layout, whose pickers show it.
+            _dateSelectedStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+            _dateSelectedEnd = DateTime.Now.Date;
             InitializeComponent();
             // Footer starts hidden until the first load finishes; bound to an anonymous object, so
             // every change replaces the whole context.
             StackLayoutFooter.BindingContext = new { IsVisible = false };
-            // Default range runs from the first day of the current month to today, both sent as
-            // yyyy-MM-dd dates.
-            _dateSelectedStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-            _dateSelectedEnd = DateTime.Now.Date;
+            Session.EndPointCurrent = EndPoint.FiscalInvoiceReport;
             LoadReport();
             // IsRefreshing is cleared as soon as LoadReport returns, before its awaited request
             // finishes, because async void cannot be awaited.
@@ -44,6 +45,7 @@ namespace _belleno.View.Fiscal.Report
         {
             await StarLoading();
 
+            Session.EndPointCurrentParamaters = $"&dateStart={_dateSelectedStart:yyyy-MM-dd}&dateEnd={_dateSelectedEnd:yyyy-MM-dd}";
             var _itemFiscalInvoiceStatus = await _serviceApi.GetWSGeneric<TopFiscalInvoiceView>($"{EndPoint.FiscalInvoiceReport}?dateStart={_dateSelectedStart:yyyy-MM-dd}&dateEnd={_dateSelectedEnd:yyyy-MM-dd}", false);
             if (_itemFiscalInvoiceStatus.Any())
             {

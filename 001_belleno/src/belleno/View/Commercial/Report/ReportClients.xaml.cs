@@ -28,7 +28,11 @@ namespace _belleno.View.Commercial.Report
 
             // Set before LoadReport, which reads this endpoint to build the request.
             _belleno.Common.Session.EndPointCurrent = EndPoint.ClientReport;
-            _belleno.Common.Session.EndPointCurrentDownloadXlsx = EndPoint.ProductReportDownload;
+            _belleno.Common.Session.EndPointCurrentDownloadXlsx = EndPoint.ClientReportDownload;
+            // The birthday filter is the only one this report has, so a filter left by another
+            // screen (or by an earlier birthday listing) must not reach the request or the e-mail.
+            _belleno.Common.Session.FiltersView.Filter = isBirthDate ? "?birthDate=true" : "";
+            _belleno.Common.Session.EndPointCurrentParamaters = isBirthDate ? "&birthDate=true" : "";
 
             LoadReport();
 
@@ -57,8 +61,8 @@ namespace _belleno.View.Commercial.Report
                 _r.ForEach(ew => { ew.RowNumber = countRow++; ew.IsReportByBirthDate = _isBirthDate; });
                 LW.IsVisible = true;
                 LabelSearchLWEmpty.IsVisible = false;
-                // The footer binds to an anonymous object, so its Quantity label and IsVisible
-                // binding find no matching property.
+                // The footer binds to an anonymous object, so the XAML binds QuantityValues and
+                // IsFooter.
                 StackLayoutFooter.BindingContext = new { QuantityValues = _r.Count(), IsFooter = true };
                 LW.ItemsSource = _r;
 
