@@ -27,7 +27,10 @@ namespace _belleno.Common {
             return await DependencyService.Get<IBluetoothPrinter>().Print(bitmap, velocity);
         }
 
-        public static async Task<bool> Print(List<SKBitmap> listBitmap, int velocity) {
+        /// <summary>
+        /// The bank slips call this without a velocity; they take the slip's 256 (PrintTests.PrintBankSlip).
+        /// </summary>
+        public static async Task<bool> Print(List<SKBitmap> listBitmap, int velocity = 256) {
             return await DependencyService.Get<IBluetoothPrinter>().Print(listBitmap, velocity);
         }
 

@@ -88,7 +88,7 @@ namespace _belleno.ManagmentFiscalInvoice
                 }
                 catch (Exception)
                 {
-                    Session.SaleCurrent.Errors.Add($"Não foi possível gerar a NF-e do cliente {Session.SaleCurrent.Client.Name}. Verifique se o produto { product.Name} está parametrizado corretamente (NCM/Aliquotas/imposto por UF/ etc.)");
+                    Session.SaleCurrent.Errors.Add($"Não foi possível gerar a NF-e do cliente {Session.SaleCurrent.Client.Name}. Verifique se o produto { product?.Name} está parametrizado corretamente (NCM/Aliquotas/imposto por UF/ etc.)");
                     return false;
                 }
             }

@@ -200,8 +200,10 @@ namespace _belleno.Print
 
                 log.Add(obs, "Sem detalhes");
 
-                // The report shares the flag used by the sale slip and clears it on failure.
-                Session.SaleCurrent.PrintingSimpleSale = false;
+                // The report shares the flag used by the sale slip and clears it on failure; outside a sale
+                // there is no current sale to clear.
+                if (Session.SaleCurrent != null)
+                    Session.SaleCurrent.PrintingSimpleSale = false;
             }
         }
     }

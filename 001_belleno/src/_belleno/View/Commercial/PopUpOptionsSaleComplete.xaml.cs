@@ -166,6 +166,10 @@ namespace _belleno.View.Commercial
 
         }
 
+        private async void TapGestureRecognizerPrintSale_Tapped(object sender, EventArgs e) => await Print.PrintSimpleSale.Print();
+
+        private async void TapGestureRecognizerGenerateNFe_Tapped(object sender, EventArgs e) => await Fiscal.PopUpFiscalInvoiceGenerate.Open(GenerateOrViewNFSe);
+
         #endregion
     }
 }

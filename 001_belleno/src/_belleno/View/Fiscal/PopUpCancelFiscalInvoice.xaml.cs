@@ -17,14 +17,24 @@ namespace _belleno.View.Fiscal
     {
         private Guid _saleId;
         private ServiceFiscalInvoiceHistoryApi _serviceApi = new ServiceFiscalInvoiceHistoryApi();
+        private ServiceNFSeHistoryApi _serviceNFSeApi = new ServiceNFSeHistoryApi();
+        /// <summary>
+        /// With true the sale's NFS-e is cancelled (NFS-e route) instead of its NF-e; the result still
+        /// reaches the callers as a FiscalInvoice.
+        /// </summary>
+        private bool _nfse;
+        private string _originTitle = "NF-e";
         public EventHandler<FiscalInvoice> CallbackEventHandlerCancelFiscal;
         
 
-        public PopUpCancelFiscal(Guid saleId)
+        public PopUpCancelFiscal(Guid saleId, bool nfse = false)
         {
             InitializeComponent();
 
             this._saleId = saleId;
+            this._nfse = nfse;
+            _originTitle = nfse ? "NFS-e" : "NF-e";
+            LabelReason.Text = $"Para cancelar a {_originTitle} informe o motivo";
             // Leaves 15 units each side, matching the layout margin of 15.
             StacklayoutPopUp.WidthRequest = DataDeviceAndApp.screenWidth - 30;
         }
@@ -41,7 +51,7 @@ namespace _belleno.View.Fiscal
                     reason = EntryReason.Text
                 }
             };
-            FiscalInvoice fCancel = await _serviceApi.CancelFiscalInvoice(objSend.JsonSerialize());
+            FiscalInvoice fCancel = _nfse ? FromNFSe(await _serviceNFSeApi.CancelNFSe(objSend.JsonSerialize())) : await _serviceApi.CancelFiscalInvoice(objSend.JsonSerialize());
             // The loading popup is popped on both branches before any message is shown, so the
             // alert is not stacked under the spinner.
             if (!fCancel.Errors.Any())
@@ -49,11 +59,11 @@ namespace _belleno.View.Fiscal
                 await PopupNavigation.Instance.PopAsync();
                 if (fCancel.FiscalInvoiceStatus == EFiscalInvoiceStatus.CancelamentoDeNFeNaoHomologado)
                 {
-                    await _messages.Show("NF-e não cancelada. Verifique o status da NF-e", true, ETypeAlert.Warning);
+                    await _messages.Show($"{_originTitle} não cancelada. Verifique o status da {_originTitle}", true, ETypeAlert.Warning);
                 }
                 else
                 {
-                    await _messages.Show("NF-e cancelada", true, ETypeAlert.Success);
+                    await _messages.Show($"{_originTitle} cancelada", true, ETypeAlert.Success);
 
                     // The linked order is cancelled only after a successful, homologated invoice
                     // cancellation; a rejected cancellation leaves the order untouched.
@@ -73,6 +83,25 @@ namespace _belleno.View.Fiscal
                 await PopupNavigation.Instance.PopAsync();
                 await _messages.Show(fCancel.Errors, true, ETypeAlert.Error);
             }
+        }
+
+        /// <summary>
+        /// The NFS-e answer in the form the callers read: a cancellation the city did not accept
+        /// becomes the NF-e's "not homologated" status.
+        /// </summary>
+        private static FiscalInvoice FromNFSe(NFSe nfse)
+        {
+            return new FiscalInvoice
+            {
+                Errors = nfse.Errors,
+                MessageResult = nfse.MessageResult,
+                Client = nfse.Client,
+                CreatedAt = nfse.CreatedAt,
+                Number = nfse.Number,
+                Serie = nfse.Serie,
+                KeyAccess = nfse.KeyAccess,
+                FiscalInvoiceStatus = nfse.NFSeStatus == ENFSeStatus.NotCanceled ? EFiscalInvoiceStatus.CancelamentoDeNFeNaoHomologado : EFiscalInvoiceStatus.CancelamentoDeFiscalInvoiceHomologado
+            };
         }
 
         void EntryReason_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)

@@ -16,7 +16,6 @@ using static _belleno.Common.Enums;
 namespace _belleno.View.Fiscal
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("View\\Fiscal\\PopUpDetailMyAccountant.xaml")]
     public partial class PopUpDetailMyAccountant : ViewBasePopUp
     {
         #region Declarações

@@ -92,9 +92,8 @@ namespace _belleno.View.Fiscal
 							TributeNCMId = this._entity.TributeNCMId
 						};
 
-						// The existence check matches on state code only, across every stored row,
-						// not just this NCM's rows.
-						if (!checkExist.Any(ew => ew.CodeState == gew.Code))
+						// A state row exists when this NCM already has one for the state code.
+						if (!checkExist.Any(ew => ew.CodeState == gew.Code && ew.TributeNCMId == this._entity.TributeNCMId))
 							this._repositoryNCMState.Add(tributeNCM, false);
 						else
 							this._repositoryNCMState.Update(tributeNCM, false);

@@ -58,21 +58,21 @@ namespace _belleno.View.Fiscal
 
             await StarLoading();
 
+            // The session may hold no sale while viewing an invoice from history; one is created
+            // so the send (which reads its referenced keys) and the invoice result below have somewhere to go.
+            if (Session.SaleCurrent == null)
+            {
+                Session.SaleCurrent = new Model.Commercial.Sale();
+            }
+
             var r = await _serviceFiscalInvoiceHistoryApi.Send(_entity.SaleId, true);
 
             // On errors, nothing after this point runs, so the session sale, the entity and the
             // labels keep their previous values.
             if (r.Errors.Any())
             {
-                await _messages.Show("Não foi possível gerar a NF-e. " + string.Join(",", r.Errors.Select(ew => ew).ToArray()), true, ETypeAlert.Error);
+                await _messages.Show("Não foi possível gerar a NF-e. " + string.Join(",", r.Errors.Select(ew => ew).ToArray()), true, ETypeAlert.Error, 1, true);
                 return;
-            }
-
-            // The session may hold no sale while viewing an invoice from history; one is created
-            // so the invoice result below has somewhere to go.
-            if (Session.SaleCurrent == null)
-            {
-                Session.SaleCurrent = new Model.Commercial.Sale();
             }
 
             Session.SaleCurrent.FiscalInvoice = new Model.Fiscal.FiscalInvoice
@@ -85,7 +85,7 @@ namespace _belleno.View.Fiscal
             if (r.FiscalInvoiceStatus == EFiscalInvoiceStatus.AutorizadoUsoFiscalInvoice)
             {
                 Session.SaleCurrent.FiscalInvoiceGenerated = true;
-                await _messages.Show($"NF-e {r.Number} - {_entity.Client} autorizada com sucesso", true, ETypeAlert.Success);
+                await _messages.Show($"NF-e {r.Number} - {_entity.Client} autorizada com sucesso", true, ETypeAlert.Success, 1, true);
             }
             else
             {
@@ -93,7 +93,7 @@ namespace _belleno.View.Fiscal
 
                 Session.SaleCurrent.FiscalInvoiceGenerated = false;
 
-                await _messages.Show(msg, true, ETypeAlert.Warning);
+                await _messages.Show(msg, true, ETypeAlert.Warning, 1, true);
             }
 
             _entity.MessageResult = r.MessageResult;

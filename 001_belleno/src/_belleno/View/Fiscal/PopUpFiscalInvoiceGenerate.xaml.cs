@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using _belleno.Common;
+using _belleno.ManagmentFiscalInvoice;
 using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
 using _belleno.Model.Fiscal;
@@ -28,6 +30,24 @@ namespace _belleno.View.Fiscal
             StacklayoutPopUp.WidthRequest = Session.DataDeviceAndApp.screenWidth - 40;
         }
 
+        /// <summary>
+        /// Builds the NF-e of the session's saved sale (next number, access key, ICMS per item) and
+        /// opens this popup for the freight and the referenced keys; the send's result, or null when
+        /// cancelled, goes to callback. When the NF-e cannot be built, the sale's errors are shown instead.
+        /// </summary>
+        public static async Task Open(Action<FiscalInvoiceView> callback)
+        {
+            if (!new GenerateFiscalInvoice().Generate())
+            {
+                await new Messages().Show(Session.SaleCurrent.Errors, true, ETypeAlert.Error);
+                return;
+            }
+
+            var page = new PopUpFiscalInvoiceGenerate();
+            page.CallbackEventHandlerFiscalInvoiceGenerate += (sender, e) => callback(e);
+            await PopupNavigation.Instance.PushAsync(page);
+        }
+
         private async void TapGestureRecognizerSave_Tapped(object sender, EventArgs e)
         {
             await _animation.AnimateAsync(sender);
@@ -36,7 +56,7 @@ namespace _belleno.View.Fiscal
             {
                 if (String.IsNullOrEmpty(EntryReferenced.Text))
                 {
-                    await _messages.Show("Informe a chave de acesso da(s) Danfe(s) que está devolvendo", true, ETypeAlert.Error, Resource.ErrorMessage);
+                    await _messages.Show("Informe a chave de acesso da(s) Danfe(s) que está devolvendo", true, ETypeAlert.Error, 1);
                     return;
                 }
 
@@ -50,7 +70,7 @@ namespace _belleno.View.Fiscal
                                       "Ela deve conter 44 digitos",
                                       "Para mais de uma danfe, separe por , (virgula)"
                                   };
-                    await _messages.Show(message, true, ETypeAlert.Error, Resource.ErrorMessage);
+                    await _messages.Show(message, true, ETypeAlert.Error, 1);
                     return;
                 }
             }
@@ -59,7 +79,7 @@ namespace _belleno.View.Fiscal
             // owner option clears any carrier already selected.
             if (RadioButtonTransported.IsChecked && Session.SaleCurrent.FiscalInvoice.ShippingTransport == null)
             {
-                await _messages.Show("Escolha a transportadora", true, ETypeAlert.Error, Resource.ErrorMessage);
+                await _messages.Show("Escolha a transportadora", true, ETypeAlert.Error, 1);
                 return;
             }
 
@@ -97,7 +117,7 @@ namespace _belleno.View.Fiscal
 
             if (fiscalInvoiceView.Errors.Any())
             {
-                await _messages.Show(String.Join(",", fiscalInvoiceView.Errors.ToArray()), true, ETypeAlert.Error, Resource.ErrorMessage);
+                await _messages.Show(String.Join(",", fiscalInvoiceView.Errors.ToArray()), true, ETypeAlert.Error, 1);
                 return;
             }
 
@@ -123,7 +143,7 @@ namespace _belleno.View.Fiscal
 
                 var meesage = $"NF-e {fiscalInvoiceView.Number} - {fiscalInvoiceView.Client}  não autorizada. {fiscalInvoiceView.MessageResult}";
 
-                await _messages.Show(meesage, true, ETypeAlert.Warning, Resource.ErrorMessage);
+                await _messages.Show(meesage, true, ETypeAlert.Warning, 1);
 
                 Session.SaleCurrent.FiscalInvoiceStatus = fiscalInvoiceView.FiscalInvoiceStatus;
                 Session.SaleCurrent.FiscalInvoiceGenerated = false;

@@ -106,7 +106,7 @@ namespace _belleno.View.Fiscal
             await _animation.AnimateAsync(sender);
             _fire = true;
 
-            var page = new PopUpCancelFiscal(_entity.SaleId);
+            var page = new PopUpCancelFiscal(_entity.SaleId, true);
             page.CallbackEventHandlerCancelFiscal += CallbackEventHandlerCancelFiscal;
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(page);
         }
