@@ -18,6 +18,7 @@ namespace _belleno.View.Fiscal
         private Guid _saleId;
         private bool _nfse;
         private ServiceFiscalInvoiceHistoryApi _serviceApi = new ServiceFiscalInvoiceHistoryApi();
+        private string _originTitle = "NF-e";
         public EventHandler<FiscalInvoice> CallbackEventHandlerCancelFiscal;
         
 
@@ -27,6 +28,8 @@ namespace _belleno.View.Fiscal
 
             this._saleId = saleId;
             this._nfse = nfse;
+            _originTitle = nfse ? "NFS-e" : "NF-e";
+            LabelReason.Text = $"Para cancelar a {_originTitle} informe o motivo";
             // Leaves 15 units each side, matching the layout margin of 15.
             StacklayoutPopUp.WidthRequest = DataDeviceAndApp.screenWidth - 30;
         }
@@ -51,11 +54,11 @@ namespace _belleno.View.Fiscal
                 await PopupNavigation.Instance.PopAsync();
                 if (fCancel.FiscalInvoiceStatus == EFiscalInvoiceStatus.CancelamentoDeNFeNaoHomologado)
                 {
-                    await _messages.Show("NF-e não cancelada. Verifique o status da NF-e", true, ETypeAlert.Warning);
+                    await _messages.Show($"{_originTitle} não cancelada. Verifique o status da {_originTitle}", true, ETypeAlert.Warning);
                 }
                 else
                 {
-                    await _messages.Show("NF-e cancelada", true, ETypeAlert.Success);
+                    await _messages.Show($"{_originTitle} cancelada", true, ETypeAlert.Success);
 
                     // The linked order is cancelled only after a successful, homologated invoice
                     // cancellation; a rejected cancellation leaves the order untouched.
