@@ -90,8 +90,9 @@ namespace _belleno.Service
             resumeSale.InvoiceCurrentMonth = !isNew ? resumeSale.InvoiceCurrentMonth = resumeSale.InvoiceCurrentMonth - Session.SaleCurrent.ValueFinalSaleWithDiscount : resumeSale.InvoiceCurrentMonth = resumeSale.InvoiceCurrentMonth + Session.SaleCurrent.ValueFinalSaleWithDiscount;
 
             // The first stored summary row is updated in place. GetFirst is assumed to return a
-            // row, because a null one would fail at the first field read.
-            repositorySale.Update(resumeSale, false);
+            // row, because a null one would fail at the first field read. The row is the server's
+            // summary kept on the device, so it is not queued for upload (it has no Sync column).
+            repositorySale.Update(resumeSale, true);
         }
     }
 }

@@ -135,8 +135,11 @@ namespace _belleno.Model.Commercial
         #region Flow state
         [Ignore]
         public bool Saved { get; set; }
+        /// <summary>
+        /// A sale can be changed unless a bank slip of it was paid or its NF-e was authorized.
+        /// </summary>
         [Ignore]
-        public bool ChangePermitted { get; set; }
+        public bool ChangePermitted => !BankSlipGeneratedAndPaid && !FiscalInvoiceGenerated;
         [Ignore]
         public bool DirectToComplete { get; set; }
         [Ignore]

@@ -24,11 +24,6 @@ namespace _belleno.View.Commercial
         /// </summary>
         private Frame ImageNew;
 
-        public ListHistoryCommercial()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the whole page in code.
         /// </summary>
@@ -132,7 +127,7 @@ namespace _belleno.View.Commercial
             };
             LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
             LW.ItemAppearing += LW_ItemAppearing;
-            var itemTemplateLoader = new ItemTemplateLoader { root = this };
+            var itemTemplateLoader = new ws { root = this };
             LW.ItemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
 
             var body = new StackLayout();
@@ -189,22 +184,6 @@ namespace _belleno.View.Commercial
                 yConstraint: Constraint.RelativeToParent(parent => parent.Height - 55));
 
             Content = layout;
-        }
-
-        private async void LW_ItemAppearing(object sender, ItemVisibilityEventArgs e)
-        {
-        }
-
-        private void Back_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private void TapGestureRecognizerFilter_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void TapGestureRecognizernewSale_Tapped(object sender, EventArgs e)
-        {
         }
     }
 }

@@ -8,6 +8,8 @@ namespace _belleno.View.Commercial
 	{
 		private sealed partial class ws
 		{
+			internal ListHistoryCommercial root;
+
 			/// <summary>
 			/// Builds one order row for the history list; a fresh ViewCell is returned on every
 			/// call, so nothing is shared between rows and each row binds to its own order through

@@ -49,6 +49,7 @@ namespace _belleno.View.Commercial
 
                 if (sale.Errors.Any())
                 {
+                    await PopupNavigation.Instance.PopAsync(true);
                     await _messages.Show(sale.Errors.FirstOrDefault(), true, ETypeAlert.Error);
                     return;
                 }
@@ -72,10 +73,10 @@ namespace _belleno.View.Commercial
             {
                 ServiceSale serviceSale = new ServiceSale();
 
-                await serviceSale.Cancel(SaleCurrent.SaleId);
+                // The offline totals read the current sale, which Cancel clears, so they go first.
+                serviceSale.UpdateInvoiceOffline(false);
 
-                ServiceSale _serviceSale = new ServiceSale();
-                _serviceSale.UpdateInvoiceOffline(false);
+                await serviceSale.Cancel(SaleCurrent.SaleId);
 
                 await PopupNavigation.Instance.PopAllAsync(true);
 

@@ -88,6 +88,7 @@ namespace _belleno.View.Commercial
                     PriceSold = prod.Price,
                     PriceSoldWithDiscount = prod.PriceSoldWithDiscount,
                     Quantity = prod.Quantity,
+                    IsPercentDiscount = prod.IsPercentDiscount,
                     PercentDiscount = prod.PercentDiscount,
                     PurchasePrice = prod.PurchasePrice,
                     PercentPaymentCommission = prod.PercentPaymentCommission,

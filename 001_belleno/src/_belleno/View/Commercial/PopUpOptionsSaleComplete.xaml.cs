@@ -1,6 +1,14 @@
 using _belleno.Common;
 using static _belleno.Common.Enums;
 using _belleno.Model.Commercial;
+using _belleno.Model.Fiscal;
+using _belleno.Model.Fiscal.Resume;
+using _belleno.Print;
+using _belleno.View.Administration;
+using _belleno.View.Financial;
+using _belleno.View.Fiscal;
+using _belleno.View.Global;
+using Xamarin.Essentials;
 using _belleno.Repository;
 using _belleno.Service;
 using Rg.Plugins.Popup.Services;
@@ -13,6 +21,49 @@ namespace _belleno.View.Commercial
 {
     public partial class PopUpOptionsSaleComplete
     {
+        #region Fields
+
+        /// <summary>
+        /// True when the sale came from the sales history: edit and convert reload it from the
+        /// server first.
+        /// </summary>
+        private bool _fromHistory;
+
+        /// <summary>
+        /// Set when something on this popup changed the sale (NF-e, bank slip), so the list that
+        /// opened it reloads when it closes.
+        /// </summary>
+        private bool _reloadOrigin;
+
+        public event EventHandler CallbackEventHandlerPopUpOptionsSaleComplete;
+
+        #endregion
+
+        #region Constructor
+
+        public PopUpOptionsSaleComplete(bool fromHistory)
+        {
+            InitializeComponent();
+
+            _fromHistory = fromHistory;
+
+            BindingContext = Session.SaleCurrent;
+
+            StacklayoutPopUp.WidthRequest = Session.DataDeviceAndApp.screenWidth - 30;
+
+            // NF-e is offered only to companies that issue it, and never for a budget. Once issued,
+            // the generate area is disabled and share and print are shown instead.
+            StackLayoutNFe.IsVisible = Session.Company.EnableFiscalInvoice && !Session.SaleCurrent.TypeSale.IsBudget;
+            StackLayoutNFe.IsEnabled = !Session.SaleCurrent.FiscalInvoiceGenerated;
+            StackLayoutNFe.Opacity = Session.SaleCurrent.OpacityGenerateFiscalInvoicePrint;
+            StackLayoutNFeShare.IsVisible = StackLayoutNFe.IsVisible && Session.SaleCurrent.FiscalInvoiceGenerated;
+            StackLayoutNFePrint.IsVisible = StackLayoutNFeShare.IsVisible;
+            LabelCurvedCornersNFe.Text = Session.SaleCurrent.FiscalInvoiceGenerated ? string.Format("NF-e {0}", Session.SaleCurrent.FiscalInvoiceNumber) : "Gerar";
+            FrameLabelCurvedCornersNFe.BackgroundColor = Session.SaleCurrent.FiscalInvoiceGenerated ? ColorsApp.PrimaryColorApp : ColorsApp.BellAlert;
+        }
+
+        #endregion
+
         #region Loading...
 
         /// <summary>
@@ -90,9 +141,10 @@ namespace _belleno.View.Commercial
                 {
                     var repositoryTypeSale = new Repository<TypeSale>();
                     var types = repositoryTypeSale.GetAll();
-                    // This matches the sale type by its exact name "VENDA". If no type has that
-                    // name, retail is null and the next line throws into the catch.
-                    var retail = types.FirstOrDefault(ew => ew.Name == "VENDA");
+                    // The sale type is matched by its name "VENDA", ignoring case, as when a sale
+                    // starts. If no type has that name, retail is null and the next line throws
+                    // into the catch.
+                    var retail = types.FirstOrDefault(ew => ew.Name.ToUpper() == "VENDA");
 
                     Session.SaleCurrent.TypeSaleId = retail.TypeSaleId;
                     Session.SaleCurrent.TypeSale = retail;
@@ -156,14 +208,189 @@ namespace _belleno.View.Commercial
 
         #region Events
 
-        private void TapGestureRecognizerPrintNFSe_Tapped(object sender, EventArgs e)
+        private async void TapGestureRecognizerPrintNFSe_Tapped(object sender, EventArgs e)
         {
+            await _animation.AnimateAsync(sender);
 
+            if (!Session.ParametersMobile.IsPrinterSelected)
+            {
+                await PopupNavigation.Instance.PushAsync(new Printers());
+                return;
+            }
+
+            // The printer reads the NF-e data of the sale from the server copy.
+            await PrintFiscalInvoice.Print(await new ServiceFiscalInvoiceHistoryApi(null).GetToPrint(Session.SaleCurrent.SaleId));
         }
 
-        private void TapGestureRecognizerShareNFSe_Tapped(object sender, EventArgs e)
+        private async void TapGestureRecognizerShareNFSe_Tapped(object sender, EventArgs e)
         {
+            await _animation.AnimateAsync(sender);
 
+            try
+            {
+                var pdf = await new ServiceFiscalInvoiceHistoryApi(null).GetPDFBySaleId(Session.SaleCurrent.SaleId);
+
+                await Share.RequestAsync(new ShareFileRequest
+                {
+                    Title = "Segue NF-e",
+                    File = new ShareFile(pdf.FullPath, "application/pdf")
+                });
+            }
+            catch (Exception)
+            {
+                await _messages.Show("Não foi possível compartilhar. Tente novamente.", true, ETypeAlert.Error);
+            }
+        }
+
+        private async void TapGestureRecognizerNFe_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+
+            ImageImageCompleteNFe.IsVisible = false;
+            ImageLoadingImageCompleteNFe.IsVisible = true;
+
+            // The generate popup edits the invoice settings (freight, carrier) on the sale's
+            // invoice, so a sale without one gets it here.
+            if (Session.SaleCurrent.FiscalInvoice == null)
+                Session.SaleCurrent.FiscalInvoice = new FiscalInvoice { SaleId = Session.SaleCurrent.SaleId };
+
+            var popUp = new PopUpFiscalInvoiceGenerate();
+            popUp.CallbackEventHandlerFiscalInvoiceGenerate += CallbackEventHandlerFiscalInvoiceGenerate;
+
+            await PopupNavigation.Instance.PushAsync(popUp);
+        }
+
+        private void CallbackEventHandlerFiscalInvoiceGenerate(object sender, FiscalInvoiceView e)
+        {
+            GenerateOrViewNFSe(e);
+        }
+
+        private async void TapGestureRecognizerView_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+            await PopupNavigation.Instance.PushAsync(new PopUpSaleDetail(Session.SaleCurrent, _fromHistory));
+        }
+
+        private async void TapGestureRecognizerPrint_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+
+            if (!Session.ParametersMobile.IsPrinterSelected)
+            {
+                await PopupNavigation.Instance.PushAsync(new Printers());
+                return;
+            }
+
+            var sale = await LoadSaleToPrint();
+
+            if (sale != null)
+                await PrintSimpleSale.Print(sale);
+        }
+
+        private async void TapGestureRecognizerShare_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+
+            var sale = await LoadSaleToPrint();
+
+            if (sale == null)
+                return;
+
+            try
+            {
+                // The slip is drawn as for printing and saved as a PDF in Session.File.
+                await PrintSimpleSale.Print(sale, true);
+
+                await Share.RequestAsync(new ShareFileRequest
+                {
+                    Title = $"Segue {sale.TypeSale.NameLowerCase} {sale.NumberDetail}",
+                    File = new ShareFile(Session.File.FirstOrDefault().FullPath, "application/pdf")
+                });
+            }
+            catch (Exception)
+            {
+                await _messages.Show("Não foi possível compartilhar. Tente novamente.", true, ETypeAlert.Error);
+            }
+        }
+
+        /// <summary>
+        /// A sale from the history list carries no items, so the full sale is read from the server
+        /// before it is printed; null when that fails.
+        /// </summary>
+        private async System.Threading.Tasks.Task<Sale> LoadSaleToPrint()
+        {
+            if (!_fromHistory)
+                return Session.SaleCurrent;
+
+            var sale = await new ServiceSaleHistoryApi(null).GetDetail(Session.SaleCurrent.SaleId);
+
+            if (sale.Errors.Any())
+            {
+                await _messages.Show(sale.Errors.FirstOrDefault(), true, ETypeAlert.Error);
+                return null;
+            }
+
+            return sale;
+        }
+
+        private async void TapGestureRecognizerSendMail_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+            await PopupNavigation.Instance.PushAsync(new PopUpSendMailSaleFiscalInvoice());
+        }
+
+        private async void TapGestureRecognizerBankSlip_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+
+            // Slips already generated are printed or shared; otherwise they are generated after
+            // interest and due dates are set.
+            if (Session.SaleCurrent.BankSlipGenerated)
+            {
+                await PopupNavigation.Instance.PushAsync(new PopUpBankSlipPrintAndShare(true, _fromHistory));
+                return;
+            }
+
+            var popUp = new PopUpBankSlipInterestAndEditDueDate();
+            popUp.CallbackEventBankSlipInterestAndEditDueDate += CallbackEventBankSlipInterestAndEditDueDate;
+
+            await PopupNavigation.Instance.PushAsync(popUp);
+        }
+
+        private void CallbackEventBankSlipInterestAndEditDueDate(object sender, bool e)
+        {
+            _reloadOrigin = _reloadOrigin || e;
+        }
+
+        private void TapGestureRecognizerEdit_Tapped(object sender, EventArgs e)
+        {
+            EditOrConvertToSale(false);
+        }
+
+        private void TapGestureRecognizerConvertToSale_Tapped(object sender, EventArgs e)
+        {
+            EditOrConvertToSale(true);
+        }
+
+        /// <summary>
+        /// After a sale just saved in the flow, closing goes back to the main page (the flow pages
+        /// are dropped); from a list it only closes, and the list reloads when the sale changed.
+        /// </summary>
+        private async void TapGestureRecognizerClose_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+
+            if (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is SaleFlowResume)
+            {
+                await PopupNavigation.Instance.PopAllAsync();
+                Application.Current.MainPage = new MainPage(EDirectTo.Main, false);
+                return;
+            }
+
+            await PopupNavigation.Instance.PopAsync();
+
+            if (_reloadOrigin)
+                CallbackEventHandlerPopUpOptionsSaleComplete?.Invoke(this, null);
         }
 
         #endregion

@@ -5,7 +5,7 @@ using static _belleno.Common.Enums;
 using _belleno.FluentValidation;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
-using FluentValidation.Results;
+using global::FluentValidation.Results;
 using global::Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;

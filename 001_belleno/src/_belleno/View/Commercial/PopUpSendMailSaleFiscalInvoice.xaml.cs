@@ -48,6 +48,16 @@ namespace _belleno.View.Commercial
             await _animation.AnimateAsync(sender);
 
             await _sendMailAPI.Send(string.Format("{0}?saleId={1}", EndPoint.SaleSendMail, Session.SaleCurrent.SaleId), true);
+            await _sendMailAPI.Send(string.Format("{0}?saleId={1}", EndPoint.FiscalInvoiceSendMailBySaleId, Session.SaleCurrent.SaleId), true);
+
+            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(true);
+        }
+
+        protected async void TapGestureRecognizerSendBankSlip_Tapped(object sender, EventArgs e)
+        {
+            await _animation.AnimateAsync(sender);
+
+            await _sendMailAPI.Send(string.Format("{0}?saleId={1}", EndPoint.BankSlipSendMailBySaleId, Session.SaleCurrent.SaleId), true);
 
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(true);
         }

@@ -9,25 +9,7 @@ using Rg.Plugins.Popup.Services;
 
 namespace _belleno.View.Commercial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SaleFlowClient : ViewBase {
-		public SaleFlowClient() {
-		    // BindingContext is set before InitializeComponent so XAML bindings resolve against
-		    // the view model as soon as they are created.
-		    BindingContext = Locator.SaleFlowClientViewModel;
-			InitializeComponent ();
-
-            // The walk runs after InitializeComponent so it sees the XAML tree; images added
-            // later, such as those built by LoadClientItemTemplate, are not wired to
-            // CachedImage_Error here.
-            foreach (Element section in this.Content.Descendants()) {
-				if (section is CachedImage) {
-					CachedImage cachedImage = section as CachedImage;
-                    cachedImage.Error += CachedImage_Error;
-                }
-            }
-		}
-
 		/// <summary>
 		/// Builds one client row: a 50-unit column for initials, a star column for text, and a
 		/// 60-unit column holding the finance tag on row 0 and the pending icon or spinner on row

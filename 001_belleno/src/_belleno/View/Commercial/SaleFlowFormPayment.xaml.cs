@@ -56,7 +56,7 @@ namespace _belleno.View.Commercial
 
       if (fp.HasCondition)
       {
-				await Navigation.PushModalAsync(new SaleFlowPaymentCondition(hasData: false));
+				await Navigation.PushModalAsync(new SaleFlowPaymentCondition(looseBankSlip: false));
 			}
       else if(fp.Name == "PIX")
       {

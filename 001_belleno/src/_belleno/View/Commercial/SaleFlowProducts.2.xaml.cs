@@ -11,6 +11,7 @@ namespace _belleno.View.Commercial
     using _belleno.Model.Global;
     using _belleno.Model.Commercial;
     using System.Collections.ObjectModel;
+    using System.Collections.Generic;
     using Xamarin.Forms.Xaml;
     using Rg.Plugins.Popup.Services;
     using _belleno.Model.Commercial.Resume;
@@ -27,7 +28,7 @@ namespace _belleno.View.Commercial
 
             // An empty sort key only resets the icon colour and keeps the current order. The list
             // is not put back in its first order.
-            if (e.FilderOrder.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(e.FilderOrder))
             {
                 this.ImagemOrderBy.TextColor = ColorsApp.LabelHeaderFlow;
 
@@ -40,7 +41,7 @@ namespace _belleno.View.Commercial
 
             // Sorting replaces ItemsSource with a new sorted collection, so each later sort starts
             // from the current list and any filter already applied stays in place.
-            var colectionProduct = this.LW.ItemsSource as ObservableCollection<Product>;
+            var colectionProduct = this.LW.ItemsSource as IEnumerable<Product>;
 
             switch (e.FilderOrder)
             {
@@ -63,15 +64,6 @@ namespace _belleno.View.Commercial
                 default:
                     break;
             }
-        }
-
-        private async void TapGestureRecognizerSelectTypeProduct_Tapped(object sender, EventArgs e)
-        {
-            this.ImageShowTypeProduct.TextColor = ColorsApp.BellAlert;
-
-            // ConfigureAwait(true) keeps the code after the await on the UI thread. The popup
-            // reports the choice through the callback, not through this await.
-            await PopupNavigation.Instance.PushAsync(new SelectTypeProducts(this.CallbackEventHandlerSelectedTypeProduct), true).ConfigureAwait(true);
         }
 
         private void CallbackEventHandlerSelectedTypeProduct(Object sender, TypeProductView e)

@@ -8,6 +8,8 @@ namespace _belleno.View.Commercial
 	{
         private sealed partial class aen
         {
+            internal SaleFlowProduct root;
+
             /// <summary>
             /// Builds one product card for the sale list; each call returns a new Frame tree, so
             /// every item gets its own controls and gesture recognizers, and bindings resolve

@@ -41,22 +41,15 @@ namespace _belleno.View.Commercial
 		}
 
 		/// <summary>
-		/// Always returns true, so the hardware back button never leaves this page; it only
-		/// switches the "items added" view back to the full product list.
+		/// In the "items added" view the back button switches back to the full product list;
+		/// otherwise it leaves the page like the close icon.
 		/// </summary>
 		protected override bool OnBackButtonPressed()
 		{
 			if (_resume)
-			{
-				ImageSeach.IsVisible = true;
-
-				LW.ItemsSource = Session.Product;
-				LW.IsVisible = true;
-
-				// Here this always sets _resume to false, since the branch runs only while it is
-				// true.
-				_resume = !_resume;
-			}
+				TapGestureRecognizerFilteredProducts_Tapped(this, EventArgs.Empty);
+			else
+				Back();
 
 			return true;
 		}

@@ -29,6 +29,8 @@ namespace _belleno.View.Commercial
         {
             InitializeComponent();
 
+            LW.ItemTemplate = new DataTemplate(LoadDataTemplate);
+
             _onlineMode = onlineMode;
             _fromHistory = fromHistory;
             ImageCloneSale.IsVisible = clone;
@@ -392,8 +394,8 @@ namespace _belleno.View.Commercial
 
         private async void TapGestureRecognizerSalesmanTapped(object sender, EventArgs e)
         {
-            // The salesman is chosen from the full list, without the admin check.
-            var popUp = new PopUpSelectSalesman(validateIfIsAdmin: false, newlist: false);
+            // The salesman is chosen from the full list, without the "served by everyone" row.
+            var popUp = new PopUpSelectSalesman(includeAll: false, isSalesman: false);
             popUp.CallbackEventSalesmanSelected += CallbackEventSalesmanSelected;
 
             await PopupNavigation.Instance.PushAsync(popUp);
@@ -408,6 +410,10 @@ namespace _belleno.View.Commercial
             Session.SaleCurrent.ApplicationUserId = e.ApplicationUserId;
             Session.SaleCurrent.FirstName = e.FirstName;
             Session.SaleCurrent.LastName = e.LastName;
+
+            // The salesman name is not notified by the sale, so the summary is bound again.
+            BindingContext = null;
+            BindingContext = Session.SaleCurrent;
         }
 
         private async void TapGestureRecognizerAlertResumeSale_Tapped(object sender, EventArgs e)
@@ -471,7 +477,7 @@ namespace _belleno.View.Commercial
                 pagePhotoList.Add(new Model.Global.PhotoView { Source = entry.Photo3 });
 
 
-            await PopupNavigation.Instance.PushAsync(new PopUpPhoto(pagePhotoCollection: pagePhotoList));
+            await PopupNavigation.Instance.PushAsync(new PopUpPhoto(photos: pagePhotoList));
         }
 
         private async void TapGestureRecognizerEditClient_Tapped(object sender, EventArgs e)
@@ -503,7 +509,7 @@ namespace _belleno.View.Commercial
         private async void TapGestureRecognizerChangeClient_Tapped(object sender, EventArgs e)
         {
             await _animation.AnimateAsync(sender);
-            await Navigation.PushModalAsync(new SaleFlowClient(newlist: true, clone:false));
+            await Navigation.PushModalAsync(new SaleFlowClient(backToResume: true));
         }
 
         private async void TapGestureRecognizerEditDueDate_Tapped(object sender, EventArgs e)

@@ -1,5 +1,4 @@
 using _belleno.Common;
-using _belleno.Resource;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Extensions;
@@ -9,8 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-
     public partial class PopUpSaleDetail : ViewBasePopUp
     {
         #region Field

@@ -8,7 +8,6 @@ using _belleno.CustomRenderers;
 using FFImageLoading.Forms;
 
 namespace _belleno.View.Commercial {
-	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class SaleFlowClient : ViewBase {
 		Label LabelTitle;
 		StackLayout StackLayoutHeader;
@@ -33,8 +32,6 @@ namespace _belleno.View.Commercial {
 			var relativeLayout = new RelativeLayout { Margin = new Thickness(10) };
 
 			var contentView = new ContentView();
-			RelativeLayout.SetHeightConstraint(contentView, Constraint.RelativeToParent(parent => parent.Height));
-			RelativeLayout.SetWidthConstraint(contentView, Constraint.RelativeToParent(parent => parent.Width));
 
 			var stackLayoutMain = new StackLayout();
 
@@ -161,11 +158,13 @@ namespace _belleno.View.Commercial {
 			LW.IsVisible = false;
 			LW.ItemAppearing += LW_ItemAppearing;
 			LW.SeparatorVisibility = SeparatorVisibility.None;
-			LW.ItemTemplate = new DataTemplate(new ItemTemplateLoader { root = this }.LoadDataTemplate);
+			LW.ItemTemplate = new DataTemplate(LoadClientItemTemplate);
 			stackLayoutMain.Children.Add(LW);
 
 			contentView.Content = stackLayoutMain;
-			relativeLayout.Children.Add(contentView);
+			relativeLayout.Children.Add(contentView,
+				widthConstraint: Constraint.RelativeToParent(parent => parent.Width),
+				heightConstraint: Constraint.RelativeToParent(parent => parent.Height));
 
 			ImageNew = new Frame { Padding = new Thickness(0) };
 			ImageNew.SetDynamicResource(BackgroundColorProperty, "LabelHeaderFlow");
@@ -173,8 +172,6 @@ namespace _belleno.View.Commercial {
 			ImageNew.HeightRequest = 40;
 			ImageNew.IsClippedToBounds = true;
 			ImageNew.IsVisible = false;
-			RelativeLayout.SetXConstraint(ImageNew, Constraint.RelativeToParent(parent => parent.Width - 55));
-			RelativeLayout.SetYConstraint(ImageNew, Constraint.RelativeToParent(parent => parent.Height - 55));
 			ImageNew.WidthRequest = 40;
 			var newClientTap = new TapGestureRecognizer();
 			newClientTap.Tapped += TapGestureRecognizerNewClient_TappedAsync;
@@ -194,7 +191,9 @@ namespace _belleno.View.Commercial {
 				VerticalOptions = LayoutOptions.Center
 			};
 			ImageNew.Content = labelNew;
-			relativeLayout.Children.Add(ImageNew);
+			relativeLayout.Children.Add(ImageNew,
+				xConstraint: Constraint.RelativeToParent(parent => parent.Width - 55),
+				yConstraint: Constraint.RelativeToParent(parent => parent.Height - 55));
 
 			Content = relativeLayout;
 		}

@@ -10,6 +10,24 @@ namespace _belleno.View.Commercial
 {
     public partial class SaleFlowProduct : ViewBase
     {
+        Label LabelTitle;
+        Grid StackLayoutHeader;
+        Label LabelSelectProdutcs;
+        Label ImageSeach;
+        Label ImageShowProductInList;
+        Label ImageShowTypeProduct;
+        Label ImagemOrderBy;
+        Label ImagemFilterBrand;
+        Label ImageFilterCategory;
+        CachedImage ImageLoadingLastSale;
+        Label ImageLastSale;
+        StackLayout StackLayoutSearch;
+        EntrySystem EntrySearch;
+        StackLayout StackLayoutLabelSearchLWEmpty;
+        Label LabelLWEmpty;
+        CollectionView LW;
+        StackLayout StackLayoutResumoRodape;
+
         /// <summary>
         /// Builds the screen in code; LW and the footer labels bind by property name to the page's
         /// binding context, so renaming those properties breaks the totals.
@@ -122,16 +140,16 @@ namespace _belleno.View.Commercial
             ImageShowProductInList = CreateIcon("MaterialIconsRegular", 22, "\uE152", "LabelHeaderFlow", TapGestureRecognizerShowProductInList_Tapped);
             StackLayoutHeader.Children.Add(ImageShowProductInList, 3, 0);
 
-            ImageShowTypeProduct = CreateIcon("MaterialIconsRegular", 22, "\uE241", "LabelHeaderFlow", TapGestureRecognizerSelectTypeProduct_Tapped);
+            ImageShowTypeProduct = CreateIcon("MaterialIconsRegular", 22, "\uE241", "LabelHeaderFlow", ImageShowTypeProduct_Tapped);
             StackLayoutHeader.Children.Add(ImageShowTypeProduct, 4, 0);
 
             ImagemOrderBy = CreateIcon("MaterialIconsRegular", 22, "\uE053", "LabelHeaderFlow", TapGestureRecognizerShowOrderBy_Tapped);
             StackLayoutHeader.Children.Add(ImagemOrderBy, 5, 0);
 
-            ImagemFilterBrand = CreateIcon("MaterialIconsOutlinedRegular", 22, "\uE1BD", "LabelHeaderFlow", TapGestureRecognizerFilterBrand_Tapped);
+            ImagemFilterBrand = CreateIcon("MaterialIconsOutlinedRegular", 22, "\uE1BD", "LabelHeaderFlow", ImagemFilterBrand_Tapped);
             StackLayoutHeader.Children.Add(ImagemFilterBrand, 6, 0);
 
-            ImageFilterCategory = CreateIcon("MaterialIconsOutlinedRegular", 22, "\uE574", "LabelHeaderFlow", TapGestureRecognizerFilterCategory_Tapped);
+            ImageFilterCategory = CreateIcon("MaterialIconsOutlinedRegular", 22, "\uE574", "LabelHeaderFlow", ImageFilterCategory_Tapped);
             StackLayoutHeader.Children.Add(ImageFilterCategory, 7, 0);
 
             ImageLoadingLastSale = new CachedImage
@@ -198,8 +216,7 @@ namespace _belleno.View.Commercial
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 5 }
             };
             LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
-            var productTemplate = new ProductItemTemplate();
-            productTemplate.Root = this;
+            var productTemplate = new aen { root = this };
             LW.ItemTemplate = new DataTemplate(productTemplate.LoadDataTemplate);
 
             StackLayoutResumoRodape = new StackLayout
@@ -261,13 +278,6 @@ namespace _belleno.View.Commercial
                     StackLayoutResumoRodape
                 }
             };
-        }
-
-        void Back_Clicked(object sender, EventArgs e)
-        {
-            // Result is not awaited, so the page closes without waiting for the pop animation to
-            // finish.
-            Navigation.PopWithAnimationAsync(true);
         }
     }
 }
