@@ -4,42 +4,49 @@ using Xamarin.Forms;
 namespace _belleno.Custom
 {
     /// <summary>
-    /// Round badge with the initials of a name (first letters of the first and last words), used
-    /// beside the client rows.
+    /// Round badge with the initials of Name (first letters of the first and last words), as in
+    /// the client lists: "Maria da Silva" shows "MS".
     /// </summary>
-    public class InitialsView : ContentView
+    public class InitialsView : Frame
     {
-        public static readonly BindableProperty NameProperty = BindableProperty.Create(nameof(Name), typeof(string), typeof(InitialsView), null,
-            propertyChanged: (bindable, oldValue, newValue) => ((InitialsView)bindable)._label.Text = Initials((string)newValue));
-
-        public string Name
-        {
-            get => (string)GetValue(NameProperty);
-            set => SetValue(NameProperty, value);
-        }
+        public static readonly BindableProperty NameProperty =
+            BindableProperty.Create(nameof(Name), typeof(string), typeof(InitialsView), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((InitialsView)bindable)._label.Text = GetInitials((string)newValue));
 
         private readonly Label _label = new Label
         {
             FontFamily = "Oxygen-Bold",
             FontSize = 14,
             HorizontalOptions = LayoutOptions.Center,
-            VerticalOptions = LayoutOptions.Center
+            VerticalOptions = LayoutOptions.Center,
+            TextColor = Color.White
         };
+
+        public string Name
+        {
+            get { return (string)GetValue(NameProperty); }
+            set { SetValue(NameProperty, value); }
+        }
 
         public InitialsView()
         {
-            _label.SetDynamicResource(Label.TextColorProperty, "LabelFrame");
-            var frame = new Frame { Padding = 0, CornerRadius = 20, HasShadow = false, Content = _label };
-            frame.SetDynamicResource(BackgroundColorProperty, "LabelHeaderFlow");
-            Content = frame;
+            Padding = 0;
+            HasShadow = false;
+            CornerRadius = 20;
+            SetDynamicResource(BackgroundColorProperty, "LabelHeaderFlow");
+            Content = _label;
         }
 
-        private static string Initials(string name)
+        private static string GetInitials(string name)
         {
-            var words = (name ?? "").Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+            var words = (name ?? string.Empty).Split(' ').Where(w => w.Length > 0).ToList();
+
             if (!words.Any())
-                return "";
-            return (words.Length == 1 ? words[0].Substring(0, 1) : $"{words.First()[0]}{words.Last()[0]}").ToUpper();
+                return string.Empty;
+
+            return words.Count == 1
+                ? words[0].Substring(0, 1).ToUpper()
+                : (words.First().Substring(0, 1) + words.Last().Substring(0, 1)).ToUpper();
         }
     }
 }
