@@ -17,11 +17,10 @@ using static _belleno.Common.Enums;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using _belleno.Resource;
 
 namespace _belleno
 {
-    public partial class App : Application
+    public partial class App : Xamarin.Forms.Application
     {
         public App()
         {
@@ -61,7 +60,7 @@ namespace _belleno
                 // the pages below are created only after this.
                 serviceApp.AtualizarSessionAppApplicationUser(applicationUser);
                 serviceApp.AtualizarSessionAppCompany(applicationUser.Company);
-                ParametersMobile parametersMobile = repositoryParametersMobile.GetFirst();
+                ParametersMobile parametersMobile = repositoryParametersMobile.GetFirst() ?? repositoryParametersMobile.Add(new ParametersMobile(), true);
                 Session.ParametersMobile = parametersMobile;
 
                 Dashboard.DadosDashboard();
@@ -81,7 +80,7 @@ namespace _belleno
                 }
                 if (applicationUser.Company.AccessExpired)
                 {
-                    MainPage = new PlansSignature(expiredPlanOnSite: true);
+                    MainPage = new PlansSignature(showExpired: true);
                     return;
                 }
                 // Reached only when the user is active and the company's access has not expired.

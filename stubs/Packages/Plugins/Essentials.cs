@@ -96,6 +96,15 @@ namespace Xamarin.Essentials
             NetworkInterface.GetAllNetworkInterfaces().Any(i => i.OperationalStatus == OperationalStatus.Up
                 && i.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 ? NetworkAccess.Internet : NetworkAccess.None;
+
+        // The machine's network does not change under the app, so this is never raised.
+        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
+    }
+
+    public class ConnectivityChangedEventArgs : EventArgs
+    {
+        public NetworkAccess NetworkAccess { get; }
+        public ConnectivityChangedEventArgs(NetworkAccess access) => NetworkAccess = access;
     }
 
     public static class Vibration

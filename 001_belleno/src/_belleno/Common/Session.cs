@@ -24,7 +24,7 @@ namespace _belleno.Common
 
         public static DataDeviceAndApp DataDeviceAndApp { get; set; }
 
-        public static StatusSyncView StatusSync { get; set; }
+        public static StatusSyncView StatusSync { get; set; } = new StatusSyncView();
 
         public static Company Company { get; set; }
 

@@ -110,6 +110,11 @@ namespace _belleno.Common
             Back();
         }
 
+        protected async void CloseAllPopup_Clicked(object sender, EventArgs e)
+        {
+            await PopupNavigation.Instance.PopAllAsync(true);
+        }
+
         /// <summary>
         /// Pops the top of the popup stack, which is this popup only when nothing was pushed above
         /// it.

@@ -59,7 +59,7 @@ namespace _belleno.Repository
                     conn.Execute("UPDATE Dashboard SET PendingNotification = 0");
                 }
 
-                Session.Dashboard.PendingNotification = count > 0 ? true : false;
+                if (Session.Dashboard != null) Session.Dashboard.PendingNotification = count > 0 ? true : false;
             }
         }
 

@@ -18,15 +18,17 @@ namespace _belleno.Model.Global
 
         #region Flags
         public bool HasAccess { get; set; }
-        public bool IsAdmin { get; set; }
+        private bool _IsAdmin;
+        public bool IsAdmin { get => _IsAdmin; set { SetProperty(ref _IsAdmin, value); OnPropertyChanged(nameof(HasShortcuteAdministration)); } }
         public bool IsDarkTheme { get; set; }
         public bool IsGraphicViewModeDash { get; set; }
         public bool IsSalesPendingSync { get; set; }
         public bool MobileDataOn { get; set; }
+        private bool _PendingNotification;
         /// <summary>
         /// Unread alerts exist.
         /// </summary>
-        public bool PendingNotification { get; set; }
+        public bool PendingNotification { get => _PendingNotification; set { SetProperty(ref _PendingNotification, value); OnPropertyChanged(nameof(ImageSincronizeNotifier)); OnPropertyChanged(nameof(ColorImageSincronizeNotifier)); } }
         /// <summary>
         /// Local changes wait for upload.
         /// </summary>
@@ -49,27 +51,40 @@ namespace _belleno.Model.Global
 
         #region Figures
         public int NumberLastSale { get; set; }
-        public int QuantityClients { get; set; }
-        public int QuantityPrinters { get; set; }
-        public int QuantityProduct { get; set; }
-        public int QuantityReports { get; set; }
-        public int QuantitySales { get; set; }
-        public int QuantitySalesHistoric { get; set; }
-        public int QuantityStock { get; set; }
-        public int QuantityBankSlip { get; set; }
-        public int QuantityFiscalInvoiceMonth { get; set; }
-        public int QuantityNFSeMonth { get; set; }
-        public int ScheduledToday { get; set; }
+        private int _QuantityClients;
+        public int QuantityClients { get => _QuantityClients; set => SetProperty(ref _QuantityClients, value); }
+        private int _QuantityPrinters;
+        public int QuantityPrinters { get => _QuantityPrinters; set { SetProperty(ref _QuantityPrinters, value); OnPropertyChanged(nameof(ImagePrinter)); OnPropertyChanged(nameof(ColorPrinterOnlineOffline)); } }
+        private int _QuantityProduct;
+        public int QuantityProduct { get => _QuantityProduct; set => SetProperty(ref _QuantityProduct, value); }
+        private int _QuantityReports;
+        public int QuantityReports { get => _QuantityReports; set => SetProperty(ref _QuantityReports, value); }
+        private int _QuantitySales;
+        public int QuantitySales { get => _QuantitySales; set => SetProperty(ref _QuantitySales, value); }
+        private int _QuantitySalesHistoric;
+        public int QuantitySalesHistoric { get => _QuantitySalesHistoric; set => SetProperty(ref _QuantitySalesHistoric, value); }
+        private int _QuantityStock;
+        public int QuantityStock { get => _QuantityStock; set => SetProperty(ref _QuantityStock, value); }
+        private int _QuantityBankSlip;
+        public int QuantityBankSlip { get => _QuantityBankSlip; set => SetProperty(ref _QuantityBankSlip, value); }
+        private int _QuantityFiscalInvoiceMonth;
+        public int QuantityFiscalInvoiceMonth { get => _QuantityFiscalInvoiceMonth; set => SetProperty(ref _QuantityFiscalInvoiceMonth, value); }
+        private int _QuantityNFSeMonth;
+        public int QuantityNFSeMonth { get => _QuantityNFSeMonth; set => SetProperty(ref _QuantityNFSeMonth, value); }
+        private int _ScheduledToday;
+        public int ScheduledToday { get => _ScheduledToday; set => SetProperty(ref _ScheduledToday, value); }
         public decimal ValueBankSlipMonth { get; set; }
         public decimal ValueInvoiceDay { get; set; }
         public decimal ValueInvoiceWeek { get; set; }
         public decimal ValueInvoiceMonth { get; set; }
-        public decimal ValueExpensesMonth { get; set; }
+        private decimal _ValueExpensesMonth;
+        public decimal ValueExpensesMonth { get => _ValueExpensesMonth; set => SetProperty(ref _ValueExpensesMonth, value); }
+        private double _WidthRequest;
         /// <summary>
         /// Width of each dashboard shortcut, set by the main page from the chart width.
         /// </summary>
         [Ignore]
-        public double WidthRequest { get; set; }
+        public double WidthRequest { get => _WidthRequest; set => SetProperty(ref _WidthRequest, value); }
         #endregion
 
         #region Return Object as Text

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using _belleno.Converters;
-using _belleno.Resource;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -11,6 +10,12 @@ namespace _belleno.View.Administration
 {
     public partial class PlansSignature : _belleno.Common.ViewBase
     {
+        private Label ImagemClose;
+        private Label LabelExpired;
+        private AbsoluteLayout ImageLoading;
+        private CachedImage ImageLoadingPlan;
+        private Label LabelLoading;
+        private CollectionView LW;
 
         /// <summary>
         /// Builds the trial-expired plans screen in code; the expired notice and the plan list
@@ -145,12 +150,7 @@ namespace _belleno.View.Administration
             LW.SetDynamicResource(BackgroundColorProperty, "LabelHeaderFlow");
 
             var planTemplate = new DataTemplate();
-            var planTemplateLoader = new PlanItemTemplate
-            {
-                parentValues = new object[] { planTemplate, LW, mainLayout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)planTemplate).LoadTemplate = planTemplateLoader.LoadDataTemplate;
+            ((Xamarin.Forms.Internals.IDataTemplate)planTemplate).LoadTemplate = LoadPlanItemTemplate;
             LW.ItemTemplate = planTemplate;
             mainLayout.Children.Add(LW);
 

@@ -7,11 +7,6 @@ namespace _belleno.View.Administration
 {
     public partial class PlansSignature : ViewBase
     {
-        public PlansSignature()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one plan card in code. Colours come from dynamic resources so they follow theme
         /// changes at runtime.

@@ -31,6 +31,17 @@ namespace _belleno.View.Administration
             LabelExpired.IsVisible = showExpired;
             Load();
         }
+        /// <summary>
+        /// Without the close icon (expired access) the plans screen can only be left by paying, so
+        /// the back button is swallowed; otherwise back closes it as the icon does.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            if (ImagemClose.IsVisible)
+                Back();
+            return true;
+        }
+
         async void Load()
         {
             ImageLoading.IsVisible = true;

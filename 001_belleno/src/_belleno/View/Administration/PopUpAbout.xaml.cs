@@ -35,7 +35,7 @@ namespace _belleno.View.Administration
         {
             await _animation.AnimateAsync(sender);
 
-            var _PupUpConfirm = new PopUpConfirm(mensagem: "Ao sair, todos os dados armazenados localmente serão perdidos, sem possibilidade de recuperação.", isCancel: true, title: "Aviso: Essa operação não poderá ser desfeita.");
+            var _PupUpConfirm = new PopUpConfirm(header: "Ao sair, todos os dados armazenados localmente serão perdidos, sem possibilidade de recuperação.", showWarnig: true, labelWarning: "Aviso: Essa operação não poderá ser desfeita.");
             _PupUpConfirm.CallbackEventHandlerConfirm += CallbackEventHandlerConfirmChange;
 
             await PopupNavigation.Instance.PushAsync(_PupUpConfirm, true);

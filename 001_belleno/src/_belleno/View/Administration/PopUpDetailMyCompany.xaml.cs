@@ -284,8 +284,9 @@ namespace _belleno.View.Administration
             using (var newStream = File.OpenWrite(newFile))
                 await stream.CopyToAsync(newStream);
 
-            // Only the path is set here; HasNewOrEditPhoto is left unchanged.
+            // The new file is flagged so that PutCompany uploads it.
             _entity.Photo = newFile;
+            _entity.HasNewOrEditPhoto = true;
             _entity.DeletePhoto = false;
         }
 

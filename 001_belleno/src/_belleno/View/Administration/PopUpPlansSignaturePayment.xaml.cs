@@ -187,6 +187,7 @@ namespace _belleno.View.Administration
                 else
                 {
                     //Valida se o cartão de crédito foi preenchido corretamente
+                    _entity.CompanyTypePayment = ECompanyTypePayment.CreditCard;
 
                     var resultValidation = new CreditCardPlansSignaruteValidation().Validate(_entity);
 

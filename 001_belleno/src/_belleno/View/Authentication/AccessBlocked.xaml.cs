@@ -39,7 +39,7 @@ namespace _belleno.View.Authentication
             await applicationUserApi.Get();
             if (Session.ApplicationUser.IsActive)
             {
-                Application.Current.MainPage = new MainPage(EDirectTo.Main);
+                Application.Current.MainPage = Session.Company.LooseBankSlip ? new MainPageLooseBankSlip() : (Page)new MainPage(EDirectTo.Main);
                 Application.Current.MainPage.SetValue(NavigationPage.BarTextColorProperty,Color.White);
             }
             else await _messages.Show("Seu acesso continua bloqueado / cancelado. Entre em contato com o suporte");

@@ -4,6 +4,7 @@ using _belleno.Model.Authentication;
 using _belleno.Repository;
 using _belleno.Service;
 using _belleno.View.Administration;
+using _belleno.ViewModel.Authentication;
 
 using Rg.Plugins.Popup.Services;
 

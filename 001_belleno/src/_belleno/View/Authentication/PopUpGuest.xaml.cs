@@ -85,7 +85,7 @@ namespace _belleno.View.Authentication
                 {
                     // The synchronisation screen is pushed before the pop-ups are removed, so a
                     // page is always on screen when the guest pop-up closes.
-                    await Navigation.PushModalAsync(new Synchronize(Convidado:true));
+                    await Navigation.PushModalAsync(new Synchronize(guest:true));
                     await PopupNavigation.Instance.PopAllAsync();
                 }
                 else

@@ -8,6 +8,10 @@ namespace _belleno.View.Authentication
 {
     public partial class PopWelcomGuest : ViewBasePopUp
     {
+        private StackLayout StacklayoutPopUp;
+        private IndicatorView IndicatorView;
+        private CarouselView CarouselView;
+
         #region [ LAYOUT ]
         /// <summary>
         /// Builds the popup in code; bindings expect a context exposing Steps, ShowBack, ShowNext
@@ -194,6 +198,62 @@ namespace _belleno.View.Authentication
             frame.Content = content;
             StacklayoutPopUp.Children.Add(frame);
             Content = StacklayoutPopUp;
+        }
+
+        /// <summary>
+        /// One page of the tour, bound to a Steps item: its title and the section its ShowStep flag
+        /// turns on. The contact page also shows the trial expiry and the WhatsApp contacts.
+        /// </summary>
+        private object CreateStepTemplate()
+        {
+            var page = new StackLayout { Margin = new Thickness(10d) };
+
+            var title = new Label { FontFamily = "Oxygen-Bold", FontSize = 18d, HorizontalTextAlignment = TextAlignment.Center };
+            title.SetBinding(Label.TextProperty, "Title");
+            title.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
+            page.Children.Add(title);
+
+            page.Children.Add(CreateStepText("ShowStep0", "Obrigado por escolher o 360. Em poucos passos mostramos como tirar o melhor proveito do app."));
+            page.Children.Add(CreateStepText("ShowStep1", "Toque sobre a logo na tela inicial e complete os dados da sua empresa: documento, endereço e foto."));
+            page.Children.Add(CreateStepText("ShowStep2", "Cadastre clientes e produtos, registre suas vendas e acompanhe tudo pelos relatórios."));
+            page.Children.Add(CreateStepText("ShowStep3", "Emita NF-e das suas vendas e envie os XMLs e DANFEs para a sua contabilidade."));
+            page.Children.Add(CreateStepText("ShowStep4", "Gere boletos para seus clientes, acompanhe os pagamentos e resgate o saldo."));
+
+            var contact = new StackLayout();
+            contact.SetBinding(VisualElement.IsVisibleProperty, "ShowStep5");
+            contact.Children.Add(CreateStepText("ShowStep5", "Ficou com alguma dúvida? Fale com a gente."));
+
+            var expiration = new Label { FontFamily = "Oxygen-Regular", FontSize = 14d, HorizontalTextAlignment = TextAlignment.Center };
+            expiration.SetBinding(Label.TextProperty, "DateExpirationDetail", stringFormat: "Seu período de testes vai até {0}");
+            expiration.SetBinding(VisualElement.IsVisibleProperty, "ShowDateExpiration");
+            expiration.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
+            contact.Children.Add(expiration);
+
+            contact.Children.Add(CreateContact("Fale com o comercial", TapGestureRecognizerSendMessage_Tapped));
+            contact.Children.Add(CreateContact("Fale com o suporte", TapGestureRecognizerSendMessageSupport_Tapped));
+            page.Children.Add(contact);
+
+            return page;
+        }
+
+        private static Label CreateStepText(string visibilityPath, string text)
+        {
+            var label = new Label { FontFamily = "Oxygen-Regular", FontSize = 14d, HorizontalTextAlignment = TextAlignment.Center, Text = text };
+            label.SetBinding(VisualElement.IsVisibleProperty, visibilityPath);
+            label.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
+            return label;
+        }
+
+        private static Frame CreateContact(string text, System.EventHandler handler)
+        {
+            var label = new Label { FontFamily = "Oxygen-Bold", FontSize = 14d, HorizontalOptions = LayoutOptions.Center, Text = text };
+            label.SetDynamicResource(Label.TextColorProperty, "LabelFrame");
+            var frame = new Frame { Padding = new Thickness(8d), CornerRadius = 15f, HasShadow = false, Content = label };
+            frame.SetDynamicResource(VisualElement.BackgroundColorProperty, "LabelColorSystem");
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += handler;
+            frame.GestureRecognizers.Add(tap);
+            return frame;
         }
         #endregion
     }

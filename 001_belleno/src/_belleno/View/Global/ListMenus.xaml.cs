@@ -189,7 +189,7 @@ namespace _belleno.View.Global
                     break;
 
                 case 352:
-                    await PopupNavigation.Instance.PushAsync(new PopUpSequenceNumberFiscal(), true);
+                    await PopupNavigation.Instance.PushAsync(new PopUpSequenceNumberFiscal(false), true);
                     break;
 
                 case 17:

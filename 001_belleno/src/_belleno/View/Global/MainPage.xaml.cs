@@ -27,6 +27,8 @@ namespace _belleno.View.Global
         private Messages _messages = new Messages();
         private AnimationEffect _animation = new AnimationEffect();
         private DashboardViewOnlineView _dashBoard = new DashboardViewOnlineView();
+        private ServiceApi _serviceApi = new ServiceApi();
+        private ServiceScheduledApi _serviceScheduledApi = new ServiceScheduledApi();
         private _belleno.Common.Enums.EDirectTo _directTo;
         private double maxHeight = 240;
         private double maxWidth = 350;
@@ -36,6 +38,7 @@ namespace _belleno.View.Global
             InitializeComponent();
 
             StatusBarColor.SetStatusBarColor();
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
 
             _directTo = directTo;
 
@@ -270,9 +273,10 @@ namespace _belleno.View.Global
 
                 ImageLoadingChartViewWeek.IsVisible = false;
 
-                // Offline, the counters come from the first dashboard row in local storage.
+                // Offline, the counters come from the first dashboard row in local storage (none
+                // before the first online load).
                 Repository<DashboardViewOnlineView> _repositoryDashboard = new Repository<DashboardViewOnlineView>();
-                _dashBoard = _repositoryDashboard.GetFirst();
+                _dashBoard = _repositoryDashboard.GetFirst() ?? new DashboardViewOnlineView();
 
                 LoadReport();
             }

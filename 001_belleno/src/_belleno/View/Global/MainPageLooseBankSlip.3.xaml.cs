@@ -6,6 +6,9 @@ namespace _belleno.View.Global
     {
         private sealed partial class gb
         {
+            internal object[] parentValues;
+            internal MainPageLooseBankSlip root;
+
             /// <summary>
             /// Builds one list row: a frame holding a three-column grid with the trade name and
             /// captions on top, the instalment and status lines below, and the amount and amount

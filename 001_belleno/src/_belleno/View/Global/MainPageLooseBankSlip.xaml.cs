@@ -16,16 +16,19 @@ namespace _belleno.View.Global
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainPageLooseBankSlip : ContentPage
     {
-        #region params and builder
+        #region layout fields
 
-        /* Usado quando o usuário é vendedor, e disandem a visualização */
-        private readonly string _idCompany;
-
-        /// <summary>
-        /// Every handler asks here for the user again and does not keep it between taps.
-        /// </summary>
-        private readonly UtilModel _util;
-        private readonly UserService _userService;
+        private StackLayout StackLayoutContainer;
+        private Label LabelVersionApp;
+        private Label LabelNameFantasy;
+        private Label LabelPlan;
+        private Label LabelSalesman;
+        private Label LabelBalanceBankSlip;
+        private Image CachedImageLogo;
+        private FFImageLoading.Forms.CachedImage ImageLoadingBalance;
+        private ListView LW;
+        private AbsoluteLayout LabelEmpty;
+        private AbsoluteLayout ImageLoading;
 
         #endregion
         #region layout
@@ -345,7 +348,7 @@ namespace _belleno.View.Global
 
             LW.SetDynamicResource(BackgroundColorProperty, "BackgroundColorDefault");
             var bankSlipTemplate = new DataTemplate();
-            var bankSlipTemplateLoader = new BankSlipItemTemplate
+            var bankSlipTemplateLoader = new gb
             {
                 parentValues = new object[] { bankSlipTemplate, LW, stackContent, StackLayoutContainer, this },
                 root = this
@@ -454,168 +457,7 @@ namespace _belleno.View.Global
         }
 
         #endregion
-        #region override methods
-
-        /// <summary>
-        /// Preenche os componentes ao abrir a tela
-        /// </summary>
-        protected async override void OnAppearing()
-        {
-            // Without a company id, company 0 is passed.
-            if (_idCompany != null)
-                await LoadContent(_util.GetUser(), _idCompany);
-            else
-                await LoadContent(_util.GetUser(), 0);
-
-            // base.OnAppearing runs only after the load has finished, because the await comes
-            // first.
-            base.OnAppearing();
-        }
-
-        #endregion
-
         #region gestures callback
-
-        /// <summary>
-        /// Muda o tema entre escuro e claro
-        /// </summary>
-        private async void TapGestureRecognizerChangeDarkTheme_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                // The theme is switched before the user's theme setting is updated and the content
-                // reloaded.
-                this.ToggleTheme();
-                _util.UpdateThemeDarkOrClaroByUser();
-                await this.LoadContent(_util.GetUser());
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Informa ao usuário a imporitância dos boletos
-        /// </summary>
-        private async void TapGestureRecognizerAlerts_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                await DisplayAlert(Language.Default.Warning, Language.Default.WarningBankSlipMain, Language.Default.Close);
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Retorna informações sobre a versão do app e para qual banco de dados está apontado
-        /// </summary>
-        private async void TapGestureRecognizerAbout_TappedAsync(object sender, EventArgs e)
-        {
-            try
-            {
-                // The version and database texts are shown on two lines in one popup.
-                await Navigation.PushPopupAsync(new PopupDefault(String.Format("{0}\n{1}", Language.Default.BankSlipMainVersionApp, Language.Default.BankSlipMainDataBaseCompany), Language.Default.Information));
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Carrega a tela de impressoars
-        /// </summary>
-        private async void TapGestureRecognizerPrinters_TappedAsync(object sender, EventArgs e)
-        {
-            try
-            {
-                LabelEmpty.IsVisible = false;
-                LW.IsVisible = false;
-                ImageLoading.IsVisible = true;
-
-                var user = _util.GetUser();
-                // The 200 ms pause leaves the loading state on screen before the printers page is
-                // pushed.
-                await Task.Delay(200);
-
-                // PushAsync finishes once the printers page is shown, not when it closes, so the
-                // reload below runs under that page; coming back here raises OnAppearing, which
-                // loads again.
-                await Navigation.PushAsync(new MainPagePrinters((user.Company, user.IsSalesman, LabelNameFantasy.Text)));
-                // The list is emptied before reloading, so old slips are not shown again.
-                LW.ItemsSource = null;
-
-                await LoadContent(user);
-            }
-            catch (Exception ex)
-            {
-                // On failure the loading state is hidden too, so neither the list nor the empty
-                // message shows until the next load.
-                LabelEmpty.IsVisible = false;
-                LW.IsVisible = false;
-                ImageLoading.IsVisible = false;
-
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Retorna as informações dos planos de pagamento do usuário
-        /// </summary>
-        private async void TapGestureRecognizerPlansSignature_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                await Navigation.PushPopupAsync(new PopupPlansSignature(this._util.GetUser(), LabelSalesman.Text), true);
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Retorna as informações do usuário
-        /// </summary>
-        private async void TapGestureRecognizerApplicationUser_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                Debug.WriteLine(LabelSalesman.Text);
-                await Navigation.PushPopupAsync(new PopupUser(this._util.GetUser(), LabelSalesman.Text));
-            }
-            catch (Exception ex)
-            {
-                App.TrackError(ex);
-                Debug.WriteLine(ex.Message);
-            }
-        }
-
-        /// <summary>
-        /// Redireciona para o formulário de pesquisa para que seja selecionado alguma empresa
-        /// </summary>
-        private async void TapGestureRecognizerCompany_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                await Navigation.PushAsync(new FilterCompany());
-                this.LoadContent(_util.GetUser(), 0);
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
 
         /// <summary>
         /// Converte o símbolo para numero romano
@@ -636,108 +478,6 @@ namespace _belleno.View.Global
                     return 12;
                 default:
                     return 10;
-            }
-        }
-
-        /// <summary>
-        /// Carrega o formulário sem preencher as informações da empresa e empresa salesman
-        /// </summary>
-        private async void TapGestureRecognizerMenu_TappedAsync(object sender, System.EventArgs e)
-        {
-            try
-            {
-                var user = this._util.GetUser();
-
-                // The salesman flag is read before it is reset below, so the menu still gets the
-                // value the user had.
-                var isVendedor = user.IsSalesman;
-
-                user.IdUserSalesmanSelected = default;
-                user.IsSalesman = false;
-                user.CompanySelected = null;
-                user.IsSalesmanSelected = false;
-                user.StatusAdministration = Status.A.ToString();
-
-                // The cleared selection is saved before the menu is pushed, and the reload below
-                // uses company 0.
-                this._util.SetUser(user);
-
-                await Navigation.PushAsync(new MainPageMenu(user.Token,
-                                                            user.HasShortcuteAdministration,
-                                                            user.AdmLiberaVenda,
-                                                            default,
-                                                            user.ShippingType,
-                                                            LabelSalesman.Text,
-                                                            isVendedor));
-                await LoadContent(user, 0);
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Redireciona para o formualrio de boletos
-        /// </summary>
-        private async void TapGestureRecognizerBalance_TappedAsync(object sender, System.EventArgs e)
-        {
-            try
-            {
-                var company = this._util.GetUser().IdCompanySynchronized;
-                Debug.WriteLine(LabelPlan.Text);
-                // Trim drops the padding kept in the label, so "  Mudar plano  " is passed as
-                // "Mudar plano".
-                await Navigation.PushAsync(new MainPageBalance(company, this._util.GetUser(), LabelPlan.Text.Trim(), LabelSalesman.Text));
-                await LoadContent(this._util.GetUser());
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Cria os boletos do usuário
-        /// </summary>
-        private async void TapGestureRecognizerNewBankSlip_TappedAsync(object sender, EventArgs e)
-        {
-            try
-            {
-                var user = this._util.GetUser();
-                // If the user has no company, this throws and the error is shown in the alert
-                // below.
-                await Navigation.PushAsync(new MainPageCreateBankSlip(user.IdUser, user.Company.Id));
-
-                // The user is read again after the pause, so the reload sees anything saved while
-                // the page was pushed.
-                await Task.Delay(200);
-                await LoadContent(_util.GetUser());
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Formulário de boletos emitidos
-        /// </summary>
-        private async void TapGestureRecognizerMyBankSlip_TappedAsync(object sender, EventArgs e)
-        {
-            try
-            {
-                await Navigation.PushAsync(new FilterBankSlipCreated());
-
-                await LoadContent(_util.GetUser());
-            }
-            catch (Exception ex)
-            {
-                await DisplayAlert(Language.Default.MessageError, ex.Message, Language.Default.Close);
-                App.TrackError(ex);
             }
         }
 

@@ -21,9 +21,10 @@ namespace _belleno.View.Global
             if (!guest)
             {
                 // Only the company's own state is highlighted; the bold font comes from the
-                // IsCurrent trigger in the template. If no state matches the company's StateCode,
-                // FirstOrDefault yields null and this line throws.
-                list.FirstOrDefault(ew => ew.Code == _belleno.Common.Session.Company.StateCode).IsCurrent = true;
+                // IsCurrent trigger in the template. A company with no state yet highlights none.
+                var current = list.FirstOrDefault(ew => ew.Code == _belleno.Common.Session.Company.StateCode);
+                if (current != null)
+                    current.IsCurrent = true;
             }
 
             LW.ItemsSource = list;

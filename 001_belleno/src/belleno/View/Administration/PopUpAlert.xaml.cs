@@ -36,12 +36,6 @@ namespace _belleno.View.Administration
             {
                 var repositoryLog = new RepositoryLogApp();
                 repositoryLog.UpdateRead(alert.LogAppId);
-
-                // At this point nothing can have subscribed yet, because the field is only
-                // reachable once the constructor returns, so this invocation is always skipped.
-                CallbackEventHandlerAlert?.Invoke(this, null);
-
-
             }
 
             // Empty API yields no suffix; "X1" yields "- API: X1" after the description.
@@ -133,6 +127,8 @@ namespace _belleno.View.Administration
             if (PopupNavigation.Instance.PopupStack.Count > 0)
                 await PopupNavigation.Instance.PopAsync(true);
 
+            // The list that opened this alert reloads, so the alert shows as read.
+            CallbackEventHandlerAlert?.Invoke(this, null);
         }
 
         protected override bool OnBackButtonPressed()

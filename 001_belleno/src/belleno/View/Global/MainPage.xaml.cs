@@ -118,7 +118,7 @@ namespace _belleno.View.Global
             AbsoluteLayoutFooter.IsVisible = Session.Dashboard.IsGraphicViewModeDash;
 
             var repository = new RepositoryDashboard();
-            repository.AddOrUpdate(Session.Dashboard, save: true);
+            repository.AddOrUpdate(Session.Dashboard, true);
         }
 
         private async void TapGestureRecognizerChangeDarkTheme_Tapped(object sender, EventArgs e)
@@ -133,7 +133,7 @@ namespace _belleno.View.Global
             App.ChangeTheme(Session.ThemeDashboard.IsDark, false);
 
             var repository = new RepositoryDashboard();
-            repository.AddOrUpdate(Session.Dashboard, save: true);
+            repository.AddOrUpdate(Session.Dashboard, true);
 
             // The status bar color is set after the theme change, so it reflects the new theme.
             StatusBarColor.SetStatusBarColor();

@@ -19,9 +19,6 @@ namespace _belleno.View.Global
 {
     public partial class MainPageLooseBankSlip : ContentPage
     {
-        private static ServiceApi _serviceApi;
-        private static ServiceBankSlipHistoryApi _serviceBankSlipHistoryApi;
-
         private AnimationEffect _animation = new AnimationEffect();
         private readonly Messages _messages = new Messages();
 
