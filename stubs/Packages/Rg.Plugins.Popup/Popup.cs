@@ -126,7 +126,7 @@ namespace Rg.Plugins.Popup.Services
         {
             if (_stack.Contains(page))
                 throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
-            page.Parent = Application.Current;
+            page.Parent = (Element)Application.Current?.MainPage ?? Application.Current; // as on Android: navigation from a popup goes through the main page
             _stack.Add(page);
             page.SendAppearing();
             return Task.CompletedTask;

@@ -44,7 +44,7 @@ namespace CyneVan.Droid
                 v.VibrateDevice();
             }
 
-            await PopupNavigation.Instance.PushAsync(new PopUpAlertDetail(text, type, closeOthersPopUp: closeOthersPopUp, closeOthersPopUpBefore: closeOthersPopUpBefore));
+            await PopupNavigation.Instance.PushAsync(new PopUpAlertDetail(text, type, closeOthersPopUpAfter: closeOthersPopUp, closeOthersPopUpBefore: closeOthersPopUpBefore));
         }
 
         /// <summary>

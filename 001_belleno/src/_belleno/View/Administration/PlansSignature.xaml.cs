@@ -32,12 +32,12 @@ namespace _belleno.View.Administration
             Load();
         }
         /// <summary>
-        /// Without the close icon (expired access) the plans screen can only be left by paying, so
-        /// the back button is swallowed; otherwise back closes it as the icon does.
+        /// With the company's access expired the plans screen can only be left by paying, so the
+        /// back button is swallowed; otherwise back closes it.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            if (ImagemClose.IsVisible)
+            if (!Session.Company.AccessExpired)
                 Back();
             return true;
         }

@@ -99,7 +99,7 @@ namespace _belleno.View.Global
         private async void TapGestureRecognizerPlansSignature_Tapped(object sender, EventArgs e)
         {
             await _animation.AnimateAsync(sender);
-            await Navigation.PushModalAsync(new PlansSignature(true));
+            await Navigation.PushModalAsync(new PlansSignature(showClose: true, showExpired: false));
         }
 
         private async void TapGestureRecognizerNFSe_TappedAsync(object sender, EventArgs e)

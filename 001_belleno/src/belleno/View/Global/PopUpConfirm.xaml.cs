@@ -5,6 +5,7 @@ using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -38,14 +39,18 @@ namespace _belleno.View.Global
             // popped.
             await _animation.AnimateAsync(sender);
             this.CallbackEventHandlerConfirm?.Invoke(this, true);
-            await PopupNavigation.Instance.PopAsync(true);
+            // The handler may already have closed this popup (and opened others), so only this
+            // popup is removed, if it is still open.
+            if (PopupNavigation.Instance.PopupStack.Contains(this))
+                await PopupNavigation.Instance.RemovePageAsync(this, true);
         }
 
         protected async void TapGestureRecognizerCancele_Tapped(object sender, System.EventArgs e)
         {
             await _animation.AnimateAsync(sender);
             this.CallbackEventHandlerConfirm?.Invoke(this, false);
-            await PopupNavigation.Instance.PopAsync(true);
+            if (PopupNavigation.Instance.PopupStack.Contains(this))
+                await PopupNavigation.Instance.RemovePageAsync(this, true);
         }
     }
 }
