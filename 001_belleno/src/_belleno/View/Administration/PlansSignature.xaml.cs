@@ -31,6 +31,17 @@ namespace _belleno.View.Administration
             LabelExpired.IsVisible = showExpired;
             Load();
         }
+        /// <summary>
+        /// With the company's access expired the plans screen can only be left by paying, so the
+        /// back button is swallowed; otherwise back closes it.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            if (!Session.Company.AccessExpired)
+                Back();
+            return true;
+        }
+
         async void Load()
         {
             ImageLoading.IsVisible = true;
