@@ -35,6 +35,7 @@ namespace Xamarin.Forms
             Device.Info = new Platform.Android.HeadlessDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.HeadlessSystemResources>();
+            DependencyService.Register<IDeserializer, Platform.Android.HeadlessDeserializer>();
             MessagingCenter.Subscribe<Page, AlertArguments>(Platform.Android.HeadlessPlatform.AlertOwner, Page.AlertSignalName,
                 (page, args) => Platform.Android.HeadlessPlatform.Alerts.Add(args));
             IsInitialized = true;
@@ -248,6 +249,21 @@ namespace Xamarin.Forms.Platform.Android
         public override Size PixelScreenSize => new Size(1080, 1920);
         public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 1920 / ScalingFactor);
         public override double ScalingFactor => 2.75;
+    }
+
+    // Application.Properties, kept for the life of the device.
+    public class HeadlessDeserializer : IDeserializer
+    {
+        static IDictionary<string, object> _properties = new Dictionary<string, object>();
+
+        public Task<IDictionary<string, object>> DeserializePropertiesAsync() =>
+            Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(_properties));
+
+        public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+        {
+            _properties = new Dictionary<string, object>(properties);
+            return Task.CompletedTask;
+        }
     }
 
     public class HeadlessSystemResources : ISystemResourcesProvider

@@ -120,7 +120,11 @@ namespace Phone
                 Render(child, childDepth, sb);
         }
 
-        static string Text(Label label) => label.FormattedText?.ToString() ?? label.Text;
+        // Icon-font glyphs (private use area) are shown as \uXXXX, the form a command names them by.
+        static string Text(Label label) => Glyphs(label.FormattedText?.ToString() ?? label.Text);
+
+        static string Glyphs(string text) => text == null ? null
+            : string.Concat(text.Select(c => c >= '\uE000' && c <= '\uF8FF' ? $"\\u{(int)c:X4}" : c.ToString()));
 
         static string Describe(Element e) => e switch
         {

@@ -1,9 +1,16 @@
 // The Phone: runs the app on the device stand-in. Whenever the app is idle it prints the screen if it changed;
 // it reads commands from standard input, one a line: tap NAME-or-TEXT, type NAME TEXT, item LISTNAME N, back,
-// quit.
+// quit. What the app writes to the console goes to the device log (logcat), a file named by BELLENO_LOG, except the
+// device's own lines ("[device] ...": a link opened, a call, a share), which show on the screen.
 using System;
+using System.IO;
 using System.Threading;
 using Phone;
+
+var screen = Console.Out;
+var logcat = new StreamWriter(Environment.GetEnvironmentVariable("BELLENO_LOG") ?? Path.Combine(Path.GetTempPath(), "belleno-logcat.txt")) { AutoFlush = true };
+Console.SetOut(new DeviceConsole(screen, logcat));
+Console.SetError(logcat);
 
 var phone = new PhoneDevice();
 phone.Start();
@@ -13,11 +20,11 @@ var printer = new Thread(() =>
     while (true)
     {
         phone.WaitIdle(int.MaxValue);
-        var screen = phone.Screen();
-        if (screen != last)
+        var text = phone.Screen();
+        if (text != last)
         {
-            Console.WriteLine(screen);
-            last = screen;
+            screen.WriteLine(text);
+            last = text;
         }
         Thread.Sleep(100);
     }
@@ -38,13 +45,36 @@ while ((line = Console.ReadLine()) != null)
             case "back": phone.Back(); break;
             case "quit": phone.Quit(); return;
             case "": break;
-            default: Console.WriteLine("commands: tap NAME-or-TEXT | type NAME TEXT | item LISTNAME N | back | quit"); break;
+            default: screen.WriteLine("commands: tap NAME-or-TEXT | type NAME TEXT | item LISTNAME N | back | quit"); break;
         }
     }
     catch (Exception e)
     {
-        Console.WriteLine($"! {e.Message}");
+        screen.WriteLine($"! {e.InnerException?.Message ?? e.Message}");
     }
     phone.WaitIdle();
 }
 phone.Quit();
+
+// Sends whole lines to the screen or to the log.
+class DeviceConsole(TextWriter screen, TextWriter logcat) : TextWriter
+{
+    readonly System.Text.StringBuilder _line = new System.Text.StringBuilder();
+
+    public override System.Text.Encoding Encoding => System.Text.Encoding.UTF8;
+
+    public override void Write(char value)
+    {
+        lock (_line)
+        {
+            if (value != '\n')
+            {
+                _line.Append(value);
+                return;
+            }
+            var text = _line.ToString().TrimEnd('\r');
+            _line.Clear();
+            (text.StartsWith("[device]") ? screen : logcat).WriteLine(text);
+        }
+    }
+}
