@@ -32,8 +32,8 @@ namespace Phone
             var launcher = assembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Ui.Invoke(() =>
             {
-                Activity = (FormsAppCompatActivity)System.Activator.CreateInstance(launcher);
-                Activity.PerformCreate(null);
+                    Activity = (FormsAppCompatActivity)System.Activator.CreateInstance(launcher);
+                    Activity.PerformCreate(null);
             });
         }
 
@@ -210,42 +210,46 @@ namespace Phone
             _ => null
         };
 
-        public void Tap(string key) => Ui.Invoke(() =>
+        public void Tap(string key)
         {
-            var alert = HeadlessPlatform.Alerts.LastOrDefault();
-            if (alert != null)
+            Ui.Invoke(() =>
             {
-                HeadlessPlatform.Alerts.Remove(alert);
-                alert.SetResult(key == alert.Accept);
-                return;
-            }
-            var element = Find(key);
-            for (var e = element; e != null && !(e is Page); e = e.Parent)
-            {
-                switch (e)
+                var alert = HeadlessPlatform.Alerts.LastOrDefault();
+                if (alert != null)
                 {
-                    case Button button: button.SendClicked(); return;
-                    case CheckBox check: check.IsChecked = !check.IsChecked; return;
-                    case Switch sw: sw.IsToggled = !sw.IsToggled; return;
-                }
-                if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
-                {
-                    tap.SendTapped(view);
+                    HeadlessPlatform.Alerts.Remove(alert);
+                    alert.SetResult(key == alert.Accept);
                     return;
                 }
-                if (e.Parent is ViewCell cell && cell.Parent is ListView list)
+                var element = Find(key);
+                for (var e = element; e != null && !(e is Page); e = e.Parent)
                 {
-                    SelectRow(list, cell);
-                    return;
+                    switch (e)
+                    {
+                        case Button button: button.SendClicked(); return;
+                        case CheckBox check: check.IsChecked = !check.IsChecked; return;
+                        case Switch sw: sw.IsToggled = !sw.IsToggled; return;
+                    }
+                    if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                    {
+                        tap.SendTapped(view);
+                        return;
+                    }
+                    if (e.Parent is ViewCell cell && cell.Parent is ListView list)
+                    {
+                        SelectRow(list, cell);
+                        return;
+                    }
+                    if (e.Parent is ItemsView items && items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None)
+                    {
+                        selectable.SelectedItem = e.BindingContext;
+                        return;
+                    }
                 }
-                if (e.Parent is ItemsView items && items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None)
-                {
-                    selectable.SelectedItem = e.BindingContext;
-                    return;
-                }
-            }
-            throw new ArgumentException($"\"{key}\" cannot be tapped");
-        });
+                throw new ArgumentException($"\"{key}\" cannot be tapped");
+            });
+            WaitIdle();
+        }
 
         static void SelectRow(ListView list, Cell cell)
         {
@@ -266,50 +270,62 @@ namespace Phone
             list.NotifyRowTapped(cells.IndexOf(cell), cell);
         }
 
-        public void Type(string key, string text) => Ui.Invoke(() =>
+        public void Type(string key, string text)
         {
-            switch (Find(key, e => e is InputView || e is SearchBar || e is Picker || e is DatePicker))
+            Ui.Invoke(() =>
             {
-                case Entry entry: entry.Text = text; entry.SendCompleted(); break;
-                case Editor editor: editor.Text = text; editor.SendCompleted(); break;
-                case SearchBar search: search.Text = text; search.OnSearchButtonPressed(); break;
-                case Picker picker: picker.SelectedIndex = picker.Items.IndexOf(text); break;
-                case DatePicker date: date.Date = DateTime.Parse(text); break;
-            }
-        });
+                switch (Find(key, e => e is InputView || e is SearchBar || e is Picker || e is DatePicker))
+                {
+                    case Entry entry: entry.Text = text; entry.SendCompleted(); break;
+                    case Editor editor: editor.Text = text; editor.SendCompleted(); break;
+                    case SearchBar search: search.Text = text; search.OnSearchButtonPressed(); break;
+                    case Picker picker: picker.SelectedIndex = picker.Items.IndexOf(text); break;
+                    case DatePicker date: date.Date = DateTime.Parse(text); break;
+                }
+            });
+            WaitIdle();
+        }
 
-        public void Item(string key, int index) => Ui.Invoke(() =>
+        public void Item(string key, int index)
         {
-            switch (Find(key, e => e is ListView || e is ItemsView || e is Picker))
+            Ui.Invoke(() =>
             {
-                case ListView list:
-                    var row = Items(list.ItemsSource).Count > index ? list.TemplatedItems[index] : throw new ArgumentException($"{key} has no row {index}");
-                    list.NotifyRowTapped(index, row);
-                    break;
-                case SelectableItemsView selectable when selectable.SelectionMode != SelectionMode.None:
-                    selectable.SelectedItem = Items(selectable.ItemsSource)[index];
-                    break;
-                case ItemsView items:
-                    var view = ItemView(items, Items(items.ItemsSource)[index]);
-                    view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
-                    break;
-                case Picker picker:
-                    picker.SelectedIndex = index;
-                    break;
-            }
-        });
+                switch (Find(key, e => e is ListView || e is ItemsView || e is Picker))
+                {
+                    case ListView list:
+                        var row = Items(list.ItemsSource).Count > index ? list.TemplatedItems[index] : throw new ArgumentException($"{key} has no row {index}");
+                        list.NotifyRowTapped(index, row);
+                        break;
+                    case SelectableItemsView selectable when selectable.SelectionMode != SelectionMode.None:
+                        selectable.SelectedItem = Items(selectable.ItemsSource)[index];
+                        break;
+                    case ItemsView items:
+                        var view = ItemView(items, Items(items.ItemsSource)[index]);
+                        view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+                        break;
+                    case Picker picker:
+                        picker.SelectedIndex = index;
+                        break;
+                }
+            });
+            WaitIdle();
+        }
 
-        public void Back() => Ui.Invoke(() => Activity.OnBackPressed());
+        public void Back()
+        {
+            Ui.Invoke(() => Activity.OnBackPressed());
+            WaitIdle();
+        }
 
         // The app's process ends: its popups and alerts go with it.
         public void Quit()
         {
             Ui.Invoke(() =>
             {
-                Activity.Application.SendSleep();
-                while (PopupNavigation.Instance.PopupStack.Count > 0)
-                    PopupNavigation.Instance.PopAsync(false);
-                HeadlessPlatform.Alerts.Clear();
+                    Activity.Application.SendSleep();
+                    while (PopupNavigation.Instance.PopupStack.Count > 0)
+                        PopupNavigation.Instance.PopAsync(false);
+                    HeadlessPlatform.Alerts.Clear();
             });
             Ui.Stop();
         }

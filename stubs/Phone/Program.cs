@@ -34,7 +34,9 @@ printer.Start();
 string line;
 while ((line = Console.ReadLine()) != null)
 {
-    var parts = line.Trim().Split(' ', 3);
+    // A name with spaces (a placeholder) is written in quotes: type "Seu e-mail" ana@example.com
+    var quoted = System.Text.RegularExpressions.Regex.Match(line.Trim(), "^(\\w+) \"([^\"]*)\" ?(.*)$");
+    var parts = quoted.Success ? new[] { quoted.Groups[1].Value, quoted.Groups[2].Value, quoted.Groups[3].Value } : line.Trim().Split(' ', 3);
     try
     {
         switch (parts[0])

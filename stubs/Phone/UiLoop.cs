@@ -25,7 +25,11 @@ namespace Phone
         public bool IsIdle(int quietMs) =>
             _queue.Count == 0 && Volatile.Read(ref _running) == 0 && Environment.TickCount64 - Interlocked.Read(ref _lastWork) >= quietMs;
 
-        public override void Post(SendOrPostCallback d, object state) => _queue.Add((d, state));
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            if (!_queue.IsAddingCompleted)
+                _queue.TryAdd((d, state));
+        }
 
         public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
 
