@@ -48,6 +48,17 @@ namespace belleno.Tests
             Phone.WaitIdle();
         }
 
+        // Signs in with an account of the backend's seed (stubs/Backend/seed.json) and waits for the dashboard.
+        public string SignIn(string email = "ana@example.com", string password = "segredo")
+        {
+            Phone.Type("EntryEmail", email);
+            Phone.Tap("Fechar");
+            Phone.Type("EntryPassword", password);
+            Phone.WaitFor("Sincronizado com sucesso");
+            Phone.Tap("Fechar");
+            return Phone.WaitFor("LabelNameFantasy");
+        }
+
         // The app is closed and opened again on the same device.
         public void Restart()
         {

@@ -21,12 +21,7 @@ namespace belleno.Tests
         {
             using var app = new AppHarness();
 
-            app.Phone.Type("EntryEmail", "ana@example.com");
-            app.Phone.Tap("Fechar");
-            app.Phone.Type("EntryPassword", "segredo");
-            Assert.Contains("Sincronizado com sucesso", app.Phone.WaitFor("Sincronizado com sucesso"));
-            app.Phone.Tap("Fechar");
-            Assert.Contains("LabelNameFantasy \"Loja da Ana\"", app.Phone.WaitFor("Loja da Ana"));
+            Assert.Contains("LabelNameFantasy \"Loja da Ana\"", app.SignIn());
 
             app.Restart();
 
