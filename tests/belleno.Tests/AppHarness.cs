@@ -28,7 +28,11 @@ namespace belleno.Tests
             Start();
         }
 
-        // One backend for the process: the app reads its address once (EndPoint).
+        // One backend for the process, started before any test touches the app: the app reads its address once
+        // (EndPoint).
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void StartBackend() => Backend();
+
         static BackendHandle Backend()
         {
             if (_backend == null)
