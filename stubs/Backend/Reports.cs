@@ -136,8 +136,9 @@ public static class Reports
         Report(r, "/bank-slip/v3/report-bank-slip", "Boletos", c =>
         {
             var (start, end, status) = c.QB("returnDaily") ? (DateTime.Today, DateTime.Today, c.QI("status", 5)) : (c.QD("dateStart"), c.QD("dateEnd"), c.QI("status", 5));
-            var field = c.Q("dateFilter") ?? "DueDate";
-            return c.Co.All("BankSlip").Select(s => Financial.SlipView(c, s)).Where(v => J.In(J.T(v, field) ?? J.D(v, "DueDate"), start, end) && (status == 5 || J.I(v, "BankSlipStatusPayment") == status)
+            // The day's returns are the slips the bank settled today; DateSale is the sale's date.
+            var field = c.QB("returnDaily") ? "DatePayment" : c.Q("dateFilter") == "DateSale" ? "CreatedAtSale" : c.Q("dateFilter") ?? "DueDate";
+            return c.Co.All("BankSlip").Select(s => Financial.SlipView(c, s)).Where(v => J.T(v, field) is DateTime d && J.In(d, start, end) && (status == 5 || J.I(v, "BankSlipStatusPayment") == status)
                     && J.Has($"{J.S(v, "Client")} {J.S(v, "OurNumberWithDV")}", c.Q("filter")))
                 .Select(v => { v["ClientName"] = J.S(v, "Client"); return v; }).OrderBy(v => J.D(v, "DueDate"));
         });

@@ -76,6 +76,13 @@ class DeviceConsole(TextWriter screen, TextWriter logcat) : TextWriter
             }
             var text = _line.ToString().TrimEnd('\r');
             _line.Clear();
+            // The app's exception log is written without a line end: a device line may follow it.
+            var device = text.IndexOf("[device]");
+            if (device > 0)
+            {
+                logcat.WriteLine(text.Substring(0, device));
+                text = text.Substring(device);
+            }
             (text.StartsWith("[device]") ? screen : logcat).WriteLine(text);
         }
     }

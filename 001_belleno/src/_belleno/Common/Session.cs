@@ -107,7 +107,10 @@ namespace _belleno.Common
 
         public static OrderBy OrderBy { get; set; } = new OrderBy();
 
-        public static Enums.ETypeReport TypeReport { get; set; }
+        /// <summary>
+        /// The report on screen that prints and shares (set by it, cleared when it closes).
+        /// </summary>
+        public static Enums.ETypeReport? TypeReport { get; set; }
 
         //Options 
 

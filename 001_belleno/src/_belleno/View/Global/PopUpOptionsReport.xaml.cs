@@ -82,7 +82,9 @@ namespace _belleno.View.Global
 
             try
             {
-                Task printPdf;
+                // Only the report shown may be shared: a file left by an earlier report or sale is
+                // dropped, and reports that make no file end in the message below.
+                Session.File.Clear();
 
                 switch (Session.TypeReport)
                 {
@@ -91,8 +93,6 @@ namespace _belleno.View.Global
 
                         break;
                 }
-
-                printPdf = PrintBankSlip.Print(null, true);
 
                 var request = new ShareFileRequest();
 
@@ -105,10 +105,12 @@ namespace _belleno.View.Global
             }
             catch (Exception)
             {
+                // Loading ends before the alert, so closing the loading does not close the alert.
+                await EndLoading();
                 await _messages.Show("Não foi possível compartilhar. Tente novamente.", true, ETypeAlert.Error, 1, true, false);
+                return;
             }
 
-            // This sits outside the try so loading ends even when sharing fails.
             await EndLoading(false, "Ação realizada com sucesso", false);
         }
     }

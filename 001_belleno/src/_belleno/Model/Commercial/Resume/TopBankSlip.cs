@@ -1,3 +1,4 @@
+using _belleno.Common;
 using static _belleno.Common.Enums;
 using System;
 
@@ -20,5 +21,8 @@ namespace _belleno.Model.Commercial.Resume
         public decimal Value { get; set; }
         public EBankSlipStatus BankSlipStatus { get; set; }
         public EBankSlipStatusPayment BankSlipStatusPayment { get; set; }
+
+        public string ValueDetail => Value.FormatBRLNoSign();
+        public string BankSlipStatusPaymentDetail => BankSlipStatusPayment.GetEnumDescription();
     }
 }

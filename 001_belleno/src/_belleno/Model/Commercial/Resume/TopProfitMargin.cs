@@ -44,6 +44,9 @@ namespace _belleno.Model.Commercial.Resume
         public string PercentDiscountSaleDetail => PercentDiscountSale.FormatBRLNoSign();
         public string ProfitMarginValueDetail => ProfitMarginValue.FormatBRLNoSign();
         public string ProfitMarginValueDetailSign => ProfitMarginValue.FormatBRLSign();
-        public string ProfitMarginPercentageDetail => ProfitMarginPercentage.FormatPercentagemSign();
+        /// <summary>
+        /// Without the sign: the screens put the "%" beside it.
+        /// </summary>
+        public string ProfitMarginPercentageDetail => ProfitMarginPercentage.FormatBRLNoSign();
     }
 }

@@ -263,10 +263,11 @@ namespace _belleno.View.Commercial.Report
         protected override void OnDisappearing()
         {
             // Clears the shared report so another page does not export stale freight groups, and
-            // takes back the PDF and print options, which only this report offers.
+            // takes back the PDF and print options and the report type, which only this report offers.
             Session.Report.Clear();
             Session.FiltersView.EnablePDF = false;
             Session.FiltersView.EnablePrint = false;
+            Session.TypeReport = null;
             base.OnDisappearing();
         }
 

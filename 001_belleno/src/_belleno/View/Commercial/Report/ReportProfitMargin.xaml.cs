@@ -67,14 +67,14 @@ namespace _belleno.View.Commercial.Report
                 {
                     // A sale's margin percentage is 100 minus cost as a share of price sold; e.g.
                     // cost 60 and price 80 gives (60 * 100 / 80 - 100) * -1 = 25. Zero or negative
-                    // total cost reports 100 without dividing.
+                    // total cost reports 100 without dividing, a sale sold for nothing 0.
                     var _item = new TopProfitMargin()
                     {
                         Client = _g.Key.Client,
                         CreatedAt = _g.Key.CreatedAt,
                         ValueFinalSaleWithDiscount = _g.Key.ValueFinalSaleWithDiscount,
                         ProfitMarginValue = _g.Sum(ew => ew.ProfitMarginValue),
-                        ProfitMarginPercentage = _g.Sum(ew => ew.Cost) > 0
+                        ProfitMarginPercentage = _g.Sum(ew => ew.PriceSold) == 0 ? 0 : _g.Sum(ew => ew.Cost) > 0
                                      ? ((_g.Sum(ew => ew.Cost) * 100 / _g.Sum(ew => ew.PriceSold)) - 100) * -1
                                      : 100,
                         Cost = _g.Sum(ew => ew.Cost),
@@ -99,8 +99,8 @@ namespace _belleno.View.Commercial.Report
                 var SumTaxDelivery = _r.Sum(ew => ew.ValueTaxDelivery);
                 // Footer margin is revenue plus delivery fees minus cost, over revenue plus fees;
                 // e.g. 900 revenue, 100 fees, 600 cost gives (1000 - 600) / 1000 * 100 = 40. There
-                // is no guard for a zero denominator.
-                var _Sum_TotalPersent = ((_Sum_ValueFinalSaleWithDiscount + SumTaxDelivery) - _Sum_Cost) / (_Sum_ValueFinalSaleWithDiscount + SumTaxDelivery) * 100;
+                // zero denominator gives 0.
+                var _Sum_TotalPersent = _Sum_ValueFinalSaleWithDiscount + SumTaxDelivery == 0 ? 0 : ((_Sum_ValueFinalSaleWithDiscount + SumTaxDelivery) - _Sum_Cost) / (_Sum_ValueFinalSaleWithDiscount + SumTaxDelivery) * 100;
                 StackLayoutFooter.BindingContext = new
                 {
                     ValueFinalSaleWithDiscount = _r.Sum(ew => ew.ValueFinalSaleWithDiscount).FormatBRLSign(),

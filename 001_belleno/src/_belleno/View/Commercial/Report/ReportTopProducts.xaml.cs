@@ -75,7 +75,7 @@ namespace _belleno.View.Commercial.Report
         private void SetParametersSession()
         {
             Session.EndPointCurrentParamaters =
-              $"&dateStart={_dateSelectedStart:yyyy-MM-dd}" +
+              $"&top=30&bestSales={_bestSales}&dateStart={_dateSelectedStart:yyyy-MM-dd}" +
               $"&dateEnd={_dateSelectedEnd:yyyy-MM-dd}";
 
 
