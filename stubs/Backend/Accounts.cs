@@ -34,7 +34,7 @@ public static class Accounts
     {
         var u = (JsonObject)J.Clone(user);
         var full = $"{J.S(u, "FirstName")} {J.S(u, "LastName")}".Trim();
-        u["FullName"] = full; u["NameDetail"] = full; u["SalesmanName"] = full;
+        u["FullName"] = full; u["NameDetail"] = full; u["SalesmanName"] = full; u["Login"] = J.S(u, "UserName");
         u["FiscalInvoiceSerieDefault"] = J.S(u, "FiscalInvoiceSerie") ?? "1";
         u["Company"] = CompanyView(co);
         u["AccessToken"] = token;
@@ -153,7 +153,9 @@ public static class Accounts
 
         #region Company and accountant
 
-        r.GetDelta("/company/v5", c => c.Since is DateTime since && J.D(c.Co.Company, "UpdatedAt") <= since ? null : CompanyView(c.Co));
+        // Access runs out with time, so a company whose expiry passed since the last sync has changed too.
+        r.GetDelta("/company/v5", c => c.Since is DateTime since && J.D(c.Co.Company, "UpdatedAt") <= since
+            && !(J.D(c.Co.Company, "DateExpireIn") is var end && end > since && end <= DateTime.Now) ? null : CompanyView(c.Co));
         r.Put("/company/v5", c =>
         {
             var json = c.Form?["Company"].ToString();

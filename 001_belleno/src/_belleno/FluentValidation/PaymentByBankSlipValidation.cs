@@ -12,20 +12,17 @@ namespace _belleno.FluentValidation
     {
         public PaymentByBankSlipValidation()
         {
-            // This rule only applies when the document is empty or exactly 11 characters long, so
-            // an empty document is reported under "CPF". The check-digit test in DependentRules
-            // runs only after the length rule passes.
+            // As in CreditCardPlansSignaruteValidation, up to 14 characters (a bare or masked CPF)
+            // is a CPF and more is a CNPJ; an empty document is reported under both. The
+            // check-digit test in DependentRules runs only after the length rule passes.
             RuleFor(c => c.Document).NotEmpty().WithMessage("{PropertyName} é obrigatório").NotNull().WithMessage("{PropertyName} é obrigatório").Length(11, 15).WithMessage("{PropertyName} precisa ter 11 digitos").DependentRules(() =>
             {
                 RuleFor(ew => ew.Document).Must(x => x.CPFIsValid()).WithMessage("{PropertyName} inválido").OverridePropertyName("CPF");
-            }).OverridePropertyName("CPF").When(c => string.IsNullOrEmpty(c.Document) || c.Document.Length == 11);
-            // This rule only applies when the document is empty or exactly 18 characters long, so
-            // an empty document is also reported under "CNPJ". A document of any other length
-            // matches neither rule and passes with no error.
+            }).OverridePropertyName("CPF").When(c => string.IsNullOrEmpty(c.Document) || c.Document.Length <= 14);
             RuleFor(c => c.Document).NotEmpty().WithMessage("{PropertyName} é obrigatório").NotNull().WithMessage("{PropertyName} é obrigatório").Length(14, 18).WithMessage("{PropertyName} precisa ter 14 digitos").DependentRules(() =>
             {
                 RuleFor(ew => ew.Document).Must(x => x.CNPJIsValid()).WithMessage("{PropertyName} inválido").OverridePropertyName("CNPJ");
-            }).OverridePropertyName("CNPJ").When(c => string.IsNullOrEmpty(c.Document) || c.Document.Length == 18);
+            }).OverridePropertyName("CNPJ").When(c => string.IsNullOrEmpty(c.Document) || c.Document.Length > 14);
             // A length of 16 fits the masked form "(XX) X XXXX-XXXX" shown in the message, so the
             // mask characters count toward the length.
             RuleFor(c => c.CellPhone).NotEmpty().WithMessage("{PropertyName} é obrigatório").MinimumLength(16).WithMessage("{PropertyName} informe o celular com todos os digitos (XX) X XXXX-XXXX").OverridePropertyName("Celular");
