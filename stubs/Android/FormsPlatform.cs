@@ -202,7 +202,7 @@ namespace Xamarin.Forms.Platform.Android
             return await response.Content.ReadAsStreamAsync(cancellationToken);
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("The device has no isolated storage.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new HeadlessStorage();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine($"[device] open {uri}");
 
@@ -220,6 +220,22 @@ namespace Xamarin.Forms.Platform.Android
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(Math.Min(widthConstraint, 360), 40));
+    }
+
+    // The app's isolated storage (where Forms caches images loaded from a URL): a folder in the cache.
+    class HeadlessStorage : IIsolatedStorageFile
+    {
+        readonly string _root = Path.Combine(Environment.GetEnvironmentVariable("BELLENO_CACHE") ?? Path.Combine(Path.GetTempPath(), "belleno-cache"), "isolated");
+
+        string Full(string path) => Path.Combine(_root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult<DateTimeOffset>(File.GetLastWriteTime(Full(path)));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     // Animation frames every 16 ms on the main thread, so that animations run to their end.

@@ -25,7 +25,7 @@ public static class Commercial
             bool Mine(JsonObject o) => Accounts.IsAdmin(c) || J.GN(o, "ApplicationUserId") is not Guid g || g == c.UserId;
             return new
             {
-                Clients = c.Co.Since("Client", c.Since).Where(Mine).Select(ClientView).ToList(),
+                Clients = c.Co.Since("Client", c.Since).Where(Mine).Select(o => ClientView(o, c.Co)).ToList(),
                 ClientsId = c.Co.All("Client").Where(o => !Mine(o)).Select(o => J.G(o, "ClientId")).ToList()
             };
         });
@@ -180,11 +180,15 @@ public static class Commercial
         r.PostPut(path, c => { foreach (var b in c.BodyList) c.Co.Put(type, b); return Routes.Done(); });
     }
 
-    public static JsonObject ClientView(JsonObject client)
+    /// <summary>The client as the app reads it: the document also as CPF or CNPJ; with the company, HasPendency (receivables past due).</summary>
+    public static JsonObject ClientView(JsonObject client, CompanyData co = null)
     {
         var v = (JsonObject)J.Clone(client);
         var doc = J.S(client, "CPFCNPJ");
-        if (doc != null) { v["Document"] ??= doc; if (J.I(client, "ClientType") == 2) v["CPF"] ??= doc; }
+        if (doc != null) { v["Document"] ??= doc; v[J.I(client, "ClientType") == 2 ? "CPF" : "CNPJ"] ??= doc; }
+        if (co != null)
+            v["HasPendency"] = co.All("AccountsReceivableRelease").Any(a => J.G(a, "ClientId") == J.G(client, "ClientId")
+                && J.I(a, "StatusAccountPayableReceivable") is 3 or 5 && J.D(a, "DateScheduled").Date < DateTime.Today);
         return v;
     }
 

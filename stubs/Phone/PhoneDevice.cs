@@ -23,6 +23,7 @@ namespace Phone
         public FormsAppCompatActivity Activity { get; private set; }
 
         readonly Dictionary<(object, object), View> _itemViews = new Dictionary<(object, object), View>();
+        readonly HashSet<Cell> _appeared = new HashSet<Cell>();
         Dictionary<object, string> _names = new Dictionary<object, string>();
         List<(Element element, int depth)> _shown = new List<(Element, int)>();
 
@@ -100,6 +101,9 @@ namespace Phone
                     _names.TryAdd(pair.Value, pair.Key);
         }
 
+        // An element is named by its x:Name, else by its AutomationId (Android's content description).
+        string Name(Element e) => _names.TryGetValue(e, out var name) ? name : e.AutomationId;
+
         static bool Tappable(Element e) => e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
         void Render(Element element, int depth, StringBuilder sb)
@@ -107,7 +111,7 @@ namespace Phone
             CollectScopeNames(element);
             if (element is VisualElement ve && !ve.IsVisible)
                 return;
-            _names.TryGetValue(element, out var name);
+            var name = Name(element);
             string value = Describe(element);
             bool line = value != null || (name != null && Tappable(element));
             if (line)
@@ -137,6 +141,7 @@ namespace Phone
             Switch sw => sw.IsToggled ? "(on)" : "(off)",
             Picker p => $"<picker \"{(p.SelectedIndex >= 0 ? p.Items.ElementAtOrDefault(p.SelectedIndex) ?? p.SelectedItem?.ToString() : "")}\" ({p.Title})>",
             DatePicker d => $"<date {d.Date:yyyy-MM-dd}>",
+            TimePicker t => $"<time {t.Time:hh\\:mm}>",
             ListView lv => $"<list {Items(lv.ItemsSource).Count} items>",
             ItemsView iv => $"<list {Items(iv.ItemsSource).Count} items>",
             _ => null
@@ -159,13 +164,13 @@ namespace Phone
                                 yield return (header.View, depth);
                             for (int i = 0; i < group.Count; i++)
                                 if (group[i] is ViewCell cell)
-                                    yield return (cell.View, depth + 1);
+                                    yield return (Appear(lv, cell).View, depth + 1);
                         }
                     }
                     else
                         for (int i = 0; i < cells.Count; i++)
                             if (cells[i] is ViewCell cell)
-                                yield return (cell.View, depth);
+                                yield return (Appear(lv, cell).View, depth);
                             else if (cells[i] is TextCell text)
                                 yield return (new Label { Text = text.Text }, depth);
                     yield break;
@@ -177,6 +182,15 @@ namespace Phone
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 yield return (child, depth);
+        }
+
+        // The screen shows every row of a list, so a row shown for the first time appears, as when it scrolls into
+        // view (ItemAppearing, which lists use to load their next page), once the screen is drawn.
+        T Appear<T>(ListView list, T cell) where T : Cell
+        {
+            if (_appeared.Add(cell))
+                Ui.Post(_ => list.SendCellAppearing(cell), null);
+            return cell;
         }
 
         View ItemView(ItemsView owner, object item)
@@ -194,7 +208,7 @@ namespace Phone
         {
             Screen();
             kind ??= _ => true;
-            return _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => _names.TryGetValue(e, out var n) && n == key)
+            return _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Name(e) == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e) == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e)?.Contains(key) == true)
                 ?? throw new ArgumentException($"nothing on the screen is named or shows \"{key}\"");
@@ -207,6 +221,7 @@ namespace Phone
             Entry en => string.IsNullOrEmpty(en.Text) ? en.Placeholder : en.Text,
             Editor ed => ed.Placeholder,
             SearchBar s => s.Placeholder,
+            CheckBox c => Describe(c),
             _ => null
         };
 
@@ -274,13 +289,14 @@ namespace Phone
         {
             Ui.Invoke(() =>
             {
-                switch (Find(key, e => e is InputView || e is SearchBar || e is Picker || e is DatePicker))
+                switch (Find(key, e => e is InputView || e is SearchBar || e is Picker || e is DatePicker || e is TimePicker))
                 {
                     case Entry entry: entry.Text = text; entry.SendCompleted(); break;
                     case Editor editor: editor.Text = text; editor.SendCompleted(); break;
                     case SearchBar search: search.Text = text; search.OnSearchButtonPressed(); break;
                     case Picker picker: picker.SelectedIndex = picker.Items.IndexOf(text); break;
                     case DatePicker date: date.Date = DateTime.Parse(text); break;
+                    case TimePicker time: time.Time = TimeSpan.Parse(text); break;
                 }
             });
             WaitIdle();

@@ -93,11 +93,14 @@ namespace _belleno.Model.Commercial
 
         // Where the sale, slip and invoice mails go.
         public bool SendMailSales { get; set; }
-        public string EmailSales { get; set; }
+        private string _EmailSales;
+        public string EmailSales { get => _EmailSales; set => SetProperty(ref _EmailSales, value); }
         public bool SendMailBankSlip { get; set; }
-        public string EmailBankSlip { get; set; }
+        private string _EmailBankSlip;
+        public string EmailBankSlip { get => _EmailBankSlip; set => SetProperty(ref _EmailBankSlip, value); }
         public bool SendMailFiscalInvoice { get; set; }
-        public string EmailFiscalInvoice { get; set; }
+        private string _EmailFiscalInvoice;
+        public string EmailFiscalInvoice { get => _EmailFiscalInvoice; set => SetProperty(ref _EmailFiscalInvoice, value); }
 
         /// <summary>
         /// Name of the attending salesman, from the Salesman join of the detail query.

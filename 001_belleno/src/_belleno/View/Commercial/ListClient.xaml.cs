@@ -357,8 +357,10 @@ namespace _belleno.View.Commercial
             StackLayoutSearch.IsVisible = false;
 
             // Clearing the text raises TextChanged with an empty value, which the length check
-            // ignores. _fire is then restored so the checkbox works again.
+            // ignores, so the term is dropped here: a later filter must not search for it. _fire
+            // is then restored so the checkbox works again.
             EntrySearch.Text = string.Empty;
+            _searchr = null;
 
             LabelSearchLWEmpty.IsVisible = false;
 

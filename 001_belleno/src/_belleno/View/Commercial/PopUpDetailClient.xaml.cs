@@ -377,9 +377,10 @@ namespace _belleno.View.Commercial
                     _entity.StateInitials   = estado.Initials;
                     _entity.StateCode       = client.StateCode;
                     // The phone is left-padded with zeros to 10 digits and the cell phone to 11,
-                    // so "12345678" becomes "0012345678". Longer values are left unchanged.
-                    _entity.PhoneNumber     = client.PhoneNumber.PadLeft(10, '0');
-                    _entity.CellPhone        = client.CellPhone.PadLeft(11, '0');
+                    // so "12345678" becomes "0012345678". Longer values are left unchanged; a phone the
+                    // lookup lacks stays empty.
+                    _entity.PhoneNumber     = client.PhoneNumber?.PadLeft(10, '0');
+                    _entity.CellPhone        = client.CellPhone?.PadLeft(11, '0');
                     _entity.Email           = client.Email;
                     _entity.Site            = client.Site;
                     _entity.Contact         = client.Contact;

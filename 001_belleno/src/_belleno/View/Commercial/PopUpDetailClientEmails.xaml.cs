@@ -43,8 +43,6 @@ namespace _belleno.View.Commercial
 
         private void TapGestureRecognizerSendMailSales_Tapped(object sender, EventArgs e)
         {
-            // The copy shows in the entry only if the model raises change notification for
-            // EmailSales; otherwise the value is set but the field stays stale.
             _selected.EmailSales = _selected.Email;
         }
 
