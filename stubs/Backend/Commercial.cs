@@ -46,7 +46,8 @@ public static class Commercial
         #region Products
 
         r.GetDelta("/product/v5", c => c.Co.Since("Product", c.Since).Select(p => ProductView(c.Co, p)).ToList());
-        r.PostPut("/product/v5", c => { foreach (var b in c.BodyList) SaveProduct(c, b); return Routes.Done(); });
+        // The stock of a product the server knows moves with the sales it receives, not with the device's copy.
+        r.PostPut("/product/v5", c => { foreach (var b in c.BodyList) { if (c.Co.Find("Product", J.GN(b, "ProductId")) != null) b.Remove("QuantityStock"); SaveProduct(c, b); } return Routes.Done(); });
         r.PostPut("/product/v5/bo", c =>
         {
             var json = c.Form?["Product"].ToString();
@@ -207,6 +208,8 @@ public static class Commercial
                 b[type + "Id"] = J.S(existing ?? c.Co.Put(type, J.Obj(new { Name = J.S(created, "Name"), Active = true })), type + "Id");
             }
         b.Remove("BrandNew"); b.Remove("CategoryNew");
+        // The app's model carries screen copies (PriceEntry, QuantityStockEntry, ...) of its columns; they are not stored.
+        foreach (var key in b.Select(p => p.Key).Where(k => k.EndsWith("Entry")).ToList()) b.Remove(key);
         return c.Co.Put("Product", b);
     }
 
@@ -275,11 +278,14 @@ public static class Commercial
         var user = co.Find("ApplicationUser", J.GN(sale, "ApplicationUserId"));
         v["FirstName"] = J.S(user, "FirstName"); v["LastName"] = J.S(user, "LastName");
         var form = co.Find("FormPayment", J.List(sale, "SaleFormPayment").Select(f => J.GN(f, "FormPaymentId")).FirstOrDefault());
-        v["FormPayment"] = J.Clone(form); v["FormPaymentName"] = J.S(form, "Name"); v["FormPaymentBankSlip"] = J.S(form, "Name") == "Boleto";
+        v["FormPayment"] = J.Clone(form); v["FormPaymentName"] = J.S(form, "Name"); v["FormPaymentBankSlip"] = J.S(form, "Name") == "BOLETO";
         var condition = co.Find("PaymentCondition", J.List(sale, "SalePaymentCondition").Select(f => J.GN(f, "PaymentConditionId")).FirstOrDefault());
         v["PaymentCondition"] = J.Clone(condition); v["PaymentConditionName"] = J.S(condition, "Name");
         foreach (var i in v["SaleItem"]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
+        {
+            i["QuantityOrigin"] = J.M(i, "Quantity");
             if (co.Find("Product", J.GN(i, "ProductId")) is JsonObject p) { i["Product"] = ProductView(co, p); i["ProductPrint"] = J.S(p, "Name"); i["PurchasePrice"] = J.M(p, "PurchasePrice"); }
+        }
         var slips = co.All("BankSlip").Where(b => J.G(b, "SaleId") == id).OrderBy(b => J.I(b, "InstallmentsNumber")).Select(b => Financial.SlipModel(co, b)).ToList();
         v["BankSlip"] = new JsonArray(slips.ToArray<JsonNode>());
         v["BankSlipGenerated"] = slips.Any(b => J.T(b, "DateCancellation") == null);

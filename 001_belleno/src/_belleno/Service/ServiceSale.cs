@@ -25,7 +25,6 @@ namespace _belleno.Service
             // Counts are re-read from the repositories after the delete, so they already leave the
             // cancelled sale out.
             Session.Dashboard.QuantitySales = repositorySale.GetCount();
-            Session.Dashboard.QuantityStock = repositoryProduct.GetCountStock();
 
             // Month, week and day totals each drop by the discounted final value. A sale of 150 on
             // a day total of 400 leaves 250.
@@ -43,6 +42,7 @@ namespace _belleno.Service
             // Stock is restored from the item backup, not the live item list. The true flag
             // selects the direction used for a cancel.
             repositoryProduct.UpdateStockSale(Session.SaleCurrent.SaleItemBackup, true);
+            Session.Dashboard.QuantityStock = repositoryProduct.GetCountStock();
 
             // Must stay last: every step above reads Session.SaleCurrent.
             Session.SaleCurrent = null;

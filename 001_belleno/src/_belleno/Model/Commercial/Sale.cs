@@ -29,11 +29,13 @@ namespace _belleno.Model.Commercial
         /// Salesman who made the sale.
         /// </summary>
         public Guid? ApplicationUserId { get; set; }
-        public DateTime DateDelivery { get; set; }
+        private DateTime _DateDelivery;
+        public DateTime DateDelivery { get => _DateDelivery; set => SetProperty(ref _DateDelivery, value); }
         /// <summary>
         /// First due date chosen for the installments; null lets the payment condition decide.
         /// </summary>
-        public DateTime? DateFirstDueDate { get; set; }
+        private DateTime? _DateFirstDueDate;
+        public DateTime? DateFirstDueDate { get => _DateFirstDueDate; set => SetProperty(ref _DateFirstDueDate, value); }
         public string Observation { get; set; }
         public bool IsDeleted { get; set; }
         public ESaleOrigin Origin { get; set; } = ESaleOrigin.Mobile;
@@ -198,7 +200,7 @@ namespace _belleno.Model.Commercial
         [Ignore]
         public string CreatedAtDetail => CreatedAt.FormatDatePtBR();
         [Ignore]
-        public string PriceTotalDetail => ValueFinalSaleWithDiscount.FormatBRLSign();
+        public string PriceTotalDetail => ValueFinalSaleWithDiscount.FormatBRLNoSign();
         [Ignore]
         public string PercentDiscountDetail => IsPercentDiscount ? PercentDiscount.FormatPercentagemSign() : PercentDiscount.FormatBRLSign();
         [Ignore]

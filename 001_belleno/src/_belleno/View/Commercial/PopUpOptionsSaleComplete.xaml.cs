@@ -103,10 +103,9 @@ namespace _belleno.View.Commercial
                     // New flags set just above belong to the replaced object, not this one.
                     Session.SaleCurrent = await history.GetDetail(Session.SaleCurrent.SaleId);
 
-                    // Offline, the loaded items are kept as the backup list before they are
-                    // edited.
-                    if (!Session.Dashboard.MobileDataOn)
-                        Session.SaleCurrent.SaleItemBackup = Session.SaleCurrent.SaleItem;
+                    // The loaded items are kept as the backup list before they are edited, so the
+                    // save puts their stock back before taking the new quantities out.
+                    Session.SaleCurrent.SaleItemBackup = Session.SaleCurrent.SaleItem;
 
                     Session.SaleCurrent.FormPaymentName = Session.SaleCurrent.FormPayment.Name;
                     Session.SaleCurrent.TypeSaleId = Session.SaleCurrent.TypeSale.TypeSaleId;
@@ -131,7 +130,12 @@ namespace _belleno.View.Commercial
                     }
                 }
                 else
+                {
                     Session.SaleCurrent.TypeSaleId = Session.SaleCurrent.TypeSale.TypeSaleId;
+                    // A sale saved on this device: what its items took out of stock is the backup.
+                    Session.SaleCurrent.SaleItem.ForEach(ew => ew.QuantityOrigin = ew.Quantity);
+                    Session.SaleCurrent.SaleItemBackup = Session.SaleCurrent.SaleItem;
+                }
 
                 // The flag passed in is true only when every item's product is still active. An
                 // order with one inactive product, such as items {active, inactive}, passes false.
@@ -149,6 +153,8 @@ namespace _belleno.View.Commercial
                     Session.SaleCurrent.TypeSaleId = retail.TypeSaleId;
                     Session.SaleCurrent.TypeSale = retail;
                     Session.SaleCurrent.ConvertedToSale = true;
+                    // A budget took nothing out of stock, so there is nothing to put back.
+                    Session.SaleCurrent.SaleItemBackup = new System.Collections.Generic.List<SaleItem>();
                 }
 
                 foreach (var item in Session.SaleCurrent.SaleItem)

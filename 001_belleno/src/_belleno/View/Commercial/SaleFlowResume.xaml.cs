@@ -281,7 +281,8 @@ namespace _belleno.View.Commercial
                         Session.SaleCurrent.New = false;
 
                         Vibrate.VibrateDevice();
-                        _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.SaleCurrent.Number.ToString());
+                        Session.Dashboard.NumberLastSale = Math.Max(Session.Dashboard.NumberLastSale, Session.SaleCurrent.Number);
+                        _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.Dashboard.NumberLastSale.ToString());
                         await PopupNavigation.Instance.PushAsync(new PopUpOptionsSaleComplete(_fromHistory));
                     }
                     else
@@ -336,6 +337,7 @@ namespace _belleno.View.Commercial
                         _serviceSale.UpdateInvoiceOffline(false);
                         _serviceSale.UpdateInvoiceOffline(true);
                     }
+                    Session.Dashboard.QuantityStock = repositoryProduct.GetCountStock();
 
                     // Month figures for a first save add one sale and its full value. A resave
                     // swaps the old value for the new one. Example: month 1000, order saved at
@@ -356,7 +358,8 @@ namespace _belleno.View.Commercial
                         Session.SaleCurrent.BankSlipGenerated = false;
                     }
 
-                    _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.SaleCurrent.Number.ToString());
+                    Session.Dashboard.NumberLastSale = Math.Max(Session.Dashboard.NumberLastSale, Session.SaleCurrent.Number);
+                    _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.Dashboard.NumberLastSale.ToString());
 
                     LabelSave.IsVisible = true;
                     ImageLoading.IsVisible = false;
