@@ -35,7 +35,7 @@ public static class Accounts
         var u = (JsonObject)J.Clone(user);
         var full = $"{J.S(u, "FirstName")} {J.S(u, "LastName")}".Trim();
         u["FullName"] = full; u["NameDetail"] = full; u["SalesmanName"] = full;
-        u["FiscalInvoiceSerieDefault"] = J.S(u, "FiscalInvoiceSerie") ?? "1";
+        u["FiscalInvoiceSerieDefault"] = (J.S(u, "FiscalInvoiceSerie") ?? "1").PadLeft(3, '0'); // the key's 3-digit series
         u["Company"] = CompanyView(co);
         u["AccessToken"] = token;
         u["Errors"] = new JsonArray();

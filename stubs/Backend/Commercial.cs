@@ -272,6 +272,7 @@ public static class Commercial
         var id = J.G(sale, "SaleId");
         v["Client"] = co.Find("Client", J.GN(sale, "ClientId")) is JsonObject cl ? ClientView(cl) : null;
         v["TypeSale"] = J.Clone(co.Find("TypeSale", J.GN(sale, "TypeSaleId")));
+        v["EnableFiscalInvoiceReferenced"] = J.B(v["TypeSale"], "InventoryEntry"); // an entry's NF-e references the returned DANFEs
         var user = co.Find("ApplicationUser", J.GN(sale, "ApplicationUserId"));
         v["FirstName"] = J.S(user, "FirstName"); v["LastName"] = J.S(user, "LastName");
         var form = co.Find("FormPayment", J.List(sale, "SaleFormPayment").Select(f => J.GN(f, "FormPaymentId")).FirstOrDefault());

@@ -357,7 +357,7 @@ public static class Financial
         v["BankSlipStatus"] = J.T(s, "DateCancellation") != null ? 6 : J.I(s, "BankSlipStatus");
         v["BankSlipStatusPayment"] = PayStatus(s);
         v["OurNumberWithDV"] = $"{J.S(s, "OurNumber")}-{J.S(s, "DVOurNumber")}";
-        v["CodeBank"] = J.S(account, "CodeBank"); v["BankName"] = J.S(account, "Bank");
+        v["CodeBank"] = J.S(account, "CodeBank"); v["BankName"] = J.S(account, "Bank"); v["AccountBank"] = J.Clone(account);
         v["ValuePay"] = J.M(s, "ValuePaid");
         v["Errors"] = new JsonArray();
         return v;

@@ -154,7 +154,8 @@ public static class Fiscal
     {
         var v = (JsonObject)J.Clone(f);
         var sale = co.Find("Sale", J.GN(f, "SaleId"));
-        v["Client"] = J.S(co.Find("Client", J.GN(sale, "ClientId")), "Name");
+        var client = co.Find("Client", J.GN(sale, "ClientId"));
+        v["Client"] = J.S(client, "Name"); v["Document"] = J.S(client, "CPFCNPJ");
         v["TypeSale"] = J.S(co.Find("TypeSale", J.GN(sale, "TypeSaleId")), "Name");
         v["Value"] = J.M(sale, "ValueFinalSaleWithDiscount");
         v["OtherValues"] = J.M(sale, "ValueTaxDelivery");
@@ -205,7 +206,7 @@ public static class Fiscal
             var ncm = c.Co.All("TributeNCM").FirstOrDefault(t => J.Digits(J.S(t, "NCM")) == J.Digits(J.S(product, "NCM")));
             var state = c.Co.All("TributeNCMState").FirstOrDefault(t => J.S(t, "TributeNCMId") == J.S(ncm, "TributeNCMId") && J.I(t, "CodeState") == J.I(client, "StateCode"));
             if (state == null) continue;
-            var value = J.M(item, "PriceSoldWithDiscount") * J.M(item, "Quantity");
+            var value = J.M(item, "PriceSoldWithDiscount"); // the line total (quantity x price, less the discount)
             baseIcms += value; icms += Math.Round(value * J.M(state, "AliquotICMS") / 100, 2);
         }
         invoice["ValueBaseICMS"] = baseIcms; invoice["ValueICMS"] = icms; invoice["ValueBaseST"] = 0m; invoice["ValueST"] = 0m;
@@ -258,7 +259,7 @@ public static class Fiscal
         if (J.I(existing, "NFSeStatus") == 2) throw new ApiError("Essa venda já possui NFS-e autorizada");
         var client = c.Co.Find("Client", J.GN(sale, "ClientId"));
         var number = existing != null ? J.I(existing, "Number") : ++c.Co.NFSeNumber;
-        var value = services.Sum(i => J.M(i, "PriceSoldWithDiscount") * J.M(i, "Quantity"));
+        var value = services.Sum(i => J.M(i, "PriceSoldWithDiscount"));
         var code = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes($"{J.S(company, "Document")}{number}{value}")))[..8];
         var n = existing ?? new JsonObject();
         var lines = new[] { $"Prestador: {J.S(company, "Name")} CNPJ {J.S(company, "Document")} IM {J.S(company, "MunicipalRegistration")}", $"Tomador: {J.S(client, "Name")} {J.S(client, "CPFCNPJ")}",
@@ -283,7 +284,7 @@ public static class Fiscal
             $"NF-e {J.S(v, "Number")} serie {J.S(v, "Serie")}  Protocolo {J.S(v, "ProtocolNumber")}", $"Chave de acesso: {J.S(v, "KeyAccess")}",
             $"Destinatario: {J.S(v, "Client")}", $"Situacao: {J.S(v, "MessageResult")}", ""
         };
-        lines.AddRange(J.List(sale, "SaleItem").Select(i => $"{J.S(co.Find("Product", J.GN(i, "ProductId")), "Name")}  {J.M(i, "Quantity"):0.###} x {J.Brl(J.M(i, "PriceSoldWithDiscount"))}"));
+        lines.AddRange(J.List(sale, "SaleItem").Select(i => $"{J.S(co.Find("Product", J.GN(i, "ProductId")), "Name")}  {J.M(i, "Quantity"):0.###} x {J.Brl(J.M(i, "PriceSold"))} = {J.Brl(J.M(i, "PriceSoldWithDiscount"))}"));
         lines.Add($"Valor total: {J.Brl(J.M(v, "Value"))}  Base ICMS: {J.Brl(J.M(v, "ValueBaseICMS"))}  ICMS: {J.Brl(J.M(v, "ValueICMS"))}");
         return Docs.Pdf("DANFE - Documento Auxiliar da NF-e", lines);
     }

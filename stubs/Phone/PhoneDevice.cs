@@ -224,6 +224,9 @@ namespace Phone
                 var element = Find(key);
                 for (var e = element; e != null && !(e is Page); e = e.Parent)
                 {
+                    // A disabled view takes no touch, as on a phone.
+                    if (e is VisualElement { IsEnabled: false })
+                        throw new ArgumentException($"\"{key}\" is disabled");
                     switch (e)
                     {
                         case Button button: button.SendClicked(); return;

@@ -33,7 +33,6 @@ namespace _belleno.Model.Global
         public Guid? TypeSaleId { get; set; }
 
         public bool FiscalInvoiceOnlyAuthorized { get; set; }
-        public bool NFSeOnlyAuthorized { get; set; }
         public EBankSlipStatus BankSlipStatus { get; set; } = EBankSlipStatus.All;
         public EBankSlipStatusPayment BankSlipStatusPayment { get; set; } = EBankSlipStatusPayment.All;
         /// <summary>

@@ -249,20 +249,8 @@ namespace _belleno.View.Commercial
             ImageImageCompleteNFe.IsVisible = false;
             ImageLoadingImageCompleteNFe.IsVisible = true;
 
-            // The generate popup edits the invoice settings (freight, carrier) on the sale's
-            // invoice, so a sale without one gets it here.
-            if (Session.SaleCurrent.FiscalInvoice == null)
-                Session.SaleCurrent.FiscalInvoice = new FiscalInvoice { SaleId = Session.SaleCurrent.SaleId };
-
-            var popUp = new PopUpFiscalInvoiceGenerate();
-            popUp.CallbackEventHandlerFiscalInvoiceGenerate += CallbackEventHandlerFiscalInvoiceGenerate;
-
-            await PopupNavigation.Instance.PushAsync(popUp);
-        }
-
-        private void CallbackEventHandlerFiscalInvoiceGenerate(object sender, FiscalInvoiceView e)
-        {
-            GenerateOrViewNFSe(e);
+            // Builds the sale's NF-e (number, key, ICMS) and opens the popup for the freight.
+            await PopUpFiscalInvoiceGenerate.Open(GenerateOrViewNFSe);
         }
 
         private async void TapGestureRecognizerView_Tapped(object sender, EventArgs e)
@@ -392,10 +380,6 @@ namespace _belleno.View.Commercial
             if (_reloadOrigin)
                 CallbackEventHandlerPopUpOptionsSaleComplete?.Invoke(this, null);
         }
-
-        private async void TapGestureRecognizerPrintSale_Tapped(object sender, EventArgs e) => await Print.PrintSimpleSale.Print();
-
-        private async void TapGestureRecognizerGenerateNFe_Tapped(object sender, EventArgs e) => await Fiscal.PopUpFiscalInvoiceGenerate.Open(GenerateOrViewNFSe);
 
         #endregion
     }

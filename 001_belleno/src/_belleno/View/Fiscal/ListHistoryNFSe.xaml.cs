@@ -59,7 +59,7 @@ namespace _belleno.View.Fiscal
 
             // _page is post-incremented, so each call fetches the next page and the following call
             // asks for the one after; resetting to 1 restarts from the first page.
-            _l = await _serviceApi.GetList(_page++, Session.FiltersView.NFSeOnlyAuthorized);
+            _l = await _serviceApi.GetList(_page++, Session.FiltersView.FiscalInvoiceOnlyAuthorized);
 
             foreach (var s in _l.Data.Data)
                 _list.Add(s);
@@ -82,7 +82,7 @@ namespace _belleno.View.Fiscal
             DateTime? endDate = Session.FiltersView.FilterAllPeriod ? (DateTime?)null : Session.FiltersView.EndDate;
             string filter = Session.FiltersView.Filter ?? null;
 
-            _l = await _serviceApi.GetList(_page++, Session.FiltersView.NFSeOnlyAuthorized, startDate, endDate, filter);
+            _l = await _serviceApi.GetList(_page++, Session.FiltersView.FiscalInvoiceOnlyAuthorized, startDate, endDate, filter);
 
             foreach (var item in _l.Data.Data)
                 _list.Add(item);

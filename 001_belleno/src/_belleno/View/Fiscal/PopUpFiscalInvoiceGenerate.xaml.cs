@@ -33,12 +33,17 @@ namespace _belleno.View.Fiscal
         /// <summary>
         /// Builds the NF-e of the session's saved sale (next number, access key, ICMS per item) and
         /// opens this popup for the freight and the referenced keys; the send's result, or null when
-        /// cancelled, goes to callback. When the NF-e cannot be built, the sale's errors are shown instead.
+        /// cancelled, goes to callback. When the NF-e cannot be built, the sale's errors are shown instead
+        /// (and callback gets null).
         /// </summary>
         public static async Task Open(Action<FiscalInvoiceView> callback)
         {
+            // The items' products (NCM) are looked up in the catalogue, also for a sale opened from the history.
+            Session.LoadDefaultProductsForSale(false);
+
             if (!new GenerateFiscalInvoice().Generate())
             {
+                callback(null);
                 await new Messages().Show(Session.SaleCurrent.Errors, true, ETypeAlert.Error);
                 return;
             }

@@ -58,7 +58,11 @@ namespace _belleno.View.Fiscal
             _fire = true;
 
             await base.StarLoading();
-         
+
+            // Opened from the history the session may hold no sale; the result below marks one.
+            if (Session.SaleCurrent == null)
+                Session.SaleCurrent = new Model.Commercial.Sale();
+
             var result = await _serviceNFSeHistoryApi.Send(_entity.SaleId, true);
 
             if (result.Errors.Any())
