@@ -114,7 +114,6 @@ namespace belleno.Tests
             Assert.Equal("Erro no pedido do cliente", J.S(invoice, "ReasonCancellation"));
         }
 
-
         [Fact]
         public void NFeOfASavedSaleTakesTheNextNumberTheKeyTheCarrierAndTheICMSOfTheClientsState()
         {
@@ -130,12 +129,14 @@ namespace belleno.Tests
             var local = Session.SaleCurrent;
             Assert.Equal(sequence + 1, local.FiscalInvoice.Number);
             Assert.Equal(sequence + 1, new Repository<ParametersFiscalInvoiceFlexDocs>().GetFirst().FiscalInvoiceSequence);
-            Assert.Matches("^35\\d{4}11444777000161550010{0,8}" + (sequence + 1) + "520481632\\d$", local.FiscalInvoice.KeyAccess);
+            Assert.Matches($"^35\\d{{4}}1144477700016155001{sequence + 1:000000000}520481632\\d$", local.FiscalInvoice.KeyAccess);
             Assert.Equal((5.40m, 30.00m), (local.ValueTotalICMS, local.ValueTotalBaseICMS));
             app.Phone.Tap("Por conta do destinatário");
             app.Phone.Tap("Por transportadora");
             app.Phone.Tap("LabelShipping");
             app.Phone.WaitFor("Transportadora");
+            app.Phone.Type("EntrySearch", "Mercado Bom");
+            app.Phone.WaitFor("Mercado Bom Preço");
             app.Phone.Tap("Mercado Bom Preço");
             app.Phone.Tap("Emitir NF-e");
 
@@ -354,9 +355,9 @@ namespace belleno.Tests
             foreach (var test in new[] { "Conectividade", "Venda", "NFe", "Boleto" })
                 app.Phone.Tap(test);
 
-            var files = Prints(prints, 4);
-            Assert.Contains("*** CONECTIVIDADE OK ****", Encoding.ASCII.GetString(files[0]));
-            Assert.All(files.Skip(1), f => Assert.Equal(576, Raster(f).Width));
+            var files = Prints(prints, 4).ToLookup(f => Encoding.ASCII.GetString(f).Contains("*** CONECTIVIDADE OK ****"));
+            Assert.Single(files[true]);
+            Assert.Equal(new[] { 576, 576, 576 }, files[false].Select(f => Raster(f).Width));
             app.Phone.Tap(Close);
             app.Restart();
             app.Phone.WaitFor("== MainPage");
@@ -428,6 +429,8 @@ namespace belleno.Tests
             using var app = new AppHarness();
             app.SignIn();
             app.Phone.Tap("Boletos");
+            app.Phone.WaitFor("Exibindo");
+            Filter(app, client, false);
             app.Phone.WaitFor(client);
             app.Phone.Tap(client);
             app.Phone.WaitFor("== PopUpBankSlipDetail");
@@ -577,14 +580,14 @@ namespace belleno.Tests
             }
         }
 
-        // The sale's one bank slip, due in 10 days, with its FEBRABAN barcode and line.
+        // The sale's one bank slip, due today, with its FEBRABAN barcode and line.
         static JsonObject SeedBankSlip(Guid sale)
         {
             lock (AppHarness.Store.Gate)
             {
                 var s = Ana.Find("Sale", sale);
                 var account = Ana.All("AccountBank").First();
-                var (value, due, ourNumber) = (J.M(s, "ValueFinalSaleWithDiscount"), DateTime.Today.AddDays(10), (++Ana.OurNumber).ToString("00000000000"));
+                var (value, due, ourNumber) = (J.M(s, "ValueFinalSaleWithDiscount"), DateTime.Today, (++Ana.OurNumber).ToString("00000000000"));
                 var (barcode, line) = Febraban.Make(J.S(account, "CodeBank"), J.S(account, "NumberAgency"), J.S(account, "TypeWallet"), ourNumber, J.S(account, "Account"), due, value);
                 return Ana.Put("BankSlip", J.Obj(new
                 {
@@ -609,15 +612,23 @@ namespace belleno.Tests
         static void Sell(AppHarness app, string client, string product, string quantity)
         {
             app.Phone.Tap("Nova venda");
+            app.Phone.WaitFor("Selecione o cliente");
+            app.Phone.Tap(@"\uE8B6");
+            app.Phone.Type("EntrySearch", client[^6..]);
             app.Phone.WaitFor(client);
             app.Phone.Tap(client);
             app.Phone.WaitFor("Qual tipo de lançamento");
             app.Phone.Tap("Venda");
+            app.Phone.WaitFor("ImageSeach");
+            app.Phone.Tap("ImageSeach");
+            app.Phone.Type("EntrySearch", product[^6..]);
             app.Phone.WaitFor(product);
             app.Phone.Tap(product);
             app.Phone.WaitFor("EntryQuantity");
             app.Phone.Type("EntryQuantity", quantity);
             app.Phone.Tap("Confirmar");
+            app.Phone.Tap(@"\uE317");
+            app.Phone.WaitFor(@"\uEAAA");
             app.Phone.Tap(@"\uEAAA");
             app.Phone.WaitFor("Dinheiro");
             app.Phone.Tap("Dinheiro");
