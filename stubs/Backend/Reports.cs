@@ -154,7 +154,7 @@ public static class Reports
         r.Get("/sale/v7/send-mail", c =>
         {
             var sale = Commercial.SaleView(c.Co, c.Co.Find("Sale", c.QG("saleId")) ?? throw new ApiError("Venda não encontrada. Sincronize e tente novamente", 404));
-            var lines = J.List(sale, "SaleItem").Select(i => $"{J.S(i, "ProductPrint")}  {J.M(i, "Quantity"):0.###} x {J.Brl(J.M(i, "PriceSoldWithDiscount"))}")
+            var lines = J.List(sale, "SaleItem").Select(i => $"{J.S(i, "ProductPrint")}  {J.M(i, "Quantity"):0.###} x {J.Brl(J.M(i, "PriceSold"))} = {J.Brl(J.M(i, "PriceSoldWithDiscount"))}")
                 .Append($"Total: {J.Brl(J.M(sale, "ValueFinalSaleWithDiscount"))}  Pagamento: {J.S(sale, "FormPaymentName")} {J.S(sale, "PaymentConditionName")}");
             MailClient(c, sale["Client"] as JsonObject, "EmailSales", $"Pedido {J.I(sale, "Number")} - {J.S(c.Co.Company, "NameFantasy")}",
                 c.S.AddFile(c, $"pedido-{J.I(sale, "Number")}.pdf", Docs.Pdf($"Pedido {J.I(sale, "Number")}", lines)));
@@ -209,7 +209,7 @@ public static class Reports
     private static IEnumerable<JsonObject> Period(Ctx c) => Commercial.Invoiced(c.Co).Where(s => J.In(J.D(s, "CreatedAt"), c.QD("dateStart"), c.QD("dateEnd")));
 
     private static IEnumerable<(JsonObject Item, JsonObject Product, decimal Value)> Items(Ctx c, IEnumerable<JsonObject> sales) => sales.SelectMany(s => J.List(s, "SaleItem"))
-        .Select(i => (i, c.Co.Find("Product", J.GN(i, "ProductId")), J.M(i, "PriceSoldWithDiscount") * J.M(i, "Quantity")));
+        .Select(i => (i, c.Co.Find("Product", J.GN(i, "ProductId")), J.M(i, "PriceSoldWithDiscount"))); // the line total
 
     private static decimal Commission(Ctx c, JsonObject sale) => Math.Round(Items(c, new[] { sale }).Sum(i => i.Value * J.M(i.Product, "PercentPaymentCommission") / 100), 2);
 

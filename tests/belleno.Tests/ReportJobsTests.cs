@@ -44,7 +44,7 @@ namespace belleno.Tests
                 {
                     Number = number, ClientId = client, ApplicationUserId = user, TypeSaleId = Named("TypeSale", "Venda"), CreatedAt = Date(at),
                     ValueFinalSaleWithDiscount = items.Sum(i => i.Quantity * i.Price), SaleFormPayment = new[] { new { FormPaymentId = Named("FormPayment", form) } },
-                    SaleItem = items.Select(i => new { ProductId = i.Product, Quantity = i.Quantity, PriceSoldWithDiscount = i.Price }).ToArray()
+                    SaleItem = items.Select(i => new { ProductId = i.Product, Quantity = i.Quantity, PriceSold = i.Price, PriceSoldWithDiscount = i.Quantity * i.Price }).ToArray()
                 })), "Sale");
                 var rosa = Id(owner, "ApplicationUser");
                 var sale1 = Sale(1, armazem, rosa, Today.AddHours(8), "Dinheiro", (arroz, 2, 25m));
