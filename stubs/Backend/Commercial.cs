@@ -25,7 +25,7 @@ public static class Commercial
             bool Mine(JsonObject o) => Accounts.IsAdmin(c) || J.GN(o, "ApplicationUserId") is not Guid g || g == c.UserId;
             return new
             {
-                Clients = c.Co.Since("Client", c.Since).Where(Mine).Select(ClientView).ToList(),
+                Clients = c.Co.Since("Client", c.Since).Where(Mine).Select(ClientView).Select(v => { v["HasPendency"] = Financial.Overdue(c.Co, J.G(v, "ClientId")); return v; }).ToList(),
                 ClientsId = c.Co.All("Client").Where(o => !Mine(o)).Select(o => J.G(o, "ClientId")).ToList()
             };
         });
@@ -275,7 +275,7 @@ public static class Commercial
         var user = co.Find("ApplicationUser", J.GN(sale, "ApplicationUserId"));
         v["FirstName"] = J.S(user, "FirstName"); v["LastName"] = J.S(user, "LastName");
         var form = co.Find("FormPayment", J.List(sale, "SaleFormPayment").Select(f => J.GN(f, "FormPaymentId")).FirstOrDefault());
-        v["FormPayment"] = J.Clone(form); v["FormPaymentName"] = J.S(form, "Name"); v["FormPaymentBankSlip"] = J.S(form, "Name") == "Boleto";
+        v["FormPayment"] = J.Clone(form); v["FormPaymentName"] = J.S(form, "Name"); v["FormPaymentBankSlip"] = J.S(form, "Name") == "BOLETO";
         var condition = co.Find("PaymentCondition", J.List(sale, "SalePaymentCondition").Select(f => J.GN(f, "PaymentConditionId")).FirstOrDefault());
         v["PaymentCondition"] = J.Clone(condition); v["PaymentConditionName"] = J.S(condition, "Name");
         foreach (var i in v["SaleItem"]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())

@@ -81,7 +81,7 @@ public static class Financial
                 Tax = b.Tax, TaxDetail = J.Brl(b.Tax), BankSlipCount = b.Available.Count,
                 BankSlipToTransferWainting = b.Waiting, BankSlipToTransferWaintingDetail = J.Brl(b.Waiting),
                 HasToTransfer = b.ToTransfer > 0, HasToTransferOpacity = b.ToTransfer > 0 ? 1 : 0.5, IsEnableTransfer = b.ToTransfer > 0 && owner != null,
-                AccountOwnerDefault = owner, AccountBankOwnerBankSlipId = J.G(owner, "AccountBankOwnerBankSlipId"),
+                AccountOwnerDefault = owner == null ? null : OwnerView(c)(owner), AccountBankOwnerBankSlipId = J.G(owner, "AccountBankOwnerBankSlipId"),
                 Transfers = transfers, Errors = Array.Empty<string>()
             };
         });
@@ -178,19 +178,19 @@ public static class Financial
                     J.In(J.D(v, "DateScheduled"), start, end) && (client == null || J.G(v, "ClientId") == client)
                     && (receivedBy == null || J.List(v, "Receipts").Any(x => J.G(x, "ApplicationUserId") == receivedBy))
                     && J.Has($"{J.S(v["Client"], "Name")} {J.S(v, "NumberDocument")}", filter)
-                    && type switch { 1 => J.I(v, "StatusAccountPayableReceivable") is 1 or 2, 2 => J.I(v, "StatusAccountPayableReceivable") is 3 or 5, 3 => J.I(v, "StatusAccountPayableReceivable") == 6, _ => J.I(v, "StatusAccountPayableReceivable") != 6 })
+                    && type switch { 1 => J.I(v, "StatusAccountPayableReceivable") is 1 or 2 or 5, 2 => J.M(v, "Balance") > 0, 3 => J.I(v, "StatusAccountPayableReceivable") == 6, _ => J.I(v, "StatusAccountPayableReceivable") != 6 })
                 .ToList();
             if (c.QB("sendmail")) return Reports.MailReport(c, "Contas a receber", rows);
             var page = Routes.Page(c, J.Order(rows, c.Q("order"), c.Q("direction") ?? "ASC", "DateScheduled"), 15);
             var p = J.Obj(page);
             decimal Total(string k) => rows.Sum(v => J.M(v, k));
-            var overdue = rows.Where(v => J.I(v, "StatusAccountPayableReceivable") is 3 or 5 && J.D(v, "DateScheduled").Date < DateTime.Today).Sum(v => J.M(v, "Balance"));
+            var overdue = rows.Where(v => J.D(v, "DateScheduled").Date < DateTime.Today).Sum(v => J.M(v, "Balance"));
             p["data"] = J.Obj(new
             {
                 Release = p["data"],
                 Resume = new
                 {
-                    Quantity = rows.Count, Value = Total("Value"), ValueReceived = Total("ValueReceived"), Balance = Total("Balance"), ValueOverdue = overdue,
+                    Quantity = rows.Count, Value = Total("Value"), ValueReceived = Total("ValueReceived"), Balance = Total("Balance"), ValueToReceive = Total("Balance"), ValueOverdue = overdue,
                     ValueDetail = J.Brl(Total("Value")), ValueReceivedDetail = J.Brl(Total("ValueReceived")), BalanceDetail = J.Brl(Total("Balance")), ValueOverdueDetail = J.Brl(overdue)
                 }
             });
@@ -203,13 +203,23 @@ public static class Financial
             var b = c.BodyObj;
             if (!J.B(c.User, "AllowReceiveAccountsReceivable")) throw new ApiError("Usuário sem permissão para receber", 403);
             var a = Installment(c, J.GN(b, "AccountsReceivableReleaseId"));
-            var value = J.M(b, "ValueReceived"); var balance = J.M(a, "Value") - J.M(a, "ValueReceived");
+            var value = J.M(b, "ValueReceived"); var balance = Open(a);
             if (J.I(a, "StatusAccountPayableReceivable") == 6) throw new ApiError("Conta excluída não pode ser recebida");
             if (value <= 0) throw new ApiError("Informe o valor recebido");
             if (value > balance) throw new ApiError($"Valor recebido maior que o saldo de {J.Brl(balance)}");
             var receipts = a["Receipts"] as JsonArray ?? (JsonArray)(a["Receipts"] = new JsonArray());
             receipts.Add(J.Obj(new { ReceiptId = Guid.NewGuid(), Value = value, DateReceived = J.T(b, "DateReceived") ?? DateTime.Now, FormPaymentId = J.GN(b, "FormPaymentId"), Description = J.S(b, "Description"), ApplicationUserId = c.UserId }));
-            if (value < balance && J.T(b, "DateScheduled") is DateTime next) a["DateScheduled"] = J.Str(next);
+            if (value < balance)
+            {
+                // A partial receipt carries the rest to a new installment due on the date the app asked for.
+                a["ValueCarried"] = J.M(a, "ValueCarried") + balance - value;
+                c.Co.Put("AccountsReceivableRelease", J.Obj(new
+                {
+                    AccountsReceivableReleaseId = Guid.NewGuid(), SaleId = J.G(a, "SaleId"), ClientId = J.G(a, "ClientId"), InstallmentsNumber = J.I(a, "InstallmentsNumber"),
+                    Installments = J.I(a, "Installments"), DateScheduled = J.T(b, "DateScheduled") ?? J.D(a, "DateScheduled"), Value = balance - value, ValueReceived = 0m,
+                    StatusAccountPayableReceivable = 3, NumberDocument = J.S(a, "NumberDocument"), AccountsReceivableReleaseOriginId = J.G(a, "AccountsReceivableReleaseId")
+                }), false);
+            }
             Recalculate(a);
             c.Co.Put("AccountsReceivableRelease", a);
             return Routes.Done();
@@ -219,6 +229,10 @@ public static class Financial
             if (!J.B(c.User, "AllowEditAccountReleaseReceivable")) throw new ApiError("Usuário sem permissão para alterar recebimentos", 403);
             var a = Installment(c, c.QG("accountsReceivableReleaseId"));
             if (a["Receipts"] is not JsonArray receipts || receipts.Count == 0) throw new ApiError("Não há recebimento para excluir");
+            var carried = c.Co.All("AccountsReceivableRelease").Where(x => J.G(x, "AccountsReceivableReleaseOriginId") == J.G(a, "AccountsReceivableReleaseId") && J.I(x, "StatusAccountPayableReceivable") != 6).ToList();
+            if (carried.Any(x => J.List(x, "Receipts").Any())) throw new ApiError("Exclua antes o recebimento do saldo pendente");
+            foreach (var x in carried) c.Co.Remove("AccountsReceivableRelease", J.S(x, "AccountsReceivableReleaseId"));
+            a["ValueCarried"] = 0m;
             receipts.RemoveAt(receipts.Count - 1);
             Recalculate(a);
             c.Co.Put("AccountsReceivableRelease", a);
@@ -247,11 +261,12 @@ public static class Financial
         r.Get(ar + "/print-resume-send-mail", c =>
         {
             var client = c.Co.Find("Client", c.QG("clientId")) ?? throw new ApiError("Cliente não encontrado", 404);
-            var open = c.Co.All("AccountsReceivableRelease").Where(a => J.G(a, "ClientId") == J.G(client, "ClientId") && J.I(a, "StatusAccountPayableReceivable") is 3 or 5)
+            var open = c.Co.All("AccountsReceivableRelease").Where(a => J.G(a, "ClientId") == J.G(client, "ClientId") && Open(a) > 0)
                 .Select(a => InstallmentView(c.Co, a)).OrderBy(v => J.D(v, "DateScheduled")).ToList();
             var lines = open.Select(v => $"{J.S(v, "NumberDocument")}  venc. {J.D(v, "DateScheduled"):dd/MM/yyyy}  saldo {J.Brl(J.M(v, "Balance"))}").Append($"Total em aberto: {J.Brl(open.Sum(v => J.M(v, "Balance")))}");
             var url = c.S.AddFile(c, "resumo-cliente.pdf", Docs.Pdf($"Resumo de pendencias - {J.S(client, "Name")}", lines));
             if (c.QB("sendMailToClient")) Reports.MailClient(c, client, "EmailSales", "Resumo de pendências", url);
+            else c.S.Mail(J.S(c.User, "Email"), "Resumo de pendências", J.S(client, "Name"), url);
             return url;
         });
         r.Get(ar + "/dashboard", c =>
@@ -375,6 +390,7 @@ public static class Financial
         v["IsPaid"] = status is 1 or 6;
         v["AllowManualPaid"] = status is 2 or 4 && J.B(c.User, "AllowManualPaidBankSlip");
         v["PermittedOptions"] = status != 3;
+        v["SaleId"] = J.S(s, "SaleId") ?? J.S(s, "LooseId"); // a loose slip's group stands for its sale
         v["CreatedAtSale"] = J.S(sale, "CreatedAt") ?? J.S(s, "CreatedAt");
         v["ValueFinalSale"] = J.M(sale, "ValueFinalSaleWithDiscount");
         var due = J.D(s, "CreatedAt");
@@ -474,16 +490,26 @@ public static class Financial
         if (J.I(a, "StatusAccountPayableReceivable") != 6) a["StatusAccountPayableReceivable"] = received >= J.M(a, "Value") ? 1 : received > 0 ? 5 : 3;
     }
 
+    /// <summary>What is still to receive: the value less the receipts and the part carried to a new installment.</summary>
+    private static decimal Open(JsonObject a) => J.I(a, "StatusAccountPayableReceivable") == 6 ? 0 : J.M(a, "Value") - J.M(a, "ValueReceived") - J.M(a, "ValueCarried");
+
+    /// <summary>Whether the client has an installment past its date still to receive (the app's "pendency").</summary>
+    public static bool Overdue(CompanyData co, Guid clientId) =>
+        co.All("AccountsReceivableRelease").Any(a => J.G(a, "ClientId") == clientId && Open(a) > 0 && J.D(a, "DateScheduled").Date < DateTime.Today);
+
+    private static readonly string[] StatusNames = { "Erro desconhecido", "Baixa total", "Baixa total com acrescimo", "Aguardando pagamento", "Cancelado", "Baixa parcial", "Excluído" };
+
     /// <summary>An installment as AccountsReceivable / AccountsReceivableRelease read it.</summary>
     public static JsonObject InstallmentView(CompanyData co, JsonObject a)
     {
         var v = (JsonObject)J.Clone(a);
         var sale = co.Find("Sale", J.GN(a, "SaleId"));
         var client = co.Find("Client", J.GN(a, "ClientId"));
-        var balance = J.I(a, "StatusAccountPayableReceivable") == 6 ? 0 : J.M(a, "Value") - J.M(a, "ValueReceived");
+        var balance = Open(a);
         v["AccountsReceivableId"] = J.S(a, "AccountsReceivableReleaseId");
         v["Client"] = client != null ? Commercial.ClientView(client) : null;
         v["Balance"] = balance; v["ValueToReceivel"] = balance;
+        v["StatusAccountPayableReceivableDescrition"] = StatusNames[Math.Clamp(J.I(a, "StatusAccountPayableReceivable"), 0, 6)];
         v["DateSale"] = J.S(sale, "CreatedAt"); v["ValueFinalSaleWithDiscount"] = J.M(sale, "ValueFinalSaleWithDiscount");
         v["Salesman"] = Accounts.UserName(co, J.GN(sale, "ApplicationUserId"));
         v["FormPaymentId"] = J.S(J.List(a, "Receipts").LastOrDefault(), "FormPaymentId");
@@ -496,16 +522,22 @@ public static class Financial
     {
         var id = J.G(client, "ClientId");
         var all = c.Co.All("AccountsReceivableRelease").Where(a => J.G(a, "ClientId") == id && J.I(a, "StatusAccountPayableReceivable") != 6).Select(a => InstallmentView(c.Co, a)).ToList();
-        bool Open(JsonObject v) => J.I(v, "StatusAccountPayableReceivable") is 3 or 5;
-        var late = all.Where(v => Open(v) && J.D(v, "DateScheduled").Date < DateTime.Today).ToList();
+        var late = all.Where(v => J.M(v, "Balance") > 0 && J.D(v, "DateScheduled").Date < DateTime.Today).ToList();
+        // The popup lists sales (the first installment's view) each with its installments of the tab.
+        List<JsonObject> Sales(IEnumerable<JsonObject> rows) => rows.GroupBy(v => J.S(v, "SaleId")).Select(g =>
+        {
+            var sale = (JsonObject)J.Clone(g.First());
+            sale["AccountsReceivableRelease"] = new JsonArray(g.OrderBy(x => J.D(x, "DateScheduled")).Select(J.Clone).ToArray());
+            return sale;
+        }).ToList();
         return J.Obj(new
         {
             ClientId = id, Name = J.S(client, "Name"), Document = J.S(client, "CPFCNPJ"), PhoneNumber = J.S(client, "PhoneNumber"), CellPhone = J.S(client, "CellPhone"),
             Address = $"{J.S(client, "Street")}, {J.S(client, "Number")} - {J.S(client, "Neighborhood")}, {J.S(client, "CityName")}/{J.S(client, "StateInitials")}",
             PendencyValue = late.Sum(v => J.M(v, "Balance")), PendencyValueDetail = J.Brl(late.Sum(v => J.M(v, "Balance"))),
-            AccountsReceivablePaid = all.Where(v => J.I(v, "StatusAccountPayableReceivable") is 1 or 2).ToList(),
-            AccountsReceivablePendency = late,
-            AccountsReceivableNext = all.Where(v => Open(v) && J.D(v, "DateScheduled").Date >= DateTime.Today).ToList(),
+            AccountsReceivablePaid = Sales(all.Where(v => J.I(v, "StatusAccountPayableReceivable") is 1 or 2 or 5)),
+            AccountsReceivablePendency = Sales(late),
+            AccountsReceivableNext = Sales(all.Where(v => J.M(v, "Balance") > 0 && J.D(v, "DateScheduled").Date >= DateTime.Today)),
             BankSlip = c.Co.All("BankSlip").Where(s => J.G(s, "ClientId") == id && PayStatus(s) is 2 or 4).Select(s => SlipView(c, s)).ToList(),
             Errors = Array.Empty<string>()
         });
@@ -515,13 +547,13 @@ public static class Financial
     {
         var all = co.All("AccountsReceivableRelease").Where(a => J.I(a, "StatusAccountPayableReceivable") != 6).ToList();
         decimal Received(DateTime m) => all.SelectMany(a => J.List(a, "Receipts")).Where(x => J.D(x, "DateReceived") >= m && J.D(x, "DateReceived") < m.AddMonths(1)).Sum(x => J.M(x, "Value"));
-        List<JsonObject> Due(DateTime m) => all.Where(a => J.I(a, "StatusAccountPayableReceivable") is 3 or 5 && J.D(a, "DateScheduled") >= m && J.D(a, "DateScheduled") < m.AddMonths(1)).ToList();
-        var due = Due(month); var toReceive = due.Sum(a => J.M(a, "Value") - J.M(a, "ValueReceived"));
+        List<JsonObject> Due(DateTime m) => all.Where(a => Open(a) > 0 && J.D(a, "DateScheduled") >= m && J.D(a, "DateScheduled") < m.AddMonths(1)).ToList();
+        var due = Due(month); var toReceive = due.Sum(Open);
         return J.Obj(new
         {
             Month = month.Month, Year = month.Year, MonthDetail = J.Months[month.Month - 1], Quantity = due.Count,
             ValueReceived = Received(month), ValueToReceive = toReceive, ValueToReceiveDetail = J.Brl(toReceive),
-            ValueReceiveLastMonth = Received(month.AddMonths(-1)), ValueReceiveNextMonth = Due(month.AddMonths(1)).Sum(a => J.M(a, "Value") - J.M(a, "ValueReceived")),
+            ValueReceiveLastMonth = Received(month.AddMonths(-1)), ValueReceiveNextMonth = Due(month.AddMonths(1)).Sum(Open),
             Errors = Array.Empty<string>()
         });
     }

@@ -161,7 +161,7 @@ public static class Reports
         });
         r.Get("/bank-slip/v3/send-mail-by-sale-id", c =>
         {
-            var slips = c.Co.All("BankSlip").Where(s => J.G(s, "SaleId") == c.QG("saleId") && Financial.PayStatus(s) is 2 or 4).Select(s => Financial.SlipView(c, s)).ToList();
+            var slips = c.Co.All("BankSlip").Where(s => (J.G(s, "SaleId") == c.QG("saleId") || J.G(s, "LooseId") == c.QG("saleId")) && Financial.PayStatus(s) is 2 or 4).Select(s => Financial.SlipView(c, s)).ToList();
             if (!slips.Any()) throw new ApiError("Nenhum boleto em aberto para essa venda", 404);
             var lines = slips.Select(v => $"{J.S(v, "OurNumberWithDV")}  venc. {J.D(v, "DueDate"):dd/MM/yyyy}  {J.Brl(J.M(v, "Value"))}  {J.S(v, "DigitableLine")}");
             MailClient(c, c.Co.Find("Client", J.GN(slips[0], "ClientId")), "EmailBankSlip", "Boletos", c.S.AddFile(c, "boletos.pdf", Docs.Pdf("Boletos", lines)));

@@ -196,6 +196,7 @@ namespace Phone
             kind ??= _ => true;
             return _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => _names.TryGetValue(e, out var n) && n == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e) == key)
+                ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => (e as Entry)?.Placeholder == key || (e as Editor)?.Placeholder == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e)?.Contains(key) == true)
                 ?? throw new ArgumentException($"nothing on the screen is named or shows \"{key}\"");
         }
@@ -207,6 +208,7 @@ namespace Phone
             Entry en => string.IsNullOrEmpty(en.Text) ? en.Placeholder : en.Text,
             Editor ed => ed.Placeholder,
             SearchBar s => s.Placeholder,
+            DatePicker d => d.Date.ToString(d.Format),
             _ => null
         };
 
@@ -222,6 +224,10 @@ namespace Phone
                     return;
                 }
                 var element = Find(key);
+                // A disabled view (or one inside a disabled layout) takes no touch.
+                for (var e = element; e != null; e = e.Parent)
+                    if (e is VisualElement v && !v.IsEnabled)
+                        throw new ArgumentException($"\"{key}\" is disabled");
                 for (var e = element; e != null && !(e is Page); e = e.Parent)
                 {
                     switch (e)

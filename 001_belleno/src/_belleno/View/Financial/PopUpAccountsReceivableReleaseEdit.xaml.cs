@@ -210,7 +210,7 @@ namespace _belleno.View.Financial
         {
             await _animation.AnimateAsync(sender);
             // The receipt is built and mailed by the server endpoint, keyed by the release id.
-            await _sendMailAPI.Send($"{EndPoint.AccountsReceivable}/print-receipt-send-mail?accountsReceivableReleaseId={_entity.AccountsReceivableReleaseId}&sendmail=true", false);
+            await _sendMailAPI.Send($"{EndPoint.AccountsReceivable}/print-receipt-send-mail?accountsReceivableReleaseId={_entity.AccountsReceivableReleaseId}&sendmail=true");
         }
 
         private async void TapGestureRecognizerShare_Tapped(object sender, EventArgs e)
