@@ -3,8 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using _belleno.FluentValidation;
+using _belleno.Model.Financial;
+using _belleno.Model.Financial.Resume;
 using Backend;
 using Xunit;
+using static _belleno.Common.Enums;
 
 namespace belleno.Tests
 {
@@ -188,6 +192,40 @@ namespace belleno.Tests
             Assert.Contains(AppHarness.Store.Outbox.ToList(), m => J.S(m, "To") == client.Email && J.S(m, "Subject") == "Resumo de pendências");
         }
 
+        [Fact]
+        public void DueDatesOfTheCurrentSaleAreEditedBeforeItIsConcluded()
+        {
+            var client = AnaData.Client("Receber Vencimentos " + AnaData.Tag());
+            var sale = AnaData.Sale(client.Name, "Crediário", 100m, DateTime.Today.AddDays(30), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90));
+            using var app = OpenSale(sale, client);
+            app.Phone.Tap("Editar");
+            app.Phone.WaitFor("ImageDueDate");
+
+            app.Phone.Tap("ImageDueDate");
+            app.Phone.WaitFor("2º recebimento");
+            app.Phone.Tap("\\uE3C9");
+            app.Phone.WaitFor("1º recebimento");
+            app.Phone.Type(DateTime.Today.AddDays(30).ToString("dd/MM/yyyy"), DateTime.Today.AddDays(45).ToString("yyyy-MM-dd"));
+            app.Phone.Tap("Confirmar");
+            Assert.Contains(DateTime.Today.AddDays(45).ToString("dd/MM/yyyy"), app.Phone.WaitFor("== PopUpEditDueDate"));
+            app.Phone.Tap("Confirmar");
+            app.Phone.Tap("Concluir");
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+
+            Assert.Equal(new[] { DateTime.Today.AddDays(45), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90) },
+                AnaData.Installments(sale).Select(a => J.D(a, "DateScheduled").Date));
+        }
+
+        // The options of a sale reopened from the commercial history.
+        static AppHarness OpenSale(AnaData.SaleRow sale, AnaData.ClientRow client)
+        {
+            var app = OpenMenu("Histórico comercial", "Comercial");
+            app.Phone.WaitFor("LabelTotal");
+            app.Phone.Tap($"• Nº {sale.Number} {client.Name}");
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+            return app;
+        }
+
         #endregion
 
         #region Bank slips
@@ -232,6 +270,28 @@ namespace belleno.Tests
             using var device = new DeviceLines();
             app.Phone.Tap("Todos");
             Assert.Contains("[device] share \"Segue boleto(s)\"", device.WaitFor("share"));
+        }
+
+        [Fact]
+        public void SlipsOfASaleTakeTheirInterestFineAndDueDatesWhenGenerated()
+        {
+            var client = AnaData.Client("Boleto Venda " + AnaData.Tag());
+            var sale = AnaData.Sale(client.Name, 100m, DateTime.Today.AddDays(30), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90));
+            using var app = OpenSale(sale, client);
+
+            app.Phone.Tap("Boleto");
+            app.Phone.WaitFor("Juros, multa e vencimentos");
+            app.Phone.Type("Multa para pagamento em atraso (%)", "300");
+            app.Phone.Type("Instrução", "Não receber após 10 dias");
+            app.Phone.Tap("Parcela 2 de 3");
+            app.Phone.Type("DatePickerDueDate", DateTime.Today.AddDays(70).ToString("yyyy-MM-dd"));
+            app.Phone.Tap("Salvar");
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+
+            var slips = AnaData.Co.All("BankSlip").Where(b => J.G(b, "SaleId") == sale.Id).OrderBy(b => J.I(b, "InstallmentsNumber")).ToList();
+            Assert.Equal(3, slips.Count);
+            Assert.All(slips, b => Assert.Equal((3m, "Não receber após 10 dias"), (J.M(b, "PercentInterest"), J.S(b, "Instruction"))));
+            Assert.Equal(DateTime.Today.AddDays(70), J.D(slips[1], "DueDate").Date);
         }
 
         [Fact]
@@ -286,7 +346,7 @@ namespace belleno.Tests
             app.Phone.Tap("Fechar");
             app.Phone.Tap("Baixar PDF");
             var opened = device.WaitFor("open");
-            Assert.Matches(@"\[device\] open http://127\.0\.0\.1:\d+/clients/11444777000161/bankslip/\d{4}/[A-Z]{3}/\d{2}/\d{11}-\d\.pdf", opened);
+            Assert.Matches(@"\[device\] open http://127\.0\.0\.1:\d+/clients/11444777000161/bankslip/\d{4}/[A-Z]{3}/\d{2}/\d{11}-[0-9P]\.pdf", opened);
             app.Phone.Tap("Compartilhar");
             Assert.Contains("[device] share \"Segue boleto(s)\"", device.WaitFor("share"));
 
@@ -306,6 +366,9 @@ namespace belleno.Tests
             var account = AnaData.OwnerAccount("Resgate " + AnaData.Tag());
             using var app = OpenMenu("Saldo e resgate dos boletos pagos");
             app.Phone.WaitFor("Seu saldo atual a receber");
+            app.Phone.Tap("Ver detalhes");
+            Assert.Contains("147,50", app.Phone.WaitFor(client.Name));
+            app.Phone.Tap("\\uE5CD");
 
             app.Phone.Tap("Resgatar");
             app.Phone.WaitFor("Confirmar resgate");
@@ -580,21 +643,23 @@ namespace belleno.Tests
             }
         }
 
-        /// <summary>A sale to the client (first product, paid by slip on 30/60/90) with one receivable per due date.</summary>
-        public static SaleRow Sale(string clientName, decimal installment, params DateTime[] dueDates)
+        /// <summary>A sale to the client (first product, paid by slip, or the form named, on 30/60/90) with one receivable per due date.</summary>
+        public static SaleRow Sale(string clientName, decimal installment, params DateTime[] dueDates) => Sale(clientName, "BOLETO", installment, dueDates);
+
+        public static SaleRow Sale(string clientName, string formPayment, decimal installment, params DateTime[] dueDates)
         {
             lock (AppHarness.Store.Gate)
             {
                 var clientId = J.G(Co.All("Client").First(c => J.S(c, "Name") == clientName), "ClientId");
                 var total = installment * dueDates.Length;
-                var product = Co.All("Product").First();
+                var product = Product();
                 var sale = Co.Put("Sale", J.Obj(new
                 {
                     SaleId = Guid.NewGuid(), Number = ++Co.SaleNumber, ClientId = clientId, CreatedAt = DateTime.Now, TypeSaleId = Id("TypeSale", "Venda"),
                     ApplicationUserId = J.G(AppHarness.Store.UserByEmail("ana@example.com"), "ApplicationUserId"),
                     ValueFinalSale = total, ValueFinalSaleWithDiscount = total, ValueFinalSaleWithDiscountAndOthersValues = total,
                     SaleItem = new[] { new { SaleItemId = Guid.NewGuid(), ProductId = J.G(product, "ProductId"), Quantity = 1m, Price = total, PriceSold = total, PriceSoldWithDiscount = total } },
-                    SaleFormPayment = new[] { new { FormPaymentId = Id("FormPayment", "BOLETO") } },
+                    SaleFormPayment = new[] { new { FormPaymentId = Id("FormPayment", formPayment) } },
                     SalePaymentCondition = new[] { new { PaymentConditionId = Id("PaymentCondition", "30/60/90") } }
                 }));
                 var ids = dueDates.Select((due, i) => J.G(Co.Put("AccountsReceivableRelease", J.Obj(new
@@ -604,6 +669,19 @@ namespace belleno.Tests
                 })), "AccountsReceivableReleaseId")).ToList();
                 return new SaleRow(J.G(sale, "SaleId"), J.I(sale, "Number"), ids);
             }
+        }
+
+        // A product the app lists for sale (with the brand and category its product query joins).
+        static JsonObject Product()
+        {
+            JsonObject Named(string type, string name) => Co.All(type).FirstOrDefault(o => J.S(o, "Name") == name)
+                ?? Co.Put(type, new JsonObject { [type + "Id"] = Guid.NewGuid().ToString(), ["Name"] = name, ["Description"] = name, ["Active"] = true });
+            return Co.All("Product").FirstOrDefault(p => J.S(p, "Code") == "FIN01") ?? Co.Put("Product", J.Obj(new
+            {
+                ProductId = Guid.NewGuid(), Name = "Serviço financeiro", Code = "FIN01", Price = 100m, PurchasePrice = 0m, QuantityStock = 0m, TypeProduct = 1, Active = true,
+                BrandId = J.G(Named("Brand", "Marca Financeiro"), "BrandId"), CategoryId = J.G(Named("Category", "Categoria Financeiro"), "CategoryId"),
+                TypeUnitId = J.G(Co.All("TypeUnit").First(t => J.S(t, "Initials") == "UN"), "TypeUnitId")
+            }));
         }
 
         /// <summary>A receipt taken before the app opens the entry (as a settled one is found).</summary>
@@ -628,7 +706,7 @@ namespace belleno.Tests
                 var looseId = Guid.NewGuid();
                 return dueDates.Select((due, i) =>
                 {
-                    var ourNumber = (++Co.OurNumber).ToString().PadLeft(11, '0');
+                    var ourNumber = Random.Shared.NextInt64(1, 99999999999).ToString("D11");
                     var (barcode, line) = Febraban.Make(J.S(account, "CodeBank"), J.S(account, "NumberAgency"), J.S(account, "TypeWallet"), ourNumber, J.S(account, "Account"), due, value);
                     return J.G(Co.Put("BankSlip", J.Obj(new
                     {
@@ -689,5 +767,64 @@ namespace belleno.Tests
         }
 
         public void Dispose() => Console.SetOut(_before);
+    }
+}
+
+namespace belleno.Tests
+{
+    // The rules the financial screens check before they send anything.
+    [Collection("app")]
+    public class FinancialRulesTests
+    {
+        public FinancialRulesTests(AppStorage storage)
+        {
+        }
+
+        // The holder's document is read as a CPF up to 14 characters (masked) and as a CNPJ above; the key follows
+        // the PIX type chosen.
+        [Theory]
+        [InlineData("529.982.247-25", ETypeKeyPIX.Without, null, "")]
+        [InlineData("529.982.247-24", ETypeKeyPIX.Without, null, "CPF inválido")]
+        [InlineData("11.444.777/0001-62", ETypeKeyPIX.LegalEntity, "11.444.777/0001-61", "CNPJ inválido")]
+        [InlineData("11.444.777/0001-61", ETypeKeyPIX.LegalEntity, "11.444.777/0001-62", "CNPJ inválido")]
+        [InlineData("11.444.777/0001-61", ETypeKeyPIX.NaturalPerson, "123", "CPF precisa ter 11 digitos")]
+        [InlineData("11.444.777/0001-61", ETypeKeyPIX.Mail, "ana@", "E-mail inválido")]
+        [InlineData("11.444.777/0001-61", ETypeKeyPIX.Random, "", "Chave é obrigatório|Chave precisa ter no mínimo 3 e máximo 150 caracteres")]
+        public void AccountForWithdrawalsChecksTheHolderDocumentAndItsPixKey(string document, ETypeKeyPIX type, string key, string errors)
+        {
+            var account = new AccountBankOwnerBankSlip { Name = "Ana Souza", NumberAgency = "1234", Account = "5678", BankId = Guid.NewGuid(), Document = document, TypeKeyPIX = type, KeyPix = key };
+
+            Assert.Equal(errors, Messages(new AccountBankOwnerBankSlipFluentValidation().Validate(account)));
+        }
+
+        // A notice's days count only while the notice is on.
+        [Theory]
+        [InlineData(true, 0, false, 0, "Dias para enviar e-mail de cobrança, deve ser maior que zero")]
+        [InlineData(false, 0, true, 2, "")]
+        [InlineData(false, 0, true, 0, "Dias pós vencido para enviar SMS de cobrança - primeiro aviso,  deve ser maior que zero")]
+        public void PaymentNotificationNeedsDaysForEachNoticeOn(bool mailBefore, int mailDays, bool smsAfter, int smsDays, string errors)
+        {
+            var notification = new BankSlipDefaultPaymentNotification
+            {
+                SendMailBeforeDueDate = mailBefore, SendMailBeforeDueDateDays = mailDays, SendMailFirstAfterDueDate = false,
+                SendSMSFirstAfterDueDate = smsAfter, SendSMSFirstAfterDueDateDays = smsDays
+            };
+
+            Assert.Equal(errors, Messages(new PaymentNotificationFluentValidation().Validate(notification)));
+        }
+
+        // An expense needs a value above zero, its type and a date; a receipt needs its date and a short note.
+        [Fact]
+        public void ExpenseAndReceiptReportWhatIsMissing()
+        {
+            var expense = new ExpenseListView { Details = new string('x', 251), ReleaseDate = DateTime.MinValue };
+            var receipt = new AccountsReceivableRelease { Description = new string('x', 151) };
+
+            Assert.Equal("Detalhes da despesa no máximo 250 caracteres|Valor da despesa|O Valor da despesa deve ser maior que zero|Verificar tipo da despesas |Verificar date da lançamento ",
+                Messages(new ExpenseFluentValidation().Validate(expense)));
+            Assert.Equal("Data de recebimento obrigatório|Observação deve ser até 150 caracteres", Messages(new AccountsReceivableReleaseFluentValidation().Validate(receipt)));
+        }
+
+        static string Messages(FluentValidation.Results.ValidationResult result) => string.Join("|", result.Errors.Select(e => e.ErrorMessage));
     }
 }

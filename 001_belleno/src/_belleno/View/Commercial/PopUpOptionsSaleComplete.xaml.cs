@@ -351,6 +351,15 @@ namespace _belleno.View.Commercial
                 return;
             }
 
+            // The popup edits the slips of the sale's payment condition, so they are generated
+            // first, with the company's default terms.
+            Session.LoadDefaultValuesForGenerateBankSlip();
+            if (!await new ServiceBankSlip().Generate())
+            {
+                await _messages.Show("Não foi possível gerar o(s) boletos. Verifique os alertas na tela principal do 360 (ícone sininho)", true, ETypeAlert.Error);
+                return;
+            }
+
             var popUp = new PopUpBankSlipInterestAndEditDueDate();
             popUp.CallbackEventBankSlipInterestAndEditDueDate += CallbackEventBankSlipInterestAndEditDueDate;
 
