@@ -188,8 +188,7 @@ public static class Commercial
         var doc = J.S(client, "CPFCNPJ");
         if (doc != null) { v["Document"] ??= doc; v[J.I(client, "ClientType") == 2 ? "CPF" : "CNPJ"] ??= doc; }
         if (co != null)
-            v["HasPendency"] = co.All("AccountsReceivableRelease").Any(a => J.G(a, "ClientId") == J.G(client, "ClientId")
-                && J.I(a, "StatusAccountPayableReceivable") is 3 or 5 && J.D(a, "DateScheduled").Date < DateTime.Today);
+            v["HasPendency"] = Financial.Overdue(co, J.G(client, "ClientId"));
         return v;
     }
 

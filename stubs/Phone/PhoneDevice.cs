@@ -210,6 +210,7 @@ namespace Phone
             kind ??= _ => true;
             return _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Name(e) == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e) == key)
+                ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => (e as Entry)?.Placeholder == key || (e as Editor)?.Placeholder == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e)?.Contains(key) == true)
                 ?? throw new ArgumentException($"nothing on the screen is named or shows \"{key}\"");
         }
@@ -222,6 +223,7 @@ namespace Phone
             Editor ed => ed.Placeholder,
             SearchBar s => s.Placeholder,
             CheckBox c => Describe(c),
+            DatePicker d => d.Date.ToString(d.Format),
             _ => null
         };
 
