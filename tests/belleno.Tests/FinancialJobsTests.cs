@@ -755,15 +755,23 @@ namespace belleno.Tests
     {
         readonly TextWriter _before = Console.Out;
         readonly StringWriter _lines = new StringWriter();
+        readonly TextWriter _device;
 
-        public DeviceLines() => Console.SetOut(TextWriter.Synchronized(_lines));
+        public DeviceLines() => Console.SetOut(_device = TextWriter.Synchronized(_lines));
+
+        // Read under the writer's own lock: the app writes from its UI thread meanwhile.
+        string Text()
+        {
+            lock (_device)
+                return _lines.ToString();
+        }
 
         public string WaitFor(string text, int timeoutMs = 30000)
         {
             var end = Environment.TickCount64 + timeoutMs;
-            while (!_lines.ToString().Contains("[device] " + text) && Environment.TickCount64 < end)
+            while (!Text().Contains("[device] " + text) && Environment.TickCount64 < end)
                 System.Threading.Thread.Sleep(50);
-            return _lines.ToString();
+            return Text();
         }
 
         public void Dispose() => Console.SetOut(_before);

@@ -710,20 +710,12 @@ namespace belleno.Tests
         }
 
         // What the device shows outside the app's screen ("[device] open ...", shares) from the action until a line
-        // holds the awaited text (or 30 s pass).
+        // starts with the awaited text (or 30 s pass).
         static string Device(string awaited, Action action)
         {
-            var before = Console.Out;
-            var lines = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(lines));
-            try
-            {
-                action();
-                for (var end = DateTime.Now.AddSeconds(30); !Regex.IsMatch(lines.ToString(), @"\[device\][^\n]*" + Regex.Escape(awaited)) && DateTime.Now < end;)
-                    Thread.Sleep(50);
-            }
-            finally { Console.SetOut(before); }
-            return string.Join("\n", Regex.Matches(lines.ToString(), @"\[device\][^\r\n]*").Select(m => m.Value));
+            using var device = new DeviceLines();
+            action();
+            return string.Join("\n", Regex.Matches(device.WaitFor(awaited), @"\[device\][^\r\n]*").Select(m => m.Value));
         }
 
         #endregion
