@@ -160,6 +160,7 @@ namespace belleno.Tests
             Assert.Contains("CPF inválido", app.Phone.WaitFor("CPF inválido"));
             app.Phone.Tap("Fechar");
             app.Phone.Type("123.456.789-00", "52998224725");
+            app.Phone.Tap("Informar endereço manualmente");
             app.Phone.Type("Endereço", "Rua da Bahia");
             app.Phone.Type("EntryCity", "Belo Horizonte");
             app.Phone.Tap("LabelSelectState");
