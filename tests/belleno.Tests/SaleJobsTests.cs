@@ -220,14 +220,14 @@ namespace belleno.Tests
             app.Phone.Tap(@"\uE317");
             app.Phone.Tap(@"\uEAAA");
             app.Phone.Tap("PIX");
-            if (!app.Phone.WaitFor("== SaleFlowKeyPIX").Contains("Tipo da chave"))
+            if (!app.Phone.WaitFor("== SaleFlowKeyPIX").Contains("Tipo da chave: CNPJ"))
             {
                 app.Phone.Tap("ImageNew");
                 app.Phone.Type("EntrySystemCNPJ", "11444777000161");
                 app.Phone.Tap("Salvar");
             }
-            app.Phone.WaitFor("Tipo da chave");
-            app.Phone.Tap("Tipo da chave");
+            app.Phone.WaitFor("Tipo da chave: CNPJ");
+            app.Phone.Tap("Tipo da chave: CNPJ");
             Assert.Contains("(CNPJ)", app.Phone.WaitFor("== SaleFlowResume"));
             app.Phone.Tap("Concluir");
             app.Phone.WaitFor("== PopUpOptionsSaleComplete");
