@@ -212,7 +212,7 @@ namespace Phone
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e) == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => (e as Entry)?.Placeholder == key || (e as Editor)?.Placeholder == key)
                 ?? _shown.Select(s => s.element).Where(kind).FirstOrDefault(e => Key(e)?.Contains(key) == true)
-                ?? throw new ArgumentException($"nothing on the screen is named or shows \"{key}\"");
+                ?? throw new ArgumentException($"nothing on the screen is named or shows \"{key}\"\n{Screen()}");
         }
 
         static string Key(Element e) => e switch

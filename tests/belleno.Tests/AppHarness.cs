@@ -75,4 +75,31 @@ namespace belleno.Tests
             Phone.Quit();
         }
     }
+
+    /// <summary>What the device prints while the test runs (links opened, shares, calls: "[device] ...").</summary>
+    sealed class DeviceLines : IDisposable
+    {
+        readonly TextWriter _before = Console.Out;
+        readonly StringWriter _lines = new StringWriter();
+        readonly TextWriter _device;
+
+        public DeviceLines() => Console.SetOut(_device = TextWriter.Synchronized(_lines));
+
+        // Read under the writer's own lock: the app writes from its UI thread meanwhile.
+        string Text()
+        {
+            lock (_device)
+                return _lines.ToString();
+        }
+
+        public string WaitFor(string text, int timeoutMs = 30000)
+        {
+            var end = Environment.TickCount64 + timeoutMs;
+            while (!Text().Contains("[device] " + text) && Environment.TickCount64 < end)
+                System.Threading.Thread.Sleep(50);
+            return Text();
+        }
+
+        public void Dispose() => Console.SetOut(_before);
+    }
 }

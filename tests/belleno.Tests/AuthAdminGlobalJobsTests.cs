@@ -412,30 +412,21 @@ namespace belleno.Tests
         [Fact]
         public void AboutCallsAndSharesThroughTheDeviceAndLogsOffToLogin()
         {
-            var console = Console.Out;
-            var device = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(device));
-            try
-            {
-                using var app = new AppHarness();
-                app.SignIn();
+            using var device = new DeviceLines();
+            using var app = new AppHarness();
+            app.SignIn();
 
-                app.Phone.Tap("belleNo");
-                app.Phone.Tap("Ligar para o suporte");
-                app.Phone.Tap("Compartilhar o app");
-                app.Phone.Tap("Sair");
-                app.Phone.Tap("Sim");
+            app.Phone.Tap("belleNo");
+            app.Phone.Tap("Ligar para o suporte");
+            Assert.Contains("[device] dial", device.WaitFor("dial"));
+            app.Phone.Tap("Compartilhar o app");
+            Assert.Contains("[device] share", device.WaitFor("share"));
+            app.Phone.Tap("Sair");
+            app.Phone.Tap("Sim");
 
-                Assert.Contains("== Login", app.Phone.WaitFor("== Login"));
-                app.Restart();
-                Assert.Contains("== Login", app.Phone.WaitFor("== Login"));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("[device] dial", device.ToString());
-            Assert.Contains("[device] share", device.ToString());
+            Assert.Contains("== Login", app.Phone.WaitFor("== Login"));
+            app.Restart();
+            Assert.Contains("== Login", app.Phone.WaitFor("== Login"));
         }
 
         [Fact]

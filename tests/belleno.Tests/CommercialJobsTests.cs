@@ -226,6 +226,40 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void ReceivablesAfterSigningOutAndInAsAnotherCompanyAreThatCompanys()
+        {
+            var (first, second) = (Email("first"), Email("second"));
+            foreach (var (email, name) in new[] { (first, "Padaria Antiga"), (second, "Padaria Nova") })
+            {
+                var co = NewCompany(email);
+                var client = J.G(Put(co, "Client", new { Name = name, ClientType = 2, Active = true }), "ClientId");
+                var sale = J.G(Put(co, "Sale", new { ClientId = client, Number = 1, ValueFinalSaleWithDiscount = 80m }), "SaleId");
+                Put(co, "AccountsReceivableRelease", new { SaleId = sale, ClientId = client, InstallmentsNumber = 1, Installments = 1, DateScheduled = DateTime.Today, Value = 80m, ValueReceived = 0m, StatusAccountPayableReceivable = 3, NumberDocument = "1/1" });
+            }
+            using var app = SignedIn(first);
+            app.Phone.Tap("Financeiro");
+            app.Phone.Tap("Contas a receber");
+            app.Phone.WaitFor("PADARIA ANTIGA");
+            app.Phone.Tap(@"\uE5CD");
+            app.Phone.WaitFor("== ListMenus");
+            app.Phone.Tap(@"\uE5CD");
+            app.Phone.Tap("belleNo");
+            app.Phone.Tap("Sair");
+            app.Phone.Tap("Sim");
+            app.Phone.WaitFor("== Login");
+            app.Phone.Type("EntryEmail", second);
+            app.Phone.Type("EntryPassword", "segredo");
+            app.Phone.WaitFor("Sincronizado com sucesso");
+            app.Phone.Tap("Fechar");
+
+            app.Phone.Tap("Financeiro");
+            app.Phone.Tap("Contas a receber");
+            var list = app.Phone.WaitFor("PADARIA NOVA");
+            Assert.Contains("PADARIA NOVA", list);
+            Assert.DoesNotContain("PADARIA ANTIGA", list);
+        }
+
+        [Fact]
         public void ProductListPagesSearchesAndShowsPhotos()
         {
             var email = Email("products");
@@ -316,19 +350,10 @@ namespace belleno.Tests
             app.Phone.Tap("Produto");
             app.Phone.WaitFor("Café 500 g");
 
-            var console = Console.Out;
-            var device = new StringWriter();
-            Console.SetOut(device);
-            try
-            {
-                app.Phone.Tap("ImageCatalog");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            using var device = new DeviceLines();
+            app.Phone.Tap("ImageCatalog");
 
-            var link = device.ToString().Split('\n').Single(l => l.StartsWith("[device] share")).Trim();
+            var link = device.WaitFor("share").Split('\n').Single(l => l.StartsWith("[device] share")).Trim();
             Assert.StartsWith("[device] share \"Nosso catálogo de produtos\": Acesse aqui o nosso catálogo: http", link);
             Assert.Contains(AppHarness.Store.Files.Values, f => f.Name == "catalogo.pdf" && link.Contains("catalogo.pdf"));
         }

@@ -274,16 +274,12 @@ namespace belleno.Tests
             Assert.EndsWith(".pdf", J.S(mail, "Attachment"));
             app.Phone.Tap("Fechar");
 
-            var console = Console.Out;
-            var device = new StringWriter();
-            Console.SetOut(device);
-            try
+            string shared;
+            using (var device = new DeviceLines())
             {
                 app.Phone.Tap("Compartilhar");
-                app.Phone.WaitIdle();
+                shared = device.WaitFor("share").Split("[device] share \"Segue relatório\": ")[1].Split(" (application/pdf)")[0];
             }
-            finally { Console.SetOut(console); }
-            var shared = device.ToString().Split("[device] share \"Segue relatório\": ")[1].Split(" (application/pdf)")[0];
             Assert.StartsWith("%PDF", File.ReadAllText(shared));
 
             var prints = Path.Combine(app.DataFolder, "prints");

@@ -160,6 +160,13 @@ namespace belleno.Tests
             Assert.Equal(37.80m, J.M(Assert.Single(Sales(observation)), "ValueFinalSaleWithDiscount"));
             Assert.Equal(backendStock - 2, BackendStock());
             Assert.DoesNotContain(new RepositorySale().GetAll(), s => s.Observation == observation);
+
+            // Nothing is pending any more: offline and back online again.
+            app.Phone.Tap("Fechar");
+            app.Phone.Tap("Online");
+            app.Phone.Tap("Fechar");
+            app.Phone.Tap("Online");
+            Assert.Contains("Você alterou o status para Online", app.Phone.WaitFor("Você alterou o status"));
         }
 
         [Fact]

@@ -474,9 +474,14 @@ namespace _belleno.Service
             return await GetAllDataOnline();
         }
 
+        /// <summary>
+        /// The dashboard load that ends a sync: once it answers, the offline records have gone up and
+        /// nothing is pending (Synchronize marks it pending again when an earlier step failed).
+        /// </summary>
         public async Task GetAllDataOnlinePosOffline()
         {
-            await GetAllDataOnline();
+            if ((await GetAllDataOnline()).Success)
+                Session.Dashboard.SyncPending = !new RepositoryDashboard().UpdateLastSync(DateTime.Now);
         }
         #endregion
 

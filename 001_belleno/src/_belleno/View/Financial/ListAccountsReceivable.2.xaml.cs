@@ -7,8 +7,8 @@ namespace _belleno.View.Financial
     public partial class ListAccountsReceivable : ViewBase
     {
         /// <summary>
-        /// Static, so every instance of this page shares one service client created once.
+        /// Built with the page, so it carries the token of the user signed in when the page opens.
         /// </summary>
-        private static readonly ServiceAccountsReceivableApi _serviceAccountsReceivableApi = new ServiceAccountsReceivableApi();
+        private readonly ServiceAccountsReceivableApi _serviceAccountsReceivableApi = new ServiceAccountsReceivableApi();
     }
 }

@@ -11,9 +11,8 @@ namespace _belleno.View.Financial
     public partial class ListExpense : ViewBase
     {
         /// <summary>
-        /// Static, so every ListExpense page shares this one service instance, created once on the
-        /// type's first use.
+        /// Built with each ListExpense page, so it carries the token of the user signed in then.
         /// </summary>
-        static ServiceExpenseApi _serviceApi = new ServiceExpenseApi(null);
+        ServiceExpenseApi _serviceApi = new ServiceExpenseApi(null);
     }
 }

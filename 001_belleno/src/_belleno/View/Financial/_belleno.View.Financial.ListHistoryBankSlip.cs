@@ -5,11 +5,10 @@ namespace _belleno.View.Financial {
     public partial class ListHistoryBankSlip : _belleno.Common.ViewBase {
 
         /// <summary>
-        /// Static, so one client instance is shared by every ListHistoryBankSlip page for the life
-        /// of the app domain, and it is built before any page exists. It is constructed with null
-        /// as its only argument.
+        /// Built with each page, so it carries the token of the user signed in when the page opens.
+        /// It is constructed with null as its only argument.
         /// </summary>
-        private static Service.ServiceBankSlipHistoryApi _serviceApi = new Service.ServiceBankSlipHistoryApi(null);
+        private Service.ServiceBankSlipHistoryApi _serviceApi = new Service.ServiceBankSlipHistoryApi(null);
 
         private global::Xamarin.Forms.StackLayout StackLayoutHeader;
         private global::Xamarin.Forms.Label LabelTotal;

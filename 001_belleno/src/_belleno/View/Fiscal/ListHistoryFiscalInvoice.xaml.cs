@@ -20,7 +20,7 @@ namespace _belleno.View.Fiscal
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListHistoryFiscalInvoice : ViewBase
     {
-        private static ServiceFiscalInvoiceHistoryApi _serviceApi =
+        private ServiceFiscalInvoiceHistoryApi _serviceApi =
             new ServiceFiscalInvoiceHistoryApi(null);
 
         private int _rows;

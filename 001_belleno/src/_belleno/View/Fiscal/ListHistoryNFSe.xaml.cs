@@ -22,7 +22,7 @@ namespace _belleno.View.Fiscal
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListHistoryNFSe : ViewBase
     {
-        private static ServiceNFSeHistoryApi _serviceApi = new ServiceNFSeHistoryApi(null);
+        private ServiceNFSeHistoryApi _serviceApi = new ServiceNFSeHistoryApi(null);
 
         int _rows;
         private bool _seachMode;

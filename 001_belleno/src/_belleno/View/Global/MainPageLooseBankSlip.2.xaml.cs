@@ -8,13 +8,12 @@ namespace _belleno.View.Global
     public partial class MainPageLooseBankSlip : ContentPage
     {
         /// <summary>
-        /// Static, so one client is created when the class is first used and shared by every page
-        /// instance.
+        /// Built with each page, so both clients carry the token of the user signed in then.
         /// </summary>
-        private static ServiceApi _serviceApi = new ServiceApi();
+        private ServiceApi _serviceApi = new ServiceApi();
         /// <summary>
-        /// Also static and shared across instances; built once with a null argument.
+        /// Built with a null argument.
         /// </summary>
-        private static ServiceBankSlipHistoryApi _serviceBankSlipHistoryApi = new ServiceBankSlipHistoryApi(null);
+        private ServiceBankSlipHistoryApi _serviceBankSlipHistoryApi = new ServiceBankSlipHistoryApi(null);
     }
 }
