@@ -34,6 +34,15 @@ namespace belleno.Tests
                 return co.All(type).ToArray();
         }
 
+        // A client with one sale and its one receivable installment, nothing received yet.
+        static Guid Debtor(CompanyData co, string name, DateTime scheduled, decimal value)
+        {
+            var client = J.G(Put(co, "Client", new { Name = name, ClientType = 2, Active = true }), "ClientId");
+            var sale = J.G(Put(co, "Sale", new { ClientId = client, Number = 1, ValueFinalSaleWithDiscount = value }), "SaleId");
+            Put(co, "AccountsReceivableRelease", new { SaleId = sale, ClientId = client, InstallmentsNumber = 1, Installments = 1, DateScheduled = scheduled, Value = value, ValueReceived = 0m, StatusAccountPayableReceivable = 3, NumberDocument = "1/1" });
+            return client;
+        }
+
         static AppHarness SignedIn(string email)
         {
             var app = new AppHarness();
@@ -211,9 +220,7 @@ namespace belleno.Tests
         {
             var email = Email("pendency");
             var co = NewCompany(email);
-            var client = J.G(Put(co, "Client", new { Name = "Padaria Devedora", ClientType = 2, Active = true }), "ClientId");
-            var sale = J.G(Put(co, "Sale", new { ClientId = client, Number = 1, ValueFinalSaleWithDiscount = 150m }), "SaleId");
-            Put(co, "AccountsReceivableRelease", new { SaleId = sale, ClientId = client, InstallmentsNumber = 1, Installments = 1, DateScheduled = DateTime.Today.AddDays(-10), Value = 150m, ValueReceived = 0m, StatusAccountPayableReceivable = 3, NumberDocument = "1/1" });
+            var client = Debtor(co, "Padaria Devedora", DateTime.Today.AddDays(-10), 150m);
             using var app = SignedIn(email);
 
             app.Phone.Tap("Comercial");
@@ -230,12 +237,7 @@ namespace belleno.Tests
         {
             var (first, second) = (Email("first"), Email("second"));
             foreach (var (email, name) in new[] { (first, "Padaria Antiga"), (second, "Padaria Nova") })
-            {
-                var co = NewCompany(email);
-                var client = J.G(Put(co, "Client", new { Name = name, ClientType = 2, Active = true }), "ClientId");
-                var sale = J.G(Put(co, "Sale", new { ClientId = client, Number = 1, ValueFinalSaleWithDiscount = 80m }), "SaleId");
-                Put(co, "AccountsReceivableRelease", new { SaleId = sale, ClientId = client, InstallmentsNumber = 1, Installments = 1, DateScheduled = DateTime.Today, Value = 80m, ValueReceived = 0m, StatusAccountPayableReceivable = 3, NumberDocument = "1/1" });
-            }
+                Debtor(NewCompany(email), name, DateTime.Today, 80m);
             using var app = SignedIn(first);
             app.Phone.Tap("Financeiro");
             app.Phone.Tap("Contas a receber");

@@ -46,6 +46,19 @@ namespace belleno.Tests
             app.Phone.Tap(@"\uE317");
         }
 
+        // One coffee to Mercado Bom Preço in cash, from the main page's "Nova venda"; ends with the options closed.
+        static void SellCoffeeInCash(AppHarness app)
+        {
+            app.Phone.Tap("Nova venda");
+            StartSale(app, "Mercado Bom Preço", "Venda");
+            app.Phone.Tap(@"\uEAAA");
+            app.Phone.Tap("Dinheiro");
+            app.Phone.WaitFor("== SaleFlowResume");
+            app.Phone.Tap("Concluir");
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+            app.Phone.Tap(@"\uE5CD");
+        }
+
         static string Observe(AppHarness app)
         {
             var observation = "Pedido " + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -178,14 +191,7 @@ namespace belleno.Tests
             app.Phone.Tap("Online");
             app.Phone.WaitFor("Você alterou o status para Offline");
             app.Phone.Tap("Fechar");
-            app.Phone.Tap("Nova venda");
-            StartSale(app, "Mercado Bom Preço", "Venda");
-            app.Phone.Tap(@"\uEAAA");
-            app.Phone.Tap("Dinheiro");
-            app.Phone.WaitFor("== SaleFlowResume");
-            app.Phone.Tap("Concluir");
-            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
-            app.Phone.Tap(@"\uE5CD");
+            SellCoffeeInCash(app);
 
             app.Phone.Tap("Pedidos");
             app.Phone.WaitFor("Atenção, pedidos não sincronizados");
@@ -328,14 +334,7 @@ namespace belleno.Tests
         {
             using var app = new AppHarness();
             app.SignIn();
-            app.Phone.Tap("Nova venda");
-            StartSale(app, "Mercado Bom Preço", "Venda");
-            app.Phone.Tap(@"\uEAAA");
-            app.Phone.Tap("Dinheiro");
-            app.Phone.WaitFor("== SaleFlowResume");
-            app.Phone.Tap("Concluir");
-            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
-            app.Phone.Tap(@"\uE5CD");
+            SellCoffeeInCash(app);
 
             app.Phone.WaitFor("== MainPage");
             app.Phone.Tap("Nova venda");

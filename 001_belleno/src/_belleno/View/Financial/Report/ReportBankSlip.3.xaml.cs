@@ -7,8 +7,9 @@ namespace _belleno.View.Financial.Report
     {
         /// <summary>
         /// Group header of the slip list: the client (Header1) and the sum of its slips (Header2).
+        /// The expense report uses it too.
         /// </summary>
-        private sealed class GroupHeaderTemplateLoader
+        internal sealed class GroupHeaderTemplateLoader
         {
             internal ReportBankSlip root;
 

@@ -6,32 +6,15 @@ namespace _belleno.View.Financial.Report
     public partial class ReportExpense : _belleno.Common.ViewBase
     {
         /// <summary>
-        /// Group header of the expense list: the expense type (Header1) and its total (Header2).
+        /// Group header of the expense list: the expense type (Header1) and its total (Header2), laid
+        /// out as the bank slip report's.
         /// </summary>
         private sealed class vi
         {
             internal object[] parentValues;
             internal ReportExpense root;
 
-            internal object LoadDataTemplate()
-            {
-                var grid = new Grid { Margin = new Thickness(0, 5, 0, 0), RowSpacing = 0 };
-                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(100) });
-
-                var header1 = new Label { FontFamily = "Oxygen-Bold", FontSize = 14, LineBreakMode = LineBreakMode.WordWrap };
-                header1.SetBinding(Label.TextProperty, "Header1");
-                header1.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
-                grid.Children.Add(header1);
-
-                var header2 = new Label { FontFamily = "Oxygen-Bold", FontSize = 14, HorizontalOptions = LayoutOptions.EndAndExpand, LineBreakMode = LineBreakMode.TailTruncation };
-                Grid.SetColumn(header2, 1);
-                header2.SetBinding(Label.TextProperty, "Header2");
-                header2.SetDynamicResource(Label.TextColorProperty, "LabelTextColorDefault");
-                grid.Children.Add(header2);
-
-                return new ViewCell { View = grid };
-            }
+            internal object LoadDataTemplate() => new ReportBankSlip.GroupHeaderTemplateLoader().LoadDataTemplate();
         }
 
         /// <summary>
