@@ -481,7 +481,10 @@ namespace _belleno.Service
         public async Task GetAllDataOnlinePosOffline()
         {
             if ((await GetAllDataOnline()).Success)
-                Session.Dashboard.SyncPending = !new RepositoryDashboard().UpdateLastSync(DateTime.Now);
+            {
+                new RepositoryDashboard().UpdateLastSync(DateTime.Now);
+                Session.Dashboard.SyncPending = false;
+            }
         }
         #endregion
 
