@@ -340,6 +340,10 @@ namespace belleno.Tests
 
             Assert.Contains("== AccessBlocked", app.Phone.WaitFor("== AccessBlocked"));
             Assert.False(Locked(() => co.All("ApplicationUser").Any(u => (bool)u["IsActive"])));
+            app.Phone.Tap("Sair do obdelor");
+            app.Phone.WaitFor("== Login");
+            app.Phone.Tap("Esqueceu a senha?");
+            Assert.Contains("Informe seu e-mail para receber uma nova senha", app.Phone.WaitFor("Informe seu e-mail"));
         }
 
         [Fact]
@@ -425,6 +429,8 @@ namespace belleno.Tests
             app.Phone.Tap("Sim");
 
             Assert.Contains("== Login", app.Phone.WaitFor("== Login"));
+            app.Phone.Type("EntryEmail", "ana@example.com");
+            Assert.Contains("Informe os dados e tente novamente", app.Phone.WaitFor("Informe os dados"));
             app.Restart();
             Assert.Contains("== Login", app.Phone.WaitFor("== Login"));
         }

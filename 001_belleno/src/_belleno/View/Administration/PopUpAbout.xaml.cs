@@ -57,6 +57,7 @@ namespace _belleno.View.Administration
 
                 DataBase db = new DataBase();
                 db.DropAllTables();
+                db.CreateAllTables();
 
                 // These are cleared only after the database is gone, so no reference to the old
                 // user or company is left once login starts again.

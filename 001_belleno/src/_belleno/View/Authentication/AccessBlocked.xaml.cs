@@ -56,6 +56,7 @@ namespace _belleno.View.Authentication
             var dbHelper = new DataBase();
             // Local tables and session are cleared before Login becomes the main page.
             dbHelper.DropAllTables();
+            dbHelper.CreateAllTables();
             Session.ApplicationUser = null;
             Session.Company = null;
             Application.Current.MainPage = new Login();
