@@ -425,7 +425,6 @@ namespace belleno.Tests
             Assert.Equal("Levar amostras", J.S(first, "Observation"));
 
             app.Phone.Tap("\\uE177");
-            app.Phone.Tap("Visita realizada");
             app.Phone.Tap("Salvar");
             app.Phone.WaitFor("== PopUpScheduledDetail");
             Assert.Equal(2, J.I(co.Find("Scheduled", J.G(first, "ScheduledId")), "StatusScheduled"));

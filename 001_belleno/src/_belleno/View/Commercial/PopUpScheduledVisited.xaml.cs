@@ -38,8 +38,8 @@ namespace _belleno.View.Commercial
 
         private void Status()
         {
-            // Visited starts active, but _entity keeps its own StatusScheduled until a row is
-            // tapped.
+            // Visited starts active, and _entity takes it until another row is tapped.
+            _entity.StatusScheduled = EStatusScheduled.Visited;
             var list = new System.Collections.Generic.List<ScheduledView>()
             {
                 new ScheduledView { StatusScheduled = EStatusScheduled.Visited, IsActive = true },
