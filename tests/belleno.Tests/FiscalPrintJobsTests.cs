@@ -306,7 +306,7 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public void AccountantAddressComesFromThePostalCodeOrTheStatePicker()
+        public void AccountantAddressComesFromThePostalCodeOrTheStatePickerAndSavesAgain()
         {
             using var app = new AppHarness();
             app.SignIn();
@@ -334,6 +334,10 @@ namespace belleno.Tests
             app.Phone.WaitFor("== ListMenus");
             var accountant = Ana.All("Accountant").Single();
             Assert.Equal(("80000000", "PR", 41, "Curitiba"), (J.S(accountant, "PostalCode"), J.S(accountant, "StateInitials"), J.I(accountant, "StateCode"), J.S(accountant, "CityName")));
+            app.Phone.Tap("Minha contabilidade");
+            Assert.Contains("EntryDocument <entry \"11.444.777/0001-61\"", app.Phone.WaitFor("EntryPostalCode"));
+            app.Phone.Tap("LabelSave");
+            Assert.Contains("== ListMenus", app.Phone.WaitFor("== ListMenus"));
         }
 
         #endregion
