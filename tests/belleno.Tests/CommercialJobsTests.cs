@@ -250,6 +250,7 @@ namespace belleno.Tests
             app.Phone.Tap("Sim");
             app.Phone.WaitFor("== Login");
             app.Phone.Type("EntryEmail", second);
+            app.Phone.Tap("Fechar");
             app.Phone.Type("EntryPassword", "segredo");
             app.Phone.WaitFor("Sincronizado com sucesso");
             app.Phone.Tap("Fechar");
