@@ -250,6 +250,7 @@ namespace belleno.Tests
             app.Phone.Tap("Sim");
             app.Phone.WaitFor("== Login");
             app.Phone.Type("EntryEmail", second);
+            app.Phone.Tap("Fechar");
             app.Phone.Type("EntryPassword", "segredo");
             app.Phone.WaitFor("Sincronizado com sucesso");
             app.Phone.Tap("Fechar");
@@ -425,7 +426,6 @@ namespace belleno.Tests
             Assert.Equal("Levar amostras", J.S(first, "Observation"));
 
             app.Phone.Tap("\\uE177");
-            app.Phone.Tap("Visita realizada");
             app.Phone.Tap("Salvar");
             app.Phone.WaitFor("== PopUpScheduledDetail");
             Assert.Equal(2, J.I(co.Find("Scheduled", J.G(first, "ScheduledId")), "StatusScheduled"));
