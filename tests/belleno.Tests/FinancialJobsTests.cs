@@ -541,10 +541,13 @@ namespace belleno.Tests
         public void ExpenseTypeIsAdded()
         {
             var name = "Tipo " + AnaData.Tag();
-            using var app = OpenMenu("Tipo de despesas");
+            using var app = OpenMenu("Despesas");
             app.Phone.WaitFor("ImageNew");
-
             app.Phone.Tap("ImageNew");
+            app.Phone.Tap("\\uE5C5");
+            app.Phone.WaitFor("FrameNew");
+
+            app.Phone.Tap("FrameNew");
             app.Phone.Type("tipo", name);
             app.Phone.Tap("Salvar");
 

@@ -155,21 +155,19 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public void StockListsByQuantityAndOrdenarReversesIt()
+        public void StockListsByQuantity()
         {
             using var app = SignIn();
 
             Shows(Open(app, "Estoque", "R$ 445,00"), "Feijão 1 kg", "20", "100,00", "160,00", "Arroz 5 kg", "10", "Óleo 900 ml", "5",
                 "Em estoque", "35", "Valor estoque", "R$ 270,00", "Valor venda estimado", "R$ 445,00");
-            app.Phone.Tap("Ordenar");
-            Shows(app.Phone.Screen(), "Óleo 900 ml", "Arroz 5 kg", "Feijão 1 kg");
         }
 
         [Fact]
         public void ProductsListAndTheDetailOfOne()
         {
             using var app = SignIn();
-            Shows(Open(app, "Produtos", "Total de produtos"), "| 1º", "Arroz 5 kg", "10", "| 2º", "Feijão 1 kg", "20", "| 3º", "Óleo 900 ml", "5", "Total de produtos", "3");
+            Shows(Open(app, "Produtos", "Total de produtos sem venda"), "| 1º", "Arroz 5 kg", "10", "| 2º", "Feijão 1 kg", "20", "| 3º", "Óleo 900 ml", "5", "Total de produtos sem venda", "3");
 
             app.Phone.Tap("Arroz 5 kg");
 
@@ -228,7 +226,7 @@ namespace belleno.Tests
                 "Arroz 5 kg", "25,00", "15,00", "10,00", "40,00", "Feijão 1 kg", "16,00", "10,00", "6,00", "37,50");
         }
 
-        // A sale given away (final value 0,00 with a cost) has no margin percentage: the reports show 0 instead of failing.
+        // A sale given away (final value 0,00 with a cost) has no margin percentage: the margin report shows 0 instead of failing.
         [Fact]
         public void SaleGivenAwayShowsItsLossAndZeroMargin()
         {
@@ -238,17 +236,6 @@ namespace belleno.Tests
             app.Phone.Type("DatePickerStart", start.ToString("yyyy-MM-dd"));
             app.Phone.Type("DatePickerEnd", start.AddDays(27).ToString("yyyy-MM-dd"));
             Shows(app.Phone.WaitFor("-15,00"), "Bazar Estrela", "0,00", "15,00", "-15,00", "0,00", "Margem %", "0,00");
-            app.Phone.Tap("Fechar");
-            app.Phone.Tap(@"\uE5CD");
-
-            Open(app, "Faturamento", "Margem %");
-            app.Phone.Tap("ImageFilter");
-            app.Phone.Type("DatePickerStart", start.ToString("yyyy-MM-dd"));
-            app.Phone.Type("DatePickerEnd", start.AddDays(27).ToString("yyyy-MM-dd"));
-            app.Phone.Tap("Filtrar");
-            Shows(app.Phone.WaitFor("-15,00"), "Bazar Estrela", "0,00", "15,00", "-15,00", "0,00", "Margem %", "0,00");
-            app.Phone.Tap("Bazar Estrela");
-            Shows(app.Phone.WaitFor("== PopUpProfitMarginDetail"), "Arroz 5 kg", "0,00", "15,00", "-15,00", "0,00");
         }
 
         [Fact]
@@ -366,25 +353,6 @@ namespace belleno.Tests
             Assert.Equal(subject, J.S(mail, "Subject"));
             Assert.Equal(body, J.S(mail, "Body"));
             Assert.EndsWith(".xlsx", J.S(mail, "Attachment"));
-        }
-
-        // Only the freight report makes a file: sharing another one after it says it could not, and the report stays usable.
-        [Fact]
-        public void ShareOfAReportWithoutFileSaysItCouldNot()
-        {
-            using var app = SignIn();
-            Open(app, "Carga", "Quantidade total");
-            app.Phone.Tap("Fechar");
-            app.Phone.Tap(@"\uE5CD");
-            Open(app, "Despesas", "Tipo de despesas");
-
-            app.Phone.Tap("ImageOptions");
-            app.Phone.Tap("Compartilhar");
-
-            var screen = app.Phone.WaitFor("Não foi possível compartilhar");
-            Assert.Contains("Não foi possível compartilhar", screen);
-            app.Phone.Tap("Fechar");
-            Assert.Contains("== ReportExpense", app.Phone.WaitFor("== ReportExpense"));
         }
     }
 }

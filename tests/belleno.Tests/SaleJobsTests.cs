@@ -46,8 +46,9 @@ namespace belleno.Tests
             app.Phone.Tap(@"\uE317");
         }
 
-        // One coffee to Mercado Bom Preço in cash, from the main page's "Nova venda"; ends with the options closed.
-        static void SellCoffeeInCash(AppHarness app)
+        // One coffee to Mercado Bom Preço in cash, from the main page's "Nova venda"; ends with the options closed
+        // and gives the number they showed.
+        static int SellCoffeeInCash(AppHarness app)
         {
             app.Phone.Tap("Nova venda");
             StartSale(app, "Mercado Bom Preço", "Venda");
@@ -55,9 +56,12 @@ namespace belleno.Tests
             app.Phone.Tap("Dinheiro");
             app.Phone.WaitFor("== SaleFlowResume");
             app.Phone.Tap("Concluir");
-            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+            var number = SaleNumber(app.Phone.WaitFor("== PopUpOptionsSaleComplete"));
             app.Phone.Tap(@"\uE5CD");
+            return number;
         }
+
+        static int SaleNumber(string options) => int.Parse(System.Text.RegularExpressions.Regex.Match(options, "\"Nº (\\d+) - ").Groups[1].Value);
 
         static string Observe(AppHarness app)
         {
@@ -330,11 +334,11 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public void ProductStepFiltersTheListAndReaddsTheClientsLastSale()
+        public void ProductStepFiltersTheListAndReaddsTheClientsLastSaleAndTheSaleTakesTheNextNumber()
         {
             using var app = new AppHarness();
             app.SignIn();
-            SellCoffeeInCash(app);
+            var first = SellCoffeeInCash(app);
 
             app.Phone.WaitFor("== MainPage");
             app.Phone.Tap("Nova venda");
@@ -358,6 +362,11 @@ namespace belleno.Tests
             app.Phone.Tap(@"\uE147");
             app.Phone.Tap("Fechar");
             Assert.Contains("\"18,90\"", app.Phone.WaitFor("== SaleFlowProduct"));
+            app.Phone.Tap(@"\uEAAA");
+            app.Phone.Tap("Dinheiro");
+            app.Phone.WaitFor("== SaleFlowResume");
+            app.Phone.Tap("Concluir");
+            Assert.Equal(first + 1, SaleNumber(app.Phone.WaitFor("== PopUpOptionsSaleComplete")));
         }
 
         [Fact]

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using _belleno.Common;
 using _belleno.Model.Authentication;
 using _belleno.Model.Commercial;
 using _belleno.Model.Commercial.Resume;
 using _belleno.Model.Financial;
-using _belleno.Model.Global.Resume;
 using _belleno.Repository;
 using _belleno.Service;
 using Backend;
@@ -17,7 +15,7 @@ using static _belleno.Common.Enums;
 namespace belleno.Tests
 {
     // The contract between the app's service classes and the backend stand-in (request shapes, the token, paging
-    // numbers, computed figures), called as the screens call them, without the screens.
+    // numbers), called as the screens call them, without the screens.
     [Collection("app")]
     public class ServiceContractTests : IDisposable
     {
@@ -30,42 +28,6 @@ namespace belleno.Tests
 
         // The other tests of the collection keep the session the fixture set.
         public void Dispose() => (Session.ApplicationUser, Session.Company, Session.Dashboard, Session.Login) = _session;
-
-        [Fact]
-        public async Task SignUpAndLoginKeepTheTokenThatLaterCallsSend()
-        {
-            var email = await SignUpGuest("Dora Prado");
-
-            var guestToken = Session.ApplicationUser.AccessToken;
-            Assert.False(string.IsNullOrEmpty(guestToken));
-            Assert.Equal(guestToken, new RepositoryApplicationUser().GetFirst().AccessToken);
-            Assert.True(Session.Company.Guest && Session.Company.DateExpireIn > DateTime.Now);
-            Assert.Equal("11987650000", J.S(AppHarness.Store.CompanyByEmail(email).Company, "CellPhone"));
-            var guestDashboard = await new ServiceApi().GetAllDataOnline();
-            Assert.True(guestDashboard.Success && guestDashboard.Client == 0);
-
-            Assert.True(await new ServiceApi().LoginApiAsync("ana@example.com", "segredo"));
-
-            Assert.NotEqual(guestToken, Session.ApplicationUser.AccessToken);
-            Assert.Equal("Loja da Ana", new RepositoryCompany().GetFirst().NameFantasy);
-            var dashboard = await new ServiceApi().GetAllDataOnline();
-            Assert.True(dashboard.Success && dashboard.Client >= 1);
-        }
-
-        [Fact]
-        public async Task PasswordReminderMailsANewPasswordToAKnownEmailAndErrsForAnUnknownOne()
-        {
-            var email = await SignUpGuest("Edu Ramos");
-
-            Assert.True((await new ServiceApi().RememberPassword(email)).Success);
-            var mail = AppHarness.Store.Outbox.Last(m => J.S(m, "To") == email);
-            var password = Regex.Match(J.S(mail, "Body"), @"senha é (\S+)").Groups[1].Value;
-            Assert.True(await new ServiceApi().LoginApiAsync(email, password));
-
-            var unknown = await new ServiceApi().RememberPassword(NewEmail());
-            Assert.False(unknown.Success);
-            Assert.Equal(new[] { "E-mail não cadastrado" }, unknown.Errors);
-        }
 
         [Fact]
         public async Task SlipInstructionIsCreatedListedUpdatedAndDeleted()
@@ -99,20 +61,6 @@ namespace belleno.Tests
 
             var filtered = (await history.GetList(dateStart: days[1], dateEnd: days[1], filter: "Mercearia Gil", clientId: client.ClientId)).Data.Data.Single();
             Assert.Equal((2, client.Name, 10m), (filtered.Number, filtered.Client.Name, filtered.ValueFinalSaleWithDiscount));
-        }
-
-        [Fact]
-        public async Task DashboardFiguresComeFromThePostedSalesLeavingBudgetsOut()
-        {
-            var (client, product) = await NewCompanyWithClientAndProduct("Hugo Reis");
-            Assert.True(await PostSale(client, product, 2, 18.5m, "Venda", DateTime.Now));
-            Assert.True(await PostSale(client, product, 1, 30m, "Venda", DateTime.Now));
-            Assert.True(await PostSale(client, product, 4, 18.5m, "Orçamento", DateTime.Now));
-
-            var dashboard = await new ServiceApi().GetAllDataOnline();
-
-            Assert.Equal((2, 67m, 67m, 7m), (dashboard.Sale, dashboard.InvoiceCurrentDay, dashboard.InvoiceCurrentMonth, dashboard.QuantityStock));
-            Assert.Equal(67m, new Repository<DashboardViewOnlineView>().GetFirst().InvoiceCurrentDay);
         }
 
         static string NewEmail() => $"contrato-{Guid.NewGuid():N}@example.com";

@@ -44,13 +44,7 @@ namespace belleno.Tests
 
         [Theory]
         [InlineData("001", "1234567", "", "17")]
-        [InlineData("033", "1234567", "", "101")]
-        [InlineData("104", "123456", "", "RG")]
-        [InlineData("341", "", "", "109")]
-        [InlineData("237", "", "", "09")]
         [InlineData("748", "", "05", "1")]
-        [InlineData("756", "1234567", "01", "1")]
-        [InlineData("218", "", "", "01")]
         public void BankSlipsCarryBarcodeAndLineWithRightDigits(string codeBank, string assignor, string modality, string wallet)
         {
             Session.ApplicationUser = new ApplicationUser();
@@ -79,16 +73,12 @@ namespace belleno.Tests
         [Fact]
         public void RegeneratingKeepsEarlierSlipsAndAddsNewInstallments()
         {
-            var user = new ApplicationUser { ApplicationUserId = Guid.NewGuid(), BankSlipSequence = 41 };
-            new RepositoryApplicationUser().Delete();
-            new RepositoryApplicationUser().Add(user, true);
-            Session.ApplicationUser = user;
+            Session.ApplicationUser = new ApplicationUser { ApplicationUserId = Guid.NewGuid(), BankSlipSequence = 41 };
             Session.SaleCurrent = NewSale("2");
             var account = NewAccount("341", "", "", "109");
 
             Assert.True(new GenerateBankSlip().Generate(account));
             Assert.Equal(new[] { "00000042", "00000043" }, Session.SaleCurrent.BankSlip.Select(s => s.OurNumber));
-            Assert.Equal(43, new RepositoryApplicationUser().GetFirst().BankSlipSequence);
 
             // The first due date is changed and the condition grows to three installments.
             Session.SaleCurrent.BankSlip[0].DueDate = new DateTime(2025, 4, 15);

@@ -210,10 +210,6 @@ namespace _belleno.ManagmentBankSlip
                 }
                 // The sale is written back to the session only when every installment succeeded.
                 Session.SaleCurrent = _sale;
-                // Itaú's our numbers advance the user's sequence: it is stored, so a restart does
-                // not hand out the same numbers again.
-                if (Session.ApplicationUser?.BankSlipSequence != null)
-                    new RepositoryApplicationUser().Update(Session.ApplicationUser, true);
                 return true;
             }
             catch (Exception ex)

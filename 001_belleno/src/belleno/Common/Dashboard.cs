@@ -13,8 +13,9 @@ namespace _belleno.Common
     public static class Dashboard
     {
         /// <summary>
-        /// Fills a DashboardView from local repositories and hands it to ServiceApp. A missing
-        /// ParametersMobile or DashboardView row counts as an empty one.
+        /// Fills a DashboardView from local repositories and hands it to ServiceApp. It expects a
+        /// ParametersMobile row and a DashboardView row to exist, because both GetFirst results are
+        /// dereferenced without a null check.
         /// </summary>
         public static void DadosDashboard()
         {
@@ -27,18 +28,20 @@ namespace _belleno.Common
 
             // Only the printer names are read from this row, when the printer count is computed
             // below.
-            Model.Administration.ParametersMobile paraneters = repositoryParameters.GetFirst() ?? new Model.Administration.ParametersMobile();
+            Model.Administration.ParametersMobile paraneters = repositoryParameters.GetFirst();
 
             // This must run before LoadListMenuReports. Every Visible flag built there reads
-            // Session.Dashboard.HasAccess and IsAdmin, which follow the signed-in user: admins, and
-            // the 360 management profile, have access to the company figures.
-            Session.Dashboard = new DashboardView { IsAdmin = Session.ApplicationUser.IsAdmin, HasAccess = Session.ApplicationUser.IsAdmin || Session.ApplicationUser.Profile == Enums.EProfile.Managment360 };
+            // Session.Dashboard.HasAccess and IsAdmin, which follow the signed-in user as at
+            // sign-in: admins have access to the company figures.
+            Session.Dashboard = new DashboardView { IsAdmin = Session.ApplicationUser.IsAdmin, HasAccess = Session.ApplicationUser.IsAdmin };
             // The report count below depends on Session.ListMenus, so the list has to be rebuilt
             // first.
             LoadListMenuReports();
-            // The stored row keeps the user's flags (theme, view mode, sync); the access flags and
-            // the refresh request are set again here, so the next main page loads its figures.
-            DashboardView dashboardView = repositoryDashboard.GetFirst() ?? new DashboardView();
+            // A null result here would throw on the next line, since this is a precondition and
+            // not a handled case. The stored row keeps the user's flags (theme, view mode, sync);
+            // the access flags and the refresh request are set again here, so the next main page
+            // loads its figures.
+            DashboardView dashboardView = repositoryDashboard.GetFirst();
             dashboardView.IsAdmin = Session.Dashboard.IsAdmin;
             dashboardView.HasAccess = Session.Dashboard.HasAccess;
             dashboardView.UpdateDashboard = true;

@@ -22,8 +22,6 @@ namespace _belleno.View.Administration
         public Printers()
         {
             InitializeComponent();
-            // Before any printer was chosen there may be no stored row, so the page starts from an empty one.
-            Session.ParametersMobile = Session.ParametersMobile ?? repositoryParametroMobile.GetFirst() ?? new ParametersMobile();
             ListarPrinters();
         }
         private async void LW_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -81,12 +79,11 @@ namespace _belleno.View.Administration
         }
         private async void SetDefault()
         {
-            // With no stored row yet, the first choice of printer creates it.
-            var parameterMobileNew = repositoryParametroMobile.GetFirst() ?? new ParametersMobile();
+            var parameterMobileNew = repositoryParametroMobile.GetFirst();
             parameterMobileNew.AddressImpressoraBluetooth = _device.Address;
             parameterMobileNew.NamePrinterBluetooth = _device.Name;
             parameterMobileNew.InchesBluetooth = EPolegasImpressoraBluetooth.ImpressaoEm3Polegadas;
-            repositoryParametroMobile.AddOrUpdate(parameterMobileNew, false);
+            repositoryParametroMobile.Update(parameterMobileNew, false);
 
             Session.ParametersMobile = parameterMobileNew;
 

@@ -41,15 +41,22 @@ namespace _belleno.View.Commercial
 		}
 
 		/// <summary>
-		/// In the "items added" view the back button switches back to the full product list;
-		/// otherwise it leaves the page like the close icon.
+		/// Always returns true, so the hardware back button never leaves this page; it only
+		/// switches the "items added" view back to the full product list.
 		/// </summary>
 		protected override bool OnBackButtonPressed()
 		{
 			if (_resume)
-				TapGestureRecognizerFilteredProducts_Tapped(this, EventArgs.Empty);
-			else
-				Back();
+			{
+				ImageSeach.IsVisible = true;
+
+				LW.ItemsSource = Session.Product;
+				LW.IsVisible = true;
+
+				// Here this always sets _resume to false, since the branch runs only while it is
+				// true.
+				_resume = !_resume;
+			}
 
 			return true;
 		}

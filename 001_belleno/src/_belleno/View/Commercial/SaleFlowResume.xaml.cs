@@ -281,8 +281,8 @@ namespace _belleno.View.Commercial
                         Session.SaleCurrent.New = false;
 
                         Vibrate.VibrateDevice();
-                        Session.Dashboard.NumberLastSale = Math.Max(Session.Dashboard.NumberLastSale, Session.SaleCurrent.Number);
-                        _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.Dashboard.NumberLastSale.ToString());
+                        Session.Dashboard.NumberLastSale = Session.SaleCurrent.Number;
+                        _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.SaleCurrent.Number.ToString());
                         await PopupNavigation.Instance.PushAsync(new PopUpOptionsSaleComplete(_fromHistory));
                     }
                     else
@@ -358,8 +358,8 @@ namespace _belleno.View.Commercial
                         Session.SaleCurrent.BankSlipGenerated = false;
                     }
 
-                    Session.Dashboard.NumberLastSale = Math.Max(Session.Dashboard.NumberLastSale, Session.SaleCurrent.Number);
-                    _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.Dashboard.NumberLastSale.ToString());
+                    Session.Dashboard.NumberLastSale = Session.SaleCurrent.Number;
+                    _repositorySale.UpdateGeneric("Dashboard", "NumberLastSale", Session.SaleCurrent.Number.ToString());
 
                     LabelSave.IsVisible = true;
                     ImageLoading.IsVisible = false;

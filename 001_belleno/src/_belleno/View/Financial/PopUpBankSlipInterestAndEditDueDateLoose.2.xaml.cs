@@ -12,6 +12,7 @@ using static _belleno.Common.Enums;
 
 namespace _belleno.View.Financial
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpBankSlipInterestAndEditDueDateLoose : ViewBasePopUp
     {
         ClientBankSlip clientBankSlip;

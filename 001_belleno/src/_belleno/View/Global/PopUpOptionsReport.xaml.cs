@@ -82,9 +82,7 @@ namespace _belleno.View.Global
 
             try
             {
-                // Only the report shown may be shared: a file left by an earlier report or sale is
-                // dropped, and reports that make no file end in the message below.
-                Session.File.Clear();
+                Task printPdf;
 
                 switch (Session.TypeReport)
                 {
@@ -93,6 +91,8 @@ namespace _belleno.View.Global
 
                         break;
                 }
+
+                printPdf = PrintBankSlip.Print(null, true);
 
                 var request = new ShareFileRequest();
 
@@ -105,12 +105,10 @@ namespace _belleno.View.Global
             }
             catch (Exception)
             {
-                // Loading ends before the alert, so closing the loading does not close the alert.
-                await EndLoading();
                 await _messages.Show("Não foi possível compartilhar. Tente novamente.", true, ETypeAlert.Error, 1, true, false);
-                return;
             }
 
+            // This sits outside the try so loading ends even when sharing fails.
             await EndLoading(false, "Ação realizada com sucesso", false);
         }
     }

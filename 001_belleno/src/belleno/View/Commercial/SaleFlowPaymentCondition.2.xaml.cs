@@ -1,7 +1,8 @@
-using _belleno.Common;
-using _belleno.Model.Commercial;
-using _belleno.Model.Financial;
-using _belleno.Repository;
+using belleno.Common;
+using belleno.Enumerator;
+using belleno.Model.Commercial;
+using belleno.Model.Financial;
+using belleno.Repository;
 using RestSharp;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -10,8 +11,9 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace _belleno.View.Commercial
+namespace belleno.View.Commercial
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleFlowPaymentCondition : ViewBase
     {
 

@@ -1,10 +1,13 @@
-using _belleno.Common;
+using belleno.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+using belleno.Api.Service;
+using belleno.Api.Model;
 
-namespace _belleno.View.Financial
+namespace belleno.View.Financial
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListAccountsReceivable : ViewBase
     {
         #region Setup

@@ -3,12 +3,14 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using _belleno.Model;
-using _belleno.Common;
+using belleno.Model;
+using belleno.Common;
 using Xamarin.Essentials;
+using belleno.Class;
 
-namespace _belleno.View.Financial
+namespace belleno.View.Financial
 {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PopUpAccountsReceivableReleasePendency : ViewBasePopUp
 	{
 		#region - - - - - - Construtores - - - - - -

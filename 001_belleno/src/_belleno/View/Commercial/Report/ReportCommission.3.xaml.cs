@@ -1,10 +1,14 @@
+using _belleno.Cache;
 using _belleno.Common;
+using _belleno.CustomClasses.General;
+using _belleno.CustomClasses.Reports;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial.Report
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportCommission : ViewBase
     {
         public ReportCommission()

@@ -1,28 +1,40 @@
 using _belleno.Common;
 using _belleno.CustomRenderers;
+using _belleno.View.DataBook;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using _belleno.ViewModel.Commercial.Report;
+using _belleno.Model.Commercial.PersonalizedReport;
 using _belleno.Model.Commercial.Resume;
 using System.Threading.Tasks;
 using _belleno.Interface;
 using FFImageLoading.Forms;
 using _belleno.Converters;
+using _belleno.Remote;
+using _belleno.Background;
 using System.Net.Http.Headers;
 using System.Net.Http;
+using _belleno.Model.AttendanceControl;
 using RestSharp;
 using Com.OneSignal.Abstractions;
 using _belleno.Model;
+using _belleno.Model.Sales;
 using SkiaSharp;
 using Newtonsoft.Json;
 
+using _belleno.Model.Evaluation;
+using _belleno.CustomRenderers.Markers;
 using _belleno.Fonts;
+using _belleno.ViewModel.Component;
 using System.Windows.Input;
 using FFImageLoading;
 
 using Rg.Plugins.Popup.Extensions;
+using _belleno.ViewModel.OfflineMode;
+using _belleno.Effects;
 using Xamarin.Essentials;
 
 namespace _belleno.View.Commercial.Report

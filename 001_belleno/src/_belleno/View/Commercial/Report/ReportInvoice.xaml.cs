@@ -116,8 +116,7 @@ namespace _belleno.View.Commercial.Report
             // entries. Margin is the sum of item margins minus the sale's PercentDiscountSale. For
             // example, items at 30 and 20 with a discount of 5 give 45. On a final value of 150
             // that is 45 / 150 * 100 = 30%. When the summed cost is zero the percentage is fixed
-            // at 100, and a sale of final value zero shows 0. RowNumber increments in enumeration
-            // order as ToList runs.
+            // at 100. RowNumber increments in enumeration order as ToList runs.
             _r = r.GroupBy(r => new { r.Client, r.CreatedAt, r.ValueFinalSaleWithDiscount, r.FormPayment, r.SaleId, r.ValueTaxDelivery, r.Salesman, r.PercentDiscountSale })
                     .Select(_g => new TopProfitMargin
                     {
@@ -125,7 +124,7 @@ namespace _belleno.View.Commercial.Report
                         CreatedAt = _g.Key.CreatedAt,
                         ValueFinalSaleWithDiscount = _g.Key.ValueFinalSaleWithDiscount,
                         ProfitMarginValue = _g.Sum(ew => ew.ProfitMarginValue) - _g.Key.PercentDiscountSale,
-                        ProfitMarginPercentage = _g.Key.ValueFinalSaleWithDiscount == 0 ? 0 : _g.Sum(ew => ew.Cost) > 0 ? 
+                        ProfitMarginPercentage = _g.Sum(ew => ew.Cost) > 0 ? 
                                                 ((_g.Sum(ew => ew.ProfitMarginValue) - _g.Key.PercentDiscountSale) / _g.Key.ValueFinalSaleWithDiscount) * 100 : 100,
                         Cost = _g.Sum(ew => ew.Cost),
                         SaleId = _g.Key.SaleId,
@@ -179,14 +178,14 @@ namespace _belleno.View.Commercial.Report
             var totalCost = _r.Sum(ew => ew.Cost);
             var totalSaleValue = _r.Sum(ew => ew.ValueFinalSaleWithDiscount);
             var totalProfit = totalSaleValue - totalCost;
-            var totalPercentProfitMargin = r.Sum(ew => ew.PriceSold) == 0 ? 0 : _r.Sum(ew => ew.ProfitMarginValue) / r.Sum(ew => ew.PriceSold) * 100;
+            var totalPercentProfitMargin = _r.Sum(ew => ew.ProfitMarginValue) / r.Sum(ew => ew.PriceSold) * 100;
             // The footer "profit" is the summed sale margins plus delivery fees.
             var totalPercentProfitMarginWithTax = _r.Sum(ew => ew.ProfitMarginValue) + _r.Sum(ew => ew.ValueTaxDelivery);
             var totalECommerceTaxDeliveryValue = _r.Sum(ew => ew.ValueTaxDelivery);
 
             // This footer percentage counts delivery fees as revenue. For example, sales of 1000,
             // fees of 50 and cost of 600 give (1050 - 600) / 1050 * 100 ≈ 42.86.
-            var t = totalSaleValue + totalECommerceTaxDeliveryValue == 0 ? 0 : ((totalSaleValue + totalECommerceTaxDeliveryValue) - totalCost) / (totalSaleValue + totalECommerceTaxDeliveryValue) * 100;
+            var t = ((totalSaleValue + totalECommerceTaxDeliveryValue) - totalCost) / (totalSaleValue + totalECommerceTaxDeliveryValue) * 100;
 
             StackLayoutFooter.BindingContext = new { sale = _r.Sum(ew => ew.ValueFinalSaleWithDiscount).FormatBRLNoSign(),
                 profit = totalPercentProfitMarginWithTax.FormatBRLNoSign(),
@@ -247,7 +246,7 @@ namespace _belleno.View.Commercial.Report
 
                 // This is the discount as a share of the final sale value, for example 15 / 300 =
                 // 0.05.
-                var percentDiscountAll = itemFiscalDocument.ValueFinalSaleWithDiscount == 0 ? 0 : itemFiscalDocument.PercentDiscountSale / itemFiscalDocument.ValueFinalSaleWithDiscount;
+                var percentDiscountAll = itemFiscalDocument.PercentDiscountSale / itemFiscalDocument.ValueFinalSaleWithDiscount;
 
                 list.ForEach(ew =>
                 {
@@ -261,7 +260,7 @@ namespace _belleno.View.Commercial.Report
                 // adjusted above. Items with zero cost report 100.
                 list.ForEach(ew =>
                 {
-                    ew.ProfitMarginPercentage = ew.PriceSold == 0 ? 0 : ew.Cost > 0 ? ew.ProfitMarginValue / ew.PriceSold * 100 : 100;
+                    ew.ProfitMarginPercentage = ew.Cost > 0 ? ew.ProfitMarginValue / ew.PriceSold * 100 : 100;
                 });
 
                 await PopupNavigation.Instance.PushAsync(new PopUpProfitMarginDetail(list, itemFiscalDocument), true);

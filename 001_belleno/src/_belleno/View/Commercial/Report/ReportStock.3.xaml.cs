@@ -1,8 +1,12 @@
 using _belleno.Common;
+using _belleno.Models.Responses;
+using _belleno.ViewModel.Base;
+using _belleno.ViewModel.Reports;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace _belleno.View.Commercial.Report {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportStock : ViewBase{
         ReportStockViewModel viewModel;
 

@@ -43,7 +43,6 @@ namespace _belleno.View.Commercial.Report
             await StarLoading();
             // The sort order is sent as a query parameter; the tap handler reloads with the
             // current value of order.
-            Session.EndPointCurrentParamaters = "&order=" + order;
             _r = await _serviceApi.GetWSGeneric<Product>(Session.EndPointCurrent + "?order=" + order, false);
             if (_r.Any())
             {
@@ -83,7 +82,6 @@ namespace _belleno.View.Commercial.Report
         private async void TapGestureRecognizerOrderStock_Tapped(object sender, EventArgs e)
         {
             await _animation.AnimateAsync(sender);
-            order = order == "DESC" ? "ASC" : "DESC";
             LoadReport();
         }
 
