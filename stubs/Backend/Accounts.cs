@@ -195,10 +195,7 @@ public static class Accounts
         {
             var b = c.BodyObj;
             var plan = c.S.Plans().FirstOrDefault(p => J.G(p, "PlansSignatureId") == J.G(b, "PlansSignatureId")) ?? throw new ApiError("Plano não encontrado", 404);
-            var view = Subscribe(c, plan, b);
-            c.S.ApplyPlan(c.Co, plan);
-            c.Co.Company["Guest"] = false; c.Co.Company["CompanyTypePayment"] = J.I(b, "CompanyTypePayment"); c.Co.Company["UpdatedAt"] = J.Now;
-            return view;
+            return Subscribe(c, plan, b);
         });
         r.Put("/plans-signature/v2/change-plan-type-payment", c =>
         {

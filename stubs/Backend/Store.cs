@@ -75,7 +75,8 @@ public sealed class BackendStore
 
     #region Test-only calls (billing and bank settlement happen outside the app)
 
-    /// <summary>Marks the company's subscription paid: access runs <paramref name="days"/> more days and the trial ends.</summary>
+    /// <summary>Marks the company's subscription paid: access runs <paramref name="days"/> more days, the trial ends and
+    /// the plan bought (with its form of payment) takes effect.</summary>
     public void MarkPaid(Guid companyId, int days = 30)
     {
         lock (Gate)
@@ -85,7 +86,12 @@ public sealed class BackendStore
             var from = J.T(co.Company, "DateExpireIn") is DateTime d && d > DateTime.Now ? d : DateTime.Now;
             co.Company["DateExpireIn"] = J.Str(from.AddDays(days));
             co.Company["Guest"] = false;
-            if (co.Signature != null) co.Signature["StatusSignature"] = "Assinatura ativa";
+            if (co.Signature != null)
+            {
+                co.Signature["StatusSignature"] = "Assinatura ativa";
+                ApplyPlan(co, Plans().First(p => J.G(p, "PlansSignatureId") == J.G(co.Signature, "PlansSignatureId")));
+                co.Company["CompanyTypePayment"] = J.I(co.Signature, "CompanyTypePayment");
+            }
             co.Company["UpdatedAt"] = J.Now;
         }
     }
@@ -170,7 +176,7 @@ public sealed class BackendStore
     }
 
     /// <summary>Reads a seed file: { "Accounts": [ { Email, Password, Name, Phone, PlansSignatureId?, Guest?, TrialDays?,
-    /// Paid?, Company: {...}, Users: [ { Email, Password, FirstName, ..., Profile } ], Data: { "Client": [...], ... } } ],
+    /// Company: {...}, Users: [ { Email, Password, FirstName, ..., Profile } ], Data: { "Client": [...], ... } } ],
     /// "PostalCodes": {...}, "CNPJ": {...} } (the last two add to data.json's tables).</summary>
     public void LoadSeed(string json)
     {
@@ -197,7 +203,6 @@ public sealed class BackendStore
                     if (type == "Product" && J.GN(o, "TypeUnitId") == null)
                         o["TypeUnitId"] = J.S(co.All("TypeUnit").First(t => J.S(t, "Initials") == (J.S(o, "TypeUnit") ?? "UN")), "TypeUnitId");
                 }
-            if (J.B(a, "Paid")) MarkPaid(co.CompanyId, J.I(Data, "PaidDays"));
         }
     }
 

@@ -17,10 +17,10 @@ namespace belleno.Tests
 
         // A company of its own (the administrator signs in with Password), for jobs that change the account,
         // the company or its subscription; guest companies see the "Assinar plano" frame.
-        static CompanyData NewAccount(string email, bool guest = false)
+        static CompanyData NewAccount(string email, bool guest = false, Guid? plan = null)
         {
             lock (AppHarness.Store.Gate)
-                return AppHarness.Store.CreateAccount(null, "Conta " + email.Split('@')[0], email, "11987650000", Password, null, guest, 30).Co;
+                return AppHarness.Store.CreateAccount(null, "Conta " + email.Split('@')[0], email, "11987650000", Password, plan, guest, 30).Co;
         }
 
         static string Email(string name) => $"{name}{Guid.NewGuid():N}".Substring(0, 16) + "@example.com";
@@ -343,10 +343,10 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public void GuestBuysAPlanByBankSlipWithACouponAndStaysUnpaid()
+        public void GuestBuysAPlanByBankSlipWithACouponWhichTakesEffectOnlyOncePaid()
         {
             var email = Email("assina");
-            var co = NewAccount(email, guest: true);
+            var co = NewAccount(email, guest: true, plan: Guid.Parse("6f1c8a52-2f6b-4b0e-9a55-0c1d2e3f4a02"));
             using var app = new AppHarness();
             SignInOwnAccount(app, email);
             CloseWelcome(app);
@@ -372,6 +372,14 @@ namespace belleno.Tests
             var (paid, status) = Locked(() => (co.Paid, (string)co.Signature["StatusSignature"]));
             Assert.False(paid);
             Assert.Equal("Aguardando pagamento do boleto", status);
+            Assert.False(Locked(() => J.B(co.Company, "EnableBankSlip")));
+
+            AppHarness.Store.MarkPaid(co.CompanyId);
+            app.Phone.Tap("Acessar o 360");
+            CloseWelcome(app);
+            app.Phone.Tap("Sincronizar");
+            app.Phone.WaitFor("Sincronizado com sucesso");
+            Assert.True(new RepositoryCompany().GetFirst().EnableBankSlip);
         }
 
         [Fact]
