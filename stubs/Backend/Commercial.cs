@@ -23,6 +23,13 @@ public static class Commercial
         r.GetDelta("/client/v6", c =>
         {
             bool Mine(JsonObject o) => Accounts.IsAdmin(c) || J.GN(o, "ApplicationUserId") is not Guid g || g == c.UserId;
+            // A pendency comes and goes with receipts and with time (an installment falls past due), so a client whose
+            // pendency differs from the one last answered has changed: it goes out again to phones synced before.
+            foreach (var o in c.Co.All("Client").Where(o => J.B(o, "HasPendency") != Financial.Overdue(c.Co, J.G(o, "ClientId"))).ToList())
+            {
+                o["HasPendency"] = !J.B(o, "HasPendency");
+                c.Co.Put("Client", o);
+            }
             return new
             {
                 Clients = c.Co.Since("Client", c.Since).Where(Mine).Select(o => ClientView(o, c.Co)).ToList(),

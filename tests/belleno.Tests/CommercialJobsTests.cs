@@ -216,12 +216,18 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public void ClientWithOverdueReceivablesOpensItsPendency()
+        public void ClientWhoseReceivableFallsPastDueShowsItsPendencyAfterTheNextSync()
         {
             var email = Email("pendency");
             var co = NewCompany(email);
-            var client = Debtor(co, "Padaria Devedora", DateTime.Today.AddDays(-10), 150m);
+            var client = Debtor(co, "Padaria Devedora", DateTime.Today, 150m);
             using var app = SignedIn(email);
+            Assert.False(new RepositoryClient().GetById(client).HasPendency);
+            lock (AppHarness.Store.Gate)
+                co.All("AccountsReceivableRelease").Single()["DateScheduled"] = J.Str(DateTime.Today.AddDays(-10));
+            app.Phone.Tap("Sincronizar");
+            app.Phone.WaitFor("Sincronizado com sucesso");
+            app.Phone.Tap("Fechar");
 
             app.Phone.Tap("Comercial");
             app.Phone.Tap("Clientes");
