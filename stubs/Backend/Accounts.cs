@@ -300,6 +300,7 @@ public static class Accounts
             NFSe = c.Co.All("NFSe").Count(f => J.I(f, "NFSeStatus") == 2 && J.D(f, "CreatedAt") >= new DateTime(now.Year, now.Month, 1)),
             BankSlip = c.Co.All("BankSlip").Count(b => J.T(b, "DateCancellation") == null && J.D(b, "CreatedAt") >= new DateTime(now.Year, now.Month, 1)),
             ScheduledToday = c.Co.All("Scheduled").Count(s => J.D(s, "DateScheduled").Date == today),
+            NumberLastSale = c.Co.All("Sale").Select(s => J.I(s, "Number")).DefaultIfEmpty().Max(),
             Expense = c.Co.All("Expense").Where(e => J.D(e, "ReleaseDate") >= new DateTime(now.Year, now.Month, 1) && J.D(e, "ReleaseDate") < new DateTime(now.Year, now.Month, 1).AddMonths(1)).Sum(e => J.M(e, "Value")),
             QuantityStock = decimal.Truncate(c.Co.All("Product").Where(p => J.I(p, "TypeProduct") == 0).Sum(p => J.M(p, "QuantityStock"))),
             InvoiceCurrentDay = Sum(today, today.AddDays(1)),

@@ -261,6 +261,7 @@ public static class Commercial
         if (!J.B(sale, "IsDeleted")) Stock(c.Co, sale, -1);
         var id = J.G(sale, "SaleId");
         var releases = J.List(b, "AccountsReceivableRelease").ToList();
+        if (!releases.Any() && !TypeOf(c.Co, sale, "IsBudget")) releases = Planned(c.Co, sale);
         if (releases.Any() && !Financial.Installments(c.Co, id).Any(a => J.M(a, "ValueReceived") > 0))
         {
             foreach (var a in Financial.Installments(c.Co, id).ToList()) c.Co.Remove("AccountsReceivableRelease", J.S(a, "AccountsReceivableReleaseId"));
@@ -275,6 +276,23 @@ public static class Commercial
         if (slips != null && slips.Count > 0) Financial.SaveSlips(c, slips.OfType<JsonObject>(), sale);
         if (invoice != null) { invoice["SaleId"] = id.ToString(); c.Co.Put("FiscalInvoice", invoice); }
         return sale;
+    }
+
+    /// <summary>The installments of a sale sent without any (the app leaves them to the backend unless the user edited the
+    /// due dates): for a form of payment with a condition, built from the payment condition as PopUpEditDueDate builds
+    /// them, one per day offset from the sale's date or one a month for a count, each an equal part of the value less
+    /// the down payment.</summary>
+    private static List<JsonObject> Planned(CompanyData co, JsonObject sale)
+    {
+        var form = co.Find("FormPayment", J.List(sale, "SaleFormPayment").Select(f => J.GN(f, "FormPaymentId")).FirstOrDefault());
+        var condition = co.Find("PaymentCondition", J.List(sale, "SalePaymentCondition").Select(f => J.GN(f, "PaymentConditionId")).FirstOrDefault());
+        if (!J.B(form, "HasCondition") || condition == null) return new();
+        var created = J.D(sale, "CreatedAt");
+        var numbers = (J.S(condition, "IntervalDays") ?? "").Replace('.', ',').Split(',').Select(n => int.TryParse(n.Trim(), out var i) ? i : (int?)null).OfType<int>().ToList();
+        var dates = J.I(condition, "TypePaymentCondition") == 0 ? numbers.Select(n => created.AddDays(n)).ToList()
+            : Enumerable.Range(1, Math.Max(0, numbers.FirstOrDefault())).Select(created.AddMonths).ToList();
+        var total = J.M(sale, "ValueFinalSaleWithDiscount") + J.M(sale, "ValueTaxDelivery") + J.M(sale, "OtherValues") - J.M(sale, "InputValue");
+        return dates.Select((d, i) => J.Obj(new { InstallmentsNumber = i + 1, DateScheduled = d, Value = total / dates.Count })).ToList();
     }
 
     /// <summary>The sale as the history, detail and print screens read it: client, type, salesman, form and condition of

@@ -67,10 +67,14 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public void OnlineSaleFromTheMainPageReachesTheBackendOnceWithTheScreensTotals()
+        public void OnlineSaleFromTheMainPageReachesTheBackendOnceWithTheScreensTotalsNextNumberAndInstallments()
         {
+            AnaData.Sale(AnaData.Client("Venda Anterior " + AnaData.Tag()).Name, 0m);
             using var app = new AppHarness();
             app.SignIn();
+            int last;
+            lock (AppHarness.Store.Gate)
+                last = Ana.All("Sale").Max(s => J.I(s, "Number"));
             var history = int.Parse(System.Text.RegularExpressions.Regex.Match(app.Phone.WaitFor("LabelQuantitySalesHistoric"), "LabelQuantitySalesHistoric \"(\\d+)\"").Groups[1].Value);
             var stock = LocalStock();
 
@@ -110,10 +114,6 @@ namespace belleno.Tests
             app.Phone.Type("DatePickerDateFirstDueDate", DateTime.Today.AddDays(20).ToString("yyyy-MM-dd"));
             app.Phone.Tap("Confirmar");
             Assert.Contains($"\"{DateTime.Today.AddDays(20):dd/MM/yyyy}\"", app.Phone.Screen());
-            app.Phone.Tap("Editar vencimentos");
-            app.Phone.Tap(@"\uE3C9");
-            app.Phone.Tap("Confirmar");
-            app.Phone.Tap("LabelSave");
             app.Phone.Tap("Vendedor");
             app.Phone.Tap("Bruno Lima");
             var observation = Observe(app);
@@ -127,9 +127,11 @@ namespace belleno.Tests
             Assert.Equal((DateTime.Today.AddDays(7), DateTime.Today.AddDays(20)), (J.D(sale, "DateDelivery"), J.D(sale, "DateFirstDueDate")));
             Assert.Equal(J.G(AppHarness.Store.UserByEmail("bruno@example.com"), "ApplicationUserId"), J.G(sale, "ApplicationUserId"));
             Assert.Equal(new[] { 180m, 18.90m }, J.List(sale, "SaleItem").Select(i => J.M(i, "PriceSoldWithDiscount")).OrderDescending());
+            Assert.Equal(last + 1, J.I(sale, "Number"));
             var created = J.D(sale, "CreatedAt").Date;
-            Assert.Equal(new[] { created.AddDays(30), created.AddDays(60), created.AddDays(90) },
-                J.List(sale, "AccountsReceivableRelease").Select(a => J.D(a, "DateScheduled").Date).OrderBy(d => d));
+            var installments = Financial.Installments(Ana, J.G(sale, "SaleId")).OrderBy(a => J.D(a, "DateScheduled")).ToList();
+            Assert.Equal(new[] { created.AddDays(30), created.AddDays(60), created.AddDays(90) }, installments.Select(a => J.D(a, "DateScheduled").Date));
+            Assert.All(installments, a => Assert.Equal(59m, Math.Round(J.M(a, "Value"), 2)));
             Assert.Equal(stock - 1, LocalStock());
 
             app.Phone.Tap(@"\uE5CD");

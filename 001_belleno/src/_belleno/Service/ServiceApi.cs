@@ -476,13 +476,19 @@ namespace _belleno.Service
 
         /// <summary>
         /// The dashboard load that ends a sync: once it answers, the offline records have gone up and
-        /// nothing is pending (Synchronize marks it pending again when an earlier step failed).
+        /// nothing is pending (Synchronize marks it pending again when an earlier step failed). The
+        /// company's last sale number is kept, so the next sale of this device follows it (after a
+        /// sign-in too).
         /// </summary>
         public async Task GetAllDataOnlinePosOffline()
         {
-            if ((await GetAllDataOnline()).Success)
+            var dashboard = await GetAllDataOnline();
+            if (dashboard.Success)
             {
-                new RepositoryDashboard().UpdateLastSync(DateTime.Now);
+                var repositoryDashboard = new RepositoryDashboard();
+                Session.Dashboard.NumberLastSale = dashboard.NumberLastSale;
+                repositoryDashboard.UpdateGeneric("Dashboard", "NumberLastSale", dashboard.NumberLastSale.ToString());
+                repositoryDashboard.UpdateLastSync(DateTime.Now);
                 Session.Dashboard.SyncPending = false;
             }
         }

@@ -22,6 +22,10 @@ namespace _belleno.Model.Global.Resume
         public int FiscalInvoice { get; set; }
         public int NFSe { get; set; }
         public int ScheduledToday { get; set; }
+        /// <summary>
+        /// Number of the company's last sale, whichever device made it.
+        /// </summary>
+        public int NumberLastSale { get; set; }
         public decimal QuantityStock { get; set; }
         public decimal Expense { get; set; }
         /// <summary>
