@@ -1,7 +1,9 @@
 // The phone's one UI thread: a SynchronizationContext whose posts run in order on a single thread, so that
-// awaits in the app come back to it, as on Android's main looper.
+// awaits in the app come back to it, as on Android's main looper. The phone is set to Portuguese (Brazil), the
+// language the app is made for, so the app's thread runs with pt-BR, as Forms.Init finds it on such a phone.
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Threading;
 
 namespace Phone
@@ -60,6 +62,7 @@ namespace Phone
         void Loop()
         {
             SetSynchronizationContext(this);
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("pt-BR");
             foreach (var (callback, state) in _queue.GetConsumingEnumerable())
             {
                 Interlocked.Exchange(ref _running, 1);

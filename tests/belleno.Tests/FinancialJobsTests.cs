@@ -515,6 +515,9 @@ namespace belleno.Tests
             app.Phone.Tap("Combustível");
             app.Phone.Type("0,00", "25990");
             app.Phone.Type("Detalhes", details);
+            // A day whose day and month differ: the date picker reads its dd/MM/yyyy binding back in the phone's culture.
+            var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Month == 1 ? 2 : 1);
+            app.Phone.Type(DateTime.Today.ToString("dd/MM/yyyy"), day.ToString("yyyy-MM-dd"));
             app.Phone.Tap("Confirmar");
             app.Phone.WaitFor("LabelValueMonth");
             var expense = AnaData.Co.All("Expense").Single(e => J.S(e, "Details") == details);
@@ -529,7 +532,7 @@ namespace belleno.Tests
             app.Phone.Tap("Confirmar");
             app.Phone.WaitFor("Lançado por/para: Bruno Lima");
             expense = AnaData.Co.All("Expense").Single(e => J.S(e, "Details") == details);
-            Assert.Equal((310m, "bruno@example.com"), (J.M(expense, "Value"), J.S(AnaData.Co.Find("ApplicationUser", J.GN(expense, "ApplicationUserId")), "Email")));
+            Assert.Equal((310m, "bruno@example.com", day), (J.M(expense, "Value"), J.S(AnaData.Co.Find("ApplicationUser", J.GN(expense, "ApplicationUserId")), "Email"), J.D(expense, "ReleaseDate").Date));
 
             app.Phone.Tap("Lançado por/para: Bruno Lima");
             app.Phone.Tap("\\uE872");

@@ -22,7 +22,6 @@ namespace _belleno.Model.Commercial.Resume
         public EBankSlipStatus BankSlipStatus { get; set; }
         public EBankSlipStatusPayment BankSlipStatusPayment { get; set; }
 
-        public string ValueDetail => Value.FormatBRLNoSign();
         public string BankSlipStatusPaymentDetail => BankSlipStatusPayment.GetEnumDescription();
     }
 }
