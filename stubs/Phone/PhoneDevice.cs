@@ -23,7 +23,7 @@ namespace Phone
         public FormsAppCompatActivity Activity { get; private set; }
 
         readonly Dictionary<(object, object), View> _itemViews = new Dictionary<(object, object), View>();
-        readonly HashSet<Cell> _appeared = new HashSet<Cell>();
+        readonly Dictionary<ListView, HashSet<object>> _rows = new Dictionary<ListView, HashSet<object>>();
         Dictionary<object, string> _names = new Dictionary<object, string>();
         List<(Element element, int depth)> _shown = new List<(Element, int)>();
 
@@ -155,6 +155,8 @@ namespace Phone
             {
                 case ListView lv:
                     var cells = lv.TemplatedItems;
+                    var shown = _rows.TryGetValue(lv, out var rows) ? rows : new HashSet<object>();
+                    _rows[lv] = new HashSet<object>();
                     if (lv.IsGroupingEnabled)
                     {
                         for (int g = 0; g < cells.Count; g++)
@@ -164,13 +166,13 @@ namespace Phone
                                 yield return (header.View, depth);
                             for (int i = 0; i < group.Count; i++)
                                 if (group[i] is ViewCell cell)
-                                    yield return (Appear(lv, cell).View, depth + 1);
+                                    yield return (Appear(lv, cell, shown).View, depth + 1);
                         }
                     }
                     else
                         for (int i = 0; i < cells.Count; i++)
                             if (cells[i] is ViewCell cell)
-                                yield return (Appear(lv, cell).View, depth);
+                                yield return (Appear(lv, cell, shown).View, depth);
                             else if (cells[i] is TextCell text)
                                 yield return (new Label { Text = text.Text }, depth);
                     yield break;
@@ -184,11 +186,12 @@ namespace Phone
                 yield return (child, depth);
         }
 
-        // The screen shows every row of a list, so a row shown for the first time appears, as when it scrolls into
-        // view (ItemAppearing, which lists use to load their next page), once the screen is drawn.
-        T Appear<T>(ListView list, T cell) where T : Cell
+        // The screen shows every row of a list, so a row that was not on the screen at the list's last drawing
+        // appears, as when it scrolls into view (ItemAppearing, which lists use to load their next page), once the
+        // screen is drawn; a row that stays on the screen does not appear again, whatever cell the list builds for it.
+        T Appear<T>(ListView list, T cell, HashSet<object> shown) where T : Cell
         {
-            if (_appeared.Add(cell))
+            if (_rows[list].Add(cell.BindingContext) && !shown.Contains(cell.BindingContext))
                 Ui.Post(_ => list.SendCellAppearing(cell), null);
             return cell;
         }

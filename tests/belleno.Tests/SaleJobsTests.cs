@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading;
 using _belleno.Model.Commercial;
 using _belleno.Repository;
+using _belleno.View.Commercial;
 using Backend;
 using Xunit;
 
@@ -254,6 +256,9 @@ namespace belleno.Tests
             app.Phone.Type("EntryFilter", client);
             app.Phone.Tap("Filtrar");
             Assert.Contains("Exibindo 1 de 1", app.Phone.WaitFor("Exibindo 1 de 1"));
+            // Drawn again and again, the list's last row appears once: one more page is asked, not one a drawing.
+            app.Phone.WaitFor("Exibindo 2", 3000);
+            Assert.InRange(app.Phone.Ui.Invoke(() => (int)typeof(ListHistoryCommercial).GetField("_page", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.Phone.TopPage)), 2, 3);
             app.Phone.Tap(client);
             app.Phone.Tap("Visualizar");
             var detail = app.Phone.WaitFor("Café 500 g");
