@@ -347,10 +347,11 @@ namespace Phone
             Ui.Invoke(() =>
             {
                     Activity.Application.SendSleep();
-                    while (PopupNavigation.Instance.PopupStack.Count > 0)
-                        PopupNavigation.Instance.PopAsync(false);
                     HeadlessPlatform.Alerts.Clear();
             });
+            // Each popup closes on the UI thread's next turn, before the stack is read again.
+            while (Ui.Invoke(() => PopupNavigation.Instance.PopupStack.Count) > 0)
+                Ui.Invoke(() => PopupNavigation.Instance.PopAsync(false));
             Ui.Stop();
         }
     }

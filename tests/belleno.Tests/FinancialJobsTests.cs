@@ -374,6 +374,20 @@ namespace belleno.Tests
             app.Phone.WaitFor("Confirmar resgate");
             app.Phone.Tap("\\uE5C5");
             app.Phone.WaitFor(account);
+            // An account added from the choice is chosen, and the transfer stays open under it.
+            app.Phone.Tap("FrameNew");
+            app.Phone.Type("nome do titular", "Nova " + account);
+            app.Phone.Type("cpf ou cnpj", "11444777000161");
+            app.Phone.Tap("LabelSeletecBank");
+            app.Phone.WaitFor("Sicoob");
+            app.Phone.Tap("Sicoob");
+            app.Phone.Type("agência", "3030");
+            app.Phone.Type("conta", "778899");
+            app.Phone.Type("dígito da conta", "1");
+            app.Phone.Tap("Salvar");
+            Assert.Contains("Confirmar resgate", app.Phone.WaitFor($"LabelSeletecAccountToTransfer \"Nova {account} - Sicoob\""));
+            app.Phone.Tap("\\uE5C5");
+            app.Phone.WaitFor(account);
             app.Phone.Tap(account);
             app.Phone.Tap("Confirmar");
             Assert.Contains("Transferência solicitada com sucesso", app.Phone.WaitFor("Transferência solicitada"));

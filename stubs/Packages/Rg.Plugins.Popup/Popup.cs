@@ -119,6 +119,7 @@ namespace Rg.Plugins.Popup.Services
     internal class PopupNavigationImpl : IPopupNavigation
     {
         readonly List<PopupPage> _stack = new List<PopupPage>();
+        readonly Dictionary<PopupPage, Task> _closing = new Dictionary<PopupPage, Task>();
 
         public IReadOnlyList<PopupPage> PopupStack => _stack.AsReadOnly();
 
@@ -147,13 +148,23 @@ namespace Rg.Plugins.Popup.Services
                 await RemovePageAsync(_stack[_stack.Count - 1], animate);
         }
 
+        // As in the package, a page leaves the stack when its dismissal ends (a later turn of the UI thread, where its
+        // animation would run): until then it is still the top page, and a second pop or remove waits for the same
+        // dismissal instead of closing the page below.
         public Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            if (!_stack.Remove(page))
+            if (!_stack.Contains(page))
                 throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
+            return _closing.TryGetValue(page, out var closing) ? closing : _closing[page] = Close(page);
+        }
+
+        async Task Close(PopupPage page)
+        {
+            await Task.Yield();
+            _stack.Remove(page);
+            _closing.Remove(page);
             page.SendDisappearing();
             page.Parent = null;
-            return Task.CompletedTask;
         }
     }
 }
