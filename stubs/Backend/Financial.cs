@@ -423,6 +423,8 @@ public static class Financial
         var sale = c.Co.Find("Sale", J.GN(list[0], "SaleId")) is JsonObject s ? Commercial.SaleView(c.Co, s)
             : J.Obj(new { SaleId = J.G(list[0], "LooseId"), ClientId = J.G(list[0], "ClientId"), CreatedAt = J.D(list[0], "CreatedAt"), ValueFinalSale = list.Sum(x => J.M(x, "Value")), ValueFinalSaleWithDiscount = list.Sum(x => J.M(x, "Value")), Errors = Array.Empty<string>() });
         sale["Client"] ??= c.Co.Find("Client", J.GN(list[0], "ClientId")) is JsonObject cl ? Commercial.ClientView(cl) : null;
+        var condition = c.Co.Find("PaymentCondition", J.GN(list[0], "PaymentConditionId")); // loose slips carry their condition
+        sale["PaymentCondition"] ??= J.Clone(condition); sale["PaymentConditionName"] ??= J.S(condition, "Name");
         sale["Company"] = Accounts.CompanyView(c.Co);
         sale["BankSlip"] = new JsonArray(list.OrderBy(x => J.I(x, "InstallmentsNumber")).Select(x => (JsonNode)SlipModel(c.Co, x)).ToArray());
         sale["BankSlipDefaultInstructions"] ??= new JsonArray(c.Co.All("BankSlipDefaultInstructions").Select(J.Clone).ToArray());

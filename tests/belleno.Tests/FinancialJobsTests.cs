@@ -265,6 +265,15 @@ namespace belleno.Tests
             Assert.Single(slips.Select(s => J.S(s, "LooseId")).Distinct());
             Assert.All(slips, s => Assert.Matches("^[0-9]{44}$", J.S(s, "Barcode")));
 
+            // Printed, all at once: the slips' condition reaches the print.
+            var prints = FiscalPrintJobsTests.PrintFolder();
+            FiscalPrintJobsTests.PrintThroughPrinters(app, "Imprimir");
+            app.Phone.WaitFor("Imprimir boletos");
+            app.Phone.Tap("Todos");
+            var print = FiscalPrintJobsTests.Raster(FiscalPrintJobsTests.Prints(prints, 1)[0]);
+            Assert.Equal(J.S(slips[0], "Barcode"), FiscalPrintJobsTests.Decode(print, ZXing.BarcodeFormat.ITF));
+            app.Phone.Tap("Fechar");
+
             app.Phone.Tap("Compartilhar");
             app.Phone.WaitFor("== PopUpBankSlipPrintAndShare");
             using var device = new DeviceLines();

@@ -656,7 +656,7 @@ namespace belleno.Tests
         }
 
         // A fresh printer folder for the test's prints.
-        static string PrintFolder()
+        internal static string PrintFolder()
         {
             var folder = Directory.CreateTempSubdirectory("belleno-prints").FullName;
             Environment.SetEnvironmentVariable("BELLENO_PRINTS", folder);
@@ -664,7 +664,7 @@ namespace belleno.Tests
         }
 
         // Taps a print button with no printer chosen: the Printers screen opens, the default is chosen, then the print.
-        static void PrintThroughPrinters(AppHarness app, string print)
+        internal static void PrintThroughPrinters(AppHarness app, string print)
         {
             app.Phone.Tap(print);
             app.Phone.WaitFor("== Printers");
@@ -675,7 +675,7 @@ namespace belleno.Tests
         }
 
         // The prints the printer received, oldest first, once the given number of connections have closed.
-        static List<byte[]> Prints(string folder, int count)
+        internal static List<byte[]> Prints(string folder, int count)
         {
             for (var end = DateTime.Now.AddSeconds(30); DateTime.Now < end; Thread.Sleep(100))
             {
@@ -692,7 +692,7 @@ namespace belleno.Tests
         }
 
         // The first GS v 0 raster image of a print (8 dots a byte, high bit first, a set bit prints black) as gray pixels.
-        static (int Width, int Height, byte[] Gray) Raster(byte[] print)
+        internal static (int Width, int Height, byte[] Gray) Raster(byte[] print)
         {
             var at = Enumerable.Range(0, print.Length - 8).First(i => print[i] == 0x1D && print[i + 1] == 0x76 && print[i + 2] == 0x30);
             int rowBytes = print[at + 4] + print[at + 5] * 256, height = print[at + 6] + print[at + 7] * 256, width = rowBytes * 8;
@@ -703,7 +703,7 @@ namespace belleno.Tests
             return (width, height, gray);
         }
 
-        static string Decode((int Width, int Height, byte[] Gray) raster, BarcodeFormat format)
+        internal static string Decode((int Width, int Height, byte[] Gray) raster, BarcodeFormat format)
         {
             var reader = new BarcodeReaderGeneric { AutoRotate = true, Options = { TryHarder = true, PossibleFormats = new List<BarcodeFormat> { format } } };
             return reader.Decode(new RGBLuminanceSource(raster.Gray, raster.Width, raster.Height, RGBLuminanceSource.BitmapFormat.Gray8))?.Text;
