@@ -77,7 +77,8 @@ public static class Financial
             {
                 TransfersPaid = transfers.Where(t => J.I(t, "StatusTransferToOwner") == 1).Sum(t => J.M(t, "Value")),
                 TransfersPaidDetail = J.Brl(transfers.Where(t => J.I(t, "StatusTransferToOwner") == 1).Sum(t => J.M(t, "Value"))),
-                BankSlipToTransfer = b.ToTransfer, BankSlipToTransferDetail = J.Brl(b.ToTransfer), BalanceToTransferDetail = J.Brl(b.ToTransfer),
+                // The gross paid total: the app shows it less Tax as what is transferred.
+                BankSlipToTransfer = b.ToTransfer + b.Tax, BankSlipToTransferDetail = J.Brl(b.ToTransfer + b.Tax), BalanceToTransferDetail = J.Brl(b.ToTransfer),
                 Tax = b.Tax, TaxDetail = J.Brl(b.Tax), BankSlipCount = b.Available.Count,
                 BankSlipToTransferWainting = b.Waiting, BankSlipToTransferWaintingDetail = J.Brl(b.Waiting),
                 HasToTransfer = b.ToTransfer > 0, HasToTransferOpacity = b.ToTransfer > 0 ? 1 : 0.5, IsEnableTransfer = b.ToTransfer > 0 && owner != null,

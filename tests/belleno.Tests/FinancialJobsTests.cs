@@ -385,10 +385,11 @@ namespace belleno.Tests
             app.Phone.WaitFor(account);
             app.Phone.Tap(account);
             app.Phone.Tap("Confirmar");
-            Assert.Contains("Transferência solicitada com sucesso", app.Phone.WaitFor("Transferência solicitada"));
+            Assert.Contains("Valor final a ser transferido R$ 147,50", app.Phone.WaitFor("Transferência solicitada"));
             app.Phone.Tap("Fechar");
 
             var transfer = AnaData.Co.All("BankSlipTransferToOwner").Single(t => J.List(t, "BankSlips").Any(x => J.G(x, "BankSlipId") == slip));
+            Assert.Equal(147.50m, J.M(transfer, "Value"));
             Assert.Contains(account, J.S(transfer, "Description"));
             app.Phone.WaitFor("Resgate para " + account);
             app.Phone.Tap("Resgate para " + account);
