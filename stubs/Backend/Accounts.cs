@@ -164,7 +164,7 @@ public static class Accounts
             if (c.Form?.Files.GetFile("Photo") is IFormFile photo)
             {
                 using var ms = new MemoryStream(); photo.CopyTo(ms);
-                var url = c.S.AddFile(c, photo.FileName ?? "logo.png", ms.ToArray(), photo.ContentType ?? "image/png");
+                var url = c.S.AddFile(c, photo.FileName ?? "logo.png", ms.ToArray(), photo.ContentType ?? "image/png", true);
                 company["Photo"] = url; company["PhotoThumbnail"] = url; company["PhotoOrigin"] = url;
             }
             return CompanyView(c.Co);

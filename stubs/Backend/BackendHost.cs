@@ -4,6 +4,8 @@
 // and computes lists, totals, numbers and files from what the app sent. Billing is not rebuilt: a subscription payment
 // answers unpaid, and only an in-process call (BackendStore.MarkPaid) marks a company paid.
 // Start in-process: using var backend = BackendHost.Start("http://127.0.0.1:0", seedPath);  backend.BaseAddress, backend.Store.
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -28,7 +30,10 @@ public static class BackendHost
         }
         var builder = WebApplication.CreateSlimBuilder();
         if (!log) builder.Logging.ClearProviders();
-        builder.WebHost.UseUrls(url);
+        // A second, https endpoint of this machine serves the stored photos (the app takes only an https photo address
+        // as remote), with a certificate made at the start for 127.0.0.1.
+        builder.WebHost.UseUrls(url, "https://127.0.0.1:0");
+        builder.WebHost.UseKestrelHttpsConfiguration().ConfigureKestrel(k => k.ConfigureHttpsDefaults(h => h.ServerCertificate = Certificate()));
         var app = builder.Build();
         var routes = new Routes(app, store);
         Accounts.Map(routes);
@@ -38,8 +43,21 @@ public static class BackendHost
         Reports.Map(routes);
         app.MapFallback((HttpContext h) => Routes.Envelope(404, false, new[] { $"Rota não encontrada: {h.Request.Method} {h.Request.Path}" }, null));
         app.StartAsync().GetAwaiter().GetResult();
-        var address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+        var addresses = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses;
+        store.PhotoBase = addresses.First(a => a.StartsWith("https:"));
+        var address = addresses.First(a => a.StartsWith("http:"));
         return new BackendHandle(app, store, new Uri(address.Replace("0.0.0.0", "127.0.0.1").Replace("[::]", "127.0.0.1")));
+    }
+
+    private static X509Certificate2 Certificate()
+    {
+        using var key = RSA.Create(2048);
+        var request = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var names = new SubjectAlternativeNameBuilder();
+        names.AddIpAddress(System.Net.IPAddress.Loopback);
+        request.CertificateExtensions.Add(names.Build());
+        using var made = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+        return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
     }
 }
 

@@ -64,7 +64,7 @@ public static class Commercial
                 if (c.Form?.Files.GetFile("Photo" + n) is IFormFile f)
                 {
                     using var ms = new MemoryStream(); f.CopyTo(ms);
-                    var url = c.S.AddFile(c, f.FileName ?? $"foto{n}.jpg", ms.ToArray(), f.ContentType ?? "image/jpeg");
+                    var url = c.S.AddFile(c, f.FileName ?? $"foto{n}.jpg", ms.ToArray(), f.ContentType ?? "image/jpeg", true);
                     product["Photo" + n] = url; product["PhotoThumbnail" + n] = url;
                 }
             }

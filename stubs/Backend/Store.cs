@@ -66,6 +66,8 @@ public sealed class BackendStore
     /// <summary>Every e-mail the backend would have sent: To, Subject, Body, Attachment (URL or null).</summary>
     public List<JsonObject> Outbox { get; } = new();
     public int SignatureOurNumber;
+    /// <summary>https://127.0.0.1:port, where stored photos are served.</summary>
+    public string PhotoBase { get; set; }
 
     public BackendStore()
     {
@@ -201,12 +203,12 @@ public sealed class BackendStore
         }
     }
 
-    /// <summary>Keeps a generated file and answers its public URL (opened without a token).</summary>
-    public string AddFile(Ctx c, string name, byte[] content, string type = "application/pdf")
+    /// <summary>Keeps a generated file and answers its public URL (opened without a token; a photo's under https).</summary>
+    public string AddFile(Ctx c, string name, byte[] content, string type = "application/pdf", bool photo = false)
     {
         var id = Guid.NewGuid().ToString("N");
         Files[id] = (content, type, name);
-        return $"{c.Base}/files/{id}/{Uri.EscapeDataString(name)}";
+        return $"{(photo ? PhotoBase : c.Base)}/files/{id}/{Uri.EscapeDataString(name)}";
     }
 
     public void Mail(string to, string subject, string body, string attachment = null) =>

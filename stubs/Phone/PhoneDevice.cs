@@ -29,6 +29,10 @@ namespace Phone
 
         public void Start()
         {
+            // The device trusts this machine's own https (the backend stand-in's certificate), as a test phone with the
+            // backend's certificate installed does; other hosts are checked as usual.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (request, certificate, chain, errors) =>
+                errors == System.Net.Security.SslPolicyErrors.None || request is System.Net.HttpWebRequest r && r.RequestUri.IsLoopback;
             var assembly = Assembly.Load("belleno.Droid");
             var launcher = assembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Ui.Invoke(() =>

@@ -330,7 +330,7 @@ namespace belleno.Tests
             var saved = All(co, "Product").Single();
             Assert.Equal((1, brand, category, unit, ncm, "21069090", 5102, 12.5m),
                 (J.I(saved, "TypeProduct"), J.G(saved, "BrandId"), J.G(saved, "CategoryId"), J.G(saved, "TypeUnitId"), J.G(saved, "TributeNCMId"), J.S(saved, "NCM"), J.I(saved, "CFOPInState"), J.M(saved, "Price")));
-            Assert.EndsWith("/cha.png", J.S(saved, "Photo1"));
+            Assert.Matches("^https://127.0.0.1:[0-9]+/files/.+/cha.png$", J.S(saved, "Photo1"));
             Assert.True(new RepositoryProduct().GetById(J.G(saved, "ProductId")).HasPhoto1);
 
             // Opened again, it shows what was picked.
@@ -338,6 +338,12 @@ namespace belleno.Tests
             var screen = app.Phone.WaitFor("== PopUpDetailProduct");
             foreach (var shown in new[] { "LabelTypeProductSelected \"Serviço\"", "LabelSelecionarBrand \"Serra Azul\"", "LabelCategorySelected \"Mercearia\"", "LabelSelecionarTypeUnit \"UN\"" })
                 Assert.Contains(shown, screen);
+
+            // Edited, it saves again and keeps its photo.
+            app.Phone.Type("EntryName", "Chá verde 200 g");
+            app.Phone.Tap("Salvar");
+            app.Phone.WaitFor("• Chá verde 200 g");
+            Assert.Equal(("Chá verde 200 g", J.S(saved, "Photo1")), (J.S(All(co, "Product").Single(), "Name"), J.S(All(co, "Product").Single(), "Photo1")));
         }
 
         [Fact]
