@@ -267,6 +267,7 @@ public static class Commercial
         }
         if (slips != null && slips.Count > 0) Financial.SaveSlips(c, slips.OfType<JsonObject>(), sale);
         if (invoice != null) { invoice["SaleId"] = id.ToString(); c.Co.Put("FiscalInvoice", invoice); }
+        Fiscal.IssueOnSale(c, sale);
         return sale;
     }
 

@@ -250,24 +250,43 @@ public static class Fiscal
         if (!J.B(c.Co.Company, "EnableNFSe")) throw new ApiError("Seu plano não permite a emissão de NFS-e");
         if (!J.B(c.User, "AllowNFSe")) throw new ApiError("Usuário sem permissão para emitir NFS-e", 403);
         var sale = c.Co.Find("Sale", c.QG("saleId")) is JsonObject s && !J.B(s, "IsDeleted") ? s : throw new ApiError("Venda não encontrada. Sincronize e tente novamente", 404);
-        var company = c.Co.Company;
-        if (J.Digits(J.S(company, "Document")).Length != 14 || string.IsNullOrWhiteSpace(J.S(company, "MunicipalRegistration")))
-            throw new ApiError("Complete os dados da empresa para NFS-e (CNPJ e inscrição municipal)");
-        var services = J.List(sale, "SaleItem").Where(i => J.I(c.Co.Find("Product", J.GN(i, "ProductId")), "TypeProduct") == 1).ToList();
-        if (!services.Any()) throw new ApiError("A venda não possui serviços para NFS-e");
+        if (CompanyMissing(c.Co.Company) is string missing) throw new ApiError(missing);
+        if (!Services(c.Co, sale).Any()) throw new ApiError("A venda não possui serviços para NFS-e");
         var existing = c.Co.All("NFSe").FirstOrDefault(n => J.G(n, "SaleId") == J.G(sale, "SaleId") && J.I(n, "NFSeStatus") != 5);
         if (J.I(existing, "NFSeStatus") == 2) throw new ApiError("Essa venda já possui NFS-e autorizada");
+        return IssueNFSe(c, sale, existing);
+    }
+
+    private static string CompanyMissing(JsonObject company) =>
+        J.Digits(J.S(company, "Document")).Length != 14 || string.IsNullOrWhiteSpace(J.S(company, "MunicipalRegistration")) ? "Complete os dados da empresa para NFS-e (CNPJ e inscrição municipal)" : null;
+
+    private static List<JsonObject> Services(CompanyData co, JsonObject sale) => J.List(sale, "SaleItem").Where(i => J.I(co.Find("Product", J.GN(i, "ProductId")), "TypeProduct") == 1).ToList();
+
+    /// <summary>A saved sale with service items of a company with NFS-e (and the data for it) gets its NFS-e, as the
+    /// company's backend issues it.</summary>
+    public static void IssueOnSale(Ctx c, JsonObject sale)
+    {
+        if (J.B(c.Co.Company, "EnableNFSe") && CompanyMissing(c.Co.Company) == null && !J.B(sale, "IsDeleted") && !J.B(c.Co.Find("TypeSale", J.GN(sale, "TypeSaleId")), "IsBudget")
+            && Services(c.Co, sale).Any() && !c.Co.All("NFSe").Any(n => J.G(n, "SaleId") == J.G(sale, "SaleId")))
+            IssueNFSe(c, sale, null);
+    }
+
+    private static JsonObject IssueNFSe(Ctx c, JsonObject sale, JsonObject existing)
+    {
+        var company = c.Co.Company;
+        var services = Services(c.Co, sale);
         var client = c.Co.Find("Client", J.GN(sale, "ClientId"));
         var number = existing != null ? J.I(existing, "Number") : ++c.Co.NFSeNumber;
         var value = services.Sum(i => J.M(i, "PriceSoldWithDiscount"));
         var code = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes($"{J.S(company, "Document")}{number}{value}")))[..8];
         var n = existing ?? new JsonObject();
+        var iss = Math.Round(value * J.M(company, "AliquotISS") / 100, 2);
         var lines = new[] { $"Prestador: {J.S(company, "Name")} CNPJ {J.S(company, "Document")} IM {J.S(company, "MunicipalRegistration")}", $"Tomador: {J.S(client, "Name")} {J.S(client, "CPFCNPJ")}",
-            $"Numero: {number}  Codigo de verificacao: {code}", $"Valor dos servicos: {J.Brl(value)}", $"ISS: {J.Brl(Math.Round(value * J.M(company, "AliquotISS") / 100, 2))}" };
+            $"Numero: {number}  Codigo de verificacao: {code}", $"Valor dos servicos: {J.Brl(value)}", $"ISS: {J.Brl(iss)}" };
         foreach (var (k, v) in new Dictionary<string, JsonNode>
                  {
                      ["SaleId"] = J.S(sale, "SaleId"), ["Number"] = number, ["Serie"] = "1", ["Client"] = J.S(client, "Name"), ["ClientFantasy"] = J.S(client, "NameFantasy"),
-                     ["CityName"] = J.S(client, "CityName"), ["Document"] = J.S(client, "CPFCNPJ"), ["Value"] = value, ["KeyAccess"] = code,
+                     ["CityName"] = J.S(client, "CityName"), ["Document"] = J.S(client, "CPFCNPJ"), ["Value"] = value, ["ValueISS"] = iss, ["KeyAccess"] = code,
                      ["KeyAccessLink"] = c.S.AddFile(c, $"NFSe{number}.pdf", Docs.Pdf("NFS-e - Nota Fiscal de Servicos Eletronica", lines)),
                      ["NFSeStatus"] = 2, ["NFSeStatusDescription"] = "Autorizada", ["MessageResult"] = "NFS-e autorizada"
                  })

@@ -73,6 +73,7 @@ namespace belleno.Tests
             app.SignIn();
             var history = int.Parse(System.Text.RegularExpressions.Regex.Match(app.Phone.WaitFor("LabelQuantitySalesHistoric"), "LabelQuantitySalesHistoric \"(\\d+)\"").Groups[1].Value);
             var stock = LocalStock();
+            var nfseNumber = Ana.NFSeNumber;
 
             app.Phone.Tap("Nova venda");
             StartSale(app, "Mercado Bom Preço", "Venda");
@@ -134,6 +135,13 @@ namespace belleno.Tests
 
             app.Phone.Tap(@"\uE5CD");
             Assert.Contains($"LabelQuantitySalesHistoric \"{history + 1}\"", app.Phone.WaitFor($"LabelQuantitySalesHistoric \"{history + 1}\""));
+
+            // The service line gets its NFS-e, next of the company's sequence, with the company's ISS (2 %); the app lists it.
+            var nfse = Assert.Single(Ana.All("NFSe").ToArray(), n => J.G(n, "SaleId") == J.G(sale, "SaleId"));
+            Assert.Equal((2, nfseNumber + 1, 180m, 3.60m), (J.I(nfse, "NFSeStatus"), J.I(nfse, "Number"), J.M(nfse, "Value"), J.M(nfse, "ValueISS")));
+            app.Phone.Tap("Fiscal");
+            app.Phone.Tap("Consulte todas as NFs-e emitidas");
+            Assert.Contains("\"180,00\"", app.Phone.WaitFor("Exibindo"));
         }
 
         [Fact]
