@@ -71,7 +71,7 @@ public static class Commercial
                 if (c.Form?.Files.GetFile("Photo" + n) is IFormFile f)
                 {
                     using var ms = new MemoryStream(); f.CopyTo(ms);
-                    var url = c.S.AddFile(c, f.FileName ?? $"foto{n}.jpg", ms.ToArray(), f.ContentType ?? "image/jpeg");
+                    var url = c.S.AddFile(c, f.FileName ?? $"foto{n}.jpg", ms.ToArray(), f.ContentType ?? "image/jpeg", true);
                     product["Photo" + n] = url; product["PhotoThumbnail" + n] = url;
                 }
             }
@@ -275,6 +275,7 @@ public static class Commercial
         }
         if (slips != null && slips.Count > 0) Financial.SaveSlips(c, slips.OfType<JsonObject>(), sale);
         if (invoice != null) { invoice["SaleId"] = id.ToString(); c.Co.Put("FiscalInvoice", invoice); }
+        Fiscal.IssueOnSale(c, sale);
         return sale;
     }
 

@@ -77,7 +77,8 @@ public static class Financial
             {
                 TransfersPaid = transfers.Where(t => J.I(t, "StatusTransferToOwner") == 1).Sum(t => J.M(t, "Value")),
                 TransfersPaidDetail = J.Brl(transfers.Where(t => J.I(t, "StatusTransferToOwner") == 1).Sum(t => J.M(t, "Value"))),
-                BankSlipToTransfer = b.ToTransfer, BankSlipToTransferDetail = J.Brl(b.ToTransfer), BalanceToTransferDetail = J.Brl(b.ToTransfer),
+                // The gross paid total: the app shows it less Tax as what is transferred.
+                BankSlipToTransfer = b.ToTransfer + b.Tax, BankSlipToTransferDetail = J.Brl(b.ToTransfer + b.Tax), BalanceToTransferDetail = J.Brl(b.ToTransfer),
                 Tax = b.Tax, TaxDetail = J.Brl(b.Tax), BankSlipCount = b.Available.Count,
                 BankSlipToTransferWainting = b.Waiting, BankSlipToTransferWaintingDetail = J.Brl(b.Waiting),
                 HasToTransfer = b.ToTransfer > 0, HasToTransferOpacity = b.ToTransfer > 0 ? 1 : 0.5, IsEnableTransfer = b.ToTransfer > 0 && owner != null,
@@ -423,6 +424,8 @@ public static class Financial
         var sale = c.Co.Find("Sale", J.GN(list[0], "SaleId")) is JsonObject s ? Commercial.SaleView(c.Co, s)
             : J.Obj(new { SaleId = J.G(list[0], "LooseId"), ClientId = J.G(list[0], "ClientId"), CreatedAt = J.D(list[0], "CreatedAt"), ValueFinalSale = list.Sum(x => J.M(x, "Value")), ValueFinalSaleWithDiscount = list.Sum(x => J.M(x, "Value")), Errors = Array.Empty<string>() });
         sale["Client"] ??= c.Co.Find("Client", J.GN(list[0], "ClientId")) is JsonObject cl ? Commercial.ClientView(cl) : null;
+        var condition = c.Co.Find("PaymentCondition", J.GN(list[0], "PaymentConditionId")); // loose slips carry their condition
+        sale["PaymentCondition"] ??= J.Clone(condition); sale["PaymentConditionName"] ??= J.S(condition, "Name");
         sale["Company"] = Accounts.CompanyView(c.Co);
         sale["BankSlip"] = new JsonArray(list.OrderBy(x => J.I(x, "InstallmentsNumber")).Select(x => (JsonNode)SlipModel(c.Co, x)).ToArray());
         sale["BankSlipDefaultInstructions"] ??= new JsonArray(c.Co.All("BankSlipDefaultInstructions").Select(J.Clone).ToArray());

@@ -265,6 +265,15 @@ namespace belleno.Tests
             Assert.Single(slips.Select(s => J.S(s, "LooseId")).Distinct());
             Assert.All(slips, s => Assert.Matches("^[0-9]{44}$", J.S(s, "Barcode")));
 
+            // Printed, all at once: the slips' condition reaches the print.
+            var prints = FiscalPrintJobsTests.PrintFolder();
+            FiscalPrintJobsTests.PrintThroughPrinters(app, "Imprimir");
+            app.Phone.WaitFor("Imprimir boletos");
+            app.Phone.Tap("Todos");
+            var print = FiscalPrintJobsTests.Raster(FiscalPrintJobsTests.Prints(prints, 1)[0]);
+            Assert.Equal(J.S(slips[0], "Barcode"), FiscalPrintJobsTests.Decode(print, ZXing.BarcodeFormat.ITF));
+            app.Phone.Tap("Fechar");
+
             app.Phone.Tap("Compartilhar");
             app.Phone.WaitFor("== PopUpBankSlipPrintAndShare");
             using var device = new DeviceLines();
@@ -390,10 +399,11 @@ namespace belleno.Tests
             app.Phone.WaitFor(account);
             app.Phone.Tap(account);
             app.Phone.Tap("Confirmar");
-            Assert.Contains("Transferência solicitada com sucesso", app.Phone.WaitFor("Transferência solicitada"));
+            Assert.Contains("Valor final a ser transferido R$ 147,50", app.Phone.WaitFor("Transferência solicitada"));
             app.Phone.Tap("Fechar");
 
             var transfer = AnaData.Co.All("BankSlipTransferToOwner").Single(t => J.List(t, "BankSlips").Any(x => J.G(x, "BankSlipId") == slip));
+            Assert.Equal(147.50m, J.M(transfer, "Value"));
             Assert.Contains(account, J.S(transfer, "Description"));
             app.Phone.WaitFor("Resgate para " + account);
             app.Phone.Tap("Resgate para " + account);
