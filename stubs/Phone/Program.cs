@@ -14,6 +14,7 @@ Console.SetError(logcat);
 
 var phone = new PhoneDevice();
 phone.Start();
+phone.WaitIdle();
 var last = "";
 var printer = new Thread(() =>
 {
@@ -39,6 +40,9 @@ while ((line = Console.ReadLine()) != null)
     var parts = quoted.Success ? new[] { quoted.Groups[1].Value, quoted.Groups[2].Value, quoted.Groups[3].Value } : line.Trim().Split(' ', 3);
     try
     {
+        // A command waits (up to 30 s) for what it names to show, as a person waits for the screen.
+        if (parts.Length > 1 && parts[0] is "tap" or "type" or "item")
+            phone.WaitFor(parts[0] == "tap" ? line.Trim().Substring(4) : parts[1]);
         switch (parts[0])
         {
             case "tap": phone.Tap(line.Trim().Substring(4)); break;
