@@ -350,7 +350,8 @@ namespace belleno.Tests
             app.Phone.Type("EntryName", "Chá verde 200 g");
             app.Phone.Tap("Salvar");
             app.Phone.WaitFor("• Chá verde 200 g");
-            Assert.Equal(("Chá verde 200 g", J.S(saved, "Photo1")), (J.S(All(co, "Product").Single(), "Name"), J.S(All(co, "Product").Single(), "Photo1")));
+            var edited = All(co, "Product").Single();
+            Assert.Equal(("Chá verde 200 g", J.S(saved, "Photo1")), (J.S(edited, "Name"), J.S(edited, "Photo1")));
         }
 
         [Fact]

@@ -30,6 +30,19 @@ namespace belleno.Tests
             return app;
         }
 
+        // Fills the bank owner account form (PopUpDetailAccountBankOwnerBankSlip) with a Sicoob account of Ana's CNPJ.
+        static void FillOwnerAccount(AppHarness app, string holder)
+        {
+            app.Phone.Type("nome do titular", holder);
+            app.Phone.Type("cpf ou cnpj", "11444777000161");
+            app.Phone.Tap("LabelSeletecBank");
+            app.Phone.WaitFor("Sicoob");
+            app.Phone.Tap("Sicoob");
+            app.Phone.Type("agência", "3030");
+            app.Phone.Type("conta", "778899");
+            app.Phone.Type("dígito da conta", "1");
+        }
+
         #region Receivables
 
         [Fact]
@@ -385,14 +398,7 @@ namespace belleno.Tests
             app.Phone.WaitFor(account);
             // An account added from the choice is chosen, and the transfer stays open under it.
             app.Phone.Tap("FrameNew");
-            app.Phone.Type("nome do titular", "Nova " + account);
-            app.Phone.Type("cpf ou cnpj", "11444777000161");
-            app.Phone.Tap("LabelSeletecBank");
-            app.Phone.WaitFor("Sicoob");
-            app.Phone.Tap("Sicoob");
-            app.Phone.Type("agência", "3030");
-            app.Phone.Type("conta", "778899");
-            app.Phone.Type("dígito da conta", "1");
+            FillOwnerAccount(app, "Nova " + account);
             app.Phone.Tap("Salvar");
             Assert.Contains("Confirmar resgate", app.Phone.WaitFor($"LabelSeletecAccountToTransfer \"Nova {account} - Sicoob\""));
             app.Phone.Tap("\\uE5C5");
@@ -501,14 +507,7 @@ namespace belleno.Tests
             app.Phone.WaitFor("ImageNew");
 
             app.Phone.Tap("ImageNew");
-            app.Phone.Type("nome do titular", holder);
-            app.Phone.Type("cpf ou cnpj", "11444777000161");
-            app.Phone.Tap("LabelSeletecBank");
-            app.Phone.WaitFor("Sicoob");
-            app.Phone.Tap("Sicoob");
-            app.Phone.Type("agência", "3030");
-            app.Phone.Type("conta", "778899");
-            app.Phone.Type("dígito da conta", "1");
+            FillOwnerAccount(app, holder);
             app.Phone.Tap("LabelSeletecTypeKeyPIX");
             app.Phone.Tap("E-mail");
             app.Phone.Type("EntrySystemEmail", "resgate@lojadaana.example");

@@ -54,13 +54,19 @@ namespace belleno.Tests
         {
             app.Phone.Tap("Nova venda");
             StartSale(app, "Mercado Bom Preço", "Venda");
+            var number = ConcludeInCash(app);
+            app.Phone.Tap(@"\uE5CD");
+            return number;
+        }
+
+        // From the product step: paid in cash and concluded; gives the number the options show.
+        static int ConcludeInCash(AppHarness app)
+        {
             app.Phone.Tap(@"\uEAAA");
             app.Phone.Tap("Dinheiro");
             app.Phone.WaitFor("== SaleFlowResume");
             app.Phone.Tap("Concluir");
-            var number = SaleNumber(app.Phone.WaitFor("== PopUpOptionsSaleComplete"));
-            app.Phone.Tap(@"\uE5CD");
-            return number;
+            return SaleNumber(app.Phone.WaitFor("== PopUpOptionsSaleComplete"));
         }
 
         static int SaleNumber(string options) => int.Parse(System.Text.RegularExpressions.Regex.Match(options, "\"Nº (\\d+) - ").Groups[1].Value);
@@ -377,11 +383,7 @@ namespace belleno.Tests
             app.Phone.Tap(@"\uE147");
             app.Phone.Tap("Fechar");
             Assert.Contains("\"18,90\"", app.Phone.WaitFor("== SaleFlowProduct"));
-            app.Phone.Tap(@"\uEAAA");
-            app.Phone.Tap("Dinheiro");
-            app.Phone.WaitFor("== SaleFlowResume");
-            app.Phone.Tap("Concluir");
-            Assert.Equal(first + 1, SaleNumber(app.Phone.WaitFor("== PopUpOptionsSaleComplete")));
+            Assert.Equal(first + 1, ConcludeInCash(app));
         }
 
         [Fact]
