@@ -24,7 +24,8 @@ public static class Commercial
         {
             bool Mine(JsonObject o) => Accounts.IsAdmin(c) || J.GN(o, "ApplicationUserId") is not Guid g || g == c.UserId;
             // A pendency comes and goes with receipts and with time (an installment falls past due), so a client whose
-            // pendency differs from the one last answered has changed: it goes out again to phones synced before.
+            // pendency differs from the one last answered has changed: it goes out again to phones synced before. Every
+            // stored pendency is then current, so the clients go out as stored.
             foreach (var o in c.Co.All("Client").Where(o => J.B(o, "HasPendency") != Financial.Overdue(c.Co, J.G(o, "ClientId"))).ToList())
             {
                 o["HasPendency"] = !J.B(o, "HasPendency");
@@ -32,7 +33,7 @@ public static class Commercial
             }
             return new
             {
-                Clients = c.Co.Since("Client", c.Since).Where(Mine).Select(o => ClientView(o, c.Co)).ToList(),
+                Clients = c.Co.Since("Client", c.Since).Where(Mine).Select(o => ClientView(o)).ToList(),
                 ClientsId = c.Co.All("Client").Where(o => !Mine(o)).Select(o => J.G(o, "ClientId")).ToList()
             };
         });
