@@ -1,4 +1,4 @@
-// The Phone: runs the app on the device stand-in. Whenever the app is idle it prints the screen if it changed;
+// The Phone: runs the app on the device stand-in. It prints each screen, once, as the app or a command leads to it;
 // it reads commands from standard input, one a line: tap NAME-or-TEXT, type NAME TEXT, item LISTNAME N, back,
 // quit. What the app writes to the console goes to the device log (logcat), a file named by BELLENO_LOG, except the
 // device's own lines ("[device] ...": a link opened, a call, a share), which show on the screen.
@@ -16,17 +16,24 @@ var phone = new PhoneDevice();
 phone.Start();
 phone.WaitIdle();
 var last = "";
+// Prints the screen if it changed since it was last printed, by the printer thread (what the app shows by itself)
+// or by the command loop (the first screen, the one a command waited for and the one it led to).
+void Print()
+{
+    lock (phone)
+    {
+        var text = phone.Screen();
+        if (text != last)
+            screen.WriteLine(last = text);
+    }
+}
+Print();
 var printer = new Thread(() =>
 {
     while (true)
     {
         phone.WaitIdle(int.MaxValue);
-        var text = phone.Screen();
-        if (text != last)
-        {
-            screen.WriteLine(text);
-            last = text;
-        }
+        Print();
         Thread.Sleep(100);
     }
 }) { IsBackground = true };
@@ -42,7 +49,10 @@ while ((line = Console.ReadLine()) != null)
     {
         // A command waits (up to 30 s) for what it names to show, as a person waits for the screen.
         if (parts.Length > 1 && parts[0] is "tap" or "type" or "item")
+        {
             phone.WaitFor(parts[0] == "tap" ? line.Trim().Substring(4) : parts[1]);
+            Print();
+        }
         switch (parts[0])
         {
             case "tap": phone.Tap(line.Trim().Substring(4)); break;
@@ -59,6 +69,7 @@ while ((line = Console.ReadLine()) != null)
         screen.WriteLine($"! {e.InnerException?.Message ?? e.Message}");
     }
     phone.WaitIdle();
+    Print();
 }
 phone.Quit();
 
