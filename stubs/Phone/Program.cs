@@ -68,7 +68,9 @@ while ((line = Console.ReadLine()) != null)
     {
         screen.WriteLine($"! {e.InnerException?.Message ?? e.Message}");
     }
-    phone.WaitIdle();
+    // The screen a command led to has settled when it stays the same for 1.5 s (a list may wait before it loads).
+    for (string was = null, now; phone.WaitIdle() && was != (now = phone.Screen()); was = now)
+        Thread.Sleep(1500);
     Print();
 }
 phone.Quit();
