@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using System.Threading;
 using _belleno.FluentValidation;
 using _belleno.Model.Financial;
 using _belleno.Model.Financial.Resume;
+using _belleno.View.Financial;
 using Backend;
 using Xunit;
 using static _belleno.Common.Enums;
@@ -55,6 +58,7 @@ namespace belleno.Tests
             var screen = app.Phone.WaitFor(client.Name.ToUpper());
             Assert.Contains($"LabelMesAtual \"{Capital(Months[DateTime.Today.Month - 1])} {DateTime.Today.Year}\"", screen);
             Assert.Contains(Day(0, 15).ToString("dd/MM/yyyy"), screen);
+            Assert.InRange(PagesAsked(app), 2, 3);
 
             app.Phone.Tap("LabelMesNext");
             screen = app.Phone.WaitFor(Day(1, 15).ToString("dd/MM/yyyy"));
@@ -69,6 +73,16 @@ namespace belleno.Tests
             Assert.Contains("Saldo a receber: R$ 200,00", screen);
             Assert.Contains(Day(0, 15).ToString("dd/MM/yyyy"), screen);
             Assert.Contains(Day(1, 15).ToString("dd/MM/yyyy"), screen);
+            Assert.InRange(PagesAsked(app), 2, 3);
+        }
+
+        // Drawn again and again, the list's last row appears once: one more page is asked, which brings no rows, and
+        // no page after it. Gives the next page the list would ask.
+        static int PagesAsked(AppHarness app)
+        {
+            for (var end = DateTime.Now.AddSeconds(3); DateTime.Now < end; Thread.Sleep(50))
+                app.Phone.Screen();
+            return app.Phone.Ui.Invoke(() => (int)typeof(ListAccountsReceivable).GetField("_page", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.Phone.TopPage));
         }
 
         [Fact]

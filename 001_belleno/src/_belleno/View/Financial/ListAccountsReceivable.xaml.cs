@@ -89,7 +89,9 @@ namespace _belleno.View.Financial
         private async void LW_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             var items = LW.ItemsSource as IList;
-            // Pages further when the last entry of the last client group appears.
+            // Pages further when the last entry of the last client group appears. A further page
+            // that brings no rows leaves the groups as they are (Load, LoadS), so no entry appears
+            // anew and paging stops there.
             // The filtered query is used while a filter is active, otherwise the month query.
             if (items.Count > 0 && e.Item == (items[items.Count - 1] as IList).Cast<object>().LastOrDefault())
             {
@@ -123,6 +125,9 @@ namespace _belleno.View.Financial
 
             foreach (var account in syncAccounts.Data.Data.Release)
                 _list.Add(account);
+
+            if (!syncAccounts.Data.Data.Release.Any() && _list.Any())
+                return;
 
             LoadGroup();
 
@@ -330,6 +335,9 @@ namespace _belleno.View.Financial
 
             // Stop
             LW.EndRefresh();
+
+            if (!sync.Data.Data.Release.Any() && _list.Any())
+                return;
 
             LoadGroup();
 
