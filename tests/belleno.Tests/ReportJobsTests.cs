@@ -155,12 +155,14 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public void StockListsByQuantity()
+        public void StockListsByQuantityAndOrdenarReversesIt()
         {
             using var app = SignIn();
 
             Shows(Open(app, "Estoque", "R$ 445,00"), "Feijão 1 kg", "20", "100,00", "160,00", "Arroz 5 kg", "10", "Óleo 900 ml", "5",
                 "Em estoque", "35", "Valor estoque", "R$ 270,00", "Valor venda estimado", "R$ 445,00");
+            app.Phone.Tap("Ordenar");
+            Shows(app.Phone.Screen(), "Óleo 900 ml", "Arroz 5 kg", "Feijão 1 kg");
         }
 
         [Fact]
@@ -353,6 +355,27 @@ namespace belleno.Tests
             Assert.Equal(subject, J.S(mail, "Subject"));
             Assert.Equal(body, J.S(mail, "Body"));
             Assert.EndsWith(".xlsx", J.S(mail, "Attachment"));
+        }
+
+        // Only the freight report makes a file: sharing another one says it could not, and the report stays usable.
+        [Fact]
+        public void ShareOfAReportWithoutFileSaysItCouldNot()
+        {
+            using var app = SignIn();
+            // The app starts with no file and no report type; the tests share one process, so what an earlier test left
+            // (the freight report's file and type) is dropped.
+            _belleno.Common.Session.File.Clear();
+            _belleno.Common.Session.TypeReport = null;
+            Open(app, "Despesas", "Tipo de despesas");
+
+            app.Phone.Tap("ImageOptions");
+            app.Phone.Tap("Compartilhar");
+
+            Assert.Contains("Não foi possível compartilhar", app.Phone.WaitFor("Não foi possível compartilhar"));
+            app.Phone.Tap("Fechar");
+            app.Phone.WaitFor("== ReportExpense");
+            app.Phone.Tap("ImageOptions");
+            Assert.Contains("== PopUpOptionsReport", app.Phone.WaitFor("== PopUpOptionsReport"));
         }
     }
 }

@@ -105,10 +105,12 @@ namespace _belleno.View.Global
             }
             catch (Exception)
             {
+                await EndLoading();
                 await _messages.Show("Não foi possível compartilhar. Tente novamente.", true, ETypeAlert.Error, 1, true, false);
+                return;
             }
 
-            // This sits outside the try so loading ends even when sharing fails.
+            // Reached only when sharing worked: on a failure the catch ends the loading before its alert.
             await EndLoading(false, "Ação realizada com sucesso", false);
         }
     }

@@ -41,8 +41,8 @@ namespace _belleno.View.Commercial.Report
         private async void LoadReport()
         {
             await StarLoading();
-            // The sort order is sent as a query parameter; the tap handler reloads with the
-            // current value of order.
+            // The sort order is sent as a query parameter; the tap handler switches it
+            // between DESC and ASC and reloads.
             _r = await _serviceApi.GetWSGeneric<Product>(Session.EndPointCurrent + "?order=" + order, false);
             if (_r.Any())
             {
@@ -82,6 +82,7 @@ namespace _belleno.View.Commercial.Report
         private async void TapGestureRecognizerOrderStock_Tapped(object sender, EventArgs e)
         {
             await _animation.AnimateAsync(sender);
+            order = order == "DESC" ? "ASC" : "DESC";
             LoadReport();
         }
 
