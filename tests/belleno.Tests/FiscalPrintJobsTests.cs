@@ -115,6 +115,38 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void NFeCancelledWithItsOrderAfterARestartCancelsTheOnlineSaleAndGivesItsStockBack()
+        {
+            var client = SeedClient();
+            var product = SeedProduct(10m);
+            var productId = Id(Ana.All("Product").Single(p => J.S(p, "Name") == product.Name), "Product");
+            using var app = new AppHarness();
+            app.SignIn();
+            Sell(app, client, product.Name, "3");
+            var sale = Session.SaleCurrent.SaleId;
+            SeedInvoice(sale, 100);
+            app.Restart();
+
+            OpenFiscal(app, "Consulte todas as NF-e emitidas");
+            app.Phone.WaitFor(client);
+            app.Phone.Tap(client);
+            app.Phone.WaitFor("Cancelar NF-e");
+            app.Phone.Tap("Cancelar NF-e");
+            app.Phone.Tap("CheckBoxCancelSale");
+            app.Phone.Type("EntryReason", "Pedido lançado em duplicidade");
+            app.Phone.Tap("Sim");
+            app.Phone.WaitFor("NF-e cancelada");
+
+            Assert.True(SpinWait.SpinUntil(() => new RepositoryProduct().GetById(productId).QuantityStock == 100, 30000));
+            lock (AppHarness.Store.Gate)
+                Assert.Equal((true, 100m), (J.B(Ana.Find("Sale", sale), "IsDeleted"), J.M(Ana.Find("Product", productId), "QuantityStock")));
+            foreach (var close in new[] { "Fechar", Close, Close, Close, Close })
+                app.Phone.Tap(close);
+            app.Phone.Tap("Histórico");
+            Assert.DoesNotContain(client, app.Phone.WaitFor("Exibindo"));
+        }
+
+        [Fact]
         public void NFeOfASavedSaleTakesTheNextNumberTheKeyTheCarrierAndTheICMSOfTheClientsState()
         {
             var client = SeedClient();

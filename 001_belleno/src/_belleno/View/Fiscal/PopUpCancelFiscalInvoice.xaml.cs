@@ -61,11 +61,36 @@ namespace _belleno.View.Fiscal
                     await _messages.Show($"{_originTitle} cancelada", true, ETypeAlert.Success);
 
                     // The linked order is cancelled only after a successful, homologated invoice
-                    // cancellation; a rejected cancellation leaves the order untouched.
+                    // cancellation; a rejected cancellation leaves the order untouched. It is the
+                    // invoice's own sale, made current and cancelled as PopUpCancelaSale does: on the
+                    // device when the phone holds it, otherwise on the backend with its items' stock
+                    // put back.
                     if (CheckBoxCancelSale.IsChecked)
                     {
-                        Service.ServiceSale _service = new Service.ServiceSale();
-                        await _service.Cancel(_saleId);
+                        Repository.RepositorySale repositorySale = new Repository.RepositorySale();
+                        if (repositorySale.GetById(_saleId) == null)
+                        {
+                            ServiceSaleHistoryApi serviceSaleHistoryApi = new ServiceSaleHistoryApi(null);
+                            SaleCurrent = await serviceSaleHistoryApi.GetDetail(_saleId);
+                            if (SaleCurrent.Errors.Any())
+                            {
+                                await _messages.Show(SaleCurrent.Errors.FirstOrDefault(), true, ETypeAlert.Error);
+                            }
+                            else
+                            {
+                                await serviceSaleHistoryApi.Delete(_saleId);
+                                new Repository.RepositoryProduct().UpdateStockSale(SaleCurrent.SaleItem, true);
+                            }
+                            SaleCurrent = null;
+                        }
+                        else
+                        {
+                            Service.ServiceSale _service = new Service.ServiceSale();
+                            SaleCurrent = repositorySale.GetByIdDetail(_saleId);
+                            SaleCurrent.SaleItemBackup = SaleCurrent.SaleItem;
+                            _service.UpdateInvoiceOffline(false);
+                            await _service.Cancel(_saleId);
+                        }
                     }
                 }
 
