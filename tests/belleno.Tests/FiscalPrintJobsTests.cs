@@ -58,9 +58,7 @@ namespace belleno.Tests
             SeedInvoice(sale, 95);
             using var app = new AppHarness();
             app.SignIn();
-            OpenFiscal(app, "Consulte todas as NF-e emitidas");
-            app.Phone.WaitFor(client);
-            app.Phone.Tap(client);
+            OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
             app.Phone.WaitFor("Chave de acesso");
 
             app.Phone.Tap("Reenviar");
@@ -96,9 +94,7 @@ namespace belleno.Tests
             SeedInvoice(sale, 100);
             using var app = new AppHarness();
             app.SignIn();
-            OpenFiscal(app, "Consulte todas as NF-e emitidas");
-            app.Phone.WaitFor(client);
-            app.Phone.Tap(client);
+            OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
             app.Phone.WaitFor("Cancelar NF-e");
             app.Phone.Tap("Cancelar NF-e");
 
@@ -127,9 +123,7 @@ namespace belleno.Tests
             SeedInvoice(sale, 100);
             app.Restart();
 
-            OpenFiscal(app, "Consulte todas as NF-e emitidas");
-            app.Phone.WaitFor(client);
-            app.Phone.Tap(client);
+            OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
             app.Phone.WaitFor("Cancelar NF-e");
             app.Phone.Tap("Cancelar NF-e");
             app.Phone.Tap("CheckBoxCancelSale");
@@ -222,9 +216,7 @@ namespace belleno.Tests
             SeedNFSe(sale, 4);
             using var app = new AppHarness();
             app.SignIn();
-            OpenFiscal(app, "Consulte todas as NFs-e emitidas");
-            app.Phone.WaitFor(client);
-            app.Phone.Tap(client);
+            OpenInvoice(app, "Consulte todas as NFs-e emitidas", client);
             Assert.Contains("Não gerada", app.Phone.WaitFor("Enviar"));
             Assert.Contains("is disabled", Assert.ThrowsAny<Exception>(() => app.Phone.Tap("Enviar por e-mail")).Message);
 
@@ -247,9 +239,7 @@ namespace belleno.Tests
             SeedNFSe(sale, 2);
             using var app = new AppHarness();
             app.SignIn();
-            OpenFiscal(app, "Consulte todas as NFs-e emitidas");
-            app.Phone.WaitFor(client);
-            app.Phone.Tap(client);
+            OpenInvoice(app, "Consulte todas as NFs-e emitidas", client);
             app.Phone.WaitFor("Cancelar NFS-e");
             app.Phone.Tap("Cancelar NFS-e");
 
@@ -428,9 +418,7 @@ namespace belleno.Tests
             var key = J.S(SeedInvoice(SeedSale(client, SeedProduct(10m), 1), 100), "KeyAccess");
             using var app = new AppHarness();
             app.SignIn();
-            OpenFiscal(app, "Consulte todas as NF-e emitidas");
-            app.Phone.WaitFor(client);
-            app.Phone.Tap(client);
+            OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
             app.Phone.WaitFor("Chave de acesso");
 
             PrintThroughPrinters(app, "Imprimir");
@@ -446,9 +434,7 @@ namespace belleno.Tests
             var link = J.S(SeedNFSe(SeedSale(client, SeedProduct(120m, 1), 1), 2), "KeyAccessLink");
             using var app = new AppHarness();
             app.SignIn();
-            OpenFiscal(app, "Consulte todas as NFs-e emitidas");
-            app.Phone.WaitFor(client);
-            app.Phone.Tap(client);
+            OpenInvoice(app, "Consulte todas as NFs-e emitidas", client);
             app.Phone.WaitFor("Chave de acesso");
 
             PrintThroughPrinters(app, "Imprimir");
@@ -678,6 +664,14 @@ namespace belleno.Tests
             app.Phone.Tap("Fiscal");
             app.Phone.WaitFor(menu);
             app.Phone.Tap(menu);
+        }
+
+        // Opens the client's invoice from the invoice history of the menu.
+        static void OpenInvoice(AppHarness app, string menu, string client)
+        {
+            OpenFiscal(app, menu);
+            app.Phone.WaitFor(client);
+            app.Phone.Tap(client);
         }
 
         static void Filter(AppHarness app, string text, bool authorisedOnly)
