@@ -93,7 +93,7 @@ namespace _belleno.Behavior
 
                         for (int i = 1; i <= 18; i++)
                         {
-                            if (_mask[i - 1] != 'X') numbers = numbers.Insert((i - 1), _mask[i - 1].ToString());
+                            if (i - 1 <= numbers.Length && _mask[i - 1] != 'X') numbers = numbers.Insert((i - 1), _mask[i - 1].ToString());
                         }
                     }
                     else
