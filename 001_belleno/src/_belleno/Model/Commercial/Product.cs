@@ -309,7 +309,7 @@ namespace _belleno.Model.Commercial
         private string _photoThumbnail1 = "";
         public string PhotoThumbnail1
         {
-            get => _photoThumbnail1.Contains("https:") ? _photoThumbnail1 : (_photoThumbnail1 == "collection_camera_dark" || _photo1 == "collection_camera_light") ? PhotoDefault : _photoThumbnail1;
+            get => _photoThumbnail1.Contains("https:") ? _photoThumbnail1 : (_photoThumbnail1 == "collection_camera_dark" || _photoThumbnail1 == "collection_camera_light") ? PhotoDefault : _photoThumbnail1;
             set
             {
                 SetProperty(ref _photoThumbnail1, value);
@@ -564,7 +564,7 @@ namespace _belleno.Model.Commercial
         public decimal PercentDiscountProductelecionado
         {
             get => _PercentDiscountSelecionado;
-            set => _PercentDiscountSelecionado = PercentDiscountProductelecionadoEntry;
+            set => _PercentDiscountSelecionado = value;
         }
         [Ignore]
         public decimal PercentDiscountProductelecionadoEntry
@@ -581,13 +581,14 @@ namespace _belleno.Model.Commercial
         public decimal PriceProductelecionado
         {
             get => _PriceSelecionado;
-            set => _PriceSelecionado = PriceProductelecionadoEntry;
+            set => _PriceSelecionado = value;
         }
         public decimal PriceProductelecionadoEntry
         {
             get => _PriceSelecionado == 0 ? _Price : _PriceSelecionado;
             set
             {
+                SetProperty(ref _PriceSelecionado, value);
                 OnPropertyChanged(nameof(ValueFinalProductSelected));
             }
         }
