@@ -181,7 +181,7 @@ namespace _belleno.Model.Financial
         [Ignore]
         public bool PermittedOptions => BankSlipStatus == EBankSlipStatus.Registered || BankSlipStatus == EBankSlipStatus.ManualGenerated;
         [Ignore]
-        public bool PermittedOptionsPrinter => BankSlipStatus != EBankSlipStatus.Canceled || BankSlipStatus != EBankSlipStatus.Error;
+        public bool PermittedOptionsPrinter => BankSlipStatus != EBankSlipStatus.Canceled && BankSlipStatus != EBankSlipStatus.Error;
         [Ignore]
         public float OpacityOptions => !PermittedOptions ? 0.5f : 1.0f;
         [Ignore]
