@@ -489,7 +489,8 @@ namespace belleno.Tests
         {
             var prints = PrintFolder();
             var client = SeedClient();
-            SeedSale(client, SeedProduct(8m), 5);
+            foreach (var i in Enumerable.Range(0, 45))
+                SeedSale(client, SeedProduct(8m), 5);
             using var app = new AppHarness();
             app.SignIn();
             app.Phone.Tap("Relatórios");
@@ -501,7 +502,10 @@ namespace belleno.Tests
 
             PrintThroughPrinters(app, "Imprimir via bluetooth");
 
-            Assert.Equal(576, Raster(Prints(prints, 1)[0]).Width);
+            // The 45 rows and the footer end above the page's bottom edge, which stays blank.
+            var report = Raster(Prints(prints, 1)[0]);
+            Assert.Equal(576, report.Width);
+            Assert.DoesNotContain((byte)0, report.Gray[^(report.Width * 25)..]);
         }
 
         #endregion

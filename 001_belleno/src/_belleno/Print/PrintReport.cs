@@ -40,15 +40,15 @@ namespace _belleno.Print
                         totalRows += 1;
 
                     // One extra row of height per group, plus one more when its header is longer
-                    // than d characters. Detail rows drawn later are not counted here, so the
-                    // fixed 1350 base has to absorb them.
+                    // than d characters, plus one per detail row drawn later.
                     totalRows += 1;
+                    totalRows += group.Count();
                 }
 
                 var totalAdd = totalRows * b;
 
-                // Example: 10 groups with 2 long headers give 12 rows, 12 * 25 = 300, so height =
-                // 1650.
+                // Example: 10 groups with 2 long headers and no detail rows give 12 rows,
+                // 12 * 25 = 300, so height = 1650.
                 var height = 1350 + totalAdd;
                 var width = 576;
 
