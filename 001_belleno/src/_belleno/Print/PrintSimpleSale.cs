@@ -19,8 +19,8 @@ namespace _belleno.Print
     public static class PrintSimpleSale
     {
         /// <summary>
-        /// When sale is null, Session.SaleCurrent is used. The catch block always clears the flag
-        /// on Session.SaleCurrent, even when another sale was passed in.
+        /// When sale is null, Session.SaleCurrent is used. The catch block clears the flag on the
+        /// sale being printed.
         /// </summary>
         public static async Task Print(Model.Commercial.Sale sale = null, bool generateImageOnly = false)
         {
@@ -329,7 +329,7 @@ namespace _belleno.Print
 
                 log.Add(obs, "Sem detalhes");
 
-                Session.SaleCurrent.PrintingSimpleSale = false;
+                _sale.PrintingSimpleSale = false;
             }
         }
     }
