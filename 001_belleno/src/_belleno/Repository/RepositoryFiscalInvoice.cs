@@ -42,12 +42,15 @@ namespace _belleno.Repository
 
         /// <summary>
         /// Counts invoices created in the current local calendar month; the whole table is loaded
-        /// into memory before filtering, and this runs outside the lock.
+        /// into memory before filtering, and this runs within the lock.
         /// </summary>
         public override int GetCount(bool? Active = default)
         {
             DateTime atualDate = DateTime.Now;
-            return conn.Table<FiscalInvoice>().ToList().Where(d => d.CreatedAt.Month == atualDate.Month && d.CreatedAt.Year == atualDate.Year).Count();
+            lock (locker)
+            {
+                return conn.Table<FiscalInvoice>().ToList().Where(d => d.CreatedAt.Month == atualDate.Month && d.CreatedAt.Year == atualDate.Year).Count();
+            }
         }
         public override IEnumerable<FiscalInvoice> GetAllPostWeb()
         {
