@@ -218,6 +218,7 @@ namespace _belleno.Repository
         /// </summary>
         public void DeleteSyncToWeb(IEnumerable<Sale> obj)
         {
+            lock (locker)
             foreach (Sale item in obj)
             {
                 // The IN list covers every sale in the batch, so each loop pass repeats the same
