@@ -1,10 +1,13 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using _belleno.Behavior;
 using _belleno.FluentValidation;
 using _belleno.Model.Commercial;
 using _belleno.Model.Commercial.Resume;
 using _belleno.Model.Financial;
+using _belleno.Model.Fiscal;
+using _belleno.Repository;
 using Xamarin.Forms;
 using Xunit;
 using static _belleno.Common.Enums;
@@ -82,6 +85,26 @@ namespace belleno.Tests
             var item = new SaleItem { PriceSold = (decimal)price, Quantity = (decimal)quantity };
 
             Assert.Equal(errors, Messages(new SaleItemFluentValidation().Validate(item)));
+        }
+
+        [Fact]
+        public void NCMStateRateKeepsItsFractionWhenUpdatedOnAPtBRDevice()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+            try
+            {
+                var repository = new RepositoryTributeNCMState();
+                var rate = repository.Add(new TributeNCMState { TributeNCMId = Guid.NewGuid(), CodeState = 33, AliquotICMS = 18m }, true);
+                rate.AliquotICMS = 20.5m;
+                repository.Update(rate);
+
+                Assert.Equal(20.5m, repository.GetById(rate.TributeNCMStateId).AliquotICMS);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]

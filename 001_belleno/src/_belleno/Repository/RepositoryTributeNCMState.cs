@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using _belleno.Common;
 using _belleno.Model.Fiscal;
 
@@ -22,7 +23,7 @@ namespace _belleno.Repository
         /// </summary>
         public override bool Update(TributeNCMState obj, bool fromGet = false)
         {
-            conn.Execute(string.Format("UPDATE TributeNCMState SET AliquotICMS = '{0}', Sync = 1 WHERE CodeState = '{1}' AND TributeNCMId = '{2}'", obj.AliquotICMS, obj.CodeState, obj.TributeNCMId));
+            conn.Execute(string.Format(CultureInfo.InvariantCulture, "UPDATE TributeNCMState SET AliquotICMS = '{0}', Sync = 1 WHERE CodeState = '{1}' AND TributeNCMId = '{2}'", obj.AliquotICMS, obj.CodeState, obj.TributeNCMId));
             return true;
         }
     }
