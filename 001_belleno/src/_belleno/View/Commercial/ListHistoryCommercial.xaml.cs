@@ -55,8 +55,8 @@ namespace _belleno.View.Commercial
                 foreach (var item in _l.Data.Data) _list.Add(item);
 
                 LW.IsVisible = _list.Any();
-                // ItemsSource is set only here. Later loads and reloads clear and refill this same
-                // collection, so the list updates without being bound again.
+                // ItemsSource is set here and in LoadS, always to this same collection. Later loads
+                // and reloads clear and refill it, so the list updates in place.
                 LW.ItemsSource = _list;
                 RefreshTotal();
             }
@@ -92,6 +92,7 @@ namespace _belleno.View.Commercial
                 foreach (var item in _l.Data.Data) _list.Add(item);
 
                 LW.IsVisible = _list.Any();
+                LW.ItemsSource = _list;
                 RefreshTotal();
             }
             catch (Exception)
