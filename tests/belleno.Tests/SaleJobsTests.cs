@@ -115,6 +115,11 @@ namespace belleno.Tests
             app.Phone.Tap("Taxa de entrega");
             app.Phone.Type("EntryInputValue", "300");
             app.Phone.Tap("Confirmar");
+            // A discount typed and then cancelled leaves the total as it was.
+            app.Phone.Tap("Desconto");
+            app.Phone.Type("EntryDiscountValue", "5000");
+            app.Phone.Tap("Cancelar");
+            Assert.Contains("\"201,90\"", app.Phone.WaitFor("== SaleFlowResume"));
             app.Phone.Tap("Desconto");
             app.Phone.Tap("Desconto em %");
             app.Phone.Type("EntryDiscountValue", "1000");

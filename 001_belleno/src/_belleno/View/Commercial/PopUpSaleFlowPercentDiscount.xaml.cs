@@ -11,8 +11,22 @@ namespace _belleno.View.Commercial
     public partial class PopUpSaleFlowPercentDiscount : ViewBasePopUp
     {
         #region Init
+        private readonly Action _restoreOriginalDiscount;
+
         public PopUpSaleFlowPercentDiscount()
         {
+            // Keeps the values from when the popup opened so cancelling can put them back.
+            var sale = _belleno.Common.Session.SaleCurrent;
+            var originalEntry = sale.PercentDiscountEntry;
+            var originalIsPercent = sale.IsPercentDiscount;
+            var originalIsReal = sale.IsRealDiscount;
+            _restoreOriginalDiscount = () =>
+            {
+                sale.PercentDiscountEntry = originalEntry;
+                sale.IsPercentDiscount = originalIsPercent;
+                sale.IsRealDiscount = originalIsReal;
+                sale.SetCalculate();
+            };
             InitializeComponent();
             BindingContext = _belleno.Common.Session.SaleCurrent;
 
@@ -35,6 +49,7 @@ namespace _belleno.View.Commercial
         protected async void TapGestureRecognizerCancel_Tapped(object sender, EventArgs e)
         {
             await this._animation.AnimateAsync(sender);  
+            _restoreOriginalDiscount();
             await PopupNavigation.Instance.PopAsync(true);
         }
 
