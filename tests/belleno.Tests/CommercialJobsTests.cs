@@ -457,6 +457,38 @@ namespace belleno.Tests
             Assert.Empty(All(co, "Scheduled"));
         }
 
+        [Fact]
+        public void ScheduledVisitsFilterAgainAfterAListingFails()
+        {
+            var email = Email("visitsretry");
+            var co = NewCompany(email);
+            var client = J.G(Put(co, "Client", new { Name = "Empório Lima", ClientType = 2, Active = true }), "ClientId");
+            Put(co, "Scheduled", new { ClientId = client, DateScheduled = DateTime.Today.AddDays(3).AddHours(10), TypeScheduled = 3, StatusScheduled = 0 });
+            using var app = SignedIn(email);
+            app.Phone.Tap("ImageScheduled");
+            app.Phone.WaitFor("0 agendamento(s)");
+
+            // The session expires, so the listing that the filter asks for fails once.
+            System.Collections.Generic.Dictionary<string, Guid> tokens;
+            lock (AppHarness.Store.Gate)
+            {
+                tokens = new(AppHarness.Store.Tokens);
+                AppHarness.Store.Tokens.Clear();
+            }
+            app.Phone.Tap("\\uE152");
+            app.Phone.Type("DatePickerEnd", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"));
+            app.Phone.Tap("Filtrar");
+            app.Phone.WaitFor("Erro ao tentar listar a agenda");
+            app.Phone.Tap("Fechar");
+            lock (AppHarness.Store.Gate)
+                foreach (var (token, user) in tokens)
+                    AppHarness.Store.Tokens[token] = user;
+
+            app.Phone.Tap("\\uE152");
+            app.Phone.Tap("Filtrar");
+            Assert.Contains("Empório Lima", app.Phone.WaitFor("1 agendamento(s)"));
+        }
+
     }
 
     // The rules the product screens rest on.

@@ -288,8 +288,10 @@ namespace _belleno.View.Commercial
             if (data.Errors.Any())
             {
                 await _messages.Show(string.Join(" ", data.Errors.ToArray()), true, ETypeAlert.Error);
-                // On error the previous list, the hidden calendar and the visible spinner are left
-                // as they are. A later filter callback is then blocked by the spinner check above.
+                // On error the previous list is left as it is, while the calendar and spinner are
+                // restored so a later filter callback is not blocked by the spinner check above.
+                Calendar.IsVisible = true;
+                ImageLoading.IsVisible = false;
                 return;
             }
             _list.Clear();
