@@ -24,7 +24,7 @@ namespace _belleno.View.Commercial
             {
                 // The "all" entry is appended after the name-ordered rows, so it shows last;
                 // ShowAll lets the caller tell it apart, and its IsOrdened starts true but is
-                // reset below when categoryId is given.
+                // reset below when categoryId matches a row.
                 ListCategory.Add(new Category { Name = "TODAS CATEGORIAS", ShowAll = true, IsOrdened = true });
                 // Creating a category is offered only when the list has no "all" entry.
                 FrameNew.IsVisible = false;
@@ -34,7 +34,12 @@ namespace _belleno.View.Commercial
             {
                 var selected = ListCategory.FirstOrDefault(ew => ew.CategoryId == categoryId);
                 if (selected != null)
+                {
+                    var all = ListCategory.FirstOrDefault(ew => ew.ShowAll);
+                    if (all != null)
+                        all.IsOrdened = false;
                     selected.IsOrdened = true;
+                }
             }
             else if (includeAll)
             {
