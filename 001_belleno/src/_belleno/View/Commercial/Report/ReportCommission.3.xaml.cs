@@ -68,8 +68,8 @@ namespace _belleno.View.Commercial.Report
             catch 
             {
                 // On any failure, both pickers are limited to today.
-                DatePickerStart.MinimumDate = Convert.ToDateTime(DateTime.Today.ToString("dd/MM/yyyy"));
-                DatePickerEnd.MinimumDate = Convert.ToDateTime(DateTime.Today.ToString("dd/MM/yyyy"));
+                DatePickerStart.MinimumDate = DateTime.Today;
+                DatePickerEnd.MinimumDate = DateTime.Today;
             }
         }
 
@@ -82,7 +82,7 @@ namespace _belleno.View.Commercial.Report
         /// </summary>
         private void DatePickerStart_DateSelected(object sender, DateChangedEventArgs e)
         {
-            DatePickerEnd.MinimumDate = Convert.ToDateTime(GeneralFunctions.ZeroHour(DatePickerStart.Date).ToString("dd/MM/yyyy"));
+            DatePickerEnd.MinimumDate = DatePickerStart.Date.Date;
         }
 
         private async void TapGestureRecognizerOpenOptions_Tapped(object sender, EventArgs e)
