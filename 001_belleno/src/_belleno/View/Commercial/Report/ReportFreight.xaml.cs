@@ -28,6 +28,8 @@ namespace _belleno.View.Commercial.Report
 
         private readonly Repository<Salesman> _repositorySalesman = new Repository<Salesman>();
 
+        private int _loadVersion;
+
         public ReportFreight()
         {
             InitializeComponent();
@@ -87,6 +89,7 @@ namespace _belleno.View.Commercial.Report
 
         private async void LoadReport()
         {
+            var version = ++_loadVersion;
             await StarLoading();
             // Cleared before the request so an export during loading never mixes old groups with
             // new ones.
@@ -95,7 +98,14 @@ namespace _belleno.View.Commercial.Report
             // The API call filters by salesman id, but the date and salesman values come from
             // Session and fields at call time; a date change alone does not reload, only updates
             // export parameters until refresh or another tap.
-            r = await _serviceApi.GetWSGeneric<TopFreight>($"{EndPoint.SaleFreight}?startDate={Session.FiltersView.StartDate:yyyy-MM-dd}&endDate={Session.FiltersView.EndDate:yyyy-MM-dd}&salesman={_sell}", false);
+            var result = await _serviceApi.GetWSGeneric<TopFreight>($"{EndPoint.SaleFreight}?startDate={Session.FiltersView.StartDate:yyyy-MM-dd}&endDate={Session.FiltersView.EndDate:yyyy-MM-dd}&salesman={_sell}", false);
+            // A load overtaken by a newer one only takes down its own loading overlay.
+            if (version != _loadVersion)
+            {
+                await EndLoading(true);
+                return;
+            }
+            r = result;
             if (r.Any())
             {
                if (_defaultByClient)
