@@ -13,12 +13,13 @@ namespace belleno.Tests
     public class ReportJobsTests
     {
         const string Email = "relatorios@example.com", Password = "relat123";
-        static readonly DateTime Today = DateTime.Today, LastMonth = Today.AddMonths(-1), TwoMonthsAgo = Today.AddMonths(-2);
+        static readonly DateTime Today = DateTime.Today, LastMonth = Today.AddMonths(-1), TwoMonthsAgo = Today.AddMonths(-2), ThreeMonthsAgo = Today.AddMonths(-3);
         static readonly Lazy<CompanyData> Company = new Lazy<CompanyData>(Seed);
 
         // Today: sale 1 (Rosa) 2 x Arroz 25,00 = 50,00 (cost 30,00, commission 4% 2,00) to Armazém Central, paid in cash;
         // sale 2 (Caio) 1 x Arroz + 2 x Feijão 8,00 = 41,00 (cost 25,00, commission 1,00) to Bazar Estrela by PIX.
         // Last month: 1 x Feijão = 8,00 to Armazém Central. Two months ago: 1 x Arroz given for 0,00 (cost 15,00).
+        // Three months ago: 1 x Arroz 25,00 and 1 x Feijão given free = 25,00 (cost 20,00) to Armazém Central.
         static CompanyData Seed()
         {
             var store = AppHarness.Store;
@@ -51,6 +52,7 @@ namespace belleno.Tests
                 var sale2 = Sale(2, bazar, Id(caio, "ApplicationUser"), Today.AddHours(9), "PIX", (arroz, 1, 25m), (feijao, 2, 8m));
                 Sale(3, armazem, rosa, new DateTime(LastMonth.Year, LastMonth.Month, 15, 10, 0, 0), "Dinheiro", (feijao, 1, 8m));
                 Sale(4, bazar, Id(caio, "ApplicationUser"), new DateTime(TwoMonthsAgo.Year, TwoMonthsAgo.Month, 10, 10, 0, 0), "Dinheiro", (arroz, 1, 0m));
+                Sale(5, armazem, rosa, new DateTime(ThreeMonthsAgo.Year, ThreeMonthsAgo.Month, 10, 10, 0, 0), "Dinheiro", (arroz, 1, 25m), (feijao, 1, 0m));
 
                 // Slips: waiting (due today), overdue (due yesterday), settled by hand, paid at the bank today.
                 JsonObject Slip(string ourNumber, string sale, string client, decimal value, DateTime due) => co.Put("BankSlip", J.Obj(new
@@ -192,6 +194,23 @@ namespace belleno.Tests
             Assert.DoesNotContain("Bazar Estrela", screen);
             app.Phone.Tap("Armazém Central");
             Shows(app.Phone.WaitFor("== PopUpProfitMarginDetail"), "Armazém Central", "Valor", "8,00", "Custo", "5,00", "Lucro bruto", "3,00 (37,50 %)", "Feijão 1 kg", "8,00", "5,00", "3,00", "37,50");
+        }
+
+        // An item given free in a sale has no margin percentage: the sale's margin shows 0 for it.
+        [Fact]
+        public void InvoicingOpensTheMarginOfASaleWithAFreeItem()
+        {
+            using var app = SignIn();
+            var start = new DateTime(ThreeMonthsAgo.Year, ThreeMonthsAgo.Month, 1);
+            Open(app, "Faturamento", "Margem %");
+            app.Phone.Tap("ImageFilter");
+            app.Phone.Type("DatePickerStart", start.ToString("yyyy-MM-dd"));
+            app.Phone.Type("DatePickerEnd", start.AddDays(27).ToString("yyyy-MM-dd"));
+            app.Phone.Tap("Filtrar");
+            app.Phone.WaitFor("\"5,00\"");
+
+            app.Phone.Tap("Armazém Central");
+            Shows(app.Phone.WaitFor("== PopUpProfitMarginDetail"), "Arroz 5 kg", "25,00", "15,00", "10,00", "40,00", "Feijão 1 kg", "0,00", "5,00", "-5,00", "0,00");
         }
 
         [Fact]

@@ -257,10 +257,10 @@ namespace _belleno.View.Commercial.Report
                 });
 
                 // This runs as a second pass so the percentage uses the margin and price already
-                // adjusted above. Items with zero cost report 100.
+                // adjusted above. Items with zero cost report 100, items sold for nothing 0.
                 list.ForEach(ew =>
                 {
-                    ew.ProfitMarginPercentage = ew.Cost > 0 ? ew.ProfitMarginValue / ew.PriceSold * 100 : 100;
+                    ew.ProfitMarginPercentage = ew.Cost > 0 ? (ew.PriceSold == 0 ? 0 : ew.ProfitMarginValue / ew.PriceSold * 100) : 100;
                 });
 
                 await PopupNavigation.Instance.PushAsync(new PopUpProfitMarginDetail(list, itemFiscalDocument), true);
