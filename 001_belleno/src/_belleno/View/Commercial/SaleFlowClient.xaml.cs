@@ -238,6 +238,10 @@ namespace _belleno.View.Commercial
             StackLayoutSearch.IsVisible = false;
             EntrySearch.Text = string.Empty;
             LabelSearchLWEmpty.IsVisible = false;
+            _offset = 0;
+            _list.Clear();
+            LW.ItemsSource = null;
+            UpdateList();
             KeyboardDevice.HideKeyboard();
         }
 
