@@ -374,6 +374,9 @@ namespace _belleno.View.Commercial
             }
             catch (Exception ex)
             {
+                LabelSave.IsVisible = true;
+                ImageLoading.IsVisible = false;
+
                 // The message depends on the connection mode at the moment of failure. Only the
                 // offline message shows the exception text.
                 if (Session.Dashboard.MobileDataOn)
