@@ -108,7 +108,7 @@ namespace _belleno.View.Financial
 
 			if (details.Any())
 				await PopupNavigation.Instance.PushAsync(new PopUpBalanceBankSlipDetails(details));
-			else
+			else if (PopupNavigation.Instance.PopupStack.Any())
                 await PopupNavigation.Instance.PopAsync();
         }
 	}
