@@ -24,6 +24,7 @@ namespace _belleno.View.Financial
         private ObservableCollection<ExpenseListView> _list = new ObservableCollection<ExpenseListView>();
         private SyncViewExpense _l = new SyncViewExpense();
         private int _page = 1;
+        private int _loadVersion;
 
         public ListExpense()
         {
@@ -37,12 +38,14 @@ namespace _belleno.View.Financial
 
         private async Task LoadHistoy(bool firtsLoading = false)
         {
+            var version = _loadVersion;
             UpdateMonth();
 
             if (firtsLoading)
             {
                 // On the first load only, waits one second before the request.
                 await Task.Delay(1000);
+                if (version != _loadVersion) return;
             }
 
             var fist = _atualDate.GetFirstDayMonth();
@@ -50,7 +53,9 @@ namespace _belleno.View.Financial
 
             // Post-increment requests the current page, then advances _page so the next call
             // fetches the following 15 rows of the same month.
-            _l = await _serviceApi.GetList(_page++, fist, last, "", "CreatedAt", "DESC", 15);
+            var result = await _serviceApi.GetList(_page++, fist, last, "", "CreatedAt", "DESC", 15);
+            if (version != _loadVersion) return;
+            _l = result;
 
             foreach (var item in _l.Data.Data)
             {
@@ -62,17 +67,21 @@ namespace _belleno.View.Financial
 
         private async Task LoadS()
         {
+            var version = _loadVersion;
             ImageLoading.IsVisible = true;
             FrameValueMonth.IsVisible = false;
             LabelEmpty.IsVisible = false;
             LW.IsVisible = false;
 
             await Task.Delay(1000);
+            if (version != _loadVersion) return;
 
             var fist = _atualDate.GetFirstDayMonth();
             var last = _atualDate.GetLastDayMonth();
 
-            _l = await _serviceApi.GetList(_page++, fist, last, "", "CreatedAt", "DESC", 15);
+            var result = await _serviceApi.GetList(_page++, fist, last, "", "CreatedAt", "DESC", 15);
+            if (version != _loadVersion) return;
+            _l = result;
 
             foreach (var item in _l.Data.Data)
             {
@@ -146,6 +155,7 @@ namespace _belleno.View.Financial
 
             UpdateMonth();
 
+            _loadVersion++;
             _page = 1;
             _list.Clear();
 
@@ -159,6 +169,7 @@ namespace _belleno.View.Financial
 
             UpdateMonth();
 
+            _loadVersion++;
             _page = 1;
             _list.Clear();
 
