@@ -349,6 +349,25 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void SlipHistoryFilteredBeforeItsFirstPageShowsOnlyTheFilter()
+        {
+            var other = AnaData.Client("Boleto Outro " + AnaData.Tag());
+            AnaData.Slips(other, 30m, Day(1, 5));
+            var client = AnaData.Client("Boleto Filtro Cedo " + AnaData.Tag());
+            AnaData.Slips(client, 45m, Day(1, 10), Day(2, 10));
+            using var app = OpenMenu("Acesse seus boletos");
+
+            app.Phone.Tap("\\uE8B6");
+            app.Phone.Type("EntryFilter", client.Name);
+            app.Phone.Tap("CheckBoxAllPeriod");
+            app.Phone.Tap("Filtrar");
+
+            var screen = app.Phone.WaitFor("LabelTotal \"Exibindo 2 de 2\"");
+            Assert.Contains("Parcela 2 de 2 | Vencimento: " + Day(2, 10).ToString("dd/MM/yyyy"), screen);
+            Assert.DoesNotContain(other.Name, screen);
+        }
+
+        [Fact]
         public void SlipIsCancelledOnlyWithAReasonOfFifteenCharacters()
         {
             var client = AnaData.Client("Boleto Cancelar " + AnaData.Tag());

@@ -42,9 +42,12 @@ namespace _belleno.View.Commercial
             {
                 // On first load the fetch waits one second before starting.
                 if (firtsLoading) await Task.Delay(1000);
+                if (_seachMode) return;
                 // _page++ asks for the current page and then moves the counter on, so the next
                 // scroll fetches the following page of 15, newest first.
-                _l = await _serviceApi.GetList(_page++, null, null, "", null, null, "CreatedAt", "DESC", 15);
+                var l = await _serviceApi.GetList(_page++, null, null, "", null, null, "CreatedAt", "DESC", 15);
+                if (_seachMode) return;
+                _l = l;
 
                 if (_l.Errors.Any())
                 {

@@ -63,9 +63,15 @@ namespace _belleno.View.Financial
                 await Task.Delay(2000);
             }
 
+            if (_seachMode) return;
+
             // The post-increment requests the current page and advances the counter, so the next
             // scroll fetches the following page.
-            _l = await _serviceApi.GetList(_page++);
+            var l = await _serviceApi.GetList(_page++);
+
+            if (_seachMode) return;
+
+            _l = l;
 
             foreach (var item in _l.Data.Data)
             {
@@ -93,6 +99,8 @@ namespace _belleno.View.Financial
             }
 
             LW.IsVisible = _list.Any();
+
+            LW.ItemsSource = _list;
 
             RefreshTotal();
         }

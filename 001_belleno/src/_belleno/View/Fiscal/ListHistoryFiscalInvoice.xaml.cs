@@ -58,10 +58,13 @@ namespace _belleno.View.Fiscal
         private async Task LoadHistoy(bool firtsLoading = false)
         {
             if (firtsLoading) await Task.Delay(2000);
+            if (_seachMode) return;
             // _page++ advances before the request completes, so the next call always asks for the
             // following page; page size is 15, sorted by CreatedAt descending, with no period or
             // text filter.
-            _l = await _serviceApi.GetList(_page++, Session.FiltersView.FiscalInvoiceOnlyAuthorized, null, null, "", "CreatedAt", "DESC", 15);
+            var l = await _serviceApi.GetList(_page++, Session.FiltersView.FiscalInvoiceOnlyAuthorized, null, null, "", "CreatedAt", "DESC", 15);
+            if (_seachMode) return;
+            _l = l;
             foreach (var payment in _l.Data.Data)
             {
                 _list.Add(payment);

@@ -57,9 +57,15 @@ namespace _belleno.View.Fiscal
             if (firtsLoading)
                 await Task.Delay(2000);
 
+            if (_seachMode) return;
+
             // _page is post-incremented, so each call fetches the next page and the following call
             // asks for the one after; resetting to 1 restarts from the first page.
-            _l = await _serviceApi.GetList(_page++, Session.FiltersView.FiscalInvoiceOnlyAuthorized);
+            var l = await _serviceApi.GetList(_page++, Session.FiltersView.FiscalInvoiceOnlyAuthorized);
+
+            if (_seachMode) return;
+
+            _l = l;
 
             foreach (var s in _l.Data.Data)
                 _list.Add(s);
