@@ -615,6 +615,21 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void ExpenseTypeIsAddedFromItsList()
+        {
+            var name = "Tipo " + AnaData.Tag();
+            using var app = OpenMenu("Tipo de despesas");
+            app.Phone.WaitFor("ImageNew");
+
+            app.Phone.Tap("ImageNew");
+            app.Phone.Type("tipo", name);
+            app.Phone.Tap("Salvar");
+
+            app.Phone.WaitFor(name);
+            Assert.Contains(AnaData.Co.All("TypeExpense"), t => J.S(t, "Name") == name);
+        }
+
+        [Fact]
         public void PixKeyOfTheChosenTypeIsAdded()
         {
             var key = $"pix.{AnaData.Tag()}@lojadaana.example";

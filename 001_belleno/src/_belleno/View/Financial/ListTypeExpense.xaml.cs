@@ -51,7 +51,7 @@ namespace _belleno.View.Financial
             LW.ItemsSource = ob.ToList();
 
             ImageLoading.IsVisible = false;
-            ImageNew.IsVisible = false;
+            ImageNew.IsVisible = true;
         }
 
         private async void LW_ItemTapped(object sender, ItemTappedEventArgs e)
