@@ -132,7 +132,7 @@ namespace _belleno.View.Financial
         /// </summary>
         async void CallbackEventHandlerAccountsReceivableReleaseEdit(object sender, AccountsReceivableRelease e)
         {
-            _reload = e.StatusAccountPayableReceivable == EStatusAccountPayableReceivable.Paid || 
+            _reload = _reload || e.StatusAccountPayableReceivable == EStatusAccountPayableReceivable.Paid || 
                 e.StatusAccountPayableReceivable == EStatusAccountPayableReceivable.PaidWithAdictionls;
             // Pops the top popup after the edit result is recorded.
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.
