@@ -195,10 +195,11 @@ namespace _belleno.View.Financial
             {
                 try
                 {
-                    // The print task is not awaited. The share reads the first entry of
-                    // Session.File, which may not yet hold this slip's PDF, or may be empty, which
-                    // ends in the catch below.
+                    // The print task is awaited, so the share reads the first entry of
+                    // Session.File after this slip's PDF is generated. An empty list ends in the
+                    // catch below.
                     Task printTask = PrintBankSlip.Print(null, true);
+                    await printTask;
 
                     await Share.RequestAsync(
                         new ShareFileRequest
