@@ -243,6 +243,33 @@ namespace belleno.Tests
                 AnaData.Installments(sale).Select(a => J.D(a, "DateScheduled").Date));
         }
 
+        [Fact]
+        public void DueDateEditedTwiceIsRestoredByCancel()
+        {
+            var client = AnaData.Client("Receber Cancelar " + AnaData.Tag());
+            var sale = AnaData.Sale(client.Name, "Crediário", 100m, DateTime.Today.AddDays(30), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90));
+            using var app = OpenSale(sale, client);
+            app.Phone.Tap("Editar");
+            app.Phone.WaitFor("ImageDueDate");
+            app.Phone.Tap("ImageDueDate");
+            app.Phone.WaitFor("2º recebimento");
+
+            foreach (var (from, to) in new[] { (30, 45), (45, 50) })
+            {
+                app.Phone.Tap("\\uE3C9");
+                app.Phone.WaitFor("1º recebimento");
+                app.Phone.Type(DateTime.Today.AddDays(from).ToString("dd/MM/yyyy"), DateTime.Today.AddDays(to).ToString("yyyy-MM-dd"));
+                app.Phone.Tap("Confirmar");
+                app.Phone.WaitFor(DateTime.Today.AddDays(to).ToString("dd/MM/yyyy"));
+            }
+            app.Phone.Tap("Cancelar");
+            app.Phone.Tap("Concluir");
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+
+            Assert.Equal(new[] { DateTime.Today.AddDays(30), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90) },
+                AnaData.Installments(sale).Select(a => J.D(a, "DateScheduled").Date));
+        }
+
         // The options of a sale reopened from the commercial history.
         static AppHarness OpenSale(AnaData.SaleRow sale, AnaData.ClientRow client)
         {

@@ -126,6 +126,11 @@ namespace _belleno.View.Financial
             // modify.
             _accountsReceivableRelease = sourceObject as AccountsReceivableRelease;
 
+            // The edit popup's date picker writes straight onto this row, so the date is backed up
+            // before it opens, and only on the row's first edit, so that Cancel can restore it.
+            if (!_accountsReceivableRelease.DateScheduledAlter)
+                _accountsReceivableRelease.DateScheduledBackup = _accountsReceivableRelease.DateScheduled;
+
             var PopUpDueDate = new PopUpAccountsReceivableReleaseDateBalancePending(_accountsReceivableRelease, true);
 
             PopUpDueDate.CallbackEventHandlerAccountsReceivableReleaseDateBalancePending += CallbackEventHandlerAccountsReceivableReleaseDateBalancePending;
@@ -134,8 +139,6 @@ namespace _belleno.View.Financial
         }
         private void CallbackEventHandlerAccountsReceivableReleaseDateBalancePending(object sender, AccountsReceivableRelease e)
         {
-            // The date is backed up before it is overwritten so that Cancel can restore it.
-            _accountsReceivableRelease.DateScheduledBackup = _accountsReceivableRelease.DateScheduled;
             _accountsReceivableRelease.DateScheduled = e.DateScheduled;
             _accountsReceivableRelease.Value = e.Value;
             _accountsReceivableRelease.DateScheduledAlter = true;
