@@ -127,8 +127,7 @@ namespace _belleno.View.Fiscal
         }
 
         /// <summary>
-        /// Copies the cancel result onto the shown entity; the status is not among the copied
-        /// fields.
+        /// Copies the cancel result onto the shown entity, including the status.
         /// </summary>
         private void CallbackEventHandlerCancelFiscal(object sender, Model.Fiscal.FiscalInvoice e)
         {
@@ -140,6 +139,7 @@ namespace _belleno.View.Fiscal
             _entity.Number = e.Number;
             _entity.Serie = e.Serie;
             _entity.KeyAccess = e.KeyAccess;
+            _entity.FiscalInvoiceStatus = e.FiscalInvoiceStatus;
         }
 
         private async void TapGestureRecognizerSendMail_Tapped(object sender, EventArgs e)
