@@ -149,6 +149,21 @@ namespace belleno.Tests
             Assert.Equal(Color.FromHex("#394148").ToHex(), Background());
         }
 
+        // Cancelling a sale from its summary builds the main page to open the sales history: it opens once, so one back
+        // returns to the dashboard.
+        [Fact]
+        public void MainPageBuiltForTheSalesHistoryOpensItOnce()
+        {
+            using var app = new AppHarness();
+            app.SignIn();
+
+            app.Phone.Ui.Invoke(() => Application.Current.MainPage = new _belleno.View.Global.MainPage(_belleno.Common.Enums.EDirectTo.ListaHistorySales, false));
+            app.Phone.WaitFor("== ListHistoryCommercial");
+            app.Phone.Back();
+
+            Assert.Contains("== MainPage", app.Phone.WaitFor("LabelNameFantasy"));
+        }
+
         [Fact]
         public void GuestOfTheLooseBankSlipPlanGetsTheLooseHomeAtEveryStart()
         {

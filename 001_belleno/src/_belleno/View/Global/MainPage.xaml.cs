@@ -72,6 +72,7 @@ namespace _belleno.View.Global
             if (directTo == _belleno.Common.Enums.EDirectTo.ListaHistorySales)
             {
                 ShowListHistorySales();
+                _directTo = _belleno.Common.Enums.EDirectTo.Main;
             }
 
             // Setting ShowWelcome to "1" in local storage happens before the popup is shown; a
@@ -231,8 +232,8 @@ namespace _belleno.View.Global
                 ShowReportReceivable();
             }
 
-            // ListaHistorySales is also handled in the constructor; when UpdateDashboard is true,
-            // the history list is pushed again on every appearance until _directTo is reset below.
+            // ListaHistorySales is also handled in the constructor, which resets _directTo to Main,
+            // so a page built with that target does not push the history list here again.
             if (_directTo == _belleno.Common.Enums.EDirectTo.ListaHistorySales)
             {
                 ShowListHistorySales();
