@@ -18,8 +18,8 @@ namespace _belleno.View.Global
         /// </summary>
         public event EventHandler<PhotoView> CallbackEventPhoto;
         /// <summary>
-        /// Set only in single-photo mode; stays null when a photo list is given, so Delete and New
-        /// assume single-photo mode.
+        /// Set only in single-photo mode; stays null when a photo list is given, where Delete
+        /// only closes the popup.
         /// </summary>
         private PhotoView _entity;
 
@@ -63,6 +63,9 @@ namespace _belleno.View.Global
             // this popup already off the stack.
             await PopupNavigation.Instance.PopAsync();
 
+            if (_entity == null)
+                return;
+
             _entity.DeletePhoto = true;
 
             CallbackEventPhoto?.Invoke(this, _entity);
@@ -71,7 +74,7 @@ namespace _belleno.View.Global
         protected async void TapGestureRecognizerNew_Tapped(object sender, EventArgs e)
         {
             // Passes the current photo id so the new photo is tied to the same entry.
-            var popUpTypeTakePhoto = new PopUpTypeTakePhoto(_entity.Photoid);
+            var popUpTypeTakePhoto = new PopUpTypeTakePhoto(_entity?.Photoid);
             popUpTypeTakePhoto.CallbackEventTypeTakePhoto += CallbackEventTypeTakePhoto;
 
             await PopupNavigation.Instance.PushAsync(popUpTypeTakePhoto);
