@@ -116,7 +116,7 @@ namespace _belleno.Print
                 canvas.DrawLine(345, 135, 345, 315, paintLine);
 
                 var name = Session.Company.NameFantasy.Length > 34 ?
-                Session.Company.NameFantasy.Substring(0, 34) : Session.Company.Name;
+                Session.Company.NameFantasy.Substring(0, 34) : Session.Company.NameFantasy;
 
 
                 canvas.DrawText($"{name.RemoveAccents()}", 5, 155, paint3);
@@ -309,11 +309,11 @@ namespace _belleno.Print
                 }
 
                 var repositoryLogApp = new RepositoryLogApp();
-                string indentError = $"Não foi possível gerar a NF-e do pedido {_sale.Number} - {_sale.Client.Name}. Verifique o cadastro do cliente é necessário preencher todos os dados.";
+                string indentError = $"Não foi possível gerar a NF-e do pedido {_sale.Number} - {_sale.Client?.Name}. Verifique o cadastro do cliente é necessário preencher todos os dados.";
                 repositoryLogApp.Add(indentError, "Sem detalhes");
-                // The printing flag is reset on the session sale so that a later print attempt is
-                // not blocked.
-                Session.SaleCurrent.PrintingFiscalInvoice = false;
+                // The printing flag is reset on the sale being printed so that a later print
+                // attempt is not blocked.
+                _sale.PrintingFiscalInvoice = false;
             }
         }
     }
