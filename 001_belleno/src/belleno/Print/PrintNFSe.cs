@@ -109,7 +109,7 @@ namespace _belleno.Print
                 canvas.DrawLine(345, 135, 345, 370, paintLine);
 
                 var name = Session.Company.NameFantasy.Length > 34 ?
-                Session.Company.NameFantasy.Substring(0, 34) : Session.Company.Name;
+                Session.Company.NameFantasy.Substring(0, 34) : Session.Company.NameFantasy;
 
                 canvas.DrawText($"{name.RemoveAccents()}", 5, 155, paint3);
                 canvas.DrawText($"{Session.Company.Phone}", 5, 185, paint3);
@@ -291,7 +291,7 @@ namespace _belleno.Print
 
                 // This message is logged regardless of which exception occurred.
                 var repositoryLogApp = new RepositoryLogApp();
-                string indentError = $"Não foi possível gerar a NF-e do pedido {_sale.Number} - {_sale.Client.Name}. Verifique o cadastro do cliente é necessário preencher todos os dados.";
+                string indentError = $"Não foi possível gerar a NF-e do pedido {_sale.Number} - {_sale.Client?.Name}. Verifique o cadastro do cliente é necessário preencher todos os dados.";
                 repositoryLogApp.Add(indentError, "Sem detalhes");
             }
         }
