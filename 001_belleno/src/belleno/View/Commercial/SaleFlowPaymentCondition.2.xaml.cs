@@ -58,6 +58,7 @@ namespace belleno.View.Commercial
 
             if (_looseBankSlip)
             {
+                Session.SaleCurrent.SaleFormPayment.Clear();
                 // Added only in the bank slip flow; it holds the sale's form of payment id.
                 Session.SaleCurrent.SaleFormPayment.Add(new SaleFormPayment()
                 {

@@ -62,6 +62,7 @@ namespace _belleno.View.Commercial
             // payment line.
             if (_looseBankSlip)
             {
+                Session.SaleCurrent.SaleFormPayment.Clear();
                 Session.SaleCurrent.SaleFormPayment.Add(new SaleFormPayment()
                 {
                     FormPaymentId = Session.SaleCurrent.FormPayment.FormPaymentId
