@@ -376,18 +376,17 @@ namespace _belleno.View.Financial
             var startDate = date;
             // Each slip gets the chosen day in its own month, clamped to that month's last day. A
             // day falling on Saturday moves 2 days to Monday and a Sunday moves 1 day, e.g. day 31
-            // from January gives Jan 31, then Feb 28 (or 29), then the next month is counted from
-            // that shifted date.
+            // from January gives Jan 31, then Feb 28 (or 29), then Mar 31.
             foreach (var bs in Session.SaleCurrent.BankSlip)
             {
                 var days = DateTime.DaysInMonth(startDate.Year, startDate.Month);
                 bs.DueDate = new DateTime(startDate.Year, startDate.Month, day > days ? days : day);
                 if (bs.DueDate.DayOfWeek == DayOfWeek.Saturday || bs.DueDate.DayOfWeek == DayOfWeek.Sunday)
                     bs.DueDate = bs.DueDate.AddDays(bs.DueDate.DayOfWeek == DayOfWeek.Saturday ? 2 : 1); //sabado  //domingo 
-                // The next month is taken from the date already shifted and clamped, not from the
-                // original start, so only the year and month carry forward and the day is set
-                // again from the chosen day on each pass.
-                startDate = bs.DueDate.AddMonths(1);
+                // The next month follows this slip's starting month, so a weekend shift into the
+                // next month does not skip a month; the day is set again from the chosen day on
+                // each pass.
+                startDate = new DateTime(startDate.Year, startDate.Month, 1).AddMonths(1);
             }
             LabelCurvedCornersSave.IsEnabled = true;
             LabelCurvedCornersSave.Opacity = 1;

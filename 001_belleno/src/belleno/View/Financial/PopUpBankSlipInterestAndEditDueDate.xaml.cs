@@ -279,9 +279,9 @@ namespace _belleno.View.Financial
 
             var tempDate = actualDate;
 
-            // Each instalment is dated from the previous one's final due date plus one month, so a
-            // weekend shift or a short-month clamp carries forward. Example: day 31, start Jan
-            // 2025 gives Jan 31, Feb 28, Mar 28, and all later months stay on day 28.
+            // Each instalment falls in the month after the previous one's starting month, so a
+            // weekend shift into the next month does not skip a month. Example: day 31, start Jan
+            // 2025 gives Jan 31, Feb 28, Mar 31.
             foreach (var item in Session.SaleCurrent.BankSlip)
             {
                 var days = DateTime.DaysInMonth(tempDate.Year, tempDate.Month);
@@ -297,7 +297,7 @@ namespace _belleno.View.Financial
                     item.DueDate = item.DueDate.AddDays(item.DueDate.DayOfWeek == DayOfWeek.Saturday ? 2 : 1);
                 }
 
-                tempDate = item.DueDate.AddMonths(1);
+                tempDate = new DateTime(tempDate.Year, tempDate.Month, 1).AddMonths(1);
             }
 
             // Regenerating after new dates are assigned keeps the rest of each slip consistent
