@@ -371,14 +371,14 @@ namespace _belleno.Droid
         }
 
         /// <summary>
-        /// Copies the database file inside the Personal folder when it exists, deleting any file
+        /// Copies the database file from the Personal folder into the cache folder when it exists, deleting any file
         /// already at the target first.
         /// </summary>
         public async Task CopyFileToCache()
         {
             string databaseName = "_bellenoV2_test.db3";
             string pathDatabase = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), databaseName);
-            string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), databaseName);
+            string path = System.IO.Path.Combine(FileSystem.CacheDirectory, databaseName);
 
             if (System.IO.File.Exists(pathDatabase))
             {
