@@ -6,7 +6,7 @@ namespace _belleno.View.Commercial
 
 	public partial class ListHistoryCommercial : global::_belleno.Common.ViewBase
 	{
-		private sealed partial class ws
+		private sealed partial class OrderRowTemplate
 		{
 			internal ListHistoryCommercial root;
 

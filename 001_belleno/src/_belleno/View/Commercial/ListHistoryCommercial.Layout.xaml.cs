@@ -127,7 +127,7 @@ namespace _belleno.View.Commercial
             };
             LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
             LW.ItemAppearing += LW_ItemAppearing;
-            var itemTemplateLoader = new ws { root = this };
+            var itemTemplateLoader = new OrderRowTemplate { root = this };
             LW.ItemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
 
             var body = new StackLayout();

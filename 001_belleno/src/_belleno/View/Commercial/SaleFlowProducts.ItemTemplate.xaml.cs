@@ -6,7 +6,7 @@ namespace _belleno.View.Commercial
 {
 	public partial class SaleFlowProduct : ViewBase
 	{
-        private sealed partial class aen
+        private sealed partial class ProductCardTemplate
         {
             internal SaleFlowProduct root;
 

@@ -5,7 +5,7 @@ namespace _belleno.View.Financial
 {
     public partial class BalanceBankSlip
     {
-        private sealed partial class nm
+        private sealed partial class TransferRowTemplate
         {
             internal BalanceBankSlip root;
 

@@ -300,7 +300,7 @@ namespace _belleno.View.Financial
 			LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
 			LW.SetDynamicResource(ListView.SeparatorColorProperty, "LabelGray");
 			LW.ItemTapped += LW_ItemTapped;
-			LW.ItemTemplate = new DataTemplate(new nm { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+			LW.ItemTemplate = new DataTemplate(new TransferRowTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
 			StackLayoutBalance.Children.Add(LW);
 
 			// Legend

@@ -6,7 +6,7 @@ namespace _belleno.View.Financial
 {
     public partial class ListExpense : ViewBase
     {
-        private sealed partial class ow
+        private sealed partial class ExpenseRowTemplate
         {
             internal ListExpense root;
 

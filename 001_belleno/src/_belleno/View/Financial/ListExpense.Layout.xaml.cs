@@ -268,7 +268,7 @@ namespace _belleno.View.Financial
             LW.SetDynamicResource(BackgroundColorProperty, "BackgroundColorDefault");
             LW.ItemAppearing += LW_ItemAppearing;
 
-            var templateLoader = new ow();
+            var templateLoader = new ExpenseRowTemplate();
             var itemTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
             templateLoader.parentValues = new object[] { itemTemplate, LW, mainStack, contentView, rootLayout, this };
             templateLoader.root = this;

@@ -5,7 +5,7 @@ namespace _belleno.View.Financial
 {
     public partial class ListHistoryBankSlip : global::_belleno.Common.ViewBase {
 
-        private sealed partial class ph {
+        private sealed partial class BankSlipRowTemplate {
 
             internal ListHistoryBankSlip root;
 

@@ -118,7 +118,7 @@ namespace _belleno.View.Financial {
             listView.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
             listView.ItemAppearing += LW_ItemAppearing;
 
-            var itemTemplateLoader = new ph();
+            var itemTemplateLoader = new BankSlipRowTemplate();
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
             itemTemplateLoader.parentValues = new object[] { itemTemplate, listView, stackLayout, contentView, relativeLayout, this };
             itemTemplateLoader.root = this;

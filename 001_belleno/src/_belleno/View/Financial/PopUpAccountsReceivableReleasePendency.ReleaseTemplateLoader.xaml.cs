@@ -13,7 +13,7 @@ namespace _belleno.View.Financial
 {
     partial class PopUpAccountsReceivableReleasePendency
     {
-        private sealed partial class qz
+        private sealed partial class ReleaseCardTemplate
         {
             internal PopUpAccountsReceivableReleasePendency root;
 

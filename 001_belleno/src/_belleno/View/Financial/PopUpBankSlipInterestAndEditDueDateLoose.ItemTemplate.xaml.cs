@@ -8,7 +8,7 @@ namespace _belleno.View.Financial
 {
     public partial class PopUpBankSlipInterestAndEditDueDateLoose : ViewBasePopUp
     {
-        private sealed partial class sw
+        private sealed partial class BankSlipRowTemplate
         {
             /// <summary>
             /// Builds one slip row in code: a two-column grid, star width for text and a fixed 80

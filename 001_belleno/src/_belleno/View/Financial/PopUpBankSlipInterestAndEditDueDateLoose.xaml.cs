@@ -34,7 +34,7 @@ namespace _belleno.View.Financial
         public PopUpBankSlipInterestAndEditDueDateLoose()
         {
             InitializeComponent();
-            LW.ItemTemplate = new DataTemplate(new sw().LoadDataTemplate);
+            LW.ItemTemplate = new DataTemplate(new BankSlipRowTemplate().LoadDataTemplate);
             StackLayoutWarnigPaymet.IsVisible = Session.Company.EnablePaymentNotification;
             LoadDefaultData();
             BindingContext = Session.SaleCurrent;

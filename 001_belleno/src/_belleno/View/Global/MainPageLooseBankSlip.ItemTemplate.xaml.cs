@@ -4,7 +4,7 @@ namespace _belleno.View.Global
 {
     public partial class MainPageLooseBankSlip : ContentPage
     {
-        private sealed partial class gb
+        private sealed partial class BankSlipRowTemplate
         {
             internal object[] parentValues;
             internal MainPageLooseBankSlip root;

@@ -348,7 +348,7 @@ namespace _belleno.View.Global
 
             LW.SetDynamicResource(BackgroundColorProperty, "BackgroundColorDefault");
             var bankSlipTemplate = new DataTemplate();
-            var bankSlipTemplateLoader = new gb
+            var bankSlipTemplateLoader = new BankSlipRowTemplate
             {
                 parentValues = new object[] { bankSlipTemplate, LW, stackContent, StackLayoutContainer, this },
                 root = this

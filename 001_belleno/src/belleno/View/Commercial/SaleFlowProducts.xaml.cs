@@ -216,7 +216,7 @@ namespace _belleno.View.Commercial
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 5 }
             };
             LW.SetDynamicResource(VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
-            var productTemplate = new aen { root = this };
+            var productTemplate = new ProductCardTemplate { root = this };
             LW.ItemTemplate = new DataTemplate(productTemplate.LoadDataTemplate);
 
             StackLayoutResumoRodape = new StackLayout

@@ -8,7 +8,7 @@ namespace _belleno.View.Commercial.Report
 {
     public partial class PopUpProfitMarginDetail : global::_belleno.Common.ViewBasePopUp
     {
-        private sealed partial class XamlG_0 {   
+        private sealed partial class ProfitRowTemplate {   
             /// <summary>
             /// Builds one row of the profit list: a ViewCell whose Grid has a wrapping product
             /// name, then four fixed columns that each stack a caption above a bound value. Each

@@ -116,7 +116,7 @@ namespace _belleno.View.Commercial.Report
             LW.SetDynamicResource(Xamarin.Forms.VisualElement.BackgroundColorProperty, "BackgroundColorDefault");
             LW.SetDynamicResource(Xamarin.Forms.ListView.SeparatorColorProperty, "LabelGray");
             LW.ItemTapped += LW_ItemTapped;
-            LW.ItemTemplate = new DataTemplate(new XamlG_0().LoadDataTemplate);
+            LW.ItemTemplate = new DataTemplate(new ProfitRowTemplate().LoadDataTemplate);
             content.Children.Add(LW);
 
             var frame = new Frame

@@ -208,7 +208,7 @@ namespace _belleno.View.Financial.Report
             LW.ItemTapped += LW_ItemTapped;
 
             var groupHeaderTemplate = new DataTemplate();
-            var groupHeaderLoader = new vi
+            var groupHeaderLoader = new GroupHeaderTemplateLoader
             {
                 parentValues = new object[] { groupHeaderTemplate, LW, mainStack, contentView, rootLayout, this },
                 root = this

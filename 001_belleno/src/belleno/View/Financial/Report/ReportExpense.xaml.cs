@@ -9,7 +9,7 @@ namespace _belleno.View.Financial.Report
         /// Group header of the expense list: the expense type (Header1) and its total (Header2), laid
         /// out as the bank slip report's.
         /// </summary>
-        private sealed class vi
+        private sealed class GroupHeaderTemplateLoader
         {
             internal object[] parentValues;
             internal ReportExpense root;
