@@ -19,7 +19,7 @@ namespace _belleno.View.Commercial
         /// Records the invoice result on Session.SaleCurrent and updates the popup. A null result
         /// only swaps the loading image back and sets _reloadOrigin; the sale is left unchanged.
         /// </summary>
-        private async void GenerateOrViewNFSe(FiscalInvoiceView _resultNF)
+        private async void ApplyFiscalInvoiceResult(FiscalInvoiceView _resultNF)
         {
             ImageImageCompleteNFe.IsVisible = true;
             ImageLoadingImageCompleteNFe.IsVisible = false;

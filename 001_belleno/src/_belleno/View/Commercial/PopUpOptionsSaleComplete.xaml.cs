@@ -256,7 +256,7 @@ namespace _belleno.View.Commercial
             ImageLoadingImageCompleteNFe.IsVisible = true;
 
             // Builds the sale's NF-e (number, key, ICMS) and opens the popup for the freight.
-            await PopUpFiscalInvoiceGenerate.Open(GenerateOrViewNFSe);
+            await PopUpFiscalInvoiceGenerate.Open(ApplyFiscalInvoiceResult);
         }
 
         private async void TapGestureRecognizerView_Tapped(object sender, EventArgs e)
