@@ -153,8 +153,8 @@ namespace _belleno.Print
                         // never wrapped onto a second line.
                         var limit = row.ItemGroup1.Length > d ? d : row.ItemGroup1.Length;
 
-                        canvas.DrawText(row.ItemGroup1.Substring(0, limit).RemoveAccents().ToUpper() ?? "", 15, (float)y, paintContent);
-                        canvas.DrawText(row.ItemGroup2 ?? "", 500, (float)y, paintContent);
+                        canvas.DrawText(row.ItemGroup1.Substring(0, limit).RemoveAccents().ToUpper() ?? "", 15, y, paintContent);
+                        canvas.DrawText(row.ItemGroup2 ?? "", 500, y, paintContent);
 
                         y += b;
                     }

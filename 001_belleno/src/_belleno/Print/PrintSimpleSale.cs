@@ -202,15 +202,15 @@ namespace _belleno.Print
                     // numbers.
                     var qty = item.Product.IsFractioned ? item.Quantity.FormatBRLNoSign() : item.Quantity.ToInt().ToString();
 
-                    canvas.DrawText(item.ProductPrint.Substring(0, limit).RemoveAccents().ToUpper() ?? "", 2, (float)y, paintContent);
-                    canvas.DrawText(qty ?? "", 360, (float)y, paintContent);
-                    canvas.DrawText(item.PriceSold.FormatBRLNoSign() ?? "", 412, (float)y, paintContent);
-                    canvas.DrawText(total ?? "", 495, (float)y, paintContent);
+                    canvas.DrawText(item.ProductPrint.Substring(0, limit).RemoveAccents().ToUpper() ?? "", 2, y, paintContent);
+                    canvas.DrawText(qty ?? "", 360, y, paintContent);
+                    canvas.DrawText(item.PriceSold.FormatBRLNoSign() ?? "", 412, y, paintContent);
+                    canvas.DrawText(total ?? "", 495, y, paintContent);
 
                     if (hasExceedsChar)
                     {
                         y += b;
-                        canvas.DrawText(item.ProductPrint.Substring(d, item.ProductPrint.Length - d).RemoveAccents() ?? "", 5, (float)y, paintContent);
+                        canvas.DrawText(item.ProductPrint.Substring(d, item.ProductPrint.Length - d).RemoveAccents() ?? "", 5, y, paintContent);
                     }
 
                     y += b;
@@ -221,7 +221,7 @@ namespace _belleno.Print
                         // and that amount is printed with a currency sign.
                         var desconto = !item.IsPercentDiscount ? item.PercentDiscount.FormatBRLSign() ?? "" : item.PercentDiscount.FormatBRLNoSign() + " %";
 
-                        canvas.DrawText(" - Desconto: " + desconto, 5, (float)y, paintContent);
+                        canvas.DrawText(" - Desconto: " + desconto, 5, y, paintContent);
                         y += b;
                     }
                 }

@@ -615,7 +615,7 @@ namespace _belleno.Model.Commercial
         public Xamarin.Forms.Color ImageActive => Active ? ColorsApp.PrimaryColorApp : Xamarin.Forms.Color.Red;
 
         [Ignore]
-        public double ImageActiveOpacity => InSale ? 1 : (double)0.5F;
+        public double ImageActiveOpacity => InSale ? 1 : 0.5;
 
         [Ignore]
         public string FontActiveInSale => InSale ? "Oxygen-Bold" : "Oxygen-Regular";
