@@ -88,7 +88,7 @@ namespace _belleno.ManagmentBankSlip
                     else
                     {
                         // Offsets are days when the type equals 0 and months otherwise.
-                        dueDate = (paymentCondition.TypePaymentCondition == 0 ? _sale.CreatedAt.AddDays(item) : _sale.CreatedAt.AddMonths(item));
+                        dueDate = (paymentCondition.TypePaymentCondition == Common.Enums.ETypePaymentCondition.IntervalDays ? _sale.CreatedAt.AddDays(item) : _sale.CreatedAt.AddMonths(item));
 
                         // Weekend due dates move to the following Monday: Saturday plus 2, Sunday
                         // plus 1.

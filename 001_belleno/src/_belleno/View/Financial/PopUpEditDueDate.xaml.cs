@@ -31,7 +31,7 @@ namespace _belleno.View.Financial
             // stays empty.
             if (Session.SaleCurrent.SalePaymentCondition.Any())
             {
-                if ((int)Session.SaleCurrent.PaymentCondition.TypePaymentCondition == 0)
+                if (Session.SaleCurrent.PaymentCondition.TypePaymentCondition == Enums.ETypePaymentCondition.IntervalDays)
                 {
                     // Dots are turned into commas so either separator splits the offsets. The
                     // change is written back into the payment condition itself.
