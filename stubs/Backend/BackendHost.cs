@@ -1,5 +1,5 @@
 // Stand-in for the company's REST backend (EndPoint.Api, and the static file host EndPoint.Out), which can't be had.
-// It serves only the routes the app calls (001_belleno/src/_belleno/Common/EndPoint.cs), with the request and
+// It serves only the routes the app calls (belleno/_belleno/Common/EndPoint.cs), with the request and
 // response shapes the app's Service* classes write and read with Newtonsoft.Json, keeps its data in memory per company
 // and computes lists, totals, numbers and files from what the app sent. Billing is not rebuilt: a subscription payment
 // answers unpaid, and only an in-process call (BackendStore.MarkPaid) marks a company paid.
