@@ -243,6 +243,33 @@ namespace belleno.Tests
                 AnaData.Installments(sale).Select(a => J.D(a, "DateScheduled").Date));
         }
 
+        [Fact]
+        public void DueDateEditedTwiceIsRestoredByCancel()
+        {
+            var client = AnaData.Client("Receber Cancelar " + AnaData.Tag());
+            var sale = AnaData.Sale(client.Name, "Crediário", 100m, DateTime.Today.AddDays(30), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90));
+            using var app = OpenSale(sale, client);
+            app.Phone.Tap("Editar");
+            app.Phone.WaitFor("ImageDueDate");
+            app.Phone.Tap("ImageDueDate");
+            app.Phone.WaitFor("2º recebimento");
+
+            foreach (var (from, to) in new[] { (30, 45), (45, 50) })
+            {
+                app.Phone.Tap("\\uE3C9");
+                app.Phone.WaitFor("1º recebimento");
+                app.Phone.Type(DateTime.Today.AddDays(from).ToString("dd/MM/yyyy"), DateTime.Today.AddDays(to).ToString("yyyy-MM-dd"));
+                app.Phone.Tap("Confirmar");
+                app.Phone.WaitFor(DateTime.Today.AddDays(to).ToString("dd/MM/yyyy"));
+            }
+            app.Phone.Tap("Cancelar");
+            app.Phone.Tap("Concluir");
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+
+            Assert.Equal(new[] { DateTime.Today.AddDays(30), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90) },
+                AnaData.Installments(sale).Select(a => J.D(a, "DateScheduled").Date));
+        }
+
         // The options of a sale reopened from the commercial history.
         static AppHarness OpenSale(AnaData.SaleRow sale, AnaData.ClientRow client)
         {
@@ -346,6 +373,25 @@ namespace belleno.Tests
             var screen = app.Phone.WaitFor("Exibindo 2 de 2");
             Assert.Contains("Parcela 1 de 2 | Vencimento: " + Day(1, 10).ToString("dd/MM/yyyy"), screen);
             Assert.Contains("Parcela 2 de 2 | Vencimento: " + Day(2, 10).ToString("dd/MM/yyyy"), screen);
+        }
+
+        [Fact]
+        public void SlipHistoryFilteredBeforeItsFirstPageShowsOnlyTheFilter()
+        {
+            var other = AnaData.Client("Boleto Outro " + AnaData.Tag());
+            AnaData.Slips(other, 30m, Day(1, 5));
+            var client = AnaData.Client("Boleto Filtro Cedo " + AnaData.Tag());
+            AnaData.Slips(client, 45m, Day(1, 10), Day(2, 10));
+            using var app = OpenMenu("Acesse seus boletos");
+
+            app.Phone.Tap("\\uE8B6");
+            app.Phone.Type("EntryFilter", client.Name);
+            app.Phone.Tap("CheckBoxAllPeriod");
+            app.Phone.Tap("Filtrar");
+
+            var screen = app.Phone.WaitFor("LabelTotal \"Exibindo 2 de 2\"");
+            Assert.Contains("Parcela 2 de 2 | Vencimento: " + Day(2, 10).ToString("dd/MM/yyyy"), screen);
+            Assert.DoesNotContain(other.Name, screen);
         }
 
         [Fact]
@@ -588,6 +634,21 @@ namespace belleno.Tests
             app.Phone.WaitFor("FrameNew");
 
             app.Phone.Tap("FrameNew");
+            app.Phone.Type("tipo", name);
+            app.Phone.Tap("Salvar");
+
+            app.Phone.WaitFor(name);
+            Assert.Contains(AnaData.Co.All("TypeExpense"), t => J.S(t, "Name") == name);
+        }
+
+        [Fact]
+        public void ExpenseTypeIsAddedFromItsList()
+        {
+            var name = "Tipo " + AnaData.Tag();
+            using var app = OpenMenu("Tipo de despesas");
+            app.Phone.WaitFor("ImageNew");
+
+            app.Phone.Tap("ImageNew");
             app.Phone.Type("tipo", name);
             app.Phone.Tap("Salvar");
 
