@@ -31,8 +31,9 @@ public static class Reports
             return c.Co.All("Client").Where(o => !buyers.Contains(J.G(o, "ClientId")) && (o["Active"] == null || J.B(o, "Active"))).Select(o =>
             {
                 var last = Commercial.Invoiced(c.Co).Where(s => J.G(s, "ClientId") == J.G(o, "ClientId")).OrderByDescending(s => J.D(s, "CreatedAt")).FirstOrDefault();
-                return J.Obj(new { ClientId = J.G(o, "ClientId"), Client = J.S(o, "Name"), ValueInvoice = J.M(last, "ValueFinalSaleWithDiscount"), ValueInvoiceDetail = J.Brl(J.M(last, "ValueFinalSaleWithDiscount")), LastSale = J.T(last, "CreatedAt") });
-            }).OrderBy(o => J.S(o, "LastSale") ?? "").Take(c.QI("top", 30));
+                return J.Obj(new { ClientId = J.G(o, "ClientId"), Client = J.S(o, "Name"), ValueInvoice = J.M(last, "ValueFinalSaleWithDiscount"), ValueInvoiceDetail = J.Brl(J.M(last, "ValueFinalSaleWithDiscount")),
+                    CreatedAt = J.D(last, "CreatedAt"), QuantitySales = Commercial.Invoiced(c.Co).Count(s => J.G(s, "ClientId") == J.G(o, "ClientId")) });
+            }).OrderBy(o => J.D(o, "CreatedAt")).Take(c.QI("top", 30));
         });
         Report(r, "/sale/v2/report-top-clients", "Melhores clientes", c => Period(c).GroupBy(s => J.G(s, "ClientId")).Select(g => J.Obj(new
         {

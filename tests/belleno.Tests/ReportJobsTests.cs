@@ -157,6 +157,20 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void ClientsNotSaleShowTheLastOrderAndOrderCountOfEach()
+        {
+            using var app = SignIn();
+            Open(app, "Clientes sem venda", "LabelSelectMonth");
+
+            app.Phone.Tap("LabelSelectMonth");
+            app.Phone.Tap(Month(LastMonth));
+            app.Phone.Tap("LabelSelectYear");
+            app.Phone.Tap(LastMonth.Year.ToString());
+
+            Shows(app.Phone.Screen(), "Bazar Estrela", $"Ultimo pedido {Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)} | Quantidade de pedidos 2");
+        }
+
+        [Fact]
         public void StockListsByQuantityAndOrdenarReversesIt()
         {
             using var app = SignIn();

@@ -98,11 +98,13 @@ namespace _belleno.View.Commercial.Report
                 Grid.SetRow(detailLabel, 1);
                 Grid.SetColumn(detailLabel, 1);
                 var detailText = new FormattedString();
-                // The caption is fixed text only, so every row shows "Ultimo pedido  -  |
-                // Quantidade de pedidos  - " with no bound values.
-                foreach (var text in new[] { "Ultimo pedido ", " - ", " | ", "Quantidade de pedidos ", " - " })
+                // The captions are followed by the row's last order date and order count, bound as
+                // in the top clients report: "Ultimo pedido 05/03/2024 | Quantidade de pedidos 2".
+                foreach (var (text, path) in new (string, string)[] { ("Ultimo pedido ", null), (null, "CreatedAtDetail"), (" | ", null), ("Quantidade de pedidos ", null), (null, "QuantitySales") })
                 {
                     var span = new Span { Text = text };
+                    if (path != null)
+                        span.SetBinding(Span.TextProperty, path);
                     span.SetDynamicResource(Span.TextColorProperty, "LabelGray");
                     detailText.Spans.Add(span);
                 }
