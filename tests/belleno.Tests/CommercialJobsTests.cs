@@ -295,6 +295,40 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void ProductSearchKeepsItsResultsWhenTheActivesBoxIsToggled()
+        {
+            var email = Email("productsearch");
+            var co = NewCompany(email);
+            var (brand, category, unit) = Catalog(co);
+            for (int n = 1; n <= 18; n++)
+                Put(co, "Product", new { Name = $"Produto {n:00}", Price = 10m + n, BrandId = brand, CategoryId = category, TypeUnitId = unit, Active = n != 18 });
+            using var app = SignedIn(email);
+            app.Phone.Tap("Online");
+            app.Phone.WaitFor("Você alterou o status para Offline");
+            app.Phone.Tap("Fechar");
+            app.Phone.Tap("Comercial");
+            app.Phone.Tap("Produto");
+            app.Phone.WaitFor("Produto 17");
+
+            // Offline, a product saved while the search bar is open brings the header back beside the bar.
+            app.Phone.Tap("\\uE8B6");
+            app.Phone.Tap("Produto 05");
+            app.Phone.Tap("Salvar");
+            app.Phone.WaitFor("Mostrar somente ativos");
+            app.Phone.Type("EntrySearch", "Produto 1");
+            Assert.Contains("LW <list 8 items>", app.Phone.WaitFor("<list 8 items>"));
+
+            app.Phone.Tap("Mostrar somente ativos");
+            var screen = app.Phone.WaitFor("CheckBoxActives [ ]");
+            Assert.Contains("LW <list 9 items>", screen);
+            Assert.Contains("Produto 18", screen);
+            Assert.DoesNotContain("Produto 05", screen);
+
+            app.Phone.Tap("\\uE317");
+            Assert.Contains("LW <list 18 items>", app.Phone.WaitFor("Produto 18"));
+        }
+
+        [Fact]
         public void ProductIsMadeWithItsPickersPhotoAndTaxData()
         {
             var gallery = Directory.CreateTempSubdirectory("belleno-gallery").FullName;

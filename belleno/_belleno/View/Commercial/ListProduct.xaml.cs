@@ -235,8 +235,10 @@ namespace _belleno.View.Commercial
             StackLayoutHeader.IsVisible = true;
             StackLayoutSearch.IsVisible = false;
             // The search text is cleared here. That change is ignored by the search handler
-            // because it is shorter than 2 characters.
+            // because it is shorter than 2 characters, so the term is dropped here: paging in a
+            // search bar opened again must not continue it.
             EntrySearch.Text = string.Empty;
+            _searchr = null;
             LabelSearchLWEmpty.IsVisible = false;
             KeyboardDevice.HideKeyboard();
             // The search rows are dropped so the full list starts again from its first page.
@@ -263,9 +265,11 @@ namespace _belleno.View.Commercial
             _list.Clear();
             this.LW.ItemsSource = null;
 
-            // Both branches fetch the same first page. A checked box keeps only active items, and
-            // an unchecked box keeps all of them.
-            if (e.Value == true)
+            // While the search bar is shown, the search runs again under the new filter, as paging
+            // does. Otherwise both branches fetch the same first page. A checked box keeps only
+            // active items, and an unchecked box keeps all of them.
+            if (StackLayoutSearch.IsVisible) { LoadListViewsearch(); }
+            else if (e.Value == true)
             {
                 var resultList = _repository.GetAll(_rowCount, _offset, "Name", false);
 
