@@ -23,8 +23,8 @@ namespace _belleno.View.Commercial
 
         private readonly RepositoryClient _repository = new RepositoryClient();
         /// <summary>
-        /// This is created only when mobile data is on, and LoadOnline, its only user, runs only in
-        /// that case.
+        /// This is created only when mobile data is on: by the constructor, or by LoadOnline, its
+        /// only user, when a page opened offline reloads online.
         /// </summary>
         private static ServiceClientApi _serviceProductApi;
         private readonly ServiceAccountsReceivableApi _serviceAccountsReceivableApi = new ServiceAccountsReceivableApi();
@@ -79,6 +79,10 @@ namespace _belleno.View.Commercial
         private async Task LoadOnline()
         {
             await Task.Delay(1000);
+
+            // A page opened offline may have no service yet, so it is made here.
+            if (_serviceProductApi == null)
+                _serviceProductApi = new ServiceClientApi();
 
             await _serviceProductApi.GetClient();
 

@@ -24,7 +24,7 @@ namespace _belleno.View.Commercial
         private bool _first = true;
         /// <summary>
         /// This field is static, so every instance shares it. It is only created when mobile data
-        /// is on.
+        /// is on: by the constructor, or by LoadOnline when a page opened offline reloads online.
         /// </summary>
         static ServiceProductApi _serviceProductApi;
         protected Product _entity;
@@ -78,6 +78,12 @@ namespace _belleno.View.Commercial
         {
 
             await Task.Delay(1000);
+
+            // A page opened offline may have no service yet, so it is made here.
+            if (_serviceProductApi == null)
+            {
+                _serviceProductApi = new ServiceProductApi(null);
+            }
 
             // The server fetch must finish before the counts are read, since the counts come from
             // the local repository.
