@@ -24,7 +24,7 @@ namespace _belleno.View.Commercial
         private bool _first = true;
         /// <summary>
         /// This field is static, so every instance shares it. It is only created when mobile data
-        /// is on.
+        /// is on: by the constructor, or by LoadOnline when a page opened offline reloads online.
         /// </summary>
         static ServiceProductApi _serviceProductApi;
         protected Product _entity;
@@ -78,6 +78,12 @@ namespace _belleno.View.Commercial
         {
 
             await Task.Delay(1000);
+
+            // A page opened offline may have no service yet, so it is made here.
+            if (_serviceProductApi == null)
+            {
+                _serviceProductApi = new ServiceProductApi(null);
+            }
 
             // The server fetch must finish before the counts are read, since the counts come from
             // the local repository.
@@ -235,8 +241,10 @@ namespace _belleno.View.Commercial
             StackLayoutHeader.IsVisible = true;
             StackLayoutSearch.IsVisible = false;
             // The search text is cleared here. That change is ignored by the search handler
-            // because it is shorter than 2 characters.
+            // because it is shorter than 2 characters, so the term is dropped here: paging in a
+            // search bar opened again must not continue it.
             EntrySearch.Text = string.Empty;
+            _searchr = null;
             LabelSearchLWEmpty.IsVisible = false;
             KeyboardDevice.HideKeyboard();
             // The search rows are dropped so the full list starts again from its first page.
@@ -263,9 +271,11 @@ namespace _belleno.View.Commercial
             _list.Clear();
             this.LW.ItemsSource = null;
 
-            // Both branches fetch the same first page. A checked box keeps only active items, and
-            // an unchecked box keeps all of them.
-            if (e.Value == true)
+            // While the search bar is shown, the search runs again under the new filter, as paging
+            // does. Otherwise both branches fetch the same first page. A checked box keeps only
+            // active items, and an unchecked box keeps all of them.
+            if (StackLayoutSearch.IsVisible) { LoadListViewsearch(); }
+            else if (e.Value == true)
             {
                 var resultList = _repository.GetAll(_rowCount, _offset, "Name", false);
 
