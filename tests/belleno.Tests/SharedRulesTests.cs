@@ -3,6 +3,7 @@ using System.Globalization;
 using _belleno.Behavior;
 using _belleno.Common;
 using _belleno.Converters;
+using _belleno.Model.Global;
 using Xamarin.Forms;
 using Xunit;
 using static _belleno.Common.Enums;
@@ -131,6 +132,24 @@ namespace belleno.Tests
             entry.Text = name;
 
             Assert.Equal(error, behavior.ShowError);
+        }
+
+        // A company number pasted as bare digits is masked and checked as a CNPJ.
+        [Theory]
+        [InlineData("11222333000181", "11.222.333/0001-81", false)]
+        [InlineData("11222333000180", "11.222.333/0001-80", true)]
+        public void CNPJCFPBehaviorMasksAPastedCNPJ(string pasted, string shown, bool showError)
+        {
+            Session.ThemeDashboard ??= new ThemeDashboardView();
+            var entry = new Entry();
+            var behavior = new CNPJCFPBehavior();
+            entry.Behaviors.Add(behavior);
+
+            entry.Text = pasted;
+
+            Assert.Equal(shown, entry.Text);
+            Assert.Equal(showError, behavior.ShowError);
+            Assert.Equal(showError, entry.TextColor == Color.Red);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace _belleno.Behavior
 {
     /// <summary>
     /// Masks an Entry as a CPF (11 digits) or CNPJ (14 digits) and flags invalid numbers; the mask
-    /// is chosen from the text length alone.
+    /// is chosen from the text length, and 14 bare digits take the CNPJ one.
     /// </summary>
     public class CNPJCFPBehavior : Behavior<Entry>
     {
@@ -52,8 +52,9 @@ namespace _belleno.Behavior
 
             string _mask;
 
-            // Over 14 characters cannot be a masked CPF, so the longer CNPJ mask applies.
-            if (entry.Text?.Length > 14)
+            // Over 14 characters cannot be a masked CPF, nor can 14 bare digits (a pasted CNPJ),
+            // so the longer CNPJ mask applies.
+            if (entry.Text?.Length > 14 || entry.Text?.OnlyNumbers().Length == 14)
             {
                 _mask = mask[1];
             }
@@ -87,7 +88,7 @@ namespace _belleno.Behavior
 
                     // Pasted CNPJ text is stripped to digits, then separators are put back at each
                     // mask position; e.g. 14 digits gain 4 marks and reach 18.
-                    if (numbers.Length > 14)
+                    if (_mask == mask[1])
                     {
                         numbers = numbers.OnlyNumbers();
 
