@@ -201,7 +201,12 @@ namespace belleno.Tests
             app.Phone.WaitFor("Mercearia Sol");
             app.Phone.Tap("Mercearia Sol");
 
+            // What is typed and then cancelled is not kept.
             app.Phone.Tap("E-mails para envio de pedidos, boletos e notas");
+            app.Phone.Type("email que irá as NFe", "errado@sol.example");
+            app.Phone.Tap("Cancelar");
+            app.Phone.Tap("E-mails para envio de pedidos, boletos e notas");
+            Assert.Contains("<entry \"\" (email que irá as NFe)>", app.Phone.Screen());
             app.Phone.Tap("[ ]");
             app.Phone.Tap("Copiar o e-mail principal");
             Assert.Contains("<entry \"compras@sol.example\" (email que irá receber o(s) pedido(s))>", app.Phone.Screen());
@@ -211,8 +216,8 @@ namespace belleno.Tests
             app.Phone.WaitFor("== ListClient");
 
             var saved = co.Find("Client", client);
-            Assert.Equal((true, "compras@sol.example", false, "financeiro@sol.example"),
-                (J.B(saved, "SendMailSales"), J.S(saved, "EmailSales"), J.B(saved, "SendMailBankSlip"), J.S(saved, "EmailBankSlip")));
+            Assert.Equal((true, "compras@sol.example", false, "financeiro@sol.example", null),
+                (J.B(saved, "SendMailSales"), J.S(saved, "EmailSales"), J.B(saved, "SendMailBankSlip"), J.S(saved, "EmailBankSlip"), J.S(saved, "EmailFiscalInvoice")));
         }
 
         [Fact]

@@ -10,6 +10,8 @@ namespace _belleno.View.Commercial
     public partial class PopUpDetailClientEmails : ViewBasePopUp
     {
         protected Model.Commercial.Client _selected;
+        // The e-mail fields as the popup found them; Cancel puts them back.
+        readonly Model.Commercial.Client _opened;
 
         public event EventHandler<Model.Commercial.Client> CallbackEventClientEmails;
 
@@ -20,6 +22,8 @@ namespace _belleno.View.Commercial
             // The popup keeps and edits the caller's instance rather than a copy, so every change
             // is visible to the caller before the callback fires.
             _selected = Client;
+            _opened = new Model.Commercial.Client { SendMailSales = Client.SendMailSales, EmailSales = Client.EmailSales, SendMailBankSlip = Client.SendMailBankSlip,
+                EmailBankSlip = Client.EmailBankSlip, SendMailFiscalInvoice = Client.SendMailFiscalInvoice, EmailFiscalInvoice = Client.EmailFiscalInvoice };
 
             BindingContext = _selected;
         }
@@ -67,6 +71,12 @@ namespace _belleno.View.Commercial
         protected async void TapGestureRecognizerCancel_Tapped(object sender, EventArgs e)
         {
             await _animation.AnimateAsync(sender);
+            _selected.SendMailSales = _opened.SendMailSales;
+            _selected.EmailSales = _opened.EmailSales;
+            _selected.SendMailBankSlip = _opened.SendMailBankSlip;
+            _selected.EmailBankSlip = _opened.EmailBankSlip;
+            _selected.SendMailFiscalInvoice = _opened.SendMailFiscalInvoice;
+            _selected.EmailFiscalInvoice = _opened.EmailFiscalInvoice;
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
         }
 
@@ -75,7 +85,7 @@ namespace _belleno.View.Commercial
             base.OnDisappearing();
 
             // Runs on every close, Save and Cancel alike, so subscribers always receive the same
-            // edited instance; Cancel does not undo edits already pushed in by the bindings.
+            // instance; Cancel has already put back the fields the bindings had changed.
             CallbackEventClientEmails?.Invoke(this, _selected);
         }
     }
