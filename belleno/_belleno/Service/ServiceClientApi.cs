@@ -81,6 +81,7 @@ namespace _belleno.Service
                     // local clients.
                     if (result.Data.ClientsId.Any() && Session.ApplicationUser.IsSalesman)
                         repositoryClient.DeleteByClientIds(clientIds: result.Data.ClientsId);
+                    return true;
                 }
                 else
                     _repositoryLogApp.Add(response.Content.ReadAsStringAsync().Result ?? "", api: "Sem detalhes");
@@ -89,7 +90,7 @@ namespace _belleno.Service
             {
                 ExceptionLog(ex: ex, showMessageError: false, uriActionString: "Client");
             }
-            return true;
+            return false;
         }
 
         public async Task<Client> PostPutClient(Client obj)
