@@ -63,6 +63,16 @@ namespace belleno.Tests
             Assert.Equal((2, client.Name, 10m), (filtered.Number, filtered.Client.Name, filtered.ValueFinalSaleWithDiscount));
         }
 
+        [Fact]
+        public async Task ClientAndSaleTypeDownloadsReportAFailedRequest()
+        {
+            await SignUpGuest("Rui Dias");
+            Session.ApplicationUser.AccessToken = "sessao-expirada";
+
+            Assert.False(await new ServiceClientApi().GetClient());
+            Assert.False(await new ServiceTypeSaleApi().GetTypeSale());
+        }
+
         static string NewEmail() => $"contrato-{Guid.NewGuid():N}@example.com";
 
         static async Task<string> SignUpGuest(string name)

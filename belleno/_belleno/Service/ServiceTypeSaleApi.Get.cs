@@ -29,8 +29,8 @@ namespace _belleno.Service
                 {
                     var responseObj = JsonConvert.DeserializeObject<SyncView<System.Collections.Generic.IEnumerable<TypeSale>>>(response.Content.ReadAsStringAsync().Result);
 
-                    // Only a success without Data returns false. HTTP failures and exceptions
-                    // still return true after being logged.
+                    // A success without Data returns false, as do HTTP failures and exceptions
+                    // once they are logged.
                     if (responseObj.Data == null)
                         return false;
 
@@ -42,6 +42,7 @@ namespace _belleno.Service
                             _repositoryTypeSale.AddOrUpdate(_typeSale, true);
                         }
                     }
+                    return true;
                 }
                 else
                 {
@@ -55,7 +56,7 @@ namespace _belleno.Service
                 ExceptionLog(ex, false, uriActionString);
             }
 
-            return true;
+            return false;
         }
 
         /// <summary>
