@@ -341,7 +341,7 @@ namespace _belleno.Repository
                 var mapping = conn.GetMapping<TEntity>();
                 var query = conn.Query(mapping, "SELECT *" +
                                                 "\r\n                                                      FROM " + mapping.TableName +
-                                                "\r\n                                                      WHERE Sync = 1");
+                                                "\r\n                                                      WHERE Sync = 1 AND New = 0");
 
                 return query.Cast<TEntity>().FirstOrDefault();
             }
