@@ -88,6 +88,13 @@ namespace belleno.Tests
             var slips = Session.SaleCurrent.BankSlip;
             Assert.Equal(new[] { new DateTime(2025, 4, 15), new DateTime(2025, 5, 12), new DateTime(2025, 6, 10) }, slips.Select(s => s.DueDate.Date));
             Assert.Equal(new[] { "00000042", "00000043", "00000044" }, slips.Select(s => s.OurNumber));
+
+            // Stored, the slips survive a regeneration that fails (a Banco do Brasil account whose convênio has five
+            // digits), in storage and in the sale.
+            new RepositoryBankSlip().Add(slips);
+            Assert.False(new GenerateBankSlip().Generate(NewAccount("001", "12345", "", "17")));
+            Assert.Equal(new[] { "00000042", "00000043", "00000044" }, Session.SaleCurrent.BankSlip.Select(s => s.OurNumber));
+            Assert.Equal(3, new RepositoryBankSlip().GetAll().Count(s => s.SaleId == Session.SaleCurrent.SaleId));
         }
 
         static Sale NewSale(string installments) => new Sale

@@ -42,13 +42,11 @@ namespace _belleno.ManagmentBankSlip
                 decimal amount;
                 decimal amountDivided;
 
-                // The existing slips are copied before deletion so their due dates and our numbers
-                // can be reused below.
+                // The existing slips are copied so their due dates and our numbers can be reused
+                // below; the new slips are built apart and replace them only at the end.
                 var bankSlips = new List<BankSlip>();
                 bankSlips.AddRange(_sale.BankSlip);
-
-                _repository.DeleteBySaleId(_sale.SaleId);
-                _sale.BankSlip.Clear();
+                var newBankSlips = new List<BankSlip>();
 
                 var paymentCondition = Session.SaleCurrent.PaymentCondition;
                 if (paymentCondition.TypePaymentCondition == Common.Enums.ETypePaymentCondition.IntervalDays)
@@ -206,9 +204,13 @@ namespace _belleno.ManagmentBankSlip
                     };
 
                     bankSlip.AccountBank = accountBank;
-                    _sale.BankSlip.Add(bankSlip);
+                    newBankSlips.Add(bankSlip);
                 }
-                // The sale is written back to the session only when every installment succeeded.
+                // The earlier slips are deleted from storage and the sale, and the sale is written
+                // back to the session, only when every installment succeeded.
+                _repository.DeleteBySaleId(_sale.SaleId);
+                _sale.BankSlip.Clear();
+                _sale.BankSlip.AddRange(newBankSlips);
                 Session.SaleCurrent = _sale;
                 return true;
             }
