@@ -681,11 +681,15 @@ namespace belleno.Tests
             using var app = OpenMenu("Condição de pagamento");
             app.Phone.WaitFor("ImageNew");
 
+            // Saved first without a name: refused, and the days stay apart when it is saved again with one.
             app.Phone.Tap("ImageNew");
-            app.Phone.Type("nome da condição de pagamento", byDays);
             app.Phone.Tap("LabelSelectTypePaymentCondiction");
             app.Phone.Tap("por intervalo de dias");
             app.Phone.Type("EntrySystemPlaceHolder", "28.56");
+            app.Phone.Tap("Salvar");
+            app.Phone.WaitFor("Nome é obrigatório");
+            app.Phone.Tap("Fechar");
+            app.Phone.Type("nome da condição de pagamento", byDays);
             app.Phone.Tap("Salvar");
             Assert.Contains("Intervalor de dias 28,56", app.Phone.WaitFor("• " + byDays));
 

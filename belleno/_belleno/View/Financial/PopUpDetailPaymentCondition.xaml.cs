@@ -56,9 +56,10 @@ namespace _belleno.View.Financial
 
             //Validação do post
             var validator = new PaymentConditionFluentValidation();
-            // Every character that is not a digit or dot is dropped, and then dots become commas
-            // again for day terms, so a day term typed "30.60" is saved as "30,60".
-            _entity.IntervalDays = _entity.IntervalDays.OnlyNumbersAndDot();
+            // Commas (from an earlier save that did not finish) become dots, every character that
+            // is not a digit or dot is dropped, and then dots become commas again for day terms,
+            // so a day term typed "30.60" is saved as "30,60".
+            _entity.IntervalDays = _entity.IntervalDays?.Replace(",", ".").OnlyNumbersAndDot();
             _entity.IntervalDays = _entity.TypePaymentCondition == ETypePaymentCondition.IntervalDays ? _entity.IntervalDays = _entity.IntervalDays.Replace(".", ",") : _entity.IntervalDays;
 
             // Only day terms are rejected for "0" or empty; an installments term is left to the
