@@ -336,6 +336,70 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void LooseSlipsRefusedByTheServerStayOnTheDevice()
+        {
+            // The client's document lacks two digits: the app makes the slips, the backend refuses them.
+            var client = AnaData.Client("Boleto Recusado " + AnaData.Tag());
+            lock (AppHarness.Store.Gate)
+                AnaData.Co.Find("Client", client.Id)["CPFCNPJ"] = "114447770001";
+            using var app = OpenLooseSlips(client, "114447770001", false);
+            var saleId = _belleno.Common.Session.SaleCurrent.SaleId;
+            app.Phone.Tap("Salvar boleto(s)");
+            app.Phone.WaitFor("precisa de CPF/CNPJ válido");
+
+            Assert.Empty(AnaData.SlipsOf(client));
+            Assert.Equal(3, new _belleno.Repository.RepositoryBankSlip().GetAll().Count(s => s.SaleId == saleId));
+        }
+
+        [Fact]
+        public void OfflineLooseSlipsOnAFixedDayAreSavedOnlyWithAValidDay()
+        {
+            var client = AnaData.Client("Boleto Dia Fixo " + AnaData.Tag());
+            using var app = OpenLooseSlips(client, client.Document, true);
+            var saleId = _belleno.Common.Session.SaleCurrent.SaleId;
+            app.Phone.Tap("Vencimento em dia fixo");
+            app.Phone.Tap("Salvar boleto(s)");
+            app.Phone.WaitFor("Verifique o dia de vencimento");
+            app.Phone.Tap("Fechar");
+            app.Phone.WaitIdle();
+            Assert.DoesNotContain("Compartilhar", app.Phone.Screen());
+
+            app.Phone.Type("EntryDaySelected", "10");
+            app.Phone.Tap("Salvar boleto(s)");
+            app.Phone.WaitFor("Compartilhar");
+            var days = Enumerable.Range(1, 3).Select(i => Day(i, 10)).Select(d => d.AddDays(d.DayOfWeek == DayOfWeek.Saturday ? 2 : d.DayOfWeek == DayOfWeek.Sunday ? 1 : 0));
+            Assert.Equal(days, new _belleno.Repository.RepositoryBankSlip().GetAll().Where(s => s.SaleId == saleId).OrderBy(s => s.InstallmentsNumber).Select(s => s.DueDate.Date));
+        }
+
+        // The loose slip popup for the client (found by the document shown), online or offline, with R$ 300,00 in three
+        // slips generated.
+        static AppHarness OpenLooseSlips(AnaData.ClientRow client, string document, bool offline)
+        {
+            var app = new AppHarness();
+            app.SignIn();
+            if (offline)
+            {
+                app.Phone.Tap("Online");
+                app.Phone.WaitFor("Você alterou o status para Offline");
+                app.Phone.Tap("Fechar");
+            }
+            app.Phone.Tap("Financeiro");
+            app.Phone.Tap("Acesse seus boletos");
+            app.Phone.WaitFor("ImageNew");
+            app.Phone.Tap("ImageNew");
+            app.Phone.WaitFor("Selecione o cliente");
+            app.Phone.Tap("\\uE8B6");
+            app.Phone.Type("EntrySearch", client.Name);
+            app.Phone.Tap(document);
+            app.Phone.WaitFor("Quando será pago");
+            app.Phone.Tap("30/60/90");
+            app.Phone.Type("EntrySystemValue", "30000");
+            app.Phone.Tap("Gerar boleto(s)");
+            app.Phone.WaitFor("Salvar boleto(s)");
+            return app;
+        }
+
+        [Fact]
         public void SlipsOfASaleTakeTheirInterestFineAndDueDatesWhenGenerated()
         {
             var client = AnaData.Client("Boleto Venda " + AnaData.Tag());

@@ -171,7 +171,8 @@ namespace _belleno.View.Financial
             if (Session.Dashboard.MobileDataOn)
             {
                 // Changed dates are regenerated before the online call, and the local slips for
-                // the sale are deleted before the server generates them.
+                // the sale are deleted before the server generates them; a failure stores the
+                // sale's slips again.
                 if (_dueDateChanged)
                 {
                     GenerateAgain();
@@ -184,6 +185,7 @@ namespace _belleno.View.Financial
                 // popup is discarded.
                 if (!resultado)
                 {
+                    rBankSlip.Add(Session.SaleCurrent.BankSlip);
                     await _messages.Show($"{String.Join(",", Session.SaleCurrent.Errors.Select(ew => ew))}", true, ETypeAlert.Error, 1, true);
                     ImageLoading.IsVisible = false;
                     LabelGenerate.IsVisible = true;
@@ -207,7 +209,7 @@ namespace _belleno.View.Financial
             {
                 // Offline, without a fixed monthly day, the hand-edit flags are cleared before
                 // storing; with it, the dates are recomputed from the chosen day just before the
-                // local slips are replaced.
+                // local slips are replaced, and an invalid day stores nothing.
                 if (!CheckboxFixDate.IsChecked)
                 {
                     Session.SaleCurrent.BankSlip.ForEach(ew =>
@@ -215,9 +217,11 @@ namespace _belleno.View.Financial
                         ew.DueDateAlter = false;
                     });
                 }
-                else
+                else if (!await CheckDates())
                 {
-                    CheckDates();
+                    LabelGenerate.IsVisible = true;
+                    ImageLoading.IsVisible = false;
+                    return;
                 }
                 Session.BankSlipDueDateChange = true;
                 var rBankSlip = new Repository.RepositoryBankSlip();
@@ -335,13 +339,13 @@ namespace _belleno.View.Financial
 
         private async void EntryDaySelected_Completed(object sender, EventArgs e)
         {
-            CheckDates();
+            await CheckDates();
         }
 
         /// <summary>
-        /// Set dates in Sale
+        /// Set dates in Sale; false when the day is invalid and no date was set
         /// </summary>
-        private async void CheckDates()
+        private async Task<bool> CheckDates()
         {
             // Any run, even one that fails validation, marks the dates as changed so the online
             // save regenerates the slips.
@@ -357,7 +361,7 @@ namespace _belleno.View.Financial
                 await _messages.Show($"Verifique o dia de vencimento, necessário ser de 1 a 31 dias", true, ETypeAlert.Error);
                 LabelCurvedCornersSave.IsEnabled = false;
                 LabelCurvedCornersSave.Opacity = 0.5;
-                return;
+                return false;
             }
             var day = EntryDaySelected.Text.ToInt();
             if (CheckboxThisMonth.IsChecked)
@@ -370,7 +374,7 @@ namespace _belleno.View.Financial
                     await _messages.Show($"Não é possível inicial no mês atual para o dia que já passou ou é o dia atual. Verifique o dia escolhido e mês", true, ETypeAlert.Error);
                     LabelCurvedCornersSave.IsEnabled = false;
                     LabelCurvedCornersSave.Opacity = 0.5;
-                    return;
+                    return false;
                 }
             }
             var startDate = date;
@@ -390,6 +394,7 @@ namespace _belleno.View.Financial
             }
             LabelCurvedCornersSave.IsEnabled = true;
             LabelCurvedCornersSave.Opacity = 1;
+            return true;
         }
 
         private void TapGestureRecognizerFixDate_Tapped(object sender, EventArgs e)

@@ -8,6 +8,7 @@ using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -163,13 +164,14 @@ namespace _belleno.View.Financial
                 }
 
                 // The local slips for this sale are removed before the online generation. If that
-                // call fails, the popup stays open with no stored slips for the sale.
+                // call fails, the sale's slips are stored again and the popup stays open.
                 new RepositoryBankSlip().DeleteBySaleId(Session.SaleCurrent.SaleId);
 
                 var response = await new ServiceBankSlipHistoryApi(null).GenerateBankSlip();
 
                 if (!response)
                 {
+                    new RepositoryBankSlip().Add(Session.SaleCurrent.BankSlip, false);
                     await _messages.Show(string.Join(",", Session.SaleCurrent.Errors.Select(ew => ew)), true, ETypeAlert.Error, 1, true, false);
 
                     ImageLoading.IsVisible = false;
@@ -195,11 +197,12 @@ namespace _belleno.View.Financial
                         ew.DueDateAlter = false;
                     });
                 }
-                else
+                else if (!await CheckDates())
                 {
-                    // CheckDates is not awaited here, so the slips below are stored without
-                    // waiting for any error message it shows.
-                    CheckDates();
+                    // An invalid day stores nothing; the popup stays open for a valid one.
+                    ImageLoading.IsVisible = false;
+                    LabelSave.IsVisible = true;
+                    return;
                 }
 
                 Session.BankSlipDueDateChange = true;
@@ -242,9 +245,9 @@ namespace _belleno.View.Financial
         }
         async void EntryDaySelected_Completed(object sender, EventArgs e)
         {
-            CheckDates();
+            await CheckDates();
         }
-        async void CheckDates()
+        async Task<bool> CheckDates()
         {
             // The starting month is the current month or the next one, depending on the "this
             // month" checkbox. Only its year and month are used below.
@@ -258,7 +261,7 @@ namespace _belleno.View.Financial
 
                 LabelCurvedCornersSave.IsEnabled = false;
                 LabelCurvedCornersSave.Opacity = 0.5;
-                return;
+                return false;
             }
 
             var day = EntryDaySelected.Text.ToInt();
@@ -273,7 +276,7 @@ namespace _belleno.View.Financial
 
                     LabelCurvedCornersSave.IsEnabled = false;
                     LabelCurvedCornersSave.Opacity = 0.5;
-                    return;
+                    return false;
                 }
             }
 
@@ -306,6 +309,7 @@ namespace _belleno.View.Financial
 
             LabelCurvedCornersSave.IsEnabled = true;
             LabelCurvedCornersSave.Opacity = 1;
+            return true;
         }
         public void GenerateAgain()
         {
