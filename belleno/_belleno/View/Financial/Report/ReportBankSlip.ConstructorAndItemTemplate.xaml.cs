@@ -7,9 +7,9 @@ namespace _belleno.View.Financial.Report
 {
 	public partial class ReportBankSlip : ViewBase
 	{
-		public ReportBankSlip()
+		// Takes the defaults of the constructor that builds and loads the page.
+		public ReportBankSlip() : this(false)
 		{
-			InitializeComponent();
 		}
 
 		private static DataTemplate CreateBankSlipItemTemplate()
