@@ -767,11 +767,12 @@ namespace belleno.Tests
         }
 
         [Theory]
-        [InlineData(null, 1)]
-        [InlineData(41, 42)]
-        public void NFeTakesTheNextNumberTheAccessKeyAndTheICMSOfEachItem(int? ownSequence, int next)
+        [InlineData(null, 1, "001")]
+        [InlineData(41, 42, "001")]
+        [InlineData(null, 1, "1")]
+        public void NFeTakesTheNextNumberTheAccessKeyAndTheICMSOfEachItem(int? ownSequence, int next, string serie)
         {
-            var sale = SaleOfTwoItems(35, ownSequence);
+            var sale = SaleOfTwoItems(35, ownSequence, serie);
 
             Assert.True(new GenerateFiscalInvoice().Generate());
 
@@ -810,11 +811,11 @@ namespace belleno.Tests
         }
 
         // A sale to a client of the state of two coffee items (line totals 33.33 and 66.67); the NCM is taxed 18 % in SP.
-        static Sale SaleOfTwoItems(int clientState, int? ownSequence)
+        static Sale SaleOfTwoItems(int clientState, int? ownSequence, string serie = "001")
         {
             new Repository<ParametersFiscalInvoiceFlexDocs>().Delete();
             new Repository<ParametersFiscalInvoiceFlexDocs>().Add(new ParametersFiscalInvoiceFlexDocs { Serie = "1", SecurityKey = "18005127", FiscalInvoiceSequence = 0 }, true);
-            Session.ApplicationUser = new ApplicationUser { ApplicationUserId = Guid.NewGuid(), FiscalInvoiceSequence = ownSequence, FiscalInvoiceSerieDefault = "001" };
+            Session.ApplicationUser = new ApplicationUser { ApplicationUserId = Guid.NewGuid(), FiscalInvoiceSequence = ownSequence, FiscalInvoiceSerieDefault = serie };
             new RepositoryApplicationUser().Delete();
             new RepositoryApplicationUser().Add(Session.ApplicationUser, true);
             Session.Company = new Company { CompanyId = Guid.NewGuid(), NameFantasy = "Loja Modelo", Document = "99999090910270", StateCode = 35 };

@@ -122,7 +122,7 @@ namespace _belleno.ManagmentFiscalInvoice
                 Mes = DateTime.Now.ToString("MM"),
                 Document = Session.Company.Document,
                 Modelo = 55.ToString(),
-                Serie = Session.ApplicationUser.FiscalInvoiceSerieDefault,
+                Serie = Session.ApplicationUser.FiscalInvoiceSerieDefault?.PadLeft(3, '0'),
                 Number = proxNumberFiscalInvoice.ToString().PadLeft(9, '0'),
                 TpEmis = 5.ToString(),
                 CodigoSeguranca = securityKey.ToString().PadLeft(8, '0')
