@@ -55,9 +55,11 @@ namespace belleno.Tests
         {
             var client = SeedClient();
             var sale = SeedSale(client, SeedProduct(10m), 1);
+            var other = SeedSale(client, SeedProduct(10m), 2);
             SeedInvoice(sale, 95);
             using var app = new AppHarness();
             app.SignIn();
+            OpenSale(app, other, client);
             OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
             app.Phone.WaitFor("Chave de acesso");
 
@@ -66,6 +68,8 @@ namespace belleno.Tests
             app.Phone.Tap("Fechar");
             var invoice = Ana.All("FiscalInvoice").Single(f => J.G(f, "SaleId") == sale);
             Assert.Equal(100, J.I(invoice, "FiscalInvoiceStatus"));
+            Assert.Equal((other, false), (Session.SaleCurrent.SaleId, Session.SaleCurrent.FiscalInvoiceGenerated));
+            Assert.NotEqual(J.S(invoice, "KeyAccess"), Session.SaleCurrent.FiscalInvoice?.KeyAccess);
             Assert.Contains($"LabelKeyAccess \"{J.S(invoice, "KeyAccess")}\"", app.Phone.WaitFor("Autorizado o uso da NF-e"));
 
             app.Phone.Tap("Enviar por e-mail");
@@ -673,6 +677,21 @@ namespace belleno.Tests
         // Opens the client's invoice from the invoice history of the menu.
         static void OpenInvoice(AppHarness app, string menu, string client)
         {
+        // Opens the sale's options from the commercial history and goes back to the main page; the sale stays the
+        // session's current one.
+        static void OpenSale(AppHarness app, Guid sale, string client)
+        {
+            app.Phone.Tap("Histórico");
+            var row = $"Nº {J.I(Ana.Find("Sale", sale), "Number")} {client}";
+            app.Phone.WaitFor(row);
+            app.Phone.Tap(row);
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+            app.Phone.Tap(Close);
+            app.Phone.WaitFor("== ListHistoryCommercial");
+            app.Phone.Tap(Close);
+            app.Phone.WaitFor("LabelNameFantasy");
+        }
+
             OpenFiscal(app, menu);
             app.Phone.WaitFor(client);
             app.Phone.Tap(client);

@@ -59,7 +59,7 @@ namespace _belleno.View.Fiscal
             await StarLoading();
 
             // The session may hold no sale while viewing an invoice from history; one is created
-            // so the send (which reads its referenced keys) and the invoice result below have somewhere to go.
+            // so the send (which reads its referenced keys) has somewhere to read.
             if (Session.SaleCurrent == null)
             {
                 Session.SaleCurrent = new Model.Commercial.Sale();
@@ -75,7 +75,11 @@ namespace _belleno.View.Fiscal
                 return;
             }
 
-            Session.SaleCurrent.FiscalInvoice = new Model.Fiscal.FiscalInvoice
+            // The result goes to the session's sale only when it is this invoice's sale; another
+            // sale the session holds keeps its own invoice.
+            var sale = Session.SaleCurrent.SaleId == _entity.SaleId ? Session.SaleCurrent : new Model.Commercial.Sale();
+
+            sale.FiscalInvoice = new Model.Fiscal.FiscalInvoice
             {
                 KeyAccess = r.KeyAccess,
                 FiscalInvoiceStatus = r.FiscalInvoiceStatus,
@@ -84,14 +88,14 @@ namespace _belleno.View.Fiscal
 
             if (r.FiscalInvoiceStatus == EFiscalInvoiceStatus.AutorizadoUsoFiscalInvoice)
             {
-                Session.SaleCurrent.FiscalInvoiceGenerated = true;
+                sale.FiscalInvoiceGenerated = true;
                 await _messages.Show($"NF-e {r.Number} - {_entity.Client} autorizada com sucesso", true, ETypeAlert.Success, 1, true);
             }
             else
             {
                 var msg = $"NF-e {r.Number} - {_entity.Client}  não autorizada. {r.MessageResult}";
 
-                Session.SaleCurrent.FiscalInvoiceGenerated = false;
+                sale.FiscalInvoiceGenerated = false;
 
                 await _messages.Show(msg, true, ETypeAlert.Warning, 1, true);
             }
