@@ -217,9 +217,11 @@ namespace belleno.Tests
         {
             var client = SeedClient();
             var sale = SeedSale(client, SeedProduct(120m, 1), 2);
+            var other = SeedSale(client, SeedProduct(10m), 1);
             SeedNFSe(sale, 4);
             using var app = new AppHarness();
             app.SignIn();
+            OpenSale(app, other, client);
             OpenInvoice(app, "Consulte todas as NFs-e emitidas", client);
             Assert.Contains("Não gerada", app.Phone.WaitFor("Enviar"));
             Assert.Contains("is disabled", Assert.ThrowsAny<Exception>(() => app.Phone.Tap("Enviar por e-mail")).Message);
@@ -229,6 +231,7 @@ namespace belleno.Tests
             app.Phone.Tap("Fechar");
             var nfse = Ana.All("NFSe").Single(n => J.G(n, "SaleId") == sale);
             Assert.Equal((2, 240m), (J.I(nfse, "NFSeStatus"), J.M(nfse, "Value")));
+            Assert.Equal((other, false), (Session.SaleCurrent.SaleId, Session.SaleCurrent.NFSeGenerated));
             Assert.Contains($"LabelKeyAccess \"{J.S(nfse, "KeyAccess")}\"", app.Phone.WaitFor("NFS-e autorizada"));
             app.Phone.Tap("Enviar por e-mail");
             app.Phone.WaitFor("Enviado e-mail");
@@ -674,9 +677,6 @@ namespace belleno.Tests
             app.Phone.Tap(menu);
         }
 
-        // Opens the client's invoice from the invoice history of the menu.
-        static void OpenInvoice(AppHarness app, string menu, string client)
-        {
         // Opens the sale's options from the commercial history and goes back to the main page; the sale stays the
         // session's current one.
         static void OpenSale(AppHarness app, Guid sale, string client)
@@ -692,6 +692,9 @@ namespace belleno.Tests
             app.Phone.WaitFor("LabelNameFantasy");
         }
 
+        // Opens the client's invoice from the invoice history of the menu.
+        static void OpenInvoice(AppHarness app, string menu, string client)
+        {
             OpenFiscal(app, menu);
             app.Phone.WaitFor(client);
             app.Phone.Tap(client);

@@ -59,7 +59,7 @@ namespace _belleno.View.Fiscal
 
             await base.StarLoading();
 
-            // Opened from the history the session may hold no sale; the result below marks one.
+            // Opened from the history the session may hold no sale; one is made for the check below.
             if (Session.SaleCurrent == null)
                 Session.SaleCurrent = new Model.Commercial.Sale();
 
@@ -71,16 +71,19 @@ namespace _belleno.View.Fiscal
                 return;
             }
 
+            // Only the session's sale of this invoice is marked; another sale it holds is left as
+            // it is.
+            var sale = Session.SaleCurrent.SaleId == _entity.SaleId ? Session.SaleCurrent : new Model.Commercial.Sale();
+
             if (result.NFSeStatus == ENFSeStatus.Authorized)
             {
-                // Session.SaleCurrent is updated here, whichever sale it holds at the time.
-                Session.SaleCurrent.NFSeGenerated = true;
+                sale.NFSeGenerated = true;
                 await _messages.Show($"NF-e {result.Number} - {_entity.Client} autorizada com sucesso", true, ETypeAlert.Success, 1, true, false);
             }
             else
             {
                 var msg = $"NF-e {result.Number} - {_entity.Client}  não autorizada. {result.MessageResult}";
-                Session.SaleCurrent.NFSeGenerated = false;
+                sale.NFSeGenerated = false;
                 await _messages.Show(msg, true, ETypeAlert.Warning, 1, true, false);
             }
 
