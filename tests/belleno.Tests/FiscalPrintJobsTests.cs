@@ -55,9 +55,11 @@ namespace belleno.Tests
         {
             var client = SeedClient();
             var sale = SeedSale(client, SeedProduct(10m), 1);
+            var other = SeedSale(client, SeedProduct(10m), 2);
             SeedInvoice(sale, 95);
             using var app = new AppHarness();
             app.SignIn();
+            OpenSale(app, other, client);
             OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
             app.Phone.WaitFor("Chave de acesso");
 
@@ -66,6 +68,8 @@ namespace belleno.Tests
             app.Phone.Tap("Fechar");
             var invoice = Ana.All("FiscalInvoice").Single(f => J.G(f, "SaleId") == sale);
             Assert.Equal(100, J.I(invoice, "FiscalInvoiceStatus"));
+            Assert.Equal((other, false), (Session.SaleCurrent.SaleId, Session.SaleCurrent.FiscalInvoiceGenerated));
+            Assert.NotEqual(J.S(invoice, "KeyAccess"), Session.SaleCurrent.FiscalInvoice?.KeyAccess);
             Assert.Contains($"LabelKeyAccess \"{J.S(invoice, "KeyAccess")}\"", app.Phone.WaitFor("Autorizado o uso da NF-e"));
 
             app.Phone.Tap("Enviar por e-mail");
@@ -213,9 +217,11 @@ namespace belleno.Tests
         {
             var client = SeedClient();
             var sale = SeedSale(client, SeedProduct(120m, 1), 2);
+            var other = SeedSale(client, SeedProduct(10m), 1);
             SeedNFSe(sale, 4);
             using var app = new AppHarness();
             app.SignIn();
+            OpenSale(app, other, client);
             OpenInvoice(app, "Consulte todas as NFs-e emitidas", client);
             Assert.Contains("Não gerada", app.Phone.WaitFor("Enviar"));
             Assert.Contains("is disabled", Assert.ThrowsAny<Exception>(() => app.Phone.Tap("Enviar por e-mail")).Message);
@@ -225,6 +231,7 @@ namespace belleno.Tests
             app.Phone.Tap("Fechar");
             var nfse = Ana.All("NFSe").Single(n => J.G(n, "SaleId") == sale);
             Assert.Equal((2, 240m), (J.I(nfse, "NFSeStatus"), J.M(nfse, "Value")));
+            Assert.Equal((other, false), (Session.SaleCurrent.SaleId, Session.SaleCurrent.NFSeGenerated));
             Assert.Contains($"LabelKeyAccess \"{J.S(nfse, "KeyAccess")}\"", app.Phone.WaitFor("NFS-e autorizada"));
             app.Phone.Tap("Enviar por e-mail");
             app.Phone.WaitFor("Enviado e-mail");
@@ -670,6 +677,21 @@ namespace belleno.Tests
             app.Phone.Tap(menu);
         }
 
+        // Opens the sale's options from the commercial history and goes back to the main page; the sale stays the
+        // session's current one.
+        static void OpenSale(AppHarness app, Guid sale, string client)
+        {
+            app.Phone.Tap("Histórico");
+            var row = $"Nº {J.I(Ana.Find("Sale", sale), "Number")} {client}";
+            app.Phone.WaitFor(row);
+            app.Phone.Tap(row);
+            app.Phone.WaitFor("== PopUpOptionsSaleComplete");
+            app.Phone.Tap(Close);
+            app.Phone.WaitFor("== ListHistoryCommercial");
+            app.Phone.Tap(Close);
+            app.Phone.WaitFor("LabelNameFantasy");
+        }
+
         // Opens the client's invoice from the invoice history of the menu.
         static void OpenInvoice(AppHarness app, string menu, string client)
         {
@@ -767,11 +789,12 @@ namespace belleno.Tests
         }
 
         [Theory]
-        [InlineData(null, 1)]
-        [InlineData(41, 42)]
-        public void NFeTakesTheNextNumberTheAccessKeyAndTheICMSOfEachItem(int? ownSequence, int next)
+        [InlineData(null, 1, "001")]
+        [InlineData(41, 42, "001")]
+        [InlineData(null, 1, "1")]
+        public void NFeTakesTheNextNumberTheAccessKeyAndTheICMSOfEachItem(int? ownSequence, int next, string serie)
         {
-            var sale = SaleOfTwoItems(35, ownSequence);
+            var sale = SaleOfTwoItems(35, ownSequence, serie);
 
             Assert.True(new GenerateFiscalInvoice().Generate());
 
@@ -810,11 +833,11 @@ namespace belleno.Tests
         }
 
         // A sale to a client of the state of two coffee items (line totals 33.33 and 66.67); the NCM is taxed 18 % in SP.
-        static Sale SaleOfTwoItems(int clientState, int? ownSequence)
+        static Sale SaleOfTwoItems(int clientState, int? ownSequence, string serie = "001")
         {
             new Repository<ParametersFiscalInvoiceFlexDocs>().Delete();
             new Repository<ParametersFiscalInvoiceFlexDocs>().Add(new ParametersFiscalInvoiceFlexDocs { Serie = "1", SecurityKey = "18005127", FiscalInvoiceSequence = 0 }, true);
-            Session.ApplicationUser = new ApplicationUser { ApplicationUserId = Guid.NewGuid(), FiscalInvoiceSequence = ownSequence, FiscalInvoiceSerieDefault = "001" };
+            Session.ApplicationUser = new ApplicationUser { ApplicationUserId = Guid.NewGuid(), FiscalInvoiceSequence = ownSequence, FiscalInvoiceSerieDefault = serie };
             new RepositoryApplicationUser().Delete();
             new RepositoryApplicationUser().Add(Session.ApplicationUser, true);
             Session.Company = new Company { CompanyId = Guid.NewGuid(), NameFantasy = "Loja Modelo", Document = "99999090910270", StateCode = 35 };
