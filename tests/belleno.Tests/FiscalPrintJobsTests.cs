@@ -60,6 +60,7 @@ namespace belleno.Tests
             using var app = new AppHarness();
             app.SignIn();
             OpenSale(app, other, client);
+            Session.SaleCurrent.FiscalInvoiceReferenced.Add(new FiscalInvoiceReferenced { KeyAccess = new string('3', 44) });
             OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
             app.Phone.WaitFor("Chave de acesso");
 
@@ -68,6 +69,7 @@ namespace belleno.Tests
             app.Phone.Tap("Fechar");
             var invoice = Ana.All("FiscalInvoice").Single(f => J.G(f, "SaleId") == sale);
             Assert.Equal(100, J.I(invoice, "FiscalInvoiceStatus"));
+            Assert.Empty(J.List(invoice, "FiscalInvoiceReferenced"));
             Assert.Equal((other, false), (Session.SaleCurrent.SaleId, Session.SaleCurrent.FiscalInvoiceGenerated));
             Assert.NotEqual(J.S(invoice, "KeyAccess"), Session.SaleCurrent.FiscalInvoice?.KeyAccess);
             Assert.Contains($"LabelKeyAccess \"{J.S(invoice, "KeyAccess")}\"", app.Phone.WaitFor("Autorizado o uso da NF-e"));

@@ -148,8 +148,8 @@ namespace _belleno.Service
             {
                 var saleId2 = saleId;
                 // A null value, rather than an empty list, is sent when there are no referenced
-                // invoices. This reads Session.SaleCurrent even when resending.
-                var fiscalInvoiceReferenceds = Session.SaleCurrent.FiscalInvoiceReferenced.Any() ? Session.SaleCurrent.FiscalInvoiceReferenced.Select(fr => new { fr.KeyAccess }) : null;
+                // invoices. The keys are read from Session.SaleCurrent only when it is this sale.
+                var fiscalInvoiceReferenceds = Session.SaleCurrent.SaleId == saleId && Session.SaleCurrent.FiscalInvoiceReferenced.Any() ? Session.SaleCurrent.FiscalInvoiceReferenced.Select(fr => new { fr.KeyAccess }) : null;
                 // On resend the freight and volume fields are sent as null.
                 var typeFreight = resend ? null : Session.SaleCurrent.FiscalInvoice.TypeFreight;                
                 var kindVolume = resend ? null : Session.SaleCurrent.FiscalInvoice.KindVolume;
