@@ -64,13 +64,17 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public async Task ClientAndSaleTypeDownloadsReportAFailedRequest()
+        public async Task SaleDownloadsReportAFailedRequest()
         {
             await SignUpGuest("Rui Dias");
             Session.ApplicationUser.AccessToken = "sessao-expirada";
 
             Assert.False(await new ServiceClientApi().GetClient());
             Assert.False(await new ServiceTypeSaleApi().GetTypeSale());
+            Assert.False(await new ServiceProductApi().GetProduct());
+            Assert.False(await new ServiceFormPaymentAPI().GetFormPayment());
+            Assert.False(await new ServicePaymentConditionAPI().GetPaymentCondition());
+            Assert.False(await new ServiceKeyPIXAPI().GetKeyPIX());
         }
 
         static string NewEmail() => $"contrato-{Guid.NewGuid():N}@example.com";

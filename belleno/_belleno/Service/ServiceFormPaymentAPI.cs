@@ -52,8 +52,8 @@ namespace _belleno.Service
                 if (response.IsSuccessStatusCode)
                 {
                     var json = JsonConvert.DeserializeObject<SyncView<System.Collections.Generic.IEnumerable<FormPayment>>>(response.Content.ReadAsStringAsync().Result);
-                    // Only a null Data returns false; HTTP errors and exceptions still return true
-                    // after logging.
+                    // A null Data returns false, as do HTTP errors and exceptions after
+                    // logging.
                     if (json.Data == null)
                         return false;
 
@@ -67,6 +67,7 @@ namespace _belleno.Service
                             repo.AddOrUpdate(obj, true);
                         }
                     }
+                    return true;
                 }
                 else
                 {
@@ -79,7 +80,7 @@ namespace _belleno.Service
                 ExceptionLog(ex, false, uriActionString);
             }
 
-            return true;
+            return false;
         }
 
         private async void ExceptionLog(Exception ex, bool showMessageError, string uriActionString)

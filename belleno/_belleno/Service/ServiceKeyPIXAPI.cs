@@ -55,8 +55,8 @@ namespace _belleno.Service
                 if (responseTask.IsSuccessStatusCode)
                 {
                     var keyPIX = JsonConvert.DeserializeObject<Model.Global.Resume.SyncView<IEnumerable<Model.Financial.KeyPIX>>>(responseTask.Content.ReadAsStringAsync().Result);
-                    // A missing Data payload is the only case returning false; an empty list, a
-                    // failed status and a caught exception all return true.
+                    // A missing Data payload, a failed status and a caught exception return
+                    // false; an empty list returns true.
                     if (keyPIX.Data == null)
                         return false;
                     else if (keyPIX.Data.Any())
@@ -67,13 +67,14 @@ namespace _belleno.Service
                         foreach (var item in keyPIX.Data)
                             repository.AddOrUpdate(item, true);
                     }
+                    return true;
                 }
                 else
                     _repositoryLogApp.Add($"{responseTask.Content.ReadAsStringAsync().Result}" ?? "", uriActionString);
             }
             catch (Exception e) { ExceptionLog(e, false, uriActionString); }
 
-            return true;
+            return false;
         }
 
         /// <summary>

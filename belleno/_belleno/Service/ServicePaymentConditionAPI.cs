@@ -50,8 +50,8 @@ namespace _belleno.Service
                 if (responseTask.IsSuccessStatusCode)
                 {
                     var paymentCondition = JsonConvert.DeserializeObject<Model.Global.Resume.SyncView<IEnumerable<Model.Financial.PaymentCondition>>>(responseTask.Content.ReadAsStringAsync().Result);
-                    // Only a missing Data returns false; failed status and exceptions are logged
-                    // and still return true.
+                    // A missing Data returns false, as do a failed status and exceptions once
+                    // they are logged.
                     if (paymentCondition.Data == null)
                         return false;
                     else if (paymentCondition.Data.Any())
@@ -61,13 +61,14 @@ namespace _belleno.Service
                         foreach (var item in paymentCondition.Data)
                             repository.AddOrUpdate(item, true);
                     }
+                    return true;
                 }
                 else
                     _repositoryLogApp.Add($"{responseTask.Content.ReadAsStringAsync().Result.ToString()}" ?? "", uriActionString);
             }
             catch (Exception e) { ExceptionLog(e, false, uriActionString); }
 
-            return true;
+            return false;
         }
 
         /// <summary>

@@ -51,8 +51,8 @@ namespace _belleno.Service
                 if (response.IsSuccessStatusCode)
                 {
                     var rs = JsonConvert.DeserializeObject<SyncView<IEnumerable<Product>>>(response.Content.ReadAsStringAsync().Result);
-                    // A null data list is the only case that returns false; HTTP errors and
-                    // exceptions are logged and still return true.
+                    // A null data list returns false, as do HTTP errors and exceptions once
+                    // they are logged.
                     if (rs.Data == null)
                     {
                         return false;
@@ -67,6 +67,7 @@ namespace _belleno.Service
                         if (loadDefault)
                             Session.LoadDefaultProductsForSale(true);
                     }
+                    return true;
                 }
                 else
                 {
@@ -78,7 +79,7 @@ namespace _belleno.Service
             {
                 ExceptionLog(ex, false, uriActionString);
             }
-            return true;
+            return false;
         }
 
         public async Task<Product> PostPutProduct2(Product obj)
