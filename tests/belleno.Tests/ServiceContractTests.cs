@@ -77,6 +77,16 @@ namespace belleno.Tests
             Assert.False(await new ServiceKeyPIXAPI().GetKeyPIX());
         }
 
+        [Fact]
+        public async Task BrandAndCategoryDownloadsReportAFailedRequest()
+        {
+            await SignUpGuest("Lia Matos");
+            Session.ApplicationUser.AccessToken = "sessao-expirada";
+
+            Assert.False(await new ServiceBrandApi().GetBrand());
+            Assert.False(await new ServiceCategoryApi().GetCategory());
+        }
+
         static string NewEmail() => $"contrato-{Guid.NewGuid():N}@example.com";
 
         static async Task<string> SignUpGuest(string name)

@@ -56,8 +56,8 @@ namespace _belleno.Service
                 {
                     SyncView<IEnumerable<Brand>> result = JsonConvert.DeserializeObject<SyncView<IEnumerable<Brand>>>(response.Content.ReadAsStringAsync().Result);
 
-                    // A null payload returns false; any other outcome, including HTTP failures and
-                    // exceptions, returns true.
+                    // A null payload returns false, as do HTTP failures and exceptions; a stored
+                    // or empty list returns true.
                     if (result.Data == null)
                         return false;
 
@@ -72,6 +72,7 @@ namespace _belleno.Service
                         foreach (var brand in result.Data)
                             repositoryBrand.AddOrUpdate(entity: brand, isSyncProcess: true);
                     }
+                    return true;
                 }
                 else
                     _repositoryLogApp.Add(response.Content.ReadAsStringAsync().Result.ToString() ?? "", uriActionString);
@@ -82,7 +83,7 @@ namespace _belleno.Service
                 // with the other entities.
                 ExceptionLog(ex: ex, showMessageError: false, uriActionString: uriActionString);
             }
-            return true;
+            return false;
         }
 
         /// <summary>

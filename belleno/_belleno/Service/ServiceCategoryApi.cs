@@ -45,8 +45,8 @@ namespace _belleno.Service
 
         #region Métodos
         /// <summary>
-        /// Returns false only when the payload is null; HTTP failures are logged and exceptions are
-        /// flagged, but both still return true.
+        /// Returns false when the payload is null, and on HTTP failures (logged) and exceptions
+        /// (flagged).
         /// </summary>
         public async Task<bool> GetCategory()
         {
@@ -71,6 +71,7 @@ namespace _belleno.Service
                         foreach (var category in result.Data)
                             repositoryCategory.AddOrUpdate(entity: category, isSyncProcess: true);
                     }
+                    return true;
                 }
                 else
                     _repositoryLogApp.Add(response.Content.ReadAsStringAsync().Result.ToString() ?? "", uriActionString);
@@ -79,7 +80,7 @@ namespace _belleno.Service
             {
                 ExceptionLog(ex: ex, showMessageError: false, uriActionString: uriActionString);
             }
-            return true;
+            return false;
         }
 
         public async Task<Category> PostPutCategory(Category obj)
