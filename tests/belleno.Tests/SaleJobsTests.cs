@@ -304,6 +304,32 @@ namespace belleno.Tests
         }
 
         [Fact]
+        public void OnlineCancelOfASaleCanceledElsewhereShowsTheServersErrorAndClosesTheLoading()
+        {
+            using var app = new AppHarness();
+            app.SignIn();
+            var number = SellCoffeeInCash(app);
+            var stock = LocalStock();
+            app.Phone.WaitFor("== MainPage");
+            app.Phone.Tap("Histórico");
+            app.Phone.WaitFor("Exibindo");
+            app.Phone.Tap($"Nº {number} Mercado Bom Preço");
+            app.Phone.Tap("Editar");
+            app.Phone.WaitFor("== SaleFlowResume");
+            // Another device cancels the sale meanwhile.
+            lock (AppHarness.Store.Gate)
+                Ana.All("Sale").Single(s => J.I(s, "Number") == number)["IsDeleted"] = true;
+            app.Phone.Tap(@"\uE872");
+            app.Phone.Tap("CheckBoxCancel");
+            app.Phone.Tap("FrameCancel");
+
+            Assert.Contains("Venda não encontrada", app.Phone.WaitFor("Venda não encontrada"));
+            app.Phone.Tap("Fechar");
+            Assert.Contains("== PopUpCancelaSale", app.Phone.WaitFor("== PopUpCancelaSale"));
+            Assert.Equal(stock, LocalStock());
+        }
+
+        [Fact]
         public void OptionsAfterABudgetPrintShareOpenTheSlipConvertItAndMailTheEditedSale()
         {
             var prints = Directory.CreateTempSubdirectory("belleno-prints").FullName;

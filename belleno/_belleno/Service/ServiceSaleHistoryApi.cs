@@ -94,13 +94,19 @@ namespace _belleno.Service
 
             try
             {
-                // Unlike the other calls, any HTTP status is accepted here and result.Data is
-                // returned as it is.
                 string uriActionString = $"{EndPoint.SaleHistoryDetail}?saleId={saleId}";
 
                 var responseMessage = await _httpClient.GetAsync(uriActionString);
                 var result = JsonConvert.DeserializeObject<SyncView<Sale>>(responseMessage.Content.ReadAsStringAsync().Result);
-                rs = result.Data;
+
+                if (responseMessage.IsSuccessStatusCode)
+                {
+                    rs = result.Data;
+                    return rs;
+                }
+
+                // On a non-success status, the server's errors are copied onto a blank Sale.
+                rs.Errors = result.Errors.ToList();
                 return rs;
             }
             catch (Exception ex)
