@@ -120,7 +120,13 @@ namespace belleno.Tests
             app.SignIn();
             Sell(app, client, product.Name, "3");
             var sale = Session.SaleCurrent.SaleId;
-            SeedInvoice(sale, 100);
+            var invoice = SeedInvoice(sale, 100);
+            // The options' e-mail "NF-e" sends the order and its invoice.
+            app.Phone.Tap("Enviar e-mail");
+            app.Phone.Tap("NF-e");
+            Assert.True(SpinWait.SpinUntil(() => { lock (AppHarness.Store.Gate) return AppHarness.Store.Outbox.Any(m => J.S(m, "Subject") == $"NF-e {J.S(invoice, "Number")}" && J.S(m, "To") == Email(client)); }, 30000));
+            lock (AppHarness.Store.Gate)
+                Assert.Contains(AppHarness.Store.Outbox, m => J.S(m, "Subject").StartsWith($"Pedido {J.I(Ana.Find("Sale", sale), "Number")} - ") && J.S(m, "To") == Email(client));
             app.Restart();
 
             OpenInvoice(app, "Consulte todas as NF-e emitidas", client);
