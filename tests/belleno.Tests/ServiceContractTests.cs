@@ -64,7 +64,7 @@ namespace belleno.Tests
         }
 
         [Fact]
-        public async Task SaleDownloadsReportAFailedRequest()
+        public async Task DownloadsReportAFailedRequest()
         {
             await SignUpGuest("Rui Dias");
             Session.ApplicationUser.AccessToken = "sessao-expirada";
@@ -75,14 +75,6 @@ namespace belleno.Tests
             Assert.False(await new ServiceFormPaymentAPI().GetFormPayment());
             Assert.False(await new ServicePaymentConditionAPI().GetPaymentCondition());
             Assert.False(await new ServiceKeyPIXAPI().GetKeyPIX());
-        }
-
-        [Fact]
-        public async Task BrandAndCategoryDownloadsReportAFailedRequest()
-        {
-            await SignUpGuest("Lia Matos");
-            Session.ApplicationUser.AccessToken = "sessao-expirada";
-
             Assert.False(await new ServiceBrandApi().GetBrand());
             Assert.False(await new ServiceCategoryApi().GetCategory());
         }
