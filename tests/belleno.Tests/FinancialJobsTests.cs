@@ -344,11 +344,19 @@ namespace belleno.Tests
                 AnaData.Co.Find("Client", client.Id)["CPFCNPJ"] = "114447770001";
             using var app = OpenLooseSlips(client, "114447770001", false);
             var saleId = _belleno.Common.Session.SaleCurrent.SaleId;
+            // A due date changed by hand: the slips made again keep the first due date and default instructions.
+            app.Phone.Tap("Parcela 2 de 3");
+            app.Phone.Type("DatePickerDueDate", DateTime.Today.AddDays(70).ToString("yyyy-MM-dd"));
+            var slips = _belleno.Common.Session.SaleCurrent.BankSlip;
             app.Phone.Tap("Salvar boleto(s)");
             app.Phone.WaitFor("precisa de CPF/CNPJ válido");
 
             Assert.Empty(AnaData.SlipsOf(client));
-            Assert.Equal(3, new _belleno.Repository.RepositoryBankSlip().GetAll().Count(s => s.SaleId == saleId));
+            var stored = new _belleno.Repository.RepositoryBankSlip().GetAll().Where(s => s.SaleId == saleId).ToList();
+            Assert.Equal(3, stored.Count);
+            Assert.All(stored, s => Assert.Equal(_belleno.Common.Session.BankSlipInterest.DueDateFirst.Date, s.DueDateFirst.Date));
+            var instructions = AnaData.Co.All("BankSlipDefaultInstructions").Select(i => J.S(i, "Instruction")).ToList();
+            Assert.All(slips, s => Assert.Equal(instructions, s.Instructions.Select(i => i.Instruction)));
         }
 
         [Fact]
@@ -419,6 +427,27 @@ namespace belleno.Tests
             Assert.Equal(3, slips.Count);
             Assert.All(slips, b => Assert.Equal((3m, "Não receber após 10 dias"), (J.M(b, "PercentInterest"), J.S(b, "Instruction"))));
             Assert.Equal(DateTime.Today.AddDays(70), J.D(slips[1], "DueDate").Date);
+        }
+
+        [Fact]
+        public void SlipsOfASaleRefusedByTheServerStayOnTheDeviceWithTheirFirstDueDate()
+        {
+            var client = AnaData.Client("Boleto Venda Recusado " + AnaData.Tag());
+            var sale = AnaData.Sale(client.Name, 100m, DateTime.Today.AddDays(30), DateTime.Today.AddDays(60), DateTime.Today.AddDays(90));
+            lock (AppHarness.Store.Gate)
+                AnaData.Co.Find("Client", client.Id)["CPFCNPJ"] = "114447770001";
+            using var app = OpenSale(sale, client);
+
+            app.Phone.Tap("Boleto");
+            app.Phone.WaitFor("Juros, multa e vencimentos");
+            app.Phone.Tap("Parcela 2 de 3");
+            app.Phone.Type("DatePickerDueDate", DateTime.Today.AddDays(70).ToString("yyyy-MM-dd"));
+            app.Phone.Tap("Salvar");
+            app.Phone.WaitFor("precisa de CPF/CNPJ válido");
+
+            var stored = new _belleno.Repository.RepositoryBankSlip().GetAll().Where(s => s.SaleId == sale.Id).ToList();
+            Assert.Equal(3, stored.Count);
+            Assert.All(stored, s => Assert.Equal(_belleno.Common.Session.BankSlipInterest.DueDateFirst.Date, s.DueDateFirst.Date));
         }
 
         [Fact]

@@ -242,8 +242,9 @@ namespace _belleno.View.Financial
 
         /// <summary>
         /// Rebuilds the sale's slips through GenerateBankSlip with the first bank account, then
-        /// copies the interest, fine, instruction, notification and LooseId values of the first
-        /// slip as it was before back onto every new slip so they are not lost.
+        /// copies the interest, fine, instruction, instruction list, first due date, notification
+        /// and LooseId values of the first slip as it was before back onto every new slip so they
+        /// are not lost.
         /// </summary>
         public void GenerateAgain()
         {
@@ -286,6 +287,8 @@ namespace _belleno.View.Financial
                 ew.DaysToProtest = saleFirst.DaysToProtest;
                 ew.PercentDiscount = saleFirst.PercentDiscount;
                 ew.Instruction = saleFirst.Instruction;
+                ew.Instructions = saleFirst.Instructions.Select(s => new BankSlipInstructions() { Instruction = s.Instruction }).ToList();
+                ew.DueDateFirst = saleFirst.DueDateFirst;
                 ew.SendMailTodayDueDate = saleFirst.SendMailTodayDueDate;
                 ew.SendMailPaymentThanks = saleFirst.SendMailPaymentThanks;
                 ew.SendMailBeforeDueDate = saleFirst.SendMailBeforeDueDate;

@@ -313,9 +313,10 @@ namespace _belleno.View.Financial
         }
         public void GenerateAgain()
         {
-            // The interest, fine, discount, instruction and notification settings are read from
-            // the first slip before Generate runs, then copied onto every slip afterwards. This
-            // assumes at least one slip exists, or bankSlipFirst is null inside the loop.
+            // The interest, fine, discount, instruction, first due date and notification settings
+            // are read from the first slip before Generate runs, then copied onto every slip
+            // afterwards. This assumes at least one slip exists, or bankSlipFirst is null inside
+            // the loop.
             var bankSlipFirst = Session.SaleCurrent.BankSlip.FirstOrDefault();
 
             Session.BankSlipDueDateChange = true;
@@ -333,6 +334,7 @@ namespace _belleno.View.Financial
                 ew.DaysToProtest = bankSlipFirst.DaysToProtest;
                 ew.PercentDiscount = bankSlipFirst.PercentDiscount;
                 ew.Instruction = bankSlipFirst.Instruction;
+                ew.DueDateFirst = bankSlipFirst.DueDateFirst;
 
                 ew.SendMailTodayDueDate = bankSlipFirst.SendMailTodayDueDate;
                 ew.SendMailPaymentThanks = bankSlipFirst.SendMailPaymentThanks;
