@@ -384,7 +384,7 @@ namespace _belleno.View.Financial
                         EntrySystemPlaceHolder.CursorPosition = OutInt.ToString().Length;
                     }
 
-                    EntrySystemPlaceHolder.Text = OutInt.ToString().Replace('.', '¨');
+                    EntrySystemPlaceHolder.Text = EntrySystemPlaceHolder.Text.Replace('.', '¨');
                     break;
             }
         }
